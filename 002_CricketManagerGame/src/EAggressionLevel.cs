@@ -1,0 +1,7 @@
+namespace CricketManager.Game {
+	public enum EAggressionLevel {
+		Low,
+		Normal,
+		High
+	}
+}

@@ -1,0 +1,7 @@
+namespace CricketManager.Game {
+	public enum EBatsmanHitResult {
+		None,
+		HitBall,
+		Missed
+	}
+}

@@ -1,0 +1,30 @@
+namespace CricketManager.Game {
+	public enum EBowlerDeliveryType {
+		BasicGoodLength,
+		BasicShortPitch,
+		BasicFullPitch,
+		Beamer,
+		Bouncer,
+		Inswinger,
+		LegBreak,
+		OffBreak,
+		LegCutter,
+		OffCutter,
+		Outswinger,
+		ReverseSwing,
+		SlowerBall,
+		Yorker,
+		ArmBall,
+		Doosra,
+		Teesra,
+		Flipper,
+		Googly,
+		CarromOffSide,
+		CarromLegSide,
+		CarromNoSpin,
+		LegSpin,
+		OffSpin,
+		Slider,
+		Topspinner
+	}
+}

@@ -1,0 +1,13 @@
+namespace CricketManager.Game {
+	public enum EBowlerPenalty {
+		None,
+		CrossCrease,
+		ModeOfDelivery,
+		ThrownTheBall,
+		BallThrowsUnderArm,
+		NoStraightArm,
+		BallBouncingMoreThanTwice,
+		BallComingToRest,
+		BreakWicket
+	}
+}

@@ -1,0 +1,13 @@
+namespace CricketManager.Game {
+	public enum EDailyQuestRewardType {
+		Banknotes,
+		Coins,
+		BattingPoints,
+		BowlingPoints,
+		KeepingPoints,
+		FieldingPoints,
+		Health,
+		Morale,
+		Cards
+	}
+}

@@ -1,0 +1,11 @@
+namespace CricketManager.Game {
+	public enum EDailyquestSectionType {
+		Training,
+		Hospital,
+		Finance,
+		InviteFriend,
+		CareerSchedule,
+		CareerWinFriend,
+		CareerCollectBanknotes
+	}
+}

@@ -1,0 +1,10 @@
+namespace CricketManager.Game {
+	public enum EExtraBallType {
+		None,
+		NoBall,
+		WideBall,
+		DeadBall,
+		Bye,
+		ByeLeg
+	}
+}

@@ -1,0 +1,8 @@
+namespace CricketManager.Game {
+	public enum EFieldDistance {
+		None,
+		CloseIn,
+		Infield,
+		Outfield
+	}
+}

@@ -1,0 +1,11 @@
+namespace CricketManager.Game
+{
+    public enum EFieldingResult
+    {
+        None,
+        PickUp,
+        Caught,
+        HitOverBoundary,
+        HitReachedBoundary
+    }
+}

@@ -1,0 +1,9 @@
+namespace CricketManager.Game {
+	public enum EFractionTypes {
+		Final,
+		SemiFinals,
+		QuarterFinals,
+		EightFinals,
+		SixTeenthFinals
+	}
+}

@@ -1,0 +1,8 @@
+namespace CricketManager.Game {
+	public enum EFriendRequestType {
+		Waiting,
+		Refused,
+		Accepted,
+		Canceled
+	}
+}

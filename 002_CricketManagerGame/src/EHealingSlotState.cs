@@ -1,0 +1,9 @@
+namespace CricketManager.Game {
+	public enum EHealingSlotState {
+		Free,
+		Locked,
+		ReadyToHeal,
+		Healing,
+		Completed
+	}
+}

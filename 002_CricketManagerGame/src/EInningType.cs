@@ -1,0 +1,6 @@
+namespace CricketManager.Game {
+	public enum EInningType {
+		Batting,
+		Bowling
+	}
+}

@@ -1,0 +1,9 @@
+namespace CricketManager.Game {
+	public enum ELetterType {
+		Buy,
+		Sale,
+		Income,
+		PlayerIncome,
+		Refused
+	}
+}

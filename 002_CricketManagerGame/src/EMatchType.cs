@@ -1,0 +1,8 @@
+namespace CricketManager.Game
+{
+    public enum EMatchType
+    {
+        Group,
+        Playoff
+    }
+}

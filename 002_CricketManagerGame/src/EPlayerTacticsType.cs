@@ -1,0 +1,9 @@
+namespace CricketManager.Game {
+	public enum EPlayerTacticsType {
+		Batting,
+		Bowling,
+		Keeping,
+		Fielding,
+		Default
+	}
+}

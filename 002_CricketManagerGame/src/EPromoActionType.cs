@@ -1,0 +1,6 @@
+namespace CricketManager.Game {
+	public enum EPromoActionType {
+		Sale,
+		Gift
+	}
+}

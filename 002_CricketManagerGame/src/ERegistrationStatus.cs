@@ -1,0 +1,9 @@
+namespace CricketManager.Game {
+	public enum ERegistrationStatus {
+		NotRegistered,
+		Completed,
+		NonCompletedUser,
+		NonCompletedTeam,
+		NonConfirmedUser,
+	}
+}

@@ -1,0 +1,33 @@
+namespace CricketManager.Game {
+	public enum EShareImageType {
+		Default,
+
+		//Tournaments
+		WinTournament, // поделиться победой в турнире
+
+		//Training
+		CharacteristicTrainingFinished,		// Завершена тренировка характеристики
+		SkillTrainingFinished,				// Завершена тренировка скилла
+
+		//Buildings
+		TrainingUpgradedLevel,
+		StadiumUpgradedLevel,
+		HospitalUpgradedLevel,
+
+		//Daily Bonus
+		DailyBonus,
+
+		//Matches
+		MatchFinished,
+
+		//Contract
+		Contract,
+
+		//Promote atchiv
+		NewPlayerAchieved, // message like [Batting] Newbie achieved! Your Batting skills as beginning batsman are second to none Show off your skills to the world Push! Push! Push!
+		NewLevel,		   // message like  [LEVEL] You've improved your skills! Test your powers in battles to improve your level Show off your skills to the world Push! Push! Push!
+
+		//Winning stage
+		PassToPlayOff	// when user reach playoff stage
+	}
+}

@@ -1,0 +1,8 @@
+namespace CricketManager.Game {
+	public enum ESpecializationType {
+		Batting,
+		Bowling,
+		Fielding,
+		Keeping
+	}
+}

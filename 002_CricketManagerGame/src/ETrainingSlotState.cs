@@ -1,0 +1,9 @@
+namespace CricketManager.Game {
+	public enum ETrainingSlotState {
+		Free,
+		Locked,
+		ReadyToTrain,
+		Training,
+		Completed
+	}
+}

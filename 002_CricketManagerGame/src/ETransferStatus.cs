@@ -1,0 +1,8 @@
+namespace CricketManager.Game {
+	public enum ETransferStatus {
+		Accepted,
+		Refused,
+		Waiting,
+		Canceled
+	}
+}

@@ -1,0 +1,10 @@
+namespace CricketManager.Game
+{
+    /// <summary>
+    /// Injury kinds; only None exists.
+    /// </summary>
+    public enum ETraumas
+    {
+        None
+    }
+}

@@ -1,0 +1,14 @@
+namespace CricketManager.Game
+{
+    /// <summary>
+    /// Side that wins, or Neutral.
+    /// </summary>
+    public enum EWinSide
+    {
+        BattingWin,
+
+        BowlingWin,
+
+        Neutral
+    }
+}

@@ -1,0 +1,11 @@
+namespace CricketManager.Game
+{
+    /// <summary>
+    /// Crowd state; it selects between the idle and movable crowd materials.
+    /// </summary>
+    public enum EFansState
+    {
+        Idle,
+        Movable
+    }
+}

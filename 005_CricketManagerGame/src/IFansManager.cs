@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace CricketManager.Game
+{
+    public interface IFansManager
+    {
+        void CreateFans(FansManagerData managerData);
+        void UpdateFans();
+        void ChangeFansState(EFansState fansState);
+    }
+}

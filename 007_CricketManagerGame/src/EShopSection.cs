@@ -1,0 +1,12 @@
+namespace CricketManager.Game
+{
+    /// <summary>
+    /// Tabs of the shop.
+    /// </summary>
+    public enum EShopSection
+    {
+        SoftCurrency,
+        HardCurrency,
+        Boosters
+    }
+}

@@ -1,0 +1,12 @@
+namespace CricketManager.Game
+{
+    /// <summary>
+    /// Steps of the stadium tutorial, in order.
+    /// </summary>
+    public enum EStadiumTutorialStep
+    {
+        StadiumIntroduction,
+        ChangeStadiumName,
+        StadiumNameSaved,
+    }
+}

@@ -1,0 +1,33 @@
+using CricketManager.Strings;
+using CricketManager.Strings.Common;
+using ServerApiData;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using CricketManager.Game;
+using CricketManager.Game.Common;
+using UnityEngine.UI;
+
+namespace CricketManager.Game {
+    public class FinanceState
+        : CricketSubstate<FinanceBehaviour> {
+
+        string _closeClickStateName;
+
+        #region Event responces
+
+        protected override void OnPush(object[] args) {
+            base.OnPush(args);
+
+            // args[1] must hold the name of the scene to return to. Fewer than two args, or a
+            // non-string at that index, makes push throw.
+            _closeClickStateName = (string)args[1];
+        }
+
+        #endregion
+
+        public void ProcessCloseClick() {
+            SubSceneSwitcher.SwitchToScene(_closeClickStateName);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// A MonoBehaviour with empty Start and Update.
+/// </summary>
+public class RequestDependencyParameter : MonoBehaviour 
+{
+	void Start () 
+    {
+	
+	}
+	
+	void Update () 
+    {
+	
+	}
+}
