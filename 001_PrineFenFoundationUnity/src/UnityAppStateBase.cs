@@ -1,4 +1,3 @@
-using PrineFen.Foundation.Desktop;
 using UnityEngine;
 
 namespace PrineFen.Foundation.Unity

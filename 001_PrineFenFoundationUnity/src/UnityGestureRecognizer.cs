@@ -13,6 +13,13 @@ namespace PrineFen.Foundation.Unity
 	{
 		#region Private Fields
 
+		// Mouse buttons as Input numbers them; the mouse pointer's id and the first touch's id as
+		// the event system numbers them.
+		protected const int MOUSE_BUTTON_LEFT = 0;
+		protected const int MOUSE_BUTTON_RIGHT = 1;
+		protected const int TOUCH_ID_MOUSE = -1;
+		protected const int TOUCH_ID_FIRST_TOUCH = 0;
+
 		[SerializeField]
 		bool _emulateTouchesWithMouse = true;
 

@@ -1,5 +1,3 @@
-using PrineFen.Foundation.Desktop;
-
 namespace PrineFen.Foundation.Unity
 {
     /// <summary>

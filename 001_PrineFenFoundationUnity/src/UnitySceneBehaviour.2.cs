@@ -69,7 +69,7 @@ namespace PrineFen.Foundation.Unity
 		private IEnumerator InitState()
 		{
 			// Create AppState instance and push new state data in its stack.
-			UnityAppState state = UnityAppState.Create(null, typeof(TState), UnityAppStateFlags.Default);
+			UnityAppState state = UnityAppState.Create(null, typeof(TState), 0);
 			// Keeps the state alive while the other level scenes are loaded.
 			UnityEngine.Object.DontDestroyOnLoad(state.gameObject);
 			state.Push();

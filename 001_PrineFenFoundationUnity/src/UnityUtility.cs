@@ -19,7 +19,7 @@ namespace PrineFen.Foundation.Unity
 		/// Throws ArgumentNullException for a null go. The child object is created unnamed and then
 		/// takes the manager's Name before Initialize runs.
 		/// </summary>
-		public static T CreateServiceManager<T>(GameObject go, bool attachToChildGo = true) where T : UnityServiceManager
+		public static T CreateServiceManager<T>(this GameObject go, bool attachToChildGo = true) where T : UnityServiceManager
 		{
 			if (go != null) {
 				var target = go;

@@ -1,0 +1,177 @@
+// Stand-in for the Unity engine (UnityEngine): only the members the project uses.
+using System;
+using System.Linq;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    // Application.LoadLevel*: there are no scene files. A load builds, in the next frame, a top-level
+    // GameObject named after the scene carrying the project's "<name>Behaviour" MonoBehaviour (if any),
+    // whose null serialized fields get blank placeholders, as the scene's data would have set them.
+    internal static class LevelLoader
+    {
+        private const int MaxDepth = 3;
+        private const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+        private sealed class Load
+        {
+            public string Name;
+            public bool Additive;
+            public AsyncOperation Operation;
+        }
+
+        private static readonly List<Load> Pending = new List<Load>();
+        private static Dictionary<string, Type> _viewTypes;
+
+        public static string LoadedLevelName { get; private set; } = string.Empty;
+
+        public static AsyncOperation Queue(string name, bool additive)
+        {
+            Load load = new Load { Name = name, Additive = additive, Operation = new AsyncOperation() };
+            Pending.Add(load);
+            return load.Operation;
+        }
+
+        public static void CompletePending()
+        {
+            Load[] loads = Pending.ToArray();
+            Pending.Clear();
+            foreach (Load load in loads)
+            {
+                if (!load.Additive)
+                {
+                    foreach (GameObject go in Lifecycle.GameObjects.ToArray())
+                        if (!go._destroyed && go._transform._parent == null && !go._dontDestroyOnLoad)
+                            Lifecycle.DestroyNow(go);
+                    LoadedLevelName = load.Name;
+                }
+                try
+                {
+                    Build(load.Name);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+                load.Operation._isDone = true;
+            }
+        }
+
+        public static void Reset()
+        {
+            Pending.Clear();
+            LoadedLevelName = string.Empty;
+        }
+
+        private static void Build(string sceneName)
+        {
+            GameObject root = new GameObject(sceneName);
+            root._activeSelf = false;
+            Type viewType = FindViewType(sceneName + "Behaviour");
+            if (viewType != null)
+            {
+                Component view = root.AddComponent(viewType);
+                if (view != null) FillFields(view, root, 0);
+            }
+            root.SetActive(true);
+        }
+
+        private static Type FindViewType(string typeName)
+        {
+            if (_viewTypes == null)
+            {
+                // The game's own assembly first, then those built on it (a test's views).
+                _viewTypes = new Dictionary<string, Type>();
+                Assembly game = typeof(LevelLoader).Assembly;
+                List<Assembly> assemblies = new List<Assembly> { game };
+                foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                    if (a != game && a.GetReferencedAssemblies().Any(n => n.Name == game.GetName().Name))
+                        assemblies.Add(a);
+                foreach (Assembly a in assemblies)
+                {
+                    Type[] types;
+                    try
+                    {
+                        types = a.GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException e)
+                    {
+                        types = e.Types;
+                    }
+                    foreach (Type t in types)
+                        if (t != null && !t.IsAbstract && !t.IsGenericType && typeof(MonoBehaviour).IsAssignableFrom(t)
+                            && !_viewTypes.ContainsKey(t.Name))
+                            _viewTypes[t.Name] = t;
+                }
+            }
+            Type found;
+            return _viewTypes.TryGetValue(typeName, out found) ? found : null;
+        }
+
+        // Serialized fields: public ones without [NonSerialized] and any with [SerializeField],
+        // declared on the type and its project base classes.
+        private static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (Type t = type; t != null && t != typeof(object) && !IsEngineType(t); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(Declared))
+                {
+                    if (f.IsInitOnly || f.IsLiteral) continue;
+                    bool serialized = f.IsDefined(typeof(SerializeField), false)
+                        || (f.IsPublic && (f.Attributes & FieldAttributes.NotSerialized) == 0);
+                    if (serialized) yield return f;
+                }
+        }
+
+        private static bool IsEngineType(Type t)
+        {
+            return t.Namespace != null && (t.Namespace == "UnityEngine" || t.Namespace.StartsWith("UnityEngine."));
+        }
+
+        private static void FillFields(object target, GameObject owner, int depth)
+        {
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                if (f.GetValue(target) != null) continue;
+                object value = Placeholder(f.FieldType, f.Name, owner, depth);
+                if (value != null) f.SetValue(target, value);
+            }
+        }
+
+        private static object Placeholder(Type type, string fieldName, GameObject owner, int depth)
+        {
+            if (type == typeof(string)) return string.Empty;
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (type == typeof(AnimationCurve)) return new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f));
+            if (type.IsAbstract || type.IsInterface || type.IsValueType) return null;
+            if (type == typeof(GameObject)) return Child(owner, fieldName);
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
+                GameObject child = Child(owner, fieldName);
+                Component c = child.AddComponent(type);
+                if (c != null && typeof(MonoBehaviour).IsAssignableFrom(type) && !IsEngineType(type) && depth + 1 < MaxDepth)
+                    FillFields(c, child, depth + 1);
+                return c;
+            }
+            if (typeof(Object).IsAssignableFrom(type)) return null;
+            if (type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null && depth + 1 < MaxDepth)
+            {
+                object instance = Activator.CreateInstance(type);
+                FillFields(instance, owner, depth + 1);
+                return instance;
+            }
+            return null;
+        }
+
+        private static GameObject Child(GameObject owner, string name)
+        {
+            GameObject child = new GameObject(name);
+            child._transform._parent = owner._transform;
+            owner._transform._children.Add(child._transform);
+            return child;
+        }
+    }
+}
