@@ -4,6 +4,7 @@ namespace CricketManager.Game {
 		SemiFinals,
 		QuarterFinals,
 		EightFinals,
-		SixTeenthFinals
+		SixTeenthFinals,
+		Unknown
 	}
 }

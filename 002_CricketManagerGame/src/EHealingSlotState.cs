@@ -4,6 +4,11 @@ namespace CricketManager.Game {
 		Locked,
 		ReadyToHeal,
 		Healing,
-		Completed
+		Completed,
+
+		// The states under the names the server's bed status is read into
+		HealingAdded = ReadyToHeal,
+		HealingInProgress = Healing,
+		HealingFinished = Completed
 	}
 }

@@ -59,6 +59,19 @@ namespace CricketManager.Game {
 		/// PlayerTransferOfferNew is 36 and comes after the deprecated entry, so new values go
 		/// after it.
 		/// </summary>
-		PlayerTransferOfferNew = 36
+		PlayerTransferOfferNew = 36,
+		ReceivingTrainingReport = 37,
+		ReceivingHealingReport = 38,
+		InvitingToLeague = 39,
+		LevelGrowthOfStadium = 40,
+		LevelGrowthOfTrainingCamp = 41,
+		LevelGrowthOfHospital = 42,
+		ReceivingMatchReport = 43,
+		AcceptedNonBidTransfer = 44,
+		PromoActionStarted = 45,
+		PlayerTransferOfferSent = 46,
+		PlayerTransferOfferReceived = 47,
+		PlayerTransferOfferCanceled = 48,
+		AuctionLotPlayerBought = 49
 	}
 }

@@ -7,6 +7,8 @@ namespace CricketManager.Game {
 		UnknownError = -1,
 		NoError = 0,
 		DefaultError = 1,
+		// An error of the application itself, whose description is shown to the player.
+		Application = DefaultError,
 		EmailNotConfirmedError = 101,
 		ServerError = 500,
 		ServerInMaintenance = 503

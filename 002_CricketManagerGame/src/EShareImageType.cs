@@ -28,6 +28,15 @@ namespace CricketManager.Game {
 		NewLevel,		   // message like  [LEVEL] You've improved your skills! Test your powers in battles to improve your level Show off your skills to the world Push! Push! Push!
 
 		//Winning stage
-		PassToPlayOff	// when user reach playoff stage
+		PassToPlayOff,	// when user reach playoff stage
+
+		// The same images under the names the share popup controller keys its folders by
+		TrainingFinished = CharacteristicTrainingFinished,
+		TrainingFinishedSkill = SkillTrainingFinished,
+		BuyComponentsWithContractExtension = Contract,
+		HospitalFacility = HospitalUpgradedLevel,
+		StadiumFacility = StadiumUpgradedLevel,
+		TrainingFacility = TrainingUpgradedLevel,
+		Trophy = WinTournament
 	}
 }

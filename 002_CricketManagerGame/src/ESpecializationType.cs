@@ -3,6 +3,7 @@ namespace CricketManager.Game {
 		Batting,
 		Bowling,
 		Fielding,
-		Keeping
+		Keeping,
+		None
 	}
 }

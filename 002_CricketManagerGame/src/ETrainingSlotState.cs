@@ -4,6 +4,14 @@ namespace CricketManager.Game {
 		Locked,
 		ReadyToTrain,
 		Training,
-		Completed
+		Completed,
+		// A boost asked for and not yet answered
+		Boosting,
+
+		// The states under the names the server's slot status is read into
+		TrainingAdded = ReadyToTrain,
+		TrainingSkill = ReadyToTrain,
+		TrainingInProgress = Training,
+		TrainingFinished = Completed
 	}
 }

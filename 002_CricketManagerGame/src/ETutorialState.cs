@@ -14,6 +14,9 @@ namespace CricketManager.Game {
 		ShopSc,			// 8
 		ShopHc,			// 9
 		ShopBoosters,	// 10
-		Tooltips	// 11
+		Tooltips,	// 11
+		RegisterUser,	// 12
+		FitnessTest,	// 13
+		TeamConstructor	// 14
 	}
 }

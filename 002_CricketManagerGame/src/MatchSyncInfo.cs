@@ -1,4 +1,3 @@
-using Foundation.Core;
 
 namespace CricketManager.Game {
 

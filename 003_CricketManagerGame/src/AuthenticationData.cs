@@ -343,7 +343,7 @@ namespace CricketManager.Game
                 }
                 else
                 {
-                    currentPlatform = EAssetBundleTargetPlatform.IOS;
+                    currentPlatform = EAssetBundleTargetPlatform.Ios;
                 }
                 // The response's bundle list is replaced by only the bundles for this platform, so
                 // the caller never sees the others.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ServerApiData;
+using static CricketManager.Game.ServerApiData;
 
 namespace CricketManager.Game
 {

@@ -1,9 +1,8 @@
-using CricketManager.ServerApi;
 using CricketManager.Game;
 using System;
 using System.Collections;
 using SimpleJSON;
-using ServerApiData;
+using static CricketManager.Game.ServerApiData;
 
 namespace CricketManager.Game
 {

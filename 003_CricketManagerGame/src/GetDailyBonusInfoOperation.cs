@@ -1,7 +1,7 @@
 namespace CricketManager.Game
 {
     using System.Collections;
-    using ServerApiData;
+    using static CricketManager.Game.ServerApiData;
 
     public class GetDailyBonusInfoOperation : UserDataOperation
     {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using ServerApiData;
+using static CricketManager.Game.ServerApiData;
 
 namespace CricketManager.Game
 {

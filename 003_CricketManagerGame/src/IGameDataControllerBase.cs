@@ -31,11 +31,11 @@ namespace CricketManager.Game
                          Action<RequestErrorData> onRequestFailed = null,
                          params IServerApiArgument[] args);
 
-        void ProcessCallback<T>(Action<T> callback, object data);
+        void ProcessCallback<T>(Action<T> callback, object callbackValue);
 
         void ProcessCallback(Action callback);
 
-        void ProcessRequestError(IServerRequest request, Action<RequestErrorData> callback);
+        void ProcessRequestError(IServerRequest request, Action<RequestErrorData> onRequestFailed);
 
         void Initialize(IServerApi serverApi, IDatabase database, IAppTools appTools, Action enableMaintenance);
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CricketManager.Core;
 using UnityEngine;
 
 namespace CricketManager.Game

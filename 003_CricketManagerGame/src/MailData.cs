@@ -278,11 +278,11 @@ namespace CricketManager.Game
         /// </summary>
         private void SetupLetterData()
         {
-            _letterData.Add(ELetterCategory.Cup, new MailSectionInfo());
-            _letterData.Add(ELetterCategory.National, new MailSectionInfo());
-            _letterData.Add(ELetterCategory.Transfers, new MailSectionInfo());
-            _letterData.Add(ELetterCategory.Players, new MailSectionInfo());
-            _letterData.Add(ELetterCategory.Tournament, new MailSectionInfo());
+            _letterData.Add(ELetterCategory.Offers, new MailSectionInfo());
+            _letterData.Add(ELetterCategory.Team, new MailSectionInfo());
+            _letterData.Add(ELetterCategory.Finance, new MailSectionInfo());
+            _letterData.Add(ELetterCategory.Stadium, new MailSectionInfo());
+            _letterData.Add(ELetterCategory.News, new MailSectionInfo());
         }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using CricketManager.Game;
-using ServerApiData;
+using static CricketManager.Game.ServerApiData;
 using System.Collections.Generic;
 
 namespace CricketManager.Game

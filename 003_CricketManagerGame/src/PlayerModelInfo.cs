@@ -1,4 +1,3 @@
-using CricketManager.Core;
 using System.Collections.Generic;
 
 namespace CricketManager.Game

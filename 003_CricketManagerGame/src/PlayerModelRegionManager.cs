@@ -260,7 +260,7 @@ namespace CricketManager.Game
                 // field model.
                 if (playerInfo.IsFielder)
                 {
-                    specialization = ESpecializationType.Fielder;
+                    specialization = ESpecializationType.Fielding;
                 }
 
                 // Integer Range excludes the upper bound: a list of 10 names gives an index from 0
@@ -299,13 +299,13 @@ namespace CricketManager.Game
         {
             switch (specialization)
             {
-                case ESpecializationType.Batsman:
+                case ESpecializationType.Batting:
                     return "Prefabs/Characters/Batsmen/{0}";
-                case ESpecializationType.Bowler:
+                case ESpecializationType.Bowling:
                     return "Prefabs/Characters/Bowler/{0}";
-                case ESpecializationType.Fielder:
+                case ESpecializationType.Fielding:
                     return "Prefabs/Characters/FieldPlayer/{0}";
-                case ESpecializationType.WicketKeeper:
+                case ESpecializationType.Keeping:
                     return "Prefabs/Characters/WicketKeeper/{0}";
             }
 
@@ -397,7 +397,7 @@ namespace CricketManager.Game
             {
                 // This order must match playersList on the next line, since the two are paired by
                 // index.
-                var specializations = new[] { ESpecializationType.Batsman, ESpecializationType.Bowler, ESpecializationType.Fielder, ESpecializationType.WicketKeeper };
+                var specializations = new[] { ESpecializationType.Batting, ESpecializationType.Bowling, ESpecializationType.Fielding, ESpecializationType.Keeping };
                 var playersList = new[] { batsmen[i], bowlers[i], fielders[i], keepers[i] };
                 this.PlayerModelsContainer[i] = this.SetupPlayers(countries[i], specializations, playersList);
             }

@@ -304,7 +304,7 @@ namespace CricketManager.Game
 
 			_shareImage.sprite = sprite;
 
-			_uiAnimation.ScaleObject(_shareImage.gameObject, cAnimationTime, true);
+			_uiAnimation.ScaleObject(_shareImage.gameObject, cAnimationTime, true, false);
 			ShowPopupPanel(true);
 			_uiAnimation.StartRotation(_glowEffect, _glowRotationAxis, 0.0f);
 

@@ -193,7 +193,7 @@ namespace CricketManager.Game
             yield return new WaitForSeconds(cMoveTime);
 
             if (_specialMomentImage != null)
-                _uiAnimation.ScaleObject(_specialMomentImage, cScaleTime, fromMaxToMin: true, scaleUp: true);
+                _uiAnimation.ScaleObject(_specialMomentImage, cScaleTime, isShowObject: true, isPlaySound: false);
             
             yield return new WaitForSeconds(cSpecialMomentDuration);
             StartCoroutine(HideSpecialMoment());
@@ -201,7 +201,7 @@ namespace CricketManager.Game
         private IEnumerator HideSpecialMoment()
         {
             if (_specialMomentImage != null)
-                _uiAnimation.ScaleObject(_specialMomentImage.gameObject, cScaleTime, fromMaxToMin:true, scaleUp: false);
+                _uiAnimation.ScaleObject(_specialMomentImage.gameObject, cScaleTime, isShowObject: false, isPlaySound: false);
 
             yield return new WaitForSeconds(cScaleTime);
             // Only the horizontal panel's move carries the callback. All four moves share

@@ -89,7 +89,7 @@ namespace CricketManager.Game
                     this.DataControllerRoot.InsertDataIntoTable(
                         typeof(ServerApiData.LoadLogoConstructorInfo),
                         string.Empty,
-                        tableName: "LogoConstructorInfo");
+                        id: "LogoConstructorInfo");
                 };
 
                 // No arguments are passed; the request is chosen by the response type.
@@ -140,7 +140,7 @@ namespace CricketManager.Game
                     this.DataControllerRoot.InsertDataIntoTable(
                         typeof(ServerApiData.GetPlayerForms),
                         string.Empty,
-                        tableName: "FormConstructorInfo");
+                        id: "FormConstructorInfo");
                 };
 
                 base.SendRequest(localResponseForCaching, onRequestFailed);
@@ -188,7 +188,7 @@ namespace CricketManager.Game
             // The status argument is always sent, empty; the teamId argument is added only for a
             // rival.
             List<IServerApiArgument> rivalTeamArgument = new List<IServerApiArgument>();
-            rivalTeamArgument.Add(new ServerApiArgument(key: "status", value: string.Empty));
+            rivalTeamArgument.Add(new ServerApiArgument(nodeName: "status", nodeValue: string.Empty));
 
             bool request = true;
 
@@ -212,7 +212,7 @@ namespace CricketManager.Game
             }
             else
             {
-                rivalTeamArgument.Add(new ServerApiArgument(key: "teamId", value: teamId.ToString()));
+                rivalTeamArgument.Add(new ServerApiArgument(nodeName: "teamId", nodeValue: teamId.ToString()));
 
                 // The rival cache holds one team and is not keyed by id, so it can return another
                 // team's trophies unless overwrite is true.
@@ -323,13 +323,13 @@ namespace CricketManager.Game
         /// </summary>
         public void CollectAchievementReward(int achievementId, System.Action<ServerApiData.CollectAchievementReward> onDataUpdated = null, System.Action<RequestErrorData> onRequestFailed = null)
         {
-            IServerApiArgument teamIdArgument = new ServerApiArgument(key: "achievementId", value: Convert.ToString(value: achievementId));
+            IServerApiArgument teamIdArgument = new ServerApiArgument(nodeName: "achievementId", nodeValue: Convert.ToString(value: achievementId));
             base.SendRequest(onDataUpdated, onRequestFailed, new[] { teamIdArgument });
         }
 
         public void GetPlayerInfo(int playerId, System.Action<ServerApiData.GetPlayerInfo> onDataUpdated = null, System.Action<RequestErrorData> onRequestFailed = null)
         {
-            IServerApiArgument teamIdArgument = new ServerApiArgument(key: "playerId", value: Convert.ToString(value: playerId));
+            IServerApiArgument teamIdArgument = new ServerApiArgument(nodeName: "playerId", nodeValue: Convert.ToString(value: playerId));
             base.SendRequest(onDataUpdated, onRequestFailed, new[] { teamIdArgument });
         }
 
@@ -362,7 +362,7 @@ namespace CricketManager.Game
 
             jsonClass.Add("marketPlayers", jsonArray);
 
-            IServerApiArgument teamIdArgument = new ServerApiArgument(key: "jsonData", value:  jsonClass.ToString());
+            IServerApiArgument teamIdArgument = new ServerApiArgument(nodeName: "jsonData", nodeValue:  jsonClass.ToString());
             base.SendRequest(onDataUpdated, onRequestFailed, new[] { teamIdArgument });
         }
     }

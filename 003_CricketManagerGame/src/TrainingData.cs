@@ -153,7 +153,7 @@ namespace CricketManager.Game
             PlayerInfo playerInfo = DataControllerRoot.GetPlayerById(playerId);
             slotItem.State = ETrainingSlotState.TrainingSkill;
             slotItem.BoostHardCost = playerSkill.CostHardCurrency;
-            slotItem.CurrencyType = ECurrencyType.Hard;
+            slotItem.CurrencyType = ECurrencyType.HardCurrency;
             slotItem.PlayerId = playerId;
             slotItem.TrainingCost = slotItem.SoftCurrencyCost;
             slotItem.TrainingDuration = playerSkill.TrainingDuration;
@@ -211,7 +211,7 @@ namespace CricketManager.Game
             int value = 0;
             switch (characteristic)
             {
-                case EPlayerCharacteristicType.Power:
+                case EPlayerCharacteristicType.Strength:
                     value = playerInfo.BodySkills.Power;
                     break;
                 case EPlayerCharacteristicType.Agility:
@@ -227,7 +227,7 @@ namespace CricketManager.Game
             int time = (value + 1) * 90;
             slotItem.State = ETrainingSlotState.TrainingSkill;
             slotItem.BoostHardCost = value + 1;
-            slotItem.CurrencyType = ECurrencyType.Hard;
+            slotItem.CurrencyType = ECurrencyType.HardCurrency;
             slotItem.PlayerId = playerId;
             slotItem.SoftCurrencyCost = value * 50;
             slotItem.TrainingCost = value * 50;

@@ -2,9 +2,7 @@ using System;
 using UnityEngine;
 using System.Linq;
 using System.Collections;
-using Game.Extensions;
 using System.Collections.Generic;
-using Game.Common.Networking;
 using UnityEngine.EventSystems;
 
 using PrineFen.Foundation.Unity;
@@ -499,7 +497,7 @@ namespace CricketManager.Game
 
 			_uiAnimationController.MoveObjectGroup(_animationTime,
                                                    _animationDelay,
-                                                   0,
+                                                   0f,
                                                    _topUiElementPosition * editionModifier,
                                                    movedObjects.ToArray());
 
@@ -1336,7 +1334,7 @@ namespace CricketManager.Game
 			
 			SetUiElementText(false, true);
 
-			_uiAnimationController.MoveObjectGroup(_animationTime, _animationDelay, 0, DragLimit, OnUiElementsMoved, movedUiElements.ToArray());
+			_uiAnimationController.MoveObjectGroup(_animationTime, _animationDelay, 0f, DragLimit, OnUiElementsMoved, movedUiElements.ToArray());
 			FadeUiElement(_uiElements[_uiElements.Count - 1].UiCanvasGroup, 0, 0);
 			FadeUiElement(_deletingUiElement.UiCanvasGroup, 0, 0);
 		}

@@ -622,7 +622,7 @@ namespace CricketManager.Game
                 case ETutorialState.TeamConstructor:
                     // force: true makes the player list reload even if a cached copy exists. The
                     // -1 follows the "current user" convention used elsewhere in this class.
-                    DataControllerRoot.Team.UpdateUserPlayers(-1, false, force: true);
+                    DataControllerRoot.Team.UpdateUserPlayers(-1, false, forceUpdate: true);
                     break;
                 default:
                     break;

@@ -392,12 +392,12 @@ namespace CricketManager.Game {
                 callback();
         }
 
-        public void ProcessCallback<T>(Action<T> callback, object data) {
+        public void ProcessCallback<T>(Action<T> callback, object callbackValue) {
             if (callback != null)
-                callback((T) data);
+                callback((T) callbackValue);
         }
 
-        public void ProcessRequestError(IServerRequest request, Action<RequestErrorData> callback) {
+        public void ProcessRequestError(IServerRequest request, Action<RequestErrorData> onRequestFailed) {
             var errorData = new RequestErrorData(request.ErrorMessage);
             var requestHandler = request as IServerRequestErrorHandler;
             if (requestHandler != null) {
@@ -409,7 +409,7 @@ namespace CricketManager.Game {
             if (request.ErrorCode == 503) {
                 Helper.Callback.Invoke(_enableMaintenance);
             }
-            else Helper.Callback.Invoke(callback, errorData);
+            else Helper.Callback.Invoke(onRequestFailed, errorData);
         }
 
         public void SendRequest<T>(bool addToken, Action<T> onDataUpdated = null, Action<RequestErrorData> onRequestFailed = null, params IServerApiArgument[] args) where T : class, IServerApiResponse, new() {
@@ -443,7 +443,7 @@ namespace CricketManager.Game {
                 // An application-level error with no failure callback is shown to the user in a
                 // message box; it is then still passed to ProcessRequestError, which can switch to
                 // maintenance on 503.
-                if(request.ErrorType == ServerErrorType.Application && onRequestFailed == null) {
+                if(request.ErrorType == EServerErrorType.Application && onRequestFailed == null) {
                     _appTools.MessageBox(request.ErrorDescription);
                 }
                 ProcessRequestError(request, onRequestFailed);
@@ -466,7 +466,7 @@ namespace CricketManager.Game {
                     onDataUpdated(request.RawData);
                 }
             } else {
-                if (request.ErrorType == ServerErrorType.Application && onRequestFailed == null) {
+                if (request.ErrorType == EServerErrorType.Application && onRequestFailed == null) {
                     _appTools.MessageBox(request.ErrorDescription);
                 }
                 ProcessRequestError(request, onRequestFailed);
@@ -561,10 +561,10 @@ namespace CricketManager.Game {
             return DatabaseController.IsTableExist(type) && DatabaseController.IsDataExist(type, id);
         }
 
-        public TimeSpan DateTimeDifference(Type type, string id) {
+        public TimeSpan DateTimeDifference(Type type, string tableName) {
             var tempDateTime = DateTime.MinValue;
-            if (IsDataExist(type, id)) {
-                tempDateTime = DatabaseController.GetTimestamp(type, id);
+            if (IsDataExist(type, tableName)) {
+                tempDateTime = DatabaseController.GetTimestamp(type, tableName);
             }
             // Both times are in UTC, so stored timestamps are expected to be UTC as well.
             return DateTime.UtcNow - tempDateTime;

@@ -8,11 +8,36 @@ namespace UnityEngine
         internal Texture() { }
         public virtual int width { get { return _width; } set { _width = value; } }
         public virtual int height { get { return _height; } set { _height = value; } }
+        public FilterMode filterMode { get; set; }
+        public TextureWrapMode wrapMode { get; set; }
     }
 
+    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureWrapMode { Repeat, Clamp }
+    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, DXT1 = 10, DXT5 = 12, PVRTC_RGBA4 = 33 }
+
+    // The pixels are not decoded: a loaded image keeps its file bytes and its size.
     public class Texture2D : Texture
     {
+        private byte[] _data;
+
         public Texture2D(int width, int height) { _width = width; _height = height; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
+
+        // Takes the size from a PNG header; other data loads with its size unchanged.
+        public bool LoadImage(byte[] data)
+        {
+            if (data == null || data.Length == 0) return false;
+            _data = data;
+            if (data.Length >= 24 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
+            {
+                _width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+                _height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+            }
+            return true;
+        }
+
+        public byte[] EncodeToPNG() { return _data ?? new byte[0]; }
     }
 
     public sealed class Cubemap : Texture

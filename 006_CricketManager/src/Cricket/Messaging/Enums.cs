@@ -16,14 +16,14 @@ namespace Cricket.Messaging
 	/// </summary>
 	public enum EWebSocketRequestType
 	{
-        MatchSendInvite,
-        MatchProcessMatchInvite, 
-        GameSetupCheckCoinSideChooser,
-        GameSetupSetReadyToMatch, 
-        GameSetupChooseBatField, 
-        GameSetupCoinToss, 
-        UserFriendSendInvite, 
-        UserFriendProcessInvite
+        SendMatchInvite,
+        ProcessMatchInvite, 
+        CoinSideChooser,
+        ReadyToMatch, 
+        GameType, 
+        CoinToss, 
+        SendFriendInvite, 
+        ProcessFriendInvite
 	}
 
     public enum EInviteStatus
@@ -51,7 +51,7 @@ namespace Cricket.Messaging
 	{
 		Subscribe,
 		Publish,
-		RpcResult,
+		Rpc,
 		Event,
 		Empty,
 		Register

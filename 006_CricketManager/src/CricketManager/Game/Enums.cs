@@ -19,16 +19,6 @@ namespace CricketManager.Game
 
 
 	/// <summary>
-	/// Requested is the default value, so a request with no status set counts as pending.
-	/// </summary>
-	public enum EFriendRequestType
-	{
-		Requested,
-		Approved,
-		Rejected
-	}
-
-	/// <summary>
 	/// This follows the request lifecycle. A request moves from Initialized to Pending and ends in
 	/// either Success or Failure.
 	/// </summary>

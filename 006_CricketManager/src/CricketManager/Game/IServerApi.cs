@@ -82,12 +82,12 @@ namespace CricketManager.Game
 		/// <summary>
 		/// Получение списка игроков пользователя
 		/// </summary>
-        IServerDataRequest<ServerApiData.UserPlayers> GetUserPlayers(string token, int id = -1, bool byUser = false);
+        IServerDataRequest<ServerApiData.UserPlayers> GetUserPlayers(string token, int teamId = -1, bool byUser = false);
 
 		/// <summary>
 		/// Поиск команд
 		/// </summary>
-        IServerDataRequest<ServerApiData.FindTeams> FindTeams(int page, int limit, ETeamsSearchType searchType, EPlayerStatus onlineStatus, string token);
+        IServerDataRequest<ServerApiData.FindTeams> FindTeams(int page, int limit, ETeamsSearchType teamsSearchType, EPlayerStatus onlineStatus, string token);
 
 		/// <summary>
 		/// Возвращает загружаемый по URL спрайт
@@ -99,14 +99,14 @@ namespace CricketManager.Game
 		/// </summary>
 		/// <param name="token">Token.</param>
 		/// <param name="userLogoConstructorInfo">User logo constructor info.</param>
-		IServerDataRequest<ServerApiData.SaveLogoConstructorInfo> SaveLogoConstructorInfo(string token, UserLogoConstructorInfo userLogoConstructorInfo);
+		IServerDataRequest<ServerApiData.SaveLogoConstructorInfo> SaveLogoConstructorInfo(string token, UserLogoConstructorInfo logoConstructorInfo);
 
 		/// <summary>
 		/// Загрузка логотипа команды, на вход принимают png с транспарентностью
 		/// </summary>
 		/// <param name="token">Token.</param>
 		/// <param name="imageBytes">Image bytes.</param>
-		IServerDataRequest<ServerApiData.UploadTeamLogo> UploadTeamLogo(string token, byte[] imageBytes);
+		IServerDataRequest<ServerApiData.UploadTeamLogo> UploadTeamLogo(string token, byte[] textureData);
 
 		/// <summary>
 		/// Покупает выбранные элементы для конструктмра логотипа
@@ -129,7 +129,7 @@ namespace CricketManager.Game
 		/// </summary>
 		/// <param name="token">Token.</param>
 		/// <param name="playerFormInfo">Player form info.</param>
-		IServerDataRequest<ServerApiData.SavePlayerForm> SavePlayerForm(string token, PlayerFormConstructorInfo playerFormInfo);
+		IServerDataRequest<ServerApiData.SavePlayerForm> SavePlayerForm(string token, PlayerFormConstructorInfo formConstructorInfo);
 
 		/// <summary>
 		/// Покупка формы команды

@@ -17,4 +17,8 @@ namespace CricketManager.Game
 		/// </summary>
 		WWW WwwData { get; }
 	}
+
+	public interface IWwwServerDataRequest<out T> : IWwwServerDataRequest, IServerDataRequest<T> where T : class, new()
+	{
+	}
 }

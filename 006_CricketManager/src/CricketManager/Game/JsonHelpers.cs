@@ -1,4 +1,3 @@
-using Foundation.Json;
 
 namespace CricketManager.Game {
 	/// <summary>

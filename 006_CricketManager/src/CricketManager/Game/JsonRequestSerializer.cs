@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SimpleJSON;
 using UnityEngine;
-using CricketManager.DataController;
 
 namespace CricketManager.Game
 {
@@ -929,7 +928,7 @@ namespace CricketManager.Game
 				case ELetterContentType.PromoActionStarted:
 				{
 					PromoActionData promoInfo = JsonDeserializationHelper.GetsReferenceType<PromoActionData>(paramsNode, "promoActionInfo", false);
-					letterParams.Add(ELetterParamType.PromoInfo, promoInfo);
+					letterParams.Add(ELetterParamType.PromoActionInfo, promoInfo);
 					break;
 				}
 				case ELetterContentType.PlayerTransferOfferSent:
@@ -945,7 +944,7 @@ namespace CricketManager.Game
 					// for one offer.
 					var playersInfo = JsonDeserializationHelper.GetsReferenceTypeArray<PlayerInfo>(paramsNode["playerInfo"], "players");
 
-					letterParams.Add(ELetterParamType.OfferInfo, offerInfo.Offer);
+					letterParams.Add(ELetterParamType.PlayerTransferOfferInfo, offerInfo.Offer);
 					letterParams.Add(ELetterParamType.PlayerInfo, playersInfo);
 				}
 				break;
@@ -1625,16 +1624,16 @@ namespace CricketManager.Game
 			switch (fractionName)
 			{
 				case "1/2":
-					fractionType = EFractionTypes.HalfFinal;
+					fractionType = EFractionTypes.SemiFinals;
 					break;
 				case "1/4":
-					fractionType = EFractionTypes.QuarterFinal;
+					fractionType = EFractionTypes.QuarterFinals;
 					break;
 				case "1/8":
-					fractionType = EFractionTypes.EighthFinal;
+					fractionType = EFractionTypes.EightFinals;
 					break;
 				case "1/16":
-					fractionType = EFractionTypes.SixteenthFinal;
+					fractionType = EFractionTypes.SixTeenthFinals;
 					break;
 
 				default:
@@ -1754,7 +1753,7 @@ namespace CricketManager.Game
 
                 response.SlotItems[i] = new TrainingSlotItem();
                 response.SlotItems[i].Index = JsonDeserializationHelper.GetsValueType<int>(itemNode, "trainingGroundIndex", true);
-                response.SlotItems[i].Type = JsonDeserializationHelper.GetsValueType<bool>(itemNode, "isPremium", true) ? ETrainingSlotType.Premium : ETrainingSlotType.Free;
+                response.SlotItems[i].Type = JsonDeserializationHelper.GetsValueType<bool>(itemNode, "isPremium", true) ? ETrainingSlotType.Premium : ETrainingSlotType.Default;
                 response.SlotItems[i].UnlockLevel = JsonDeserializationHelper.GetsValueType<int>(itemNode, "trainingCampLevelUnlock", true);
                 // Slot purchase currency is always hard currency here, whatever the reply says.
                 response.SlotItems[i].CurrencyType = ECurrencyType.HardCurrency;
@@ -2000,14 +1999,14 @@ namespace CricketManager.Game
 
                 response.SlotItems[i] = new HealingSlotItem();
                 response.SlotItems[i].Index = JsonDeserializationHelper.GetsValueType<int>(itemNode, "hospitalSlotIndex", true);
-                response.SlotItems[i].Type = EHealingSlotType.Free;
+                response.SlotItems[i].Type = EHealingSlotType.Default;
                 response.SlotItems[i].UnlockLevel = JsonDeserializationHelper.GetsValueType<int>(itemNode, "hospitalLevelUnlock", true);
                 response.SlotItems[i].CurrencyType = ECurrencyType.HardCurrency;
                 response.SlotItems[i].PurchaseCost = 0;
 
                 string slotState = JsonDeserializationHelper.GetsReferenceType<string>(itemNode, "status", true);
 
-                response.SlotItems[i].HealingType = EHealingType.Unknown;
+                response.SlotItems[i].HealingType = EHealingType.None;
                 switch (slotState)
                 {
                     case "free":

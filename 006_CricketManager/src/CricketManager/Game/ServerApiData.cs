@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CricketManager.Game;
-using Torteria.Foundation.Unity.Json;
 using SimpleJSON;
-using Quarario.Foundation.Unity.Core;
-using Quarario.Foundation.Unity;
-using Quarario.Foundation.Model;
 
 namespace CricketManager.Game
 {

@@ -1,7 +1,5 @@
 using System.Collections;
-using CricketManager.Messaging.Messages;
 using UnityEngine;
-using Debug = Cricket.Debug;
 
 namespace CricketManager.Game
 {

@@ -1,6 +1,4 @@
 using Cricket.Messaging;
-using Cricket.Messaging.Rpc;
-using CricketManager.Messaging.Messages;
 
 
 namespace CricketManager.Game

@@ -1,8 +1,5 @@
 using System.Collections.Concurrent;
 using UnityEngine;
-using ClubProject;
-using SimpleJson;
-using ClubHouse.Foundation;
 using CricketManager.Game;
 
 namespace CricketManager.Game

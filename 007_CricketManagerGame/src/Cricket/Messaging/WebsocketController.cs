@@ -10,7 +10,6 @@ using MonoBehaviour = PrineFen.Foundation.Unity.UnityMonoBehaviour;
 using System.Collections.Generic;
 using ConnectionReadyState = WebSocketSharp.WebSocketState;
 using PrineFen.Foundation;
-using CricketManager.Game.Helper;
 
 namespace Cricket.Messaging
 {
@@ -160,6 +159,7 @@ namespace Cricket.Messaging
         public void Connect()
         {
             if (_client == null || _client.State == ConnectionReadyState.Open) return;
+            _client.Connect();
         }
 
         public void Subscribe(string eventName, Action<object[]> callback)
@@ -452,7 +452,7 @@ namespace Cricket.Messaging
 
         #region Private fields
 
-        private readonly Queue<DelayedRequest> _offlineRequestsQueue = new Queue<DelayedRequest>();
+        private readonly Queue<DelayedRequestData> _offlineRequestsQueue = new Queue<DelayedRequestData>();
 
         private readonly IDictionary<string, IAsyncCallback<IResponse>> _requests =
             new Dictionary<string, IAsyncCallback<IResponse>>();
@@ -486,8 +486,8 @@ namespace Cricket.Messaging
 
         /// <summary>
         /// Runs for as long as the component lives, waking every cDisconnectTimeout (1 second).
-        /// Each pass aborts the previous reconnect thread and starts a new one, so at most one
-        /// thread from this loop is alive at a time.
+        /// Each pass starts a new reconnect thread; an earlier one ends by itself, since the client
+        /// connects one attempt at a time.
         /// </summary>
         private IEnumerator ConnectionCheckHandler (bool forced = false)
         {
@@ -497,7 +497,6 @@ namespace Cricket.Messaging
                 {
                     if (_reconnectionThread != null)
                     {
-                        _reconnectionThread.Abort();
                         _reconnectionThread = null;
                     }
 
@@ -901,7 +900,7 @@ namespace Cricket.Messaging
             }
             else
             {
-                _offlineRequestsQueue.Enqueue(new DelayedRequest(requestData.Type, requestData.Request));
+                _offlineRequestsQueue.Enqueue(requestData);
                 _client.Connect();
             }
         }

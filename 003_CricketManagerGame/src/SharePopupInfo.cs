@@ -2,25 +2,26 @@ namespace CricketManager.Game
 {
     /// <summary>
     /// Text shown in a share pop-up. The parameterless form starts with empty title and
-    /// description, but ImageUrl stays null.
+    /// description, but ShareImageUrl stays null.
     /// </summary>
-    public class SharePopupEventData
+    public class SharePopupInfo
     {
-        public SharePopupEventData()
+        public SharePopupInfo()
         {
             Title = string.Empty;
             Description = string.Empty;
         }
 
-        public SharePopupEventData(string title, string description, string imageUrl)
+        public SharePopupInfo(string title, string description, string imageUrl)
         {
             Title = title;
             Description = description;
-            ImageUrl = imageUrl;
+            ShareImageUrl = imageUrl;
         }
 
         public string Description { get; set; }
         public string Title { get; set; }
-        public string ImageUrl { get; set; }
+        public string ShareImageUrl { get; set; }
+        public string TitleForApp { get; set; }
     }
 }

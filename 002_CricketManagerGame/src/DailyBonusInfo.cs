@@ -1,0 +1,14 @@
+namespace CricketManager.Game
+{
+    /// <summary>
+    /// The bonus collected today.
+    /// </summary>
+    public class DailyBonusInfo
+    {
+        #region Properties
+
+        public int Amount { get; set; }
+
+        #endregion Properties
+    }
+}

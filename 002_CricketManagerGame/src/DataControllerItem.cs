@@ -1,0 +1,9 @@
+namespace CricketManager.Game
+{
+    /// <summary>
+    /// Common base of the data items the game keeps in its data controller.
+    /// </summary>
+    public class DataControllerItem
+    {
+    }
+}

@@ -1,0 +1,181 @@
+using System;
+using WebSocketSharp;
+
+namespace Cricket.Messaging
+{
+	/// <summary>
+	/// The game's connection to its server over websocket-sharp. A closed connection is replaced
+	/// by a new one on the next Connect, so the owner reconnects by calling Connect again; the
+	/// events of every connection reach the same handlers. Connect may be called from any thread.
+	/// </summary>
+	public class WebSocketClientReconnecting : IWebSocketClient
+	{
+		#region Constants
+
+		/// <summary>
+		/// The setting that names the server's websocket URL.
+		/// </summary>
+		public const string cServerUrlVariable = "CRICKET_SERVER_URL";
+		private const string cDefaultServerUrl = "ws://127.0.0.1:8080/";
+
+		#endregion
+
+		/// <summary>
+		/// With reconnecting on, OnReconnect is raised when a connection opens after a lost one.
+		/// </summary>
+		public WebSocketClientReconnecting(bool reconnecting)
+		{
+			_reconnecting = reconnecting;
+		}
+
+		/// <summary>
+		/// The server's websocket URL: the setting, or this machine by default.
+		/// </summary>
+		public static string ServerUrl
+		{
+			get
+			{
+				string url = Environment.GetEnvironmentVariable(cServerUrlVariable);
+				return string.IsNullOrEmpty(url) ? cDefaultServerUrl : url;
+			}
+		}
+
+		/// <summary>
+		/// The current connection; null before the first Connect.
+		/// </summary>
+		public WebSocket Socket
+		{
+			get { return _socket; }
+		}
+
+		/// <summary>
+		/// The connection that frames go through: the same one as Socket.
+		/// </summary>
+		public WebSocket Gateway
+		{
+			get { return _socket; }
+		}
+
+		#region IWebSocketClient
+
+		public event EventHandler OnReconnect;
+		public event EventHandler<CloseEventArgs> OnClose;
+		public event EventHandler<StateEventArgs> OnConnectionChanged;
+		public event EventHandler<ErrorEventArgs> OnError;
+		public event EventHandler<MessageEventArgs> OnMessage;
+		public event EventHandler OnOpen;
+
+		public WebSocketState State
+		{
+			get
+			{
+				WebSocket socket = _socket;
+				return socket != null ? socket.ReadyState : WebSocketState.Closed;
+			}
+		}
+
+		/// <summary>
+		/// Opens a connection unless one is open or opening; returns when the attempt has ended.
+		/// </summary>
+		public void Connect()
+		{
+			WebSocket socket;
+			lock (_lock)
+			{
+				if (_socket != null && (_socket.ReadyState == WebSocketState.Open || _socket.ReadyState == WebSocketState.Connecting))
+					return;
+
+				socket = new WebSocket(ServerUrl);
+				socket.Log.Output = (data, path) => { };
+				socket.OnOpen += SocketOnOpen;
+				socket.OnMessage += (sender, e) => Raise(OnMessage, e);
+				socket.OnError += (sender, e) => Raise(OnError, e);
+				socket.OnClose += SocketOnClose;
+				_socket = socket;
+
+				socket.Connect();
+			}
+
+			if (socket.ReadyState != WebSocketState.Open)
+			{
+				RaiseStateChanged(socket.ReadyState);
+			}
+		}
+
+		public void Send(string data)
+		{
+			WebSocket socket = _socket;
+			if (socket == null || socket.ReadyState != WebSocketState.Open)
+			{
+				throw new InvalidOperationException("The connection is not open");
+			}
+
+			socket.Send(data);
+		}
+
+		public void Close(bool forced = false)
+		{
+			WebSocket socket = _socket;
+			if (socket == null)
+				return;
+
+			if (forced)
+				socket.CloseAsync();
+			else
+				socket.Close();
+		}
+
+		#endregion
+
+		#region Privates
+
+		private readonly object _lock = new object();
+		private readonly bool _reconnecting;
+		private WebSocket _socket;
+		private bool _wasOpened;
+		private WebSocketState _lastState = WebSocketState.Closed;
+
+		private void SocketOnOpen(object sender, EventArgs e)
+		{
+			bool reconnected = _wasOpened;
+			_wasOpened = true;
+
+			RaiseStateChanged(WebSocketState.Open);
+			Raise(OnOpen, e);
+
+			if (reconnected && _reconnecting && OnReconnect != null)
+			{
+				OnReconnect(this, e);
+			}
+		}
+
+		private void SocketOnClose(object sender, CloseEventArgs e)
+		{
+			Raise(OnClose, e);
+			RaiseStateChanged(WebSocketState.Closed);
+		}
+
+		private void RaiseStateChanged(WebSocketState state)
+		{
+			if (state == _lastState)
+				return;
+
+			_lastState = state;
+			Raise(OnConnectionChanged, new StateEventArgs(state));
+		}
+
+		private void Raise<T>(EventHandler<T> handler, T args) where T : EventArgs
+		{
+			if (handler != null)
+				handler(this, args);
+		}
+
+		private void Raise(EventHandler handler, EventArgs args)
+		{
+			if (handler != null)
+				handler(this, args);
+		}
+
+		#endregion
+	}
+}
