@@ -13,6 +13,8 @@ namespace PrineFen.Foundation.Unity
 		Default = 0x0000,
 		ForceZeroPosition = 0x0001,
 		ForceUnloadUnusedAssets = 0x0002,
+		DontCacheState = 0x0004,
+		DontPauseProcessing = 0x0008,
 	}
 
 	public enum UnityAppModeId

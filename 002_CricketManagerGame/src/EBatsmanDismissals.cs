@@ -9,6 +9,7 @@ namespace CricketManager.Game {
 		HitWicket,
 		LegBeforeWicket,
 		Stumped,
-		HitBallTwice
+		HitBallTwice,
+		Attempt
 	}
 }

@@ -2,6 +2,10 @@ namespace CricketManager.Game {
 	public enum EBatsmanHitResult {
 		None,
 		HitBall,
-		Missed
+		Missed,
+
+		// Every replayed throw is a hit
+		Hit = HitBall,
+		Normal = HitBall
 	}
 }

@@ -25,6 +25,7 @@ namespace CricketManager.Game {
 		LegSpin,
 		OffSpin,
 		Slider,
-		Topspinner
+		Topspinner,
+		PaceHalfVolleyShortGutsy
 	}
 }

@@ -8,6 +8,7 @@ namespace CricketManager.Game {
 		NoStraightArm,
 		BallBouncingMoreThanTwice,
 		BallComingToRest,
-		BreakWicket
+		BreakWicket,
+		BlatantShortPitch
 	}
 }

@@ -1,6 +1,7 @@
 namespace CricketManager.Game {
 	public enum EBowlingResult {
 		Legal,
-		Extra
+		Extra,
+		Illegal = Extra
 	}
 }

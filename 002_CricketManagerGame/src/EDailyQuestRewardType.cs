@@ -8,6 +8,13 @@ namespace CricketManager.Game {
 		FieldingPoints,
 		Health,
 		Morale,
-		Cards
+		Cards,
+		Booster,
+		Ticket,
+		TrainingPoint,
+		Gift,
+
+		// Boosters are the hard currency, which is paid in banknotes
+		Boosters = Banknotes
 	}
 }

@@ -6,6 +6,14 @@ namespace CricketManager.Game {
 		InviteFriend,
 		CareerSchedule,
 		CareerWinFriend,
-		CareerCollectBanknotes
+		CareerCollectBanknotes,
+
+		// The sections under the names the quest panels open them by
+		Health = Hospital,
+		Facebook = InviteFriend,
+		Invites = InviteFriend,
+		CommunityLeague = CareerSchedule,
+		PartyMatch = CareerWinFriend,
+		Free = CareerCollectBanknotes
 	}
 }

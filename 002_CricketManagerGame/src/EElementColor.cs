@@ -6,6 +6,7 @@ namespace CricketManager.Game {
 		Red,                  //3
 		Green,              //4
 		Blue,                 //5
-		Grey                  //6
+		Grey,                 //6
+		Black                 //7
 	}
 }

@@ -5,6 +5,7 @@ namespace CricketManager.Game {
 		WideBall,
 		DeadBall,
 		Bye,
-		ByeLeg
+		ByeLeg,
+		Wide = WideBall
 	}
 }

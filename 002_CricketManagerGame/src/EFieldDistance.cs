@@ -3,6 +3,7 @@ namespace CricketManager.Game {
 		None,
 		CloseIn,
 		Infield,
-		Outfield
+		Outfield,
+		Boundary
 	}
 }

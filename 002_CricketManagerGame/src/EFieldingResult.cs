@@ -6,6 +6,12 @@ namespace CricketManager.Game
         PickUp,
         Caught,
         HitOverBoundary,
-        HitReachedBoundary
+        HitReachedBoundary,
+        RunOut,
+        Stumped,
+
+        // The two copies of SetThrowResultFromOverData name one result two ways
+        CatchMiss = Caught,
+        StumpOut = Stumped
     }
 }

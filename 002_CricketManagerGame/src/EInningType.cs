@@ -1,6 +1,11 @@
 namespace CricketManager.Game {
 	public enum EInningType {
 		Batting,
-		Bowling
+		Bowling,
+
+		// The over summary's panels
+		Inning0 = Batting,
+		Inning1 = Bowling,
+		FirstInnings = Batting
 	}
 }

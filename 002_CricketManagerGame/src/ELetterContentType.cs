@@ -72,6 +72,19 @@ namespace CricketManager.Game {
 		PlayerTransferOfferSent = 46,
 		PlayerTransferOfferReceived = 47,
 		PlayerTransferOfferCanceled = 48,
-		AuctionLotPlayerBought = 49
+		AuctionLotPlayerBought = 49,
+		INSURANCE_READY = 50,
+		STADIUM_REVENUE = 51,
+		TICKET_SELLING = 52,
+
+		// The letters under the names the mail screens show them by
+		READY_TO_TRAIN = LevelGrowthOfTrainingCamp,
+		STADIUM_EXPANDED = LevelGrowthOfStadium,
+		HOSPITAL_READY = LevelGrowthOfHospital,
+		BECAME_HEALTHY = ReceivingHealingReport,
+		MATCH_RESULT = ReceivingMatchReport,
+		PLAYOFF_MATCH = AcceptedNonBidTransfer,
+		AUCTION_LOT_PURCHASED = AuctionLotPlayerBought,
+		PromoAction = PromoActionStarted
 	}
 }

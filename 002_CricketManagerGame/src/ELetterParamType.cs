@@ -15,6 +15,14 @@ namespace CricketManager.Game {
 
 		PlayerTransferOfferInfo,	// ConstructorData.ObjectT1 - 5   - OBJ
 		PlayerInfo,					// ConstructorData.ObjectT2 - 6   - OBJ
-		AuctionLotHistoryInfo       // ConstructorData.ObjectT3 - 7   - OBJ
+		AuctionLotHistoryInfo,      // ConstructorData.ObjectT3 - 7   - OBJ
+
+		// The parameters under the names the mail screens read them by
+		FIRST_MATCH_TEAM_INFO = HostTeamInfo,
+		SECOND_MATCH_TEAM_INFO = GuestTeamInfo,
+		MATCH_COMMON_INFO = MatchCommonInfo,
+		PromoAction = PromoActionInfo,
+		ItemData = PlayerTransferOfferInfo,
+		TRANSFER_PLAYER_ID = AuctionLotHistoryInfo
 	}
 }

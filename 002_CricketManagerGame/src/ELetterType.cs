@@ -4,6 +4,12 @@ namespace CricketManager.Game {
 		Sale,
 		Income,
 		PlayerIncome,
-		Refused
+		Refused,
+
+		// Transfer letters: offers to buy and sell, and the money or the player they brought
+		ProposeToBuy = Buy,
+		ProposeToSell = Sale,
+		SoldPlayer = Income,
+		BoughtPlayer = PlayerIncome
 	}
 }

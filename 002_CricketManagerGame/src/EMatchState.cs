@@ -9,7 +9,20 @@ namespace CricketManager.Game {
 		LoadingSummaryScene,
 		WaitingForReady,
 		WaitingForSceneToEnd,
-		ShowingOverWaitingPopup
+		ShowingOverWaitingPopup,
+		OverPlayed,
+		InGame,
+		SettingsTimer,
+		SelectingStrategy,
+		WaitingTimer,
+
+		// The coin-toss screen waits, in order, for what the match events write
+		Inited = Initialized,
+		CoinToss = Initialized,
+		CoinTossResult = ChoosingTeamSide,
+		ChooseTeamRole = ChoosingTeamSide,
+		TeamRoleSelected = ChoosingFirstSettings,
+		Strategy = ChoosingFirstSettings
 	}
 
 }

@@ -2,6 +2,11 @@ namespace CricketManager.Game {
 	public enum EPlayerCharacteristicType {
 		Strength,
 		Agility,
-		Speed
+		Speed,
+
+		// The characteristics under the names a training slot reports them by
+		strength = Strength,
+		passing = Agility,
+		speed = Speed
 	}
 }

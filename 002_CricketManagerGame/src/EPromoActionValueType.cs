@@ -2,6 +2,10 @@ namespace CricketManager.Game {
 	public enum EPromoActionValueType {
 		Percent,
 		SoftCurrency,
-		HardCurrency
+		HardCurrency,
+
+		// The currencies under the names the promo letters use
+		Coins = SoftCurrency,
+		Gems = HardCurrency
 	}
 }

@@ -9,6 +9,7 @@ namespace CricketManager.Game {
 		DefaultError = 1,
 		// An error of the application itself, whose description is shown to the player.
 		Application = DefaultError,
+		ErrorToShow = DefaultError,
 		EmailNotConfirmedError = 101,
 		ServerError = 500,
 		ServerInMaintenance = 503

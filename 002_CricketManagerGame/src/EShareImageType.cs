@@ -37,6 +37,17 @@ namespace CricketManager.Game {
 		HospitalFacility = HospitalUpgradedLevel,
 		StadiumFacility = StadiumUpgradedLevel,
 		TrainingFacility = TrainingUpgradedLevel,
-		Trophy = WinTournament
+		Trophy = WinTournament,
+
+		// The same images under the names the screens share them by
+		BuildingUpgraded = StadiumUpgradedLevel,
+		TrainingCampUpgraded = TrainingUpgradedLevel,
+		HospitalUpgraded = HospitalUpgradedLevel,
+		PlayerNewLevel = NewLevel,
+		NextLevel = NewLevel,
+		NewLevelGirls = NewLevel,
+		PlayOff = PassToPlayOff,
+		Transfer = NewPlayerAchieved,
+		TransfersAgentAddedCongratulation = NewPlayerAchieved
 	}
 }

@@ -1,6 +1,6 @@
 namespace CricketManager.Game {
 	/// <summary>
-	/// None is last (11), so a default value reads as Bowled.
+	/// None is 11, after the moments the server sends, so a default value reads as Bowled.
 	/// </summary>
 	public enum ESpecialMoments {
 		Bowled,
@@ -14,6 +14,15 @@ namespace CricketManager.Game {
 		NoBall,
 		WideBall,
 		Runs,
-		None
+		None,
+
+		// Moments the play states test for that the server never names
+		BatsmanSixtyRunsHit,
+		BatsmanHitCaughtBehind,
+		Winner,
+		CatchOut,
+		GameEnd,
+		Dot,
+		RareShot
 	}
 }

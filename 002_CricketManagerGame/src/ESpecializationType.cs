@@ -4,6 +4,12 @@ namespace CricketManager.Game {
 		Bowling,
 		Fielding,
 		Keeping,
-		None
+		None,
+
+		// The training skills of the training screen's slots
+		Pace = Bowling,
+		Spin = Bowling,
+		Wicket = Keeping,
+		Runner = Batting
 	}
 }

@@ -3,6 +3,11 @@ namespace CricketManager.Game {
 		Accepted,
 		Refused,
 		Waiting,
-		Canceled
+		Canceled,
+
+		// The statuses under the names the mail screen shows them by
+		Processed = Accepted,
+		Rejected = Refused,
+		WaitingForResponse = Waiting
 	}
 }

@@ -17,6 +17,27 @@ namespace CricketManager.Game {
 		Tooltips,	// 11
 		RegisterUser,	// 12
 		FitnessTest,	// 13
-		TeamConstructor	// 14
+		TeamConstructor,	// 14
+		None,
+		Tutorial,
+		boot,
+		StartMenu,
+		ManageScreenTutorial,
+		TeamInfoTutorialState,
+		TrainingScene,
+		TrainingSchedule,
+		TutorialTraining,
+		HospitalTrain,
+		TUTORIAL_HOSPITAL,
+		Transfers,
+		TransferAgent,
+		ETutorial_SALARY,
+		FinanceSalaryStep,
+		GiveStageBuildingName,
+		TournamentTutorial,
+		DailyChallenge,
+		Shop,
+		MatchWon,
+		PlayAfterFinish
 	}
 }

@@ -42,7 +42,7 @@ namespace CricketManager.Game
         /// <summary>
         /// onDataUpdated has no default here, so callers must always pass it.
         /// </summary>
-        void GetAvailableSkills(System.Action<ServerApiData.AvailableSkills> onDataUpdated, System.Action<RequestErrorData> onRequestFailed = null);
+        void GetAvailableSkills(System.Action<ServerApiData.AvailableSkills> onDataUpdated = null, System.Action<RequestErrorData> onRequestFailed = null);
 
         void BuyPremiumTrainingGround(int groundIndex, System.Action<ServerApiData.BuyPremiumTraining> onDataUpdated, System.Action<RequestErrorData> onRequestFailed = null);
 

@@ -40,7 +40,7 @@ namespace CricketManager.Game
 
         void FadeObjectGroup(float time, float delay, float alpha, System.Action callback, params GameObject[] objs);
 
-        void ScaleObject(GameObject obj, float time, bool isShowObject, bool isPlaySound, System.Action callback = null);
+        void ScaleObject(GameObject obj, float time, bool isShowObject = true, bool isPlaySound = false, System.Action callback = null);
 
         void ScaleObjectGroup(float time, float delay, bool isShowObject, params GameObject[] objs);
 

@@ -19,11 +19,11 @@ namespace CricketManager.Game
         /// Sets the controller up; the many flags toggle deletion, color change, scroll-through,
         /// scale scrolling and order normalization.
         /// </summary>
-        void InitUiScrollingController(InitAnimationData animData, InitUiElementData elementData, InitScrollingData scrollData, InitColorData colorData, EventProcessors eventProcessors, bool enableDeletion, bool enableColorChange, bool defaultContentContainer, bool openContent = true, bool enableScrollThrough = true, bool useScaleScrolling = false, bool enableOrderNormalization = true);
+        void InitUiScrollingController(InitAnimationData animData, InitUiElementData elementData, InitScrollingData scrollData, InitColorData colorData, EventProcessors eventProcessors, bool enableDeletion = false, bool enableColorChange = false, bool defaultContentContainer = true, bool openContent = true, bool enableScrollThrough = true, bool useScaleScrolling = false, bool enableOrderNormalization = true);
 
         void ShowUiElements(bool show, bool includingFirst, bool endScene, System.Action callback);
 
-        void ShowUiElements(bool show, bool includingFirst, bool endScene, bool isPlaySound, System.Action callback);
+        void ShowUiElements(bool show, bool includingFirst, bool endScene, bool isPlaySound, System.Action callback = null);
 
         void CloseUiElementContent(System.Action callback = null);
 
@@ -40,7 +40,7 @@ namespace CricketManager.Game
         /// </summary>
         void SwapUiElements(int elementIndex, bool up, IUiAnimationAlternative controller, System.Action<int, int> onSwapEnded);
 
-        CanvasGroup[] GetUiElementsCanvasGroups(bool includeFirst, bool includeLast, bool inversed);
+        CanvasGroup[] GetUiElementsCanvasGroups(bool includeFirst = true, bool includeLast = true, bool inversed = false);
 
         void SetUiElements(System.Collections.Generic.List<IUIScrollingElement> elements, System.Action callback);
 
@@ -50,7 +50,7 @@ namespace CricketManager.Game
         /// </summary>
         void ChangeContentSource(out int currentCount, out int[] currentIndexes, int newCount, int[] newIndexes);
 
-        void SetUiElementText(bool topAndBottomOnly, bool showAnimation);
+        void SetUiElementText(bool topAndBottomOnly = false, bool showAnimation = false);
 
         void SetObjectPosition(Transform objTransform, float x, float y);
         void SetObjectPosition(Transform objTransform, float x, float y, bool isPlaySound);

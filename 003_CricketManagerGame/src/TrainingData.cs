@@ -388,7 +388,7 @@ namespace CricketManager.Game
             SendRequest(handler, onRequestFailed);
         }
 
-        public void GetAvailableSkills(Action<ServerApiData.AvailableSkills> onDataUpdated, Action<RequestErrorData> onRequestFailed = null)
+        public void GetAvailableSkills(Action<ServerApiData.AvailableSkills> onDataUpdated = null, Action<RequestErrorData> onRequestFailed = null)
         {
             Action<ServerApiData.AvailableSkills> handler = skills =>
             {

@@ -251,7 +251,7 @@ namespace CricketManager.Game
 		/// <param name="isShowObject">Whether the animation will increase scale (screen'll get larger).</param>
 		/// <param name="isPlaySound">Whether to play sound during the animation.</param>
 		/// <param name="callback">Callback.</param>
-		public void ScaleObject(GameObject obj, float time, bool isShowObject, bool isPlaySound,
+		public void ScaleObject(GameObject obj, float time, bool isShowObject = true, bool isPlaySound = false,
 			Action callback = null)
 		{
 			// ~ Target scale coefficient.
@@ -1228,7 +1228,8 @@ namespace CricketManager.Game
 		public enum EMoveAxis
 		{
 			Vertical,
-			Horizontal
+			Horizontal,
+			X = Horizontal
 		}
 
 		/// <summary>
@@ -1249,7 +1250,14 @@ namespace CricketManager.Game
 			Up,
 			Left,
 			Down,
-			Right
+			Right,
+
+			// The directions under the names some screens use
+			Top = Up,
+			MoveLeft = Left,
+			DOWN = Down,
+			Bottom = Down,
+			RIGHT = Right
 		}
 
 	#endregion

@@ -312,7 +312,7 @@ namespace CricketManager.Game
             ScaleObjectByCurve(objs[objs.Length - 1], time, animCurve, callback);
         }
 
-        public void ScaleObject(GameObject obj, float time, bool isShowObject, bool isPlaySound, Action callback = null)
+        public void ScaleObject(GameObject obj, float time, bool isShowObject = true, bool isPlaySound = false, Action callback = null)
         {
             if (isPlaySound)
             {

@@ -87,7 +87,21 @@ namespace CricketManager.Game
 			InertiaScrolling,
 			OpeningContent,
 			ViewingContent,
-			DeletingUiElement
+			DeletingUiElement,
+
+			// States the screens set while they animate the list themselves: none of them lets
+			// the list scroll or open
+			Busy, Processing, Disabled, BlockInput, InputLock, InActive, InProgress, Move, Moving,
+			LeftMove, Show, Hide, Closing, Ending, EntryAnimation, AppearanceAnimation,
+			AnimationStartShowUi, StartAnimation, EndAnimation, OnEndAnimation, TRANSITION,
+			ANIMATION_VIA_PARENT, SceneStarting, SceneEnded, ElementsDown, OnHolding, DragEnd,
+			SnapAnimation, FullScreen,
+
+			// The list's own states under the names some screens use
+			Iddle = Idle, IDLE = Idle, ForceIddle = Idle, AnimationIdle = Idle, IdleMove = Idle,
+			None = Idle, NONE = Idle, Active = Idle, Listening = Idle, INTERACTABLE = Idle,
+			ElementOpening = OpeningContent,
+			ContentOpened = ViewingContent, Opened = ViewingContent, OpenedElementContent = ViewingContent
 		}
 		#endregion
 		#region Properties
@@ -107,9 +121,9 @@ namespace CricketManager.Game
                                               InitScrollingData scrollData,
                                               InitColorData colorData,
                                               EventProcessors eventProcessors,
-											  bool enableDeletion,
-											  bool enableColorChange,
-											  bool defaultContentContainer,
+											  bool enableDeletion = false,
+											  bool enableColorChange = false,
+											  bool defaultContentContainer = true,
 											  bool openContent = true,
 											  bool enableScrollThrough = true,
 											  bool useScaleScrolling = false,
@@ -372,7 +386,7 @@ namespace CricketManager.Game
 			}
 		}
 
-		public CanvasGroup[] GetUiElementsCanvasGroups(bool includeFirst, bool includeLast, bool inversed)
+		public CanvasGroup[] GetUiElementsCanvasGroups(bool includeFirst = true, bool includeLast = true, bool inversed = false)
 		{
 			var cgs = _uiElements.Select(t => t.UiCanvasGroup).ToList();
 
@@ -394,7 +408,7 @@ namespace CricketManager.Game
 		#endregion
 
 		#region Animation methods
-		public void ShowUiElements(bool show, bool includingFirst, bool endScene, bool isPlaySound, Action callback)
+		public void ShowUiElements(bool show, bool includingFirst, bool endScene, bool isPlaySound, Action callback = null)
 		{
 			if((_uiElements == null) || (_uiElements.Count == 0))
 			{
@@ -1119,7 +1133,7 @@ namespace CricketManager.Game
 			_soundsController.PlayScrolling();
 		}
 
-		public void SetUiElementText(bool topAndBottomOnly, bool showAnimation)
+		public void SetUiElementText(bool topAndBottomOnly = false, bool showAnimation = false)
 		{
 			if(topAndBottomOnly)
 			{

@@ -18,7 +18,7 @@ namespace CricketManager.Game
 			: base(playerRoot, startPos, commonRoot, playerType, resourcesManager)
 		{				
 			BatsmanRunState batsmanRunState = new BatsmanRunState(CricketPlayer, PlayerAnimator, PlayerAgent, FsmSystem);
-			FsmSystem.AddState(batsmanRunState);
+			FsmSystem.AddState<BatsmanRunState>(batsmanRunState);
 		}
 
 		public void StartRun(Vector3 startPoint, Vector3 finishPoint, float countRuns, Batsman otherBatsman) 

@@ -82,7 +82,7 @@ namespace CricketManager.Game
 		public override void OnStateEnter (params object[] args)
 		{
 			PlayerInfo.PlayerAgent.Stop();
-			_directionType = EBatsmanDirectionType.EWB;
+			_directionType = EBatsmanDirectionType.None;
 			BatsmanHitInfo batsmanHitInfo = new BatsmanHitInfo();
 
 			foreach (var arg in args) 

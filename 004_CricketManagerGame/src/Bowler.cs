@@ -21,8 +21,8 @@ namespace CricketManager.Game
 			BowlerThrowState walkState = new BowlerThrowState(CricketPlayer, PlayerAnimator, PlayerAgent, FsmSystem);	
 			BowlerMoveState moveState = new BowlerMoveState(CricketPlayer, PlayerAnimator, PlayerAgent, FsmSystem);	
 
-			FsmSystem.AddState(walkState);
-			FsmSystem.AddState(moveState);
+			FsmSystem.AddState<BowlerThrowState>(walkState);
+			FsmSystem.AddState<BowlerMoveState>(moveState);
 		}
 			
 		public void ThrowBall(Vector3 endPosition, System.Action action = null)

@@ -11,6 +11,16 @@ namespace CricketManager.Game
 
         AddForce,
 
-        MoveWithPhysics
+        MoveWithPhysics,
+
+        // Scripted flights that stop where they end
+        Lineal = Simple,
+        Normal = Simple,
+        Vertical = Simple,
+        FlightToFans = Simple,
+        // Flights that land and roll (Roll, then Idle)
+        FlightToGround = CheckCollision,
+        Parabola = CheckCollision,
+        Drag = AddForce
     }
 }

@@ -9,6 +9,11 @@ namespace CricketManager.Game
 
         Idle,
 
-        Roll
+        Roll,
+
+        // The waits of the play states
+        Ground = Idle,
+        OnGround = Roll,
+        OnStop = Idle
     }
 }

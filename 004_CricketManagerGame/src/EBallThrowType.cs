@@ -9,6 +9,13 @@ namespace CricketManager.Game
 
         MoveByCurve,
 
-        Throw
+        Throw,
+
+        // The delivery: down to the pitch at 0.6 of the way, then up
+        Bounce = Throw,
+        Medium = MoveByCurve,
+        Middle = MoveByCurve,
+        High = MoveByCurve,
+        HighFast = MoveStraightLine
     }
 }

@@ -11,6 +11,10 @@ namespace CricketManager.Game
 
         Batsman,
 
-        LegBeforeWicket
+        LegBeforeWicket,
+
+        Bowled = Bowler,
+        NoBall = None,
+        StumpOut = LegBeforeWicket
     }
 }

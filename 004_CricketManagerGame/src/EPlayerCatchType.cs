@@ -21,6 +21,9 @@ namespace CricketManager.Game
 
         OnFlyRightCatchPoint,
 
-        UpCatchWithJump
+        UpCatchWithJump,
+
+        // The relay catch; a key of both the fielders' and the keeper's catch points
+        FingerNail = TorsoRightCatchPoint
     }
 }

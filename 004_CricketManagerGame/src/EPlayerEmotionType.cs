@@ -9,6 +9,15 @@ namespace CricketManager.Game
 
         Sad,
 
-        WicketKeeperHappyBowledWicket
+        WicketKeeperHappyBowledWicket,
+
+        // Only the three above have animations (Player.PlayerEmotions)
+        Win = Happy,
+        Lost = Sad,
+        Neutral = Happy,
+        NotOut = Sad,
+        Idle = Sad,
+        Aggressive = WicketKeeperHappyBowledWicket,
+        FieldHellYea = WicketKeeperHappyBowledWicket
     }
 }

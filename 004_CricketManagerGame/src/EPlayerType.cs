@@ -15,6 +15,11 @@ namespace CricketManager.Game
 
         FieldPlayer,
 
-        Umpire
+        Umpire,
+
+        Unknown,
+
+        StrikerBatsman = Striker,
+        Batsman = NonStriker
     }
 }

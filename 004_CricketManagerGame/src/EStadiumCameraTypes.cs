@@ -27,6 +27,30 @@ namespace CricketManager.Game
 
         RightUpCamera,
 
-        BackUpCamera
+        BackUpCamera,
+
+        InGameCameraBegin,
+
+        BatsmanCamera,
+
+        Batsman,
+
+        Bowler,
+
+        WicketKeeper,
+
+        Umpire,
+
+        WicketCameraBack,
+
+        WicketCameraDirectional,
+
+        HitDynamicBack,
+
+        HitDynamicLeft,
+
+        Behind2,
+
+        Top3
     }
 }

@@ -9,6 +9,11 @@ namespace CricketManager.Game
 
         BowlingWin,
 
-        Neutral
+        Neutral,
+
+        Batting = BattingWin,
+        Bowling = BowlingWin,
+        Fielding = BowlingWin,
+        Bowler = BowlingWin
     }
 }

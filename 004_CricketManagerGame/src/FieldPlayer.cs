@@ -107,6 +107,12 @@ namespace CricketManager.Game
         {
             Catch,
             Pickup,
+            // Waiting where he stands for the ball
+            Idle = Catch,
+            Stay = Catch,
+            // Running to the ball
+            Move = Pickup,
+            AfterHand = Pickup,
         }
 
         public enum EPlayerThrowType
@@ -114,6 +120,10 @@ namespace CricketManager.Game
             FastThrow,
             ThrowUp,
             SimpleThrow,
+            Strong = FastThrow,
+            Straight = ThrowUp,
+            Simple = SimpleThrow,
+            FingerNail = SimpleThrow,
         }
 
         #region Fields

@@ -1,7 +1,6 @@
 namespace CricketManager.Game
 {
     using System.Collections.Generic;
-    using GameCommon;
 
     /// <summary>
     /// Team record holding the name, player list and trainer.

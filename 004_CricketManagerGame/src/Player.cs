@@ -1,7 +1,6 @@
 using UnityEngine; 
 using System.Collections;
 using System.Collections.Generic;
-using CricketManager.Actors;
 using UnityEngine.AI;
 
 namespace CricketManager.Game
@@ -26,6 +25,11 @@ namespace CricketManager.Game
             Run,
             HappyRun,
             WalkSad,
+            Catcher = HappyRun,
+            CatcherHook = HappyRun,
+            TalkRun = Run,
+            ReturnToBowler = Run,
+            Stumped = Run,
         }
 
         public PlayerPosition StartPosition { get; private set; }

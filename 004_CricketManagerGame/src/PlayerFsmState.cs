@@ -1,4 +1,3 @@
-using CricketManager.Actors;
 using UnityEngine;
 using UnityEngine.AI;
 

@@ -190,10 +190,10 @@ namespace CricketManager.Game
                           };
 
             _batsmanHitState = new BatsmanHitState(CricketPlayer, PlayerAnimator, PlayerAgent, FsmSystem);
-            FsmSystem.AddState(_batsmanHitState);
+            FsmSystem.AddState<BatsmanHitState>(_batsmanHitState);
 
             _batsmanMoveState = new BatsmanMoveState(CricketPlayer, PlayerAnimator, PlayerAgent, FsmSystem);
-            FsmSystem.AddState(_batsmanMoveState);
+            FsmSystem.AddState<BatsmanMoveState>(_batsmanMoveState);
         }
 
         public Transform BatPoint { get; set; }
@@ -332,7 +332,7 @@ namespace CricketManager.Game
         }
 
         /// <summary>
-        /// Picks a dismissal animation index: BowledWicket gives 0 or 1 and Wicket gives 2, 3 or 4,
+        /// Picks a dismissal animation index: Bowled gives 0 or 1 and HitWicket gives 2, 3 or 4,
         /// since Random.Range with ints excludes the upper bound; Stumped gives 5 and anything else
         /// gives 0.
         /// </summary>
@@ -342,13 +342,13 @@ namespace CricketManager.Game
 
             switch (hitType)
             {
-                case ESpecialMoments.BowledWicket:
+                case ESpecialMoments.Bowled:
                 {
                     hitIndex = Random.Range(0, 2);
                     break;
                 }
 
-                case ESpecialMoments.Wicket:
+                case ESpecialMoments.HitWicket:
                 {
                     hitIndex = Random.Range(2, 5);
                     break;
@@ -370,17 +370,17 @@ namespace CricketManager.Game
         /// </summary>
         private void SetupHitPoint()
         {
-            _directionInfos.Add(EBatsmanDirectionType.BackLeft, _hitStraightDriveInfo);
-            _directionInfos.Add(EBatsmanDirectionType.BackRight, _hitCoverDriveInfo);
-            _directionInfos.Add(EBatsmanDirectionType.FineLeg, _hitFineLegInfo);
-            _directionInfos.Add(EBatsmanDirectionType.Left, _hitSquareLegInfo);
-            _directionInfos.Add(EBatsmanDirectionType.LeftBack, _hitLateCutInfo);
-            _directionInfos.Add(EBatsmanDirectionType.LeftFront, _hitOffDriveInfo);
-            _directionInfos.Add(EBatsmanDirectionType.RightFront, _hitOnDriveInfo);
-            _directionInfos.Add(EBatsmanDirectionType.RightLeftNeut, _hitMidWicketInfo);
-            _directionInfos.Add(EBatsmanDirectionType.RightNear, _hitSquareCutInfo);
+            _directionInfos.Add(EBatsmanDirectionType.None, _hitStraightDriveInfo);
+            _directionInfos.Add(EBatsmanDirectionType.CoverDrive, _hitCoverDriveInfo);
+            _directionInfos.Add(EBatsmanDirectionType.Glance, _hitFineLegInfo);
+            _directionInfos.Add(EBatsmanDirectionType.Hook, _hitSquareLegInfo);
+            _directionInfos.Add(EBatsmanDirectionType.LateCut, _hitLateCutInfo);
+            _directionInfos.Add(EBatsmanDirectionType.OffDrive, _hitOffDriveInfo);
+            _directionInfos.Add(EBatsmanDirectionType.OnDrive, _hitOnDriveInfo);
+            _directionInfos.Add(EBatsmanDirectionType.Pull, _hitMidWicketInfo);
+            _directionInfos.Add(EBatsmanDirectionType.SquareCut, _hitSquareCutInfo);
             _directionInfos.Add(EBatsmanDirectionType.StraightDrive, _hitStraightDriveInfo);
-            _directionInfos.Add(EBatsmanDirectionType.Straight, _hitStraightDriveInfo);
+            _directionInfos.Add(EBatsmanDirectionType.ByeArea, _hitStraightDriveInfo);
 
             var socketInfoTransform = CricketPlayer.transform.Find(cStrikerHitPointsTransformName);
             // Changing a value's property while enumerating Keys is allowed because the dictionary

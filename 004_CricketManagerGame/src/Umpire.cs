@@ -1,4 +1,3 @@
-using GameControllers.Common;
 
 namespace CricketManager.Game
 {
@@ -41,7 +40,7 @@ namespace CricketManager.Game
                     break;
                 }
 
-                case ESpecialMoments.BowledWicket:
+                case ESpecialMoments.Bowled:
                 {
                     animatorValueSignal = cAnimatorSignalOut;
                     break;
@@ -53,7 +52,7 @@ namespace CricketManager.Game
                     break;
                 }
 
-                case ESpecialMoments.Wicket:
+                case ESpecialMoments.HitWicket:
                 {
                     animatorValueSignal = cAnimatorSignalOut;
                     break;
@@ -71,13 +70,13 @@ namespace CricketManager.Game
                     break;
                 }
 
-                case ESpecialMoments.Four:
+                case ESpecialMoments.Boundary4:
                 {
                     animatorValueSignal = cAnimatorSignalBoundary4;
                     break;
                 }
 
-                case ESpecialMoments.Six:
+                case ESpecialMoments.Boundary6:
                 {
                     animatorValueSignal = cAnimatorSignalBoundary6;
                     break;
@@ -89,20 +88,20 @@ namespace CricketManager.Game
                     break;
                 }
 
-                case ESpecialMoments.LBW:
+                case ESpecialMoments.LegBeforeWicket:
                 {
                     animatorValueSignal = cAnimatorSignalLbw;
                     break;
                 }
 
-                // None, Army and any unlisted moment leave the value at 0, which plays the same
+                // None, Runs and any unlisted moment leave the value at 0, which plays the same
                 // signal as a four, because the trigger still fires.
                 case ESpecialMoments.None:
                 {
                     break;
                 }
 
-                case ESpecialMoments.Army:
+                case ESpecialMoments.Runs:
                 {
                     break;
                 }

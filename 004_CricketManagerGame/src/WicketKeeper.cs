@@ -1,7 +1,6 @@
 namespace CricketManager.Game
 {
     using System;
-    using GameCommon;
     using UnityEngine;
 
     /// <summary>
@@ -47,13 +46,13 @@ namespace CricketManager.Game
             PlayerEmotions.Add(EPlayerEmotionType.WicketKeeperHappyBowledWicket, _happyWicketKeeperInfo);
 
             var moveState = new WicketKeeperMoveState(CricketPlayer, PlayerAnimator, PlayerAgent, FsmSystem);
-            FsmSystem.AddState(moveState);
+            FsmSystem.AddState<WicketKeeperMoveState>(moveState);
 
             var hitState = new WicketKeeperHitState(CricketPlayer, PlayerAnimator, PlayerAgent, FsmSystem);
-            FsmSystem.AddState(hitState);
+            FsmSystem.AddState<WicketKeeperHitState>(hitState);
 
             _wicketKeeperCatchState = new WicketKeeperCatchState(CricketPlayer, PlayerAnimator, PlayerAgent, FsmSystem);
-            FsmSystem.AddState(_wicketKeeperCatchState);
+            FsmSystem.AddState<WicketKeeperCatchState>(_wicketKeeperCatchState);
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 namespace CricketManager.Game
 {
     using System;
-    using FSM;
     using UnityEngine;
     using UnityEngine.AI;
 

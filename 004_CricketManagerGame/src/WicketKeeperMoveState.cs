@@ -1,6 +1,5 @@
 namespace CricketManager.Game
 {
-    using FSM;
     using UnityEngine;
     using UnityEngine.AI;
 

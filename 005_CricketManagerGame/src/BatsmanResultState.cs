@@ -25,12 +25,12 @@ namespace CricketManager.Game
 
 			switch (GamePlayController.SpecialMoment)
 			{
-				case ESpecialMoments.BatsmanSixHitter:
-				case ESpecialMoments.BatsmanFourHitter:
+				case ESpecialMoments.Boundary6:
+				case ESpecialMoments.Boundary4:
 					winSide = EWinSide.Batting;
 					break;
-				case ESpecialMoments.BatsmanHitBowled:
-				case ESpecialMoments.BatsmanHitCaught:
+				case ESpecialMoments.Bowled:
+				case ESpecialMoments.Caught:
 				case ESpecialMoments.BatsmanHitCaughtBehind:
 					winSide = EWinSide.Fielding;
 					break;

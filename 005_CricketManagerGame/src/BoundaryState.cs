@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using GameData;
 using UnityEngine;
-using Utils;
 
 namespace CricketManager.Game
 {
@@ -101,7 +99,7 @@ namespace CricketManager.Game
         protected float CalculateStateDuration()
         {
             // Always measures along the straight direction, whatever the actual shot direction is.
-            var hitDirection = BatsmanDirections[EBatsmanDirectionType.Straight];
+            var hitDirection = BatsmanDirections[EBatsmanDirectionType.ByeArea];
             var hitPoint = FieldCenter + hitDirection.normalized * DistanceToHitBall;
             // Flattened to the ground so height is not part of the distance.
             hitPoint.y = 0f;
@@ -116,14 +114,14 @@ namespace CricketManager.Game
         private void StartMoveBall()
         {
             // Falls back to straight when the result direction has no vector in the table.
-            var batsmanDirection = EBatsmanDirectionType.Straight;
+            var batsmanDirection = EBatsmanDirectionType.ByeArea;
             if (BatsmanDirections.ContainsKey(DataController.ThrowBallResult.BattingResult.Direction))
                 batsmanDirection = DataController.ThrowBallResult.BattingResult.Direction;
             
             var endPoint = StrikerBatsman.CalculateHitPoint(batsmanDirection, CricketBall);
             
             // The ball bounces to the bat first; the shot starts only once it lands.
-            CricketBall.MoveBallToPosition(endPoint, EBallThrowType.Bounce);
+            CricketBall.MoveBallToPosition(endPoint, EBallThrowType.Bounce, EBallMoveType.Simple);
             CommonRoot.ExecuteCoroutine(CricketBall.WaitForBallState(EBallState.Ground, HitBall));
         }
         
@@ -133,7 +131,7 @@ namespace CricketManager.Game
             WicketKeeper.SetIdleAnimation();
             
             // Same fallback as for the delivery, so delivery and shot use one direction.
-            var hitDirection = BatsmanDirections[EBatsmanDirectionType.Straight];
+            var hitDirection = BatsmanDirections[EBatsmanDirectionType.ByeArea];
             if (BatsmanDirections.ContainsKey(DataController.ThrowBallResult.BattingResult.Direction))
                 hitDirection = BatsmanDirections[DataController.ThrowBallResult.BattingResult.Direction];
 

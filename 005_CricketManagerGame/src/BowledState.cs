@@ -1,7 +1,5 @@
 using System.Collections;
-using GameData;
 using UnityEngine;
-using Utils;
 
 namespace CricketManager.Game
 {
@@ -59,9 +57,9 @@ namespace CricketManager.Game
             wicketPosition.y = cWicketOffsetY;
 
             // The return value is unused; the call runs for the batsman's straight swing.
-            StrikerBatsman.CalculateHitPoint(EBatsmanDirectionType.Straight, CricketBall);
+            StrikerBatsman.CalculateHitPoint(EBatsmanDirectionType.ByeArea, CricketBall);
 
-            CricketBall.MoveBallToPosition(wicketPosition, EBallThrowType.Bounce);
+            CricketBall.MoveBallToPosition(wicketPosition, EBallThrowType.Bounce, EBallMoveType.Simple);
 
             CommonRoot.ExecuteCoroutine(BrokeWicket());
 
@@ -91,8 +89,8 @@ namespace CricketManager.Game
         
         private IEnumerator EndThrow()
         {
-            WicketKeeper.SetPlayerEmotion(EPlayerEmotionType.Aggressive);
-            StrikerBatsman.SetPlayerEmotion(EPlayerEmotionType.NotOut);
+            WicketKeeper.SetPlayerEmotion(EPlayerEmotionType.Aggressive, true);
+            StrikerBatsman.SetPlayerEmotion(EPlayerEmotionType.NotOut, true);
             CommonRoot.ExecuteCoroutine(EnableFieldersEmotion(true));
 
             Bowler.MoveToPosition(WicketKeeper.CricketPlayer.transform.position, Player.EPlayerMoveType.Walk);

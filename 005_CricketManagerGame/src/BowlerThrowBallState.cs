@@ -21,7 +21,7 @@ namespace CricketManager.Game
 			InGameCamera.AssignParameters(CricketBall, Bowler.CricketPlayer);
 			GamePlayController.CurrentStateIndex = -1;
 			// Blur left over from a previous replay is cleared before the delivery.
-			InGameCamera.ResetDepthOfField();
+			InGameCamera.ResetDepthOfField(false);
 			CricketBall.SetParent(Bowler.BallPoint);
 
 			switch (StateTransitionType)
@@ -38,13 +38,13 @@ namespace CricketManager.Game
 					break;
 			}
 			// Only the bowled and caught moments hit as Bowled; every other moment uses NoBall.
-			var hitType = GamePlayController.SpecialMoment == ESpecialMoments.BatsmanHitBowled ||
-			              GamePlayController.SpecialMoment == ESpecialMoments.BatsmanHitCaught ? EHitDismissalState.Bowled : EHitDismissalState.NoBall;
+			var hitType = GamePlayController.SpecialMoment == ESpecialMoments.Bowled ||
+			              GamePlayController.SpecialMoment == ESpecialMoments.Caught ? EHitDismissalState.Bowled : EHitDismissalState.NoBall;
 			SetPlayerPosition(Bowler.CricketPlayer, InningsData.BowlerStartPosition);
 			CheckSpecialMoment();
 			// In a stumped moment the hit is delayed until the striker has reached the stumped
 			// point.
-			if (GamePlayController.SpecialMoment != ESpecialMoments.StumpedState)
+			if (GamePlayController.SpecialMoment != ESpecialMoments.Stumped)
 			{
 				StrikerBatsman.HitBall(DataController.ThrowBallResult.BattingResult.Direction, CricketBall, hitType);
 				CommonRoot.ExecuteCoroutine(RotateStrikerToInitialPosition());
@@ -61,17 +61,17 @@ namespace CricketManager.Game
 			GamePlayController.SetFieldPlayersToCatchBall();
 			switch (GamePlayController.SpecialMoment)
 			{
-				case ESpecialMoments.NormalState:
+				case ESpecialMoments.Runs:
 				default:
 					SetPlayerPosition(StrikerBatsman.CricketPlayer, InningsData.StrikerBatsmanStartPosition);
 					break;
-				case ESpecialMoments.StumpedState:
+				case ESpecialMoments.Stumped:
 					CommonRoot.ExecuteCoroutine(MoveStrikerStumpedState());
 					break;
-				case ESpecialMoments.WicketState:
+				case ESpecialMoments.HitWicket:
 					SetPlayerPosition(StrikerBatsman.CricketPlayer, InningsData.BatsmanHitWicketPoint1);
 					break;
-				case ESpecialMoments.BowledState:
+				case ESpecialMoments.LegBeforeWicket:
 					SetPlayerPosition(StrikerBatsman.CricketPlayer, InningsData.BatsmanLbwPoint);
 					break;
 			}
@@ -92,8 +92,8 @@ namespace CricketManager.Game
 		private void OnStrikerMoveToStumpedPosition()
 		{
 			CommonRoot.ExecuteCoroutine(StrikerBatsman.RotateToPosition(Bowler.CricketPlayer.transform.position));
-			var hitType = GamePlayController.SpecialMoment == ESpecialMoments.BatsmanHitBowled ||
-			              GamePlayController.SpecialMoment == ESpecialMoments.BatsmanHitCaught ? EHitDismissalState.Bowled : EHitDismissalState.NoBall;
+			var hitType = GamePlayController.SpecialMoment == ESpecialMoments.Bowled ||
+			              GamePlayController.SpecialMoment == ESpecialMoments.Caught ? EHitDismissalState.Bowled : EHitDismissalState.NoBall;
 			StrikerBatsman.HitBall(DataController.ThrowBallResult.BattingResult.Direction, CricketBall, hitType);
 		}
 

@@ -43,5 +43,6 @@ namespace CricketManager.Game
     public enum ECameraFollowThrowAnimationType
     {
         Standard,
+        None,
     }
 }

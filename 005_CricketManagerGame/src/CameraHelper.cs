@@ -60,16 +60,16 @@ namespace CricketManager.Game
 
 			switch (specialMoment)
             {
-                case ESpecialMoments.NormalState:
-                case ESpecialMoments.BatsmanSixHitter:
-                case ESpecialMoments.BatsmanFourHitter:
+                case ESpecialMoments.Runs:
+                case ESpecialMoments.Boundary6:
+                case ESpecialMoments.Boundary4:
                     var faceType = _animationData.IsReplayCameraNearWicket
                         ? ECameraFaceDirectionType.Front
                         : ECameraFaceDirectionType.Cross;
                     cameraPosition = CalculateCameraPositionForReplay(ballEndPosition, specialMoment, faceType);
                     break;
-                case ESpecialMoments.StumpedState:
-	            case ESpecialMoments.WicketState:
+                case ESpecialMoments.Stumped:
+	            case ESpecialMoments.HitWicket:
                     cameraPosition = _animationData.IsReplayCameraNearWicket
                         ? _inningsData.CameraWicketReplayPosition.position
                         : GetStadiumCameraPoint(EStadiumCameraTypes.WicketCameraDirectional).position;
@@ -81,20 +81,20 @@ namespace CricketManager.Game
                     // 2.5° zoom.
                     cameraFov = _animationData.IsReplayCameraNearWicket ? cCameraFovStandardFov : cCameraFovCloseUpView;
                     break;
-	            case ESpecialMoments.BowledState:
+	            case ESpecialMoments.LegBeforeWicket:
 		            var cameraPoint = _animationData.IsReplayCameraNearWicket
 			            ? EStadiumCameraTypes.WicketCameraBack
 			            : EStadiumCameraTypes.WicketCameraDirectional;
 		            cameraPosition = GetStadiumCameraPoint(cameraPoint).position;
 		            cameraFov = _animationData.IsReplayCameraNearWicket ? cCameraFov6 : cCameraFov4;
 		            break;
-	            case ESpecialMoments.BatsmanHitCaught:
+	            case ESpecialMoments.Caught:
 		            var eventCamera = _animationData.IsReplayCameraNearWicket
 			            ? EStadiumCameraTypes.WicketCameraBack
 			            : EStadiumCameraTypes.HitDynamicBack;
 		            cameraPosition = GetStadiumCameraPoint(eventCamera).position;
 		            break;
-	            case ESpecialMoments.BatsmanHitBowled:
+	            case ESpecialMoments.Bowled:
 		            var eventCameraTwelve = _animationData.IsReplayCameraNearWicket
 			            ? EStadiumCameraTypes.HitDynamicBack
 			            : EStadiumCameraTypes.HitDynamicLeft;
@@ -184,7 +184,7 @@ namespace CricketManager.Game
             Func<float, bool> checkHeight = cameraHeight => cameraHeight > 5f;
             switch (specialMoment)
             {
-                case ESpecialMoments.NormalState:
+                case ESpecialMoments.Runs:
                     checkHeight = cameraHeight => cameraHeight < 5f;
                     break;
             }

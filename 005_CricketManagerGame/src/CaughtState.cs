@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 
 namespace CricketManager.Game
 {
@@ -66,7 +65,7 @@ namespace CricketManager.Game
         private void MoveBall()
         {
             var endPoint = StrikerBatsman.CalculateHitPoint(DataController.ThrowBallResult.BattingResult.Direction, CricketBall);
-            CricketBall.MoveBallToPosition(endPoint, EBallThrowType.Bounce);
+            CricketBall.MoveBallToPosition(endPoint, EBallThrowType.Bounce, EBallMoveType.Simple);
             CommonRoot.ExecuteCoroutine(CricketBall.WaitForBallState(EBallState.Ground, HitBall));
         }
         
@@ -75,7 +74,7 @@ namespace CricketManager.Game
             // The catch point comes from the catcher's catch type and the ball speed, so the
             // flight ends where the catch animation meets the ball.
             var catchPoint = _catcherPlayer.CalculateThrowPoint(GamePlayController.FielderCatchType, CricketBall.BallTransform, CricketBall.BallSpeed);
-            CricketBall.MoveBallToPosition(catchPoint, EBallThrowType.Throw);
+            CricketBall.MoveBallToPosition(catchPoint, EBallThrowType.Throw, EBallMoveType.Simple);
             
             TrackBallPosition();
             CommonRoot.ExecuteCoroutine(ChangeCameraView());
@@ -122,7 +121,7 @@ namespace CricketManager.Game
             foreach (var player in _playersToCatchBall)
             {
                 player.StopPlayer();
-                player.SetPlayerEmotion(EPlayerEmotionType.Neutral);
+                player.SetPlayerEmotion(EPlayerEmotionType.Neutral, true);
             }
         }
 
@@ -143,7 +142,7 @@ namespace CricketManager.Game
             
             CricketBall.MoveBallToPosition(throwPoint, EBallThrowType.High, EBallMoveType.Vertical);
             
-            _catcherPlayer.SetPlayerEmotion(EPlayerEmotionType.Neutral);
+            _catcherPlayer.SetPlayerEmotion(EPlayerEmotionType.Neutral, true);
         }
         
         private IEnumerator EndState()
@@ -158,7 +157,7 @@ namespace CricketManager.Game
             
                 _catcherPlayer.SetPlayerEmotion(EPlayerEmotionType.Neutral, false);
                 _catcherPlayer.MoveToPosition(FieldCenter, Player.EPlayerMoveType.Run);
-                _catcherPlayer.WaitForMove(() => _catcherPlayer.SetPlayerEmotion(EPlayerEmotionType.Neutral));
+                _catcherPlayer.WaitForMove(() => _catcherPlayer.SetPlayerEmotion(EPlayerEmotionType.Neutral, true));
 
                 var cameraPoint = CameraHelper.CalculateCameraPositionForReplay(
                     _catcherPlayer.CricketPlayer.transform.position, ESpecialMoments.Caught,

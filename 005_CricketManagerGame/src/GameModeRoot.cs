@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CricketManager.Game.Layout.View;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -84,22 +83,22 @@ namespace CricketManager.Game
             // position; index 0 is not used for fielders.
             for (var i = 0; i < 9; i++)
             {
-                var loadFielderEnumerator = GetPlayerPrefab(regionInfo, ESpecializationType.Fielder, i, EPlayerType.FieldPlayer, i + 1);
+                var loadFielderEnumerator = GetPlayerPrefab(regionInfo, ESpecializationType.Fielding, i, EPlayerType.FieldPlayer, i + 1);
                 yield return _commonRoot.YieldCoroutine(loadFielderEnumerator);
             }
             // Both batsmen are requested with the same type pair; CreatePlayer decides which is
             // the striker by whether StrikerBatsman is already set, so the first loaded becomes
             // striker.
-            var loadPlayerEnumerator = GetPlayerPrefab(regionInfo, ESpecializationType.Batsman_Laterality_Right, 0, EPlayerType.StrikerBatsman);
+            var loadPlayerEnumerator = GetPlayerPrefab(regionInfo, ESpecializationType.Batting, 0, EPlayerType.StrikerBatsman);
             yield return _commonRoot.YieldCoroutine(loadPlayerEnumerator);
         
-            loadPlayerEnumerator = GetPlayerPrefab(regionInfo, ESpecializationType.Batsman_Laterality_Right, 0, EPlayerType.Batsman);
+            loadPlayerEnumerator = GetPlayerPrefab(regionInfo, ESpecializationType.Batting, 0, EPlayerType.Batsman);
             yield return _commonRoot.YieldCoroutine(loadPlayerEnumerator);
             
-            loadPlayerEnumerator = GetPlayerPrefab(regionInfo,ESpecializationType.Bowler_Laterilaty_Right, 0, EPlayerType.Bowler);
+            loadPlayerEnumerator = GetPlayerPrefab(regionInfo,ESpecializationType.Bowling, 0, EPlayerType.Bowler);
             yield return _commonRoot.YieldCoroutine(loadPlayerEnumerator);
             
-            loadPlayerEnumerator = GetPlayerPrefab(regionInfo,ESpecializationType.StrikerWicketKeeper, 0, EPlayerType.WicketKeeper);
+            loadPlayerEnumerator = GetPlayerPrefab(regionInfo,ESpecializationType.Keeping, 0, EPlayerType.WicketKeeper);
             yield return _commonRoot.YieldCoroutine(loadPlayerEnumerator);
 
             loadPlayerEnumerator = GetUmpirePrefab();

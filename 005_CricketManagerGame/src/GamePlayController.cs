@@ -553,7 +553,7 @@ namespace CricketManager.Game
             _specialMomentDictionary.Add(ESpecialMoments.Bowled, SetBowledState);
             _specialMomentDictionary.Add(ESpecialMoments.Caught, SetCaughtState);
             _specialMomentDictionary.Add(ESpecialMoments.HitWicket, SetHitWicketState);
-            _specialMomentDictionary.Add(ESpecialMoments.Lbw, SetLbwState);
+            _specialMomentDictionary.Add(ESpecialMoments.LegBeforeWicket, SetLbwState);
             _specialMomentDictionary.Add(ESpecialMoments.NoBall, SetNoBallState);
             _specialMomentDictionary.Add(ESpecialMoments.RunOut, SetRunOutState);
             _specialMomentDictionary.Add(ESpecialMoments.Runs, SetRunsState);
@@ -573,7 +573,7 @@ namespace CricketManager.Game
                     positionlist.Add(EReplayCameraType.CameraNearWicket);
                     break;
                 case ESpecialMoments.Caught:
-                case ESpecialMoments.Lbw:
+                case ESpecialMoments.LegBeforeWicket:
                 case ESpecialMoments.RunOut:
                 case ESpecialMoments.Boundary4:
                 case ESpecialMoments.Boundary6:

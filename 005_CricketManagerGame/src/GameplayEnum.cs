@@ -22,6 +22,14 @@ namespace CricketManager.Game
         BowlerResultState,
         RunOutState,
         RunsState,
+
+        // Registered states under the names the scenes use: a throw sequence always starts with
+        // the bowler's throw, and the idle between throws is the intro state
+        EThrowIdle = BowlerThrowBallState,
+        BeginMoment = BowlerThrowBallState,
+        EFinalCelebrationIdle = MatchIntroState,
+        EndMoment = MatchIntroState,
+        tutorialEpoch = MatchIntroState,
     }
 
     /// <summary>
@@ -31,7 +39,19 @@ namespace CricketManager.Game
     {
         SmoothTransition,
         SwitchTransition,
-        Replay
+        Replay,
+        TransitionBySignal,
+
+        // Chained from the previous state, from its current pose
+        Mediumtime = SmoothTransition,
+        Direct = SmoothTransition,
+        FADE = SmoothTransition,
+        // Set up from scratch
+        Immidiate = SwitchTransition,
+        INSTANT = SwitchTransition,
+        Order = SwitchTransition,
+        // The replay step
+        Special = Replay
     }
     
     public enum EReplayCameraType

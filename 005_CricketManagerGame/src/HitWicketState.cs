@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Utils;
 
 namespace CricketManager.Game
 {
@@ -55,9 +54,9 @@ namespace CricketManager.Game
             // call runs only for its animation and its return is unused.
             var endPoint = StrikerBatsman.CalculateHitPoint(DataController.ThrowBallResult.BattingResult.Direction, CricketBall);
             
-            StrikerBatsman.CalculateHitPoint(EBatsmanDirectionType.Straight, CricketBall);
+            StrikerBatsman.CalculateHitPoint(EBatsmanDirectionType.ByeArea, CricketBall);
             
-            CricketBall.MoveBallToPosition(endPoint, EBallThrowType.Bounce);
+            CricketBall.MoveBallToPosition(endPoint, EBallThrowType.Bounce, EBallMoveType.Simple);
             CommonRoot.ExecuteCoroutine(CricketBall.WaitForBallState(EBallState.Ground, HitBall));
 
             Batsman.StopPlayer();
@@ -75,12 +74,12 @@ namespace CricketManager.Game
             WicketKeeper.DestroyWicket();
             WicketKeeper.EnableWaitPass(false);
             
-            StrikerBatsman.SetPlayerEmotion(EPlayerEmotionType.NotOut);
+            StrikerBatsman.SetPlayerEmotion(EPlayerEmotionType.NotOut, true);
             foreach (var player in InningsData.PlayersData.FieldPlayers)
             {
                 // Fielders react one at a time, 0.1 seconds apart.
                 yield return new WaitForSeconds(0.1f);
-                player.SetPlayerEmotion(EPlayerEmotionType.Neutral);
+                player.SetPlayerEmotion(EPlayerEmotionType.Neutral, true);
             }
                 
             
@@ -88,7 +87,7 @@ namespace CricketManager.Game
             // replay ends from this timer.
             if (StateTransitionType != EStateTransitionType.Replay) yield break;
             
-            WicketKeeper.SetPlayerEmotion(EPlayerEmotionType.Aggressive);
+            WicketKeeper.SetPlayerEmotion(EPlayerEmotionType.Aggressive, true);
             
             yield return new WaitForSeconds(cTimeToEndState);
             

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Utils;
 
 namespace CricketManager.Game
 {
@@ -53,9 +52,9 @@ namespace CricketManager.Game
         {
             // Leg-side swing for the animation only; the ball goes to the chosen body point
             // instead.
-            StrikerBatsman.CalculateHitPoint(EBatsmanDirectionType.LegSide, CricketBall);
+            StrikerBatsman.CalculateHitPoint(EBatsmanDirectionType.Glance, CricketBall);
             CricketBall.MoveBallToPosition(StrikerBatsman.BodyPoints[GamePlayController.ThrowData.StrikerBodyPointType], 
-                EBallThrowType.Bounce);
+                EBallThrowType.Bounce, EBallMoveType.Simple);
 
             Batsman.StopPlayer();
 

@@ -130,9 +130,9 @@ namespace CricketManager.Game
             InGameCamera.StopZooming();
             
             WicketKeeper.StopPlayer();
-            // When the moment is CatchBat the sequence ends after the catch, without breaking the
+            // When the moment is Runs the sequence ends after the catch, without breaking the
             // stumps.
-            if (GamePlayController.SpecialMoment == ESpecialMoments.CatchBat)
+            if (GamePlayController.SpecialMoment == ESpecialMoments.Runs)
             {
                 CommonRoot.ExecuteCoroutine(EndState(true, 0.5f));
                 yield break;
@@ -160,7 +160,7 @@ namespace CricketManager.Game
             foreach (var player in _playersToCatchBall)
             {
                 player.MoveToPosition(WicketKeeper.CricketPlayer.transform.position, Player.EPlayerMoveType.Run);
-                player.WaitForMove(() => player.SetPlayerEmotion(EPlayerEmotionType.Happy));
+                player.WaitForMove(() => player.SetPlayerEmotion(EPlayerEmotionType.Happy, true));
             }
         }
 
@@ -173,7 +173,7 @@ namespace CricketManager.Game
             yield return new WaitForSeconds(1f);
             // Restores normal speed after a replay played at half speed.
             Time.timeScale = 1f;
-            CatcherPlayer.SetPlayerEmotion(battingWin ? EPlayerEmotionType.Idle : EPlayerEmotionType.Happy);
+            CatcherPlayer.SetPlayerEmotion(battingWin ? EPlayerEmotionType.Idle : EPlayerEmotionType.Happy, true);
             yield return new WaitForSeconds(timeToEndState);
             // A replay ends straight away; a live play shows the special-moment image first and
             // ends from its callback.

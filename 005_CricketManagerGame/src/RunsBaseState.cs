@@ -69,7 +69,7 @@ namespace CricketManager.Game
         private void MoveBall()
         {
             var endPoint = StrikerBatsman.CalculateHitPoint(DataController.ThrowBallResult.BattingResult.Direction, CricketBall);
-            CricketBall.MoveBallToPosition(endPoint, EBallThrowType.Bounce);
+            CricketBall.MoveBallToPosition(endPoint, EBallThrowType.Bounce, EBallMoveType.Simple);
             // Subclasses extend OnHitBall; an override that skips the base call loses the camera
             // change.
             CommonRoot.ExecuteCoroutine(CricketBall.WaitForBallState(EBallState.Ground, OnHitBall));

@@ -67,7 +67,7 @@ namespace CricketManager.Game
             
             yield return new WaitForSeconds(waitTime);
             InGameCamera.SetCameraPosition(CameraHelper.GetStadiumCameraPoint(EStadiumCameraTypes.Behind2).position, CatcherPlayer.CricketPlayer.transform.position);
-            InGameCamera.LookAtObject(ECameraLookType.LookAtPlayer, CatcherPlayer.CricketPlayer.transform, lerpSpeed: 1f);
+            InGameCamera.LookAtObject(ECameraLookType.LookAtPlayer, CatcherPlayer.CricketPlayer.transform, cameraRotationSpeed: 1f);
             InGameCamera.ZoomBetweenTwoObjects(CricketBall.BallTransform, FieldCenter);
 
             yield return new WaitForSeconds(waitTime);
@@ -320,7 +320,7 @@ namespace CricketManager.Game
         {
             yield return new WaitForSeconds(1);
             Time.timeScale = 1;
-            CatcherPlayer.SetPlayerEmotion(battingWin ? EPlayerEmotionType.Lost : EPlayerEmotionType.Win);
+            CatcherPlayer.SetPlayerEmotion(battingWin ? EPlayerEmotionType.Lost : EPlayerEmotionType.Win, true);
             yield return new WaitForSeconds(timeToEndState);
             EndAction.Invoke();
         }

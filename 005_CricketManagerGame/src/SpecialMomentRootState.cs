@@ -36,16 +36,16 @@ namespace CricketManager.Game
         private readonly Dictionary<EBatsmanDirectionType, Vector3> _batsmanDirections =
             new Dictionary<EBatsmanDirectionType, Vector3>
             {
-                {EBatsmanDirectionType.ThirdMan, new Vector3(0.33f, 0.1f, 0.66f)},
-                {EBatsmanDirectionType.Point, new Vector3(0.9f, 0.1f, 0.1f)},
-                {EBatsmanDirectionType.Cover, new Vector3(0.6f, 0.1f, -0.4f)},
-                {EBatsmanDirectionType.ExtraCover, new Vector3(0.33f, 0.1f, -0.66f)},
-                {EBatsmanDirectionType.MidOff, new Vector3(0f, 0.1f, -1f)},
-                {EBatsmanDirectionType.MidOn, new Vector3(-0.33f, 0.1f, -0.66f)},
-                {EBatsmanDirectionType.Mid, new Vector3(-0.6f, 0.1f, -0.4f)},
-                {EBatsmanDirectionType.Mifwicket, new Vector3(-0.9f, 0.1f, 0.1f)},
-                {EBatsmanDirectionType.FineLeg, new Vector3(-0.33f, 0.1f, 0.66f)},
-                {EBatsmanDirectionType.Straight, new Vector3(0f, 0.1f, 1f)}
+                {EBatsmanDirectionType.LateCut, new Vector3(0.33f, 0.1f, 0.66f)},
+                {EBatsmanDirectionType.SquareCut, new Vector3(0.9f, 0.1f, 0.1f)},
+                {EBatsmanDirectionType.CoverDrive, new Vector3(0.6f, 0.1f, -0.4f)},
+                {EBatsmanDirectionType.OffDrive, new Vector3(0.33f, 0.1f, -0.66f)},
+                {EBatsmanDirectionType.StraightDrive, new Vector3(0f, 0.1f, -1f)},
+                {EBatsmanDirectionType.OnDrive, new Vector3(-0.33f, 0.1f, -0.66f)},
+                {EBatsmanDirectionType.Pull, new Vector3(-0.6f, 0.1f, -0.4f)},
+                {EBatsmanDirectionType.Hook, new Vector3(-0.9f, 0.1f, 0.1f)},
+                {EBatsmanDirectionType.Glance, new Vector3(-0.33f, 0.1f, 0.66f)},
+                {EBatsmanDirectionType.ByeArea, new Vector3(0f, 0.1f, 1f)}
             };
 
         #endregion
@@ -179,7 +179,7 @@ namespace CricketManager.Game
             // The bowler is frozen 40% into the throw so the hit can follow without a full run-up.
             Bowler.PlayerAnimator.Play(cAnimatorThrowTree, 0, cThrowNormalizedTime);
             var bowlerPos = InningsData.BowlerThrowPoint.position;
-            if (GamePlayController.SpecialMoment == ESpecialMoments.NoBallACut &&
+            if (GamePlayController.SpecialMoment == ESpecialMoments.NoBall &&
                 StateTransitionType != EStateTransitionType.Replay)
             {
                 bowlerPos = InningsData.BowlerNoBallThrowPoint.position;
@@ -292,7 +292,7 @@ namespace CricketManager.Game
                 {
                     if (player.PlayerType != EPlayerType.Bowler)
                     {
-                        player.SetPlayerEmotion(EPlayerEmotionType.Happy);
+                        player.SetPlayerEmotion(EPlayerEmotionType.Happy, true);
                     }
                 }
             }
@@ -311,22 +311,22 @@ namespace CricketManager.Game
             switch (GamePlayController.SpecialMoment)
             {
                 case ESpecialMoments.RunOut:
-                case ESpecialMoments.CatchBall:
-                case ESpecialMoments.KeeperStump:
-                case ESpecialMoments.NoBallACut:
-                case ESpecialMoments.NoBallAPull:
+                case ESpecialMoments.Bowled:
+                case ESpecialMoments.Stumped:
+                case ESpecialMoments.NoBall:
+                case ESpecialMoments.WideBall:
                     return InningsData.PlayersData.WicketKeeper.Wicket[0].transform.position;
-                case ESpecialMoments.OneHand:
-                case ESpecialMoments.OnceBounce:
-                case ESpecialMoments.CatchBat:
+                case ESpecialMoments.Caught:
+                case ESpecialMoments.HitWicket:
+                case ESpecialMoments.Runs:
                     return GamePlayController.CatcherPlayer.CricketPlayer.transform.position;
-                case ESpecialMoments.DismissalHit:
+                case ESpecialMoments.LegBeforeWicket:
                     return StrikerBatsman.BodyPoints[GamePlayController.ThrowData.StrikerBodyPointType].position;
                 case ESpecialMoments.Boundary4:
                 case ESpecialMoments.Boundary6:
-                    // Boundary end point is the hit direction scaled by 60; MidOff gives (0, 6,
-                    // -60), and MidOff is used when the direction has no entry.
-                    var direction = BatsmanDirections[EBatsmanDirectionType.MidOff];
+                    // Boundary end point is the hit direction scaled by 60; StraightDrive gives (0, 6,
+                    // -60), and StraightDrive is used when the direction has no entry.
+                    var direction = BatsmanDirections[EBatsmanDirectionType.StraightDrive];
                     if (BatsmanDirections.ContainsKey(DataController.ThrowBallResult.BattingResult.Direction))
                     {
                         direction = BatsmanDirections[DataController.ThrowBallResult.BattingResult.Direction];
@@ -343,13 +343,13 @@ namespace CricketManager.Game
             switch (GamePlayController.SpecialMoment)
             {
                 case ESpecialMoments.RunOut:
-                case ESpecialMoments.CatchBall:
-                case ESpecialMoments.KeeperStump:
+                case ESpecialMoments.Bowled:
+                case ESpecialMoments.Stumped:
                     StrikerBatsman.DismissalHitBall(GamePlayController.SpecialMoment, CricketBall, quickHit);
                     break;
-                case ESpecialMoments.DismissalHit:
+                case ESpecialMoments.LegBeforeWicket:
                     // A dismissal hit always goes toward extra cover as a stumping.
-                    StrikerBatsman.HitBall(EBatsmanDirectionType.ExtraCover, CricketBall, EHitDismissalState.StumpOut,
+                    StrikerBatsman.HitBall(EBatsmanDirectionType.OffDrive, CricketBall, EHitDismissalState.StumpOut,
                         quickHit);
                     break;
                 default:
@@ -363,14 +363,14 @@ namespace CricketManager.Game
             WicketKeeper.StopPlayer();
             // After a catch the keeper runs to the bowler; otherwise he celebrates where he
             // stands.
-            if(GamePlayController.SpecialMoment == ESpecialMoments.OnceBounce ||
-               GamePlayController.SpecialMoment == ESpecialMoments.CatchBall)
+            if(GamePlayController.SpecialMoment == ESpecialMoments.HitWicket ||
+               GamePlayController.SpecialMoment == ESpecialMoments.Bowled)
             {
                 WicketKeeper.MoveToPosition(Bowler.CricketPlayer.transform.position, Player.EPlayerMoveType.TalkRun);
             }
             else
             {
-                WicketKeeper.SetPlayerEmotion(EPlayerEmotionType.FieldHellYea);
+                WicketKeeper.SetPlayerEmotion(EPlayerEmotionType.FieldHellYea, true);
             }
             if (setCameraPosition)
             {
@@ -384,7 +384,7 @@ namespace CricketManager.Game
                 InGameCamera.EnableDepthOfField(true, WicketKeeper.CricketPlayer.transform);
             }
 
-            if (GamePlayController.SpecialMoment == ESpecialMoments.KeeperStump || GamePlayController.SpecialMoment == ESpecialMoments.DismissalHit)
+            if (GamePlayController.SpecialMoment == ESpecialMoments.Stumped || GamePlayController.SpecialMoment == ESpecialMoments.LegBeforeWicket)
             {
                 // For stumpings the celebration plays once for its full length and is then
                 // switched off.

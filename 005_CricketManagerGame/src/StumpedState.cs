@@ -39,7 +39,7 @@ namespace CricketManager.Game
         {
             // Uses the throw speed rather than the ball speed, unlike the run relay throws.
             var throwPosition = WicketKeeper.CalculateThrowPoint(GamePlayController.WicketKeeperCatchType, CricketBall.BallTransform, CricketBall.BallThrowSpeed);
-            StrikerBatsman.CalculateHitPoint(EBatsmanDirectionType.Middle, CricketBall);
+            StrikerBatsman.CalculateHitPoint(EBatsmanDirectionType.StraightDrive, CricketBall);
             CricketBall.MoveBallToPosition(throwPosition, EBallThrowType.HighFast, EBallMoveType.Lineal);
             WicketKeeper.CatchBall(CricketBall, FieldPlayer.EPlayerBallPickupType.Idle, GamePlayController.WicketKeeperCatchType, HitWicket);
             InGameCamera.EnableDepthOfField(StateTransitionType == EStateTransitionType.Replay, WicketKeeper.CricketPlayer.transform);
@@ -56,8 +56,8 @@ namespace CricketManager.Game
         private void OnWicketHit()
         {
             WicketKeeper.MoveToPosition(Bowler.CricketPlayer.transform.position, Player.EPlayerMoveType.ReturnToBowler);
-            WicketKeeper.WaitForMove(() => WicketKeeper.SetPlayerEmotion(EPlayerEmotionType.Win));
-            StrikerBatsman.SetPlayerEmotion(EPlayerEmotionType.Lost);
+            WicketKeeper.WaitForMove(() => WicketKeeper.SetPlayerEmotion(EPlayerEmotionType.Win, true));
+            StrikerBatsman.SetPlayerEmotion(EPlayerEmotionType.Lost, true);
             
             CommonRoot.ExecuteCoroutine(EnableFieldersEmotion(true));
             CommonRoot.ExecuteCoroutine(EndThrow());

@@ -94,13 +94,13 @@ namespace CricketManager.Game
         {
            EPlayerEmotionType battingEmotionType = _isBattingWin ? EPlayerEmotionType.Win : EPlayerEmotionType.Lost;
            EPlayerEmotionType bowlingEmotionType = _isBattingWin ? EPlayerEmotionType.Lost : EPlayerEmotionType.Win;
-           Bowler.SetPlayerEmotion(bowlingEmotionType);
-           Batsman.SetPlayerEmotion(battingEmotionType);
-           StrikerBatsman.SetPlayerEmotion(battingEmotionType);
+           Bowler.SetPlayerEmotion(bowlingEmotionType, true);
+           Batsman.SetPlayerEmotion(battingEmotionType, true);
+           StrikerBatsman.SetPlayerEmotion(battingEmotionType, true);
            foreach (var player in InningsData.PlayersData.FieldPlayers)
            {
                yield return new WaitForSeconds(0.1f);
-               player.SetPlayerEmotion(bowlingEmotionType);
+               player.SetPlayerEmotion(bowlingEmotionType, true);
            }
         }
         

@@ -25,7 +25,7 @@ namespace CricketManager.Game
                 InGameCamera.LookAtObject(ECameraLookType.LookAtBall, CricketBall.BallTransform);
                 InGameCamera.EnableDepthOfField(true, CricketBall.BallTransform, cBallDofOffset);
             }
-            else InGameCamera.LookAtObject(ECameraLookType.LookAtPlayer, StrikerBatsman.CricketPlayer.transform, lerpSpeed: cCameraLerpSpeed);
+            else InGameCamera.LookAtObject(ECameraLookType.LookAtPlayer, StrikerBatsman.CricketPlayer.transform, cameraRotationSpeed: cCameraLerpSpeed);
             CommonRoot.ExecuteCoroutine(WaitForThrow(ThrowWideBall));
         }
         
@@ -59,7 +59,7 @@ namespace CricketManager.Game
         private void OnBallFall()
         {
             WicketKeeper.EnableWaitPass(false);
-            StrikerBatsman.SetPlayerEmotion(EPlayerEmotionType.Win);
+            StrikerBatsman.SetPlayerEmotion(EPlayerEmotionType.Win, true);
         }
 
         /// <summary>

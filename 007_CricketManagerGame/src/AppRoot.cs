@@ -4,12 +4,11 @@ namespace CricketManager.Game
     using System.Collections;
     using System.IO;
     using Cricket.Messaging;
-    using Cricket.MyWebsocket;    
+    using SimpleJSON;
     using UnityEngine;
 
     using PrineFen.Foundation;
     using PrineFen.Foundation.Unity;
-    using Stores;
     using WebSocketSharp;
     using NativeAlert;
 

@@ -4,7 +4,6 @@ using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
 
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace CricketManager.Game

@@ -1,7 +1,6 @@
 using System;
 
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace CricketManager.Game

@@ -175,7 +175,7 @@ namespace CricketManager.Game
 
 			if (selectedPlayer.RequestSent)
 			{
-				_parentSubState.WebSocketConnection.ProcessMatchInvite(selectedPlayer.TeamId, EInviteStatus.Cancelled);
+				_parentSubState.WebSocketConnection.ProcessMatchInvite(selectedPlayer.TeamId, EInviteStatus.Canceled);
 
 				selectedPlayer.RequestSent = false;
 				_parentSubState.AppTools.MessageBox(string.Format(cCancelInviteMessage, selectedPlayer.TeamName), cCancelInviteTitle, MessageTypeId.Ok);
@@ -250,7 +250,7 @@ namespace CricketManager.Game
 
 			if (_parentSubState.UserGameDataController.CareerFriendlyFriends == null)
 			{
-				_parentSubState.UserGameDataController.Team.FindTeams(_parentSubState.IncrementTeamListPageIndex(), _parentSubState.PlayerLimitPerPage(), ETeamsSearchType.Friends, EPlayerStatus.All, false, () =>
+				_parentSubState.UserGameDataController.Team.FindTeams(_parentSubState.IncrementTeamListPageIndex(), _parentSubState.PlayerLimitPerPage(), ETeamsSearchType.Friends, EPlayerStatus.Any, false, () =>
 				{
 					_parentSubState.DownloadTeamLogos(() => { OnTeamLogosDownloaded(); });
 				});

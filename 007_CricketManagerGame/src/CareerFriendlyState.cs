@@ -1,4 +1,3 @@
-using CSShared;
 using System;
 using System.Collections.Generic;
 

@@ -631,7 +631,7 @@ namespace CricketManager.Game
             {
                 // Only generic trophies with country NONE and the player's own continental trophy
                 // are kept, so j counts just the cups actually created.
-                if (trophy.Country == ECountryName.NONE || trophy.Country == country)
+                if (trophy.Country == ECountryName.None || trophy.Country == country)
                 {
                     _cups[j] = new GameObject(trophy.Type.ToString(), typeof(Image));
                     _cups[j].transform.SetParent(_cupsParent);

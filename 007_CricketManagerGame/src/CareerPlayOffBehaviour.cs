@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using PrineFen.Foundation.GameCommon;
-using ServerApi;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

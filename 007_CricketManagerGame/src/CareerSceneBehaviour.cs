@@ -1,8 +1,4 @@
-using PrineFen.Foundation.GameData;
 using PrineFen.Foundation.Unity;
-using PrineFen.Framework.Core;
-using PrineFen.Framework.Core.Foundation;
-using ServerApi;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -86,7 +82,7 @@ namespace CricketManager.Game {
                     // Each visit to the friendly tab asks for the next page of teams, returning to
                     // page 1 after the last page.
                     ParentState.UserGameDataController.Team.FindTeams(IncrementTeamListPageIndex(), cPlayerListLimit, ETeamsSearchType.Global,
-                        EPlayerStatus.All, false, ProcessSceneSwitch);
+                        EPlayerStatus.Any, false, ProcessSceneSwitch);
                     break;
             }
         }

@@ -74,7 +74,7 @@ namespace CricketManager.Game
     {
       base.OnSceneEnabled();
       this._parentSubState = this.GetParentState<CareerScheduleState>();
-      this._uiScrollingController = this.GameControllerRoot.InitializeUiScrollingController(this.gameObject);
+      this._uiScrollingController = GameControllerRoot.InitializeUiScrollingController(this.gameObject);
       // Sets the default scale and fade timers to 0.1 s and 0.05 s for animations started without
       // explicit times.
       this._parentSubState.UiAnimationControllerBase.SetDefaultTimers(0.1f, 0.05f);

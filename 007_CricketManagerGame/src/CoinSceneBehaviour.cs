@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using PrineFen.Foundation.Unity;
-using GameData;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;

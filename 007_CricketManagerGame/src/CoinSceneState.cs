@@ -4,7 +4,7 @@ using System.Collections;
 using UnityEngine;
 using SimpleJSON;
 
-using ServerApiData;
+using static CricketManager.Game.ServerApiData;
 
 namespace CricketManager.Game {
 
@@ -118,7 +118,7 @@ namespace CricketManager.Game {
         /// Missing nodes fall back to null and 0, so an absent tossResult reads as a loss and an
         /// absent chooser team as teamId 0.
         /// </summary>
-        public void DeserializeCoinSideChooseResult(JSONNode node, ref bool isWin, ref int teamId) {
+        public void DeserializeCoinSideChooseResult(JSONNode node, out bool isWin, out int teamId) {
 
             var nodeWinStatus = JsonDeserializationHelper.GetDataNode(typeof(CoinTossResult),
                                     node, "tossResult", false);

@@ -78,7 +78,7 @@ public class ConnectionChecker
     {
         if (isConnectionEstablished)
         {
-            CricketManager.Game.Helper.Callback(onConnectionEstablished);
+            CricketManager.Game.Helper.Callback.Invoke(onConnectionEstablished);
         }
     }
 }

@@ -78,11 +78,11 @@ namespace CricketManager.Game
             _isCollectedCheckmark.SetActive(_bonusItem.IsCollected);
             _dayIndexText.text = Convert.ToString(_bonusItem.DayIndex);
             _bonusAmountText.text = string.Format(cBonusAmountFormat, _bonusItem.BonusAmount);
-            _dayIndexBackground.texture = GetBonusBackground(_bonusItem.IsCollected ? EDailyBonusDayType.Regular : _bonusItem.DayType);
+            _dayIndexBackground.texture = GetBonusBackground(_bonusItem.IsCollected ? EDailyBonusDayType.Collected : _bonusItem.DayType);
             _backgroundFrame.texture = GetBonusFrame(_bonusItem.IsCollected ? EDailyBonusType.Regular : _bonusItem.BonusType);
-            // Only an uncollected LegendaryPlayer bonus can be clicked; & evaluates both sides,
+            // Only an uncollected Epic bonus can be clicked; & evaluates both sides,
             // which for bools gives the same result.
-            _dailyBonusButton.interactable = (_bonusItem.BonusType == EDailyBonusType.LegendaryPlayer) & !_bonusItem.IsCollected;
+            _dailyBonusButton.interactable = (_bonusItem.BonusType == EDailyBonusType.Epic) & !_bonusItem.IsCollected;
         }
 
         /// <summary>

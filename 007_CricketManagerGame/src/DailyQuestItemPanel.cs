@@ -1,6 +1,5 @@
 using System;
 using PrineFen.Foundation;
-using PrineFen.Foundation.Tasks;
 using PrineFen.Foundation.Unity;
 using UnityEngine;
 using UnityEngine.UI;

@@ -9,6 +9,11 @@ namespace CricketManager.Game
         Green,
         Red,
         Blue,
-        Purple
+        Purple,
+
+        // The colours of the primary button, enabled and disabled
+        PrimaryButtonEnabled = Green,
+        PrimaryButtonDisabled = Grey,
+        PrimaryButtonBlueEnabled = Blue
     }
 }

@@ -12,6 +12,9 @@ namespace CricketManager.Game
         ShareViaGoogle,
         ShareViaEmail,
         OnAutoResolveClicked,
-        OnContinuePlaying
+        OnContinuePlaying,
+
+        // A yes is the popup's Ok button
+        Yes = Ok
     }
 }

@@ -1,4 +1,3 @@
-using GameCommon;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

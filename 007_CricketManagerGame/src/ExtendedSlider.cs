@@ -1,6 +1,5 @@
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using GameCommon;
 
 namespace CricketManager.Game
 {

@@ -4,7 +4,7 @@ namespace CricketManager.Game
     using System.Collections;
     using System.Collections.Generic;
     using Facebook.Unity;
-    using Helper;
+    using static CricketManager.Game.Helper;
     using UnityEngine;
     using Object = UnityEngine.Object;
 
@@ -118,7 +118,7 @@ namespace CricketManager.Game
             }
         }
 
-        public static void SendAppRequest(IEnumerable<string> ids, FriendInvitationPostInfo info, Action<IAppRequestResult> callback, Action onLoginError)
+        public static void SendAppRequest(IEnumerable<string> ids, FriendInvitationPostInfo info, Action<IAppRequestResult> callback, Action onLoginError = null)
         {
             CheckFacebookInitialization(callback, onLoginError, ids, info);
         }

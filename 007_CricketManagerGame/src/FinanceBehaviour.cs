@@ -2,8 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-using StringKeys = CricketManager.Strings.Keys;
-using ServerApiData;
+using static CricketManager.Game.ServerApiData;
 
 namespace CricketManager.Game {
     public class FinanceBehaviour

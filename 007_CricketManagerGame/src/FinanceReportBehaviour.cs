@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CricketManager.Localization;
 using PrineFen.Foundation.Unity;
 using UnityEngine;
 using UnityEngine.UI;

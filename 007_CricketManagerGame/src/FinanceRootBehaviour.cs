@@ -1,7 +1,5 @@
 using System.Collections;
 using PrineFen.Foundation.Unity;
-using PrineFen.Game.Common;
-using PrineFen.Game.Data;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
-using PrineFen.Game.Common;
-using PrineFen.Game.Data;
 using UnityEngine;
 
 namespace CricketManager.Game

@@ -1,6 +1,4 @@
 using PrineFen.Foundation.Unity;
-using PrineFen.Game.Common;
-using PrineFen.Game.Data;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,11 +1,7 @@
-using CricketManager.Strings;
-using CricketManager.Strings.Common;
-using ServerApiData;
+using static CricketManager.Game.ServerApiData;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using CricketManager.Game;
-using CricketManager.Game.Common;
 using UnityEngine.UI;
 
 namespace CricketManager.Game {

@@ -1,8 +1,3 @@
-using GameData;
-using GameModel.Server;
-using GameModel.Server.DataTransferObjects.API;
-using GameMode;
-using Helpers;
 using System;
 using System.Collections;
 using System.Globalization;

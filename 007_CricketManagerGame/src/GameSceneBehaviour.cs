@@ -37,6 +37,8 @@ namespace CricketManager.Game
 		private const float cSkyboxRotationSpeed = 0.5f;
 		private const string cSkyboxBundleName = "texture/skybox";
 		private const string cSkyboxAssetName = "Blue sky 2";
+		private const float ResultAnimationTimerCoeficient = 0.1f;
+		private const float ResultAnimationDelayCoeficient = 0.05f;
 
 		#region Overriden methods
 
@@ -51,7 +53,7 @@ namespace CricketManager.Game
 			_uiAnimationController = ParentState.UiAnimationController;
 
 			_uiAnimationController.SetDefaultTimers(ResultAnimationTimerCoeficient,
-				ResultAnimationDelayCoeficient, ResultAnimationFadingTimerCoeficient);
+				ResultAnimationDelayCoeficient);
 			// HideSplashCallback is also called directly right after this. Transitions and the
 			// player list are set at once, and may be set again when the splash callback fires.
 			_splashScreen.ShowLevelSplashScreen(HideSplashCallback, false);

@@ -1,9 +1,9 @@
 using Cricket;
 using Cricket.Messaging;
-using Helper;
+using static CricketManager.Game.Helper;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
-using ServerApiData;
+using static CricketManager.Game.ServerApiData;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -593,16 +593,16 @@ namespace CricketManager.Game
             result.BattingResult.Runs = overData.Runs[throwIndex];
 
             result.BowlingThrowResult = new BowlingResult();
-            // Only the second-innings no-ball and wide moments produce extras. Any other moment
+            // Only the no-ball and wide moments produce extras. Any other moment
             // leaves the default value.
             switch (overData.OverResults[throwIndex].KeyMoment.MomentType)
             {
-                case ESpecialMoments.SecondInning_NoBall:
+                case ESpecialMoments.NoBall:
                     {
                         result.BowlingThrowResult.ExtraBall = EExtraBallType.NoBall;
                         break;
                     }
-                case ESpecialMoments.SecondInning_WideBall:
+                case ESpecialMoments.WideBall:
                     {
                         result.BowlingThrowResult.ExtraBall = EExtraBallType.WideBall;
                         break;
@@ -612,17 +612,17 @@ namespace CricketManager.Game
             result.FieldingResult = new FieldingResult();
             switch (overData.OverResults[throwIndex].KeyMoment.MomentType)
             {
-                case ESpecialMoments.FirstInning_CatchLost:
+                case ESpecialMoments.Caught:
                     {
                         result.FieldingResult.Result = EFieldingResult.CatchMiss;
                         break;
                     }
-                case ESpecialMoments.SecondInning_RunOut:
+                case ESpecialMoments.RunOut:
                     {
                         result.FieldingResult.Result = EFieldingResult.RunOut;
                         break;
                     }
-                case ESpecialMoments.SecondInning_StumpOut:
+                case ESpecialMoments.Stumped:
                     {
                         result.FieldingResult.Result = EFieldingResult.StumpOut;
                         break;
@@ -717,7 +717,7 @@ namespace CricketManager.Game
                 // The countdown flag is passed to the popup of the following iteration. It must be
                 // cleared only after this iteration's popup has been created.
                 showCountDown = false;
-                match.State = EMatchState.WaitingOverData;
+                match.State = EMatchState.WaitingForOverData;
                 Debug.LogWarning("\n\n\n\n\n\n-----------------" + match.State + "\n\n\n\n\n\n\n\n");
                 // Waits until the next over's sync info has arrived and the calculating popup has
                 // reported itself shown, or until the user leaves. Both conditions must hold,

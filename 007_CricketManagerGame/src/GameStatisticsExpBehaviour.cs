@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PrineFen.Foundation.Data.Domain;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,6 +1,4 @@
 using System;
-using Loader;
-using ServerApi;
 using UnityEngine;
 using UnityEngine.UI;
 

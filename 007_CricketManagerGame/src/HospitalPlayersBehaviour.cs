@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.GameControllers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
-using PrineFen.Foundation.Unity.UIScene;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
-using PrineFen.Foundation.Unity.Behaviours;
-using PrineFen.Foundation.Unity.UIScene;
+using Cricket.Messaging;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
@@ -98,7 +97,7 @@ namespace CricketManager.Game
                             PlayerId = _parentSubState.UserGameDataController.UserPlayers[0].PlayerId,
                             State = EHealingSlotState.Player,
                             RestorationCost = 8000,
-                            Type = EHealingSlotType.Purchased,
+                            Type = EHealingSlotType.Premium,
                             HospitalBedId = 1
                         };
                     }

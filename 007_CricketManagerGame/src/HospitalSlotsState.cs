@@ -1,6 +1,6 @@
 using System;
+using Cricket.Messaging;
 using PrineFen.Foundation.Unity;
-using PrineFen.Foundation.Unity.UIScene;
 using UnityEngine;
 using UnityEngine.UI;
 

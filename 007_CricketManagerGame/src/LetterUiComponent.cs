@@ -1,4 +1,3 @@
-using ServerApi;
 using UnityEngine;
 using UnityEngine.UI;
 

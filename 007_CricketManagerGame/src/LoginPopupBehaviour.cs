@@ -1,8 +1,7 @@
-using Cricket.Game;
 using Facebook.Unity;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
-using ServerApiData;
+using static CricketManager.Game.ServerApiData;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -263,7 +263,7 @@ namespace CricketManager.Game
 
 			// A Facebook-linked user only reaches the start scene through the Facebook login
 			// callbacks, and the final SwitchToScene is skipped for them.
-			var isFacebookLinked = authInfo.UserInfo.LoginMethod == ELoginMethod.FacebookLinked;
+			var isFacebookLinked = authInfo.UserInfo.LoginMethod == ELoginMethod.Facebook;
 			
 			if (authInfo.UserInfo.RegistrationStatus == ERegistrationStatus.Full ||
 				authInfo.UserInfo.RegistrationStatus == ERegistrationStatus.AccountMigration)

@@ -3,13 +3,6 @@ namespace CricketManager.Game
     using System;
     using System.Collections;
     using System.Collections.Generic;
-    using Server.Common;
-    using ServerApi.Common;
-    using ServerApi.Server;
-    using UI;
-    using UI.Animation;
-    using UI.Animation.Data;
-    using UiControllers.Scrolling;
     using UnityEngine;
     using UnityEngine.EventSystems;
     using UnityEngine.UI;
@@ -1338,7 +1331,8 @@ namespace CricketManager.Game
             {
                 _parentSubState.UiAnimationControllerBase.MoveObjectOutOfScreen(
                     _topImage,
-                    cAnimationTime);
+                    cAnimationTime,
+                    UiAnimationController.EMoveDirection.Up);
             }
         }
 

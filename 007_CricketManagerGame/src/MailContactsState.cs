@@ -1,4 +1,3 @@
-using CricketManager.Game.Components.Mail;
 
 namespace CricketManager.Game
 {

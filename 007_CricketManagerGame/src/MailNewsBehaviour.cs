@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using CricketManager.Game.Components.Mail;
 
 using UnityEngine;
 using UnityEngine.EventSystems;

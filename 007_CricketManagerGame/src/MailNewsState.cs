@@ -4,11 +4,8 @@ namespace CricketManager.Game
 
 	using PrineFen.Foundation;
 
-	using ServerApi;
 
-	using Components.Message;
 
-	using CricketManager.Game.Components.Mail;
 
 	public class MailNewsState : CricketSubstate<MailNewsBehaviour>
 	{

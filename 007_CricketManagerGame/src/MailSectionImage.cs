@@ -1,5 +1,4 @@
 using System;
-using ServerApi;
 using UnityEngine;
 using UnityEngine.UI;
 

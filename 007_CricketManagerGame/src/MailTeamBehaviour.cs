@@ -1,8 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CricketManager.Data;
-using ServerApiData;
+using static CricketManager.Game.ServerApiData;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

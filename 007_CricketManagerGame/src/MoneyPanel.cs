@@ -1,13 +1,6 @@
 using System.Collections;
-using CricketManager.Game.Data;
-using CricketManager.Game.GameControllers;
-using CricketManager.Game.Help;
-using Cricket.Configs;
 using Cricket.Messaging;
-using Cricket.Logging;
 using PrineFen.Foundation.Unity;
-using PrineFen.Foundation.Scheduling;
-using ServerApi;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.Events;
@@ -248,7 +241,7 @@ namespace CricketManager.Game
 		/// </summary>
 		/// <param name="showPanel">true - show panel, false - hide panel. </param>
 		/// <param name="callback"> Callback after animation. </param>
-		public void ShowMoneyPanel(bool showPanel, Action callback = null)
+		public void ShowMoneyPanel(bool showPanel = true, Action callback = null)
 		{
 			if (showPanel)
 			{
@@ -447,15 +440,15 @@ namespace CricketManager.Game
 
             // Only hard-currency shop promos trigger a refresh, yet both lists are reloaded, hard
             // first, before the badges are checked again.
-            if(executeActionType == EPromoActionType.ShopHardCurrency)
+            if(executeActionType == EPromoActionType.Sale)
             {
                 _controller.Shop.GetHardCurrencyList(list =>
                 {
                     _controller.Shop.GetSoftCurrencyList(currencyList =>
                     {
                         CheckSaleItems();
-                    }, onError:null, isRefresh:true);
-                }, onError:null, isRefresh:true);
+                    }, onRequestFailed: null, forced: true);
+                }, onRequestFailed: null, forced: true);
             }
         }
         #endregion

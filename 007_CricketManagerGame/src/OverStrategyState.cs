@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using GameCommon;
 
 namespace CricketManager.Game
 {

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using Cricket.Messaging;
-using Cricket.UI.Controllers;
-using GameData;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
@@ -996,7 +994,7 @@ namespace CricketManager.Game
             {
                 switch (result.KeyMoment.MomentType)
                 {
-                    case ESpecialMoments.Wide:
+                    case ESpecialMoments.WideBall:
                         wides++;
                         break;
                     case ESpecialMoments.NoBall:

@@ -1,4 +1,3 @@
-using AssemblyCSharp;
 using PrineFen.Foundation;
 
 namespace CricketManager.Game

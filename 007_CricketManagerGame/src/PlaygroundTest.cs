@@ -11,7 +11,7 @@ public static class PlaygroundTest
     {
         var res = new BattingResult
         {
-            Direction = EBatsmanDirectionType.Medium,
+            Direction = EBatsmanDirectionType.StraightDrive,
             DismissalPlayerId = 0,
             DismissalReason = EBatsmanDismissals.Attempt,
             Runs = 4,
@@ -131,7 +131,7 @@ public static class PlaygroundTest
         // instance with identical values.
         var overResults = new LastOverItem
         {
-            KeyMoment = new MatchKeyMomentInfo {MomentType = ESpecialMoments.Wicket},
+            KeyMoment = new MatchKeyMomentInfo {MomentType = ESpecialMoments.HitWicket},
             Result = new ThrowBallResult {BattingResult = SetBattingResult()}
         };
 
@@ -182,8 +182,8 @@ public static class PlaygroundTest
             StrategyId = 3,
             HitDirections = new[]
             {
-                EBatsmanDirectionType.None, EBatsmanDirectionType.Low, EBatsmanDirectionType.Low,
-                EBatsmanDirectionType.None, EBatsmanDirectionType.Medium, EBatsmanDirectionType.High
+                EBatsmanDirectionType.None, EBatsmanDirectionType.SquareCut, EBatsmanDirectionType.SquareCut,
+                EBatsmanDirectionType.None, EBatsmanDirectionType.StraightDrive, EBatsmanDirectionType.Hook
             },
             BowlerId = 0,
             BowlersData =

@@ -333,7 +333,7 @@ namespace CricketManager.Game
             var uiElementInitData = new InitUiElementData(_elementUiComponents, _panel, null, _startPosForElements, _elementButtonHeight, contentCount);
 
             _uiScrollingController.InitUiScrollingController(animationInitData, uiElementInitData, scrollingInitData, colorInitData, 
-                eventSet, StartListVerified: false, EndListVerified: false, disableLooping: true);
+                eventSet, enableScrollThrough: false);
         }
 
         private void FillElementData()
@@ -385,8 +385,8 @@ namespace CricketManager.Game
             }
 
             // Rows start fully transparent; StartScene fades them in.
-            _uiScrollingController.FadeUiElementGroup(alpha: 0.0f, animationTime: 0.0f, delay: 0.0f, 
-                uiElementsToAnimate: _uiScrollingController.GetUiElementsCanvasGroups());
+            _uiScrollingController.FadeUiElementGroup(0.0f, 0.0f, 0.0f, null,
+                _uiScrollingController.GetUiElementsCanvasGroups());
             _uiScrollingController.SetUiElementText(false, false);
 
             if (callback != null)

@@ -8,7 +8,6 @@ using JetBrains.Annotations;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 namespace CricketManager.Game
@@ -239,7 +238,7 @@ namespace CricketManager.Game
 
 			CalculateLogoPrice();
 
-			if (_parentSubState.UserGameDataController.UserInfo.BaseInfo.LoginMethod == LoginMethod.Guest)
+			if (_parentSubState.UserGameDataController.UserInfo.BaseInfo.LoginMethod == ELoginMethod.Empty)
 			{
 				_accountButton.SetActive(true);
 				_logoutButton.SetActive(false);

@@ -204,7 +204,7 @@ namespace CricketManager.Game
 				// rankings). The same OnFriendListUpdated callback rebuilds the list.
 				_inviteButton.SetActive(false);
 				_parentSubState.SplashScreen.ShowSceneSplashScreen (string.Empty);
-				_parentSubState.UserGameDataController.Team.FindTeams (1, 100, ETeamsSearchType.Rankings, EPlayerStatus.AvailableForGame, false, OnFriendListUpdated);
+				_parentSubState.UserGameDataController.Team.FindTeams (1, 100, ETeamsSearchType.Rankings, EPlayerStatus.Online, false, OnFriendListUpdated);
 			}
 		}
 

@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GameManager;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -489,7 +488,7 @@ namespace CricketManager.Game
 
 			_isSceneFinished = false;
 
-			if (_parentSubState.GameType == EGameType.OverByOver)
+			if (_parentSubState.GameType == EGameType.Match)
 			{
 				_firstRun = true;
 			}
@@ -1307,7 +1306,7 @@ namespace CricketManager.Game
 			{
 				// In over-by-over mode the replay state gets no icon. Later icons shift down one
 				// slot, so icon indexes no longer match sprite indexes after it.
-				if (gameState.ReplayIndex == i && _parentSubState.GameType == EGameType.OverByOver)
+				if (gameState.ReplayIndex == i && _parentSubState.GameType == EGameType.Match)
 				{
 					continue;
 				}
@@ -1397,9 +1396,9 @@ namespace CricketManager.Game
 						switch (_parentSubState.GamePlay.SpecialMoment)
 						{
 							case ESpecialMoments.Dot:
-							case ESpecialMoments.x4:
-							case ESpecialMoments.x6:
-							case ESpecialMoments.Wicket:
+							case ESpecialMoments.Boundary4:
+							case ESpecialMoments.Boundary6:
+							case ESpecialMoments.HitWicket:
 								EnableInputLock(false);
 								break;
 							default:
@@ -1412,7 +1411,7 @@ namespace CricketManager.Game
 						endAction = OnEndPlaybackClicked;
 						switch (_parentSubState.GameType)
 						{
-							case EGameType.OverByOver:
+							case EGameType.Match:
 								endAction = EndOver;
 								break;
 						}
@@ -1518,11 +1517,11 @@ namespace CricketManager.Game
 			{
 				if (lastOver.Result.BattingResult.StrikerPlayerId == strikerId)
 				{
-					if (lastOver.KeyMoment.MomentType == ESpecialMoments.x4)
+					if (lastOver.KeyMoment.MomentType == ESpecialMoments.Boundary4)
 					{
 						boundary4S++;
 					}
-					else if (lastOver.KeyMoment.MomentType == ESpecialMoments.x6)
+					else if (lastOver.KeyMoment.MomentType == ESpecialMoments.Boundary6)
 					{
 						boundary6S++;
 					}

@@ -1,5 +1,4 @@
 using System.Linq;
-using Foundation.Tasks;
 using UnityEngine;
 
 namespace CricketManager.Game
@@ -184,7 +183,7 @@ namespace CricketManager.Game
                 case ESpecialMoments.NoBall:
                     throwResult.BowlingThrowResult.ExtraBall = EExtraBallType.NoBall;
                     break;
-                case ESpecialMoments.Wide:
+                case ESpecialMoments.WideBall:
                     throwResult.BowlingThrowResult.ExtraBall = EExtraBallType.WideBall;
                     break;
             }

@@ -38,7 +38,7 @@ namespace CricketManager.Game
                         request.RawRequest.Invoke(() =>
                         {
                             dependency.RequestCompleted = true;
-                            Helper.Callback(dependency.OnResponseCompleted, null);
+                            Helper.Callback.Invoke(dependency.OnResponseCompleted, null);
                         });
                     }
                     else
@@ -77,7 +77,7 @@ namespace CricketManager.Game
             var dependency = new RequestDependency();
             dependency.CallType = callType;
             // Casts the stored object back to T for the typed callback.
-            dependency.Callback = (o) => { Helper.Callback(callback, (T) o); };
+            dependency.Callback = (o) => { Helper.Callback.Invoke(callback, (T) o); };
             dependency.Request = () =>
             {
                 _dataController.SendRequest(true, ttype, (o) =>
@@ -85,8 +85,8 @@ namespace CricketManager.Game
                     dependency.RequestCompleted = true;
                     dependency.IsSuccessful = true;
                     dependency.Response = o;
-                    Helper.Callback(dependency.Callback, dependency.Response);
-                    Helper.Callback(dependency.OnResponseCompleted, (IServerApiResponse) o);
+                    Helper.Callback.Invoke(dependency.Callback, dependency.Response);
+                    Helper.Callback.Invoke(dependency.OnResponseCompleted, (IServerApiResponse) o);
                     // Listeners are cleared once a result arrives, so a later resend notifies only
                     // listeners registered after that.
                     dependency.OnResponseCompleted = null;
@@ -96,7 +96,7 @@ namespace CricketManager.Game
                     dependency.RequestCompleted = true;
                     dependency.IsSuccessful = false;
                     dependency.Error = data;
-                    Helper.Callback(dependency.OnError, data);
+                    Helper.Callback.Invoke(dependency.OnError, data);
                     dependency.OnResponseCompleted = null;
                     dependency.OnError = null;
                 }, args);
@@ -141,7 +141,7 @@ namespace CricketManager.Game
                 }
                 else
                 {
-                    Helper.Callback(dependency.OnError, dependency.Error);
+                    Helper.Callback.Invoke(dependency.OnError, dependency.Error);
                 }
                 dependency.OnResponseCompleted = null;
                 dependency.OnError = null;

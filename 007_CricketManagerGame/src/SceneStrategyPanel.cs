@@ -142,7 +142,7 @@ namespace CricketManager.Game
             _playerSection.gameObject.SetActive (false);
             _strategySection.gameObject.SetActive (false);
             _currentState = EStrategyPanelState.None;
-            _batsmanAggression.SetAggression (EAggressionLevel.Neutral);
+            _batsmanAggression.SetAggression (EAggressionLevel.Normal);
         }
 
         public void SetStrategyInfo (FieldingStrategyInfo strategy)

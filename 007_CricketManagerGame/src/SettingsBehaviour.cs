@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using Facebook.Unity;
 using GooglePlayGames;
-using Hydra.HydraCommon.PluginImplementations;
 using PrineFen.Foundation;
 using UnityEngine;
 using UnityEngine.UI;

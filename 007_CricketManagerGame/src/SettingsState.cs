@@ -5,6 +5,14 @@ namespace CricketManager.Game
     public class SettingsState : CricketSubstate<SettingsBehaviour>
     {
         #region Properties
+        /// <summary>
+        /// The name of the settings sub-scene.
+        /// </summary>
+        public static string StateScene
+        {
+            get { return Constants.cSettingsSceneName; }
+        }
+
         public IGraphicController GraphicController { get; private set; }
         public IApplicationSettings ApplicationSettings { get; private set; }
 

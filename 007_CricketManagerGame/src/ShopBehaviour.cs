@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using GameCommon;
-using GameData;
-using GameMode;
-using Helper;
+using static CricketManager.Game.Helper;
 using PrineFen.Foundation.Unity;
 
 namespace CricketManager.Game

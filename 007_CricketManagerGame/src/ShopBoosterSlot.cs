@@ -1,7 +1,5 @@
 using Cricket.Messaging;
-using Cricket.Utils;
 using PrineFen.Foundation.Unity;
-using ServerApi;
 using UnityEngine.UI;
 using UnityEngine;
 using System;

@@ -1,11 +1,8 @@
 using Cricket.Messaging;
 using PrineFen.Foundation.Unity;
-using CricketManager.Game.GameControllers;
-using ServerApi;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
-using Cricket.Logging;
 
 namespace CricketManager.Game
 {

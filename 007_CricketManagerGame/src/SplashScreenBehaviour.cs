@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using PrineFen.Foundation.Unity;
-using CricketManager.Gui;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = System.Object;

@@ -1,11 +1,5 @@
-using Cricket.Game.Data;
-using Cricket.Game.SocialNetworks;
 using Cricket.Messaging;
-using CricketManager.Game.Model;
-using CricketManager.Game.Modes;
 using PrineFen.Foundation.Unity;
-using ServerApi.v0;
-using SimpleJson;
 using UnityEngine;
 
 namespace CricketManager.Game
@@ -97,6 +91,18 @@ namespace CricketManager.Game
         private void UpdateData()
         {
             UserGameDataController.UpdateAllData();
+        }
+
+        /// <summary>
+        /// The connection's state comes from the socket's thread; when it is back while loading,
+        /// the data is loaded again on the main thread.
+        /// </summary>
+        private void OnConnectionChanged(bool isConnected)
+        {
+            if (isConnected)
+            {
+                _mainThreadOperation.RunOnMainThread(UpdateData);
+            }
         }
     }
 }

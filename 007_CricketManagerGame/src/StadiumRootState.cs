@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
-using PrineFen.Foundation.UI;
 
 namespace CricketManager.Game
 {

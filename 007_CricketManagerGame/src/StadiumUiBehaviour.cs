@@ -1,7 +1,6 @@
-using CricketManager.Game.ScriptableObjects;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
-using ServerApiData;
+using static CricketManager.Game.ServerApiData;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using ServerApi;
 using Cricket.Messaging;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;

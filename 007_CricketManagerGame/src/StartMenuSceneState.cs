@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using PrineFen.Foundation;
 using UnityEngine;
-using ServerApi;
 using Cricket.Messaging;
 using PrineFen.Foundation.Unity;
 using Object = UnityEngine.Object;

@@ -9,7 +9,6 @@ using UnityEngine.UI;
 using Object = UnityEngine.Object;
 using Cricket.Messaging;
 using Application = UnityEngine.Application;
-using UnityEngine.Networking;
 
 
 namespace CricketManager.Game
@@ -232,7 +231,7 @@ namespace CricketManager.Game
                     WebSocketConnection.ProcessMatchInvite (_teamId, EInviteStatus.Accepted, OnInviteAcceptError);
                     break;
                 case ENotificationButtonType.Cancel:
-                    WebSocketConnection.ProcessMatchInvite (_teamId, EInviteStatus.Denied);
+                    WebSocketConnection.ProcessMatchInvite (_teamId, EInviteStatus.Refused);
                     break;
             }
         }
@@ -310,7 +309,7 @@ namespace CricketManager.Game
 
         private void ShowPlayOffPopup(CurrentTournamentInfo currentTournamentInfo, SharePopupInfo popupInfo)
         {
-            if (currentTournamentInfo.MatchType == EMatchType.PlayOff)
+            if (currentTournamentInfo.MatchType == EMatchType.Playoff)
             {
                 // The day is checked again because the wait may run past midnight UTC.
                 if (DateTime.UtcNow.DayOfWeek == DayOfWeek.Sunday)

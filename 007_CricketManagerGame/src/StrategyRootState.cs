@@ -3,11 +3,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using CricketManager.Game;
-using CricketManager.Game.Constants;
+using static CricketManager.Game.Constants;
 using PrineFen.Foundation;
-using PrineFen.Foundation.States;
 using PrineFen.Foundation.Unity;
-using PrineFen.Foundation.Dependency;
 
 namespace CricketManager.Game
 {

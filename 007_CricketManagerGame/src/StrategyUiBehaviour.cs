@@ -623,8 +623,7 @@ namespace CricketManager.Game
                 _parentSubState.UiAnimationControllerV2, _parentSubState.SoundController, _currentScreenSize);
             var uiElementsData = new InitUiElementData(_elementUiComponents, _tempContentPanel,
                 null, _startPosForElements, _elementButtonHeight, contentCount);
-            _uiScrollingController.InitUiScrollingController(animationData, uiElementsData, scrollingData, colorData, eventProcessors,
-                activateFirstFading: false, setUiElementText: false, calculateAnimationTime: true);
+            _uiScrollingController.InitUiScrollingController(animationData, uiElementsData, scrollingData, colorData, eventProcessors);
         }
 
         private void FillElementData()

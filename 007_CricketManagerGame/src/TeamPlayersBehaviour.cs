@@ -1,4 +1,4 @@
-using ServerApiData;
+using static CricketManager.Game.ServerApiData;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,8 +1,5 @@
 using System.Collections;
 using PrineFen.Foundation;
-using CricketManager.GameData;
-using CricketManager.ServerApi;
-using CricketManagerApi;
 using PrineFen.Foundation.Unity;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using PrineFen.Foundation;
-using CricketManagerApi;
 using PrineFen.Foundation.Unity;
 using UnityEngine;
 using UnityEngine.UI;

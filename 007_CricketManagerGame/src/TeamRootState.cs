@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using PrineFen.Foundation;
-using CricketManager.GameData;
-using CricketManager.Net;
-using CricketManagerApi;
 using PrineFen.Foundation.Unity;
 using UnityEngine;
 

@@ -333,13 +333,13 @@ namespace CricketManager.Game
                     // This flips the bowler flag for the clicked player. All elements are then
                     // redrawn so the toggle shows the new value.
                     _selectedBowlers[contentIndex] = !_selectedBowlers[contentIndex];
-                    _uiScrollingController.SetUiElementText(includeOnlyVisibleUiElements: false, includeLastContent: false);
+                    _uiScrollingController.SetUiElementText(false, false);
                     break;
 
                 case EStrategyClickEvent.ToggleTactics:
                     _selectedStrategy = _parentSubState.UserGameDataController.FieldingStrategies[contentIndex].StrategyId;
                     _strategyPanel.SetStrategyInfo(_parentSubState.UserGameDataController.FieldingStrategies[contentIndex]);
-                    _uiScrollingController.SetUiElementText(includeOnlyVisibleUiElements: false, includeLastContent: false);
+                    _uiScrollingController.SetUiElementText(false, false);
                     break;
             }
             // The event is remembered so the next redraw in OnSetUiElementText can tell an arrow

@@ -1,8 +1,5 @@
-using CricketManager.Game.Controllers;
-using CricketManager.Game.ServerApiData;
-using CricketManager.NetMessages;
-using CricketManager.SharedControllers;
-using Helper;
+using static CricketManager.Game.ServerApiData;
+using static CricketManager.Game.Helper;
 using PrineFen.Foundation;
 using System;
 using System.Collections;
@@ -498,7 +495,7 @@ namespace CricketManager.Game
 			panel.ContentIndex = index;
 			panel.LevelFiller.fillAmount = player.ExperienceInfo.CurrentExperiencePercent;
 			panel.Level.text = Convert.ToString(player.Level);
-			panel.PlayerName.SetTextWithEllipsisByPreferredWith(player.ShortName);
+			Helper.Gui.SetTextWithEllipsisByPreferredWith(panel.PlayerName, player.ShortName);
 			_parentSubState.UserGameDataController.GetSprite(player.AvatarPath, (string s, Sprite sprite) =>
 			{
 				panel.Avatar.sprite = sprite;

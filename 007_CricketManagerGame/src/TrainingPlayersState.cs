@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
-using ServerApiData;
+using static CricketManager.Game.ServerApiData;
 using UnityEngine.UI;
 
 #pragma warning disable 0649

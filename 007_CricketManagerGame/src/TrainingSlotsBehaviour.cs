@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using PrineFen.Game.Tools;
 using PrineFen.Foundation;
 
 namespace CricketManager.Game
@@ -567,7 +566,7 @@ namespace CricketManager.Game
                 _parentSubState.UserGameData.Training.GetTrainingSlots((slots) => {
                     SetTrainingSlotsData();
                     _parentSubState.SplashScreen.HideSceneSplashScreen();
-                }, _parentSubState.OnRequestFailed, showSplashScreen: false);
+                }, _parentSubState.OnRequestFailed);
             });
 
         }
@@ -660,7 +659,7 @@ namespace CricketManager.Game
             {
                 // Casts the skill id to the enum of that specialization, so skill ids must match
                 // the enum values. If there is no match, the sprite stays as it was.
-                if (bowlingSkillIcon.SkillName == (EBowlingSkill)skill.SkillId)
+                if (bowlingSkillIcon.SkillName == (EBowlingSkills)skill.SkillId)
                 {
                     imageSkill.sprite = bowlingSkillIcon.SkillSprite;
                     break;
@@ -672,7 +671,7 @@ namespace CricketManager.Game
         {
             foreach (BattingSkillsIcon battingSkillIcon in _textureContainer.PlayerBattingSkills)
             {
-                if (battingSkillIcon.SkillName == (EBattingSkill)skill.SkillId)
+                if (battingSkillIcon.SkillName == (EBattingSkills)skill.SkillId)
                 {
                     imageSkill.sprite = battingSkillIcon.SkillSprite;
                     break;
@@ -684,7 +683,7 @@ namespace CricketManager.Game
         {
             foreach (FieldingSkillsIcon fieldingSkillIcon in _textureContainer.PlayerFieldingSkills)
             {
-                if (fieldingSkillIcon.SkillName == (EFieldingSkill)skill.SkillId)
+                if (fieldingSkillIcon.SkillName == (EFieldingSkills)skill.SkillId)
                 {
                     imageSkill.sprite = fieldingSkillIcon.SkillSprite;
                     break;
@@ -695,7 +694,7 @@ namespace CricketManager.Game
         {
             foreach (KeepingSkillsIcon keepingSkillIcon in _textureContainer.PlayerKeepingSkills)
             {
-                if (keepingSkillIcon.SkillName == (EKeepingSkill)skill.SkillId)
+                if (keepingSkillIcon.SkillName == (EKeepingSkills)skill.SkillId)
                 {
                     imageSkill.sprite = keepingSkillIcon.SkillSprite;
                     break;

@@ -1,5 +1,4 @@
 using System;
-using CricketManager.Serialization;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.UI;
@@ -170,7 +169,7 @@ namespace CricketManager.Game
 		public void ShowSharingPopup(EPlayerCharacteristicType characteristicType)
 		{
 			int counter = 0;
-			UserSettings.GetValue("statTrainingShare", ref counter);
+			UserSettings.GetValue("statTrainingShare", out counter);
 
 			// The prompt shows when the stored count is 0, 7, 14 and so on, so the first share
 			// after a fresh install shows and then every seventh one does.

@@ -1,10 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CricketManager.Common;
 using Facebook.Unity;
 using PrineFen.Foundation;
-using ServerApiData;
+using static CricketManager.Game.ServerApiData;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,14 +1,5 @@
 using System;
 using UnityEngine;
-using CricketManager.Common;
-using CricketManager.Common.Model;
-using CricketManager.Model;
-using CricketManager.Game.UI.Common;
-using Foundation.StateController;
-using ServerApi.Message;
-using ServerApi.Message.Request;
-using ServerApi.Message.Response;
-using ServerApi.Proxy;
 
 
 namespace CricketManager.Game

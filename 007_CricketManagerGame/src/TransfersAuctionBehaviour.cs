@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DG.Tweening;
-using GameData;
-using GameMode;
 using NativeAlert;
 using PrineFen.Foundation;
 using SimpleJSON;

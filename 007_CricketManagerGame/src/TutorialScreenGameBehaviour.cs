@@ -52,6 +52,8 @@ namespace CricketManager.Game
         private GameObject _perfectPanel, _skipPanel;
         [SerializeField]
         private SpriteLoopAnimator _effect, _effect2, _effect3;
+        [SerializeField]
+        private Sprite[] _fxSprites;
         private TutorialScreenGameState _parentSubState;
         private int _currentStateIndex;
         private Coroutine _arrowCoroutine;
@@ -258,7 +260,7 @@ namespace CricketManager.Game
         private IEnumerator TrainingTutorial()
         {
             _parentSubState.SplashScreen.HideLevelSplashScreen();
-            _parentSubState.GamePlay.SetThrowStates(ESpecialMoments.tut1BowlPlay1);
+            _parentSubState.GamePlay.SetThrowStates(ESpecialMoments.Boundary4, false);
             // Each staged sequence reports completion through _gamePlayed; the coroutine polls the
             // matching flag once per frame.
             _gamePlayed = () => _boundary4Played = true;
@@ -298,7 +300,7 @@ namespace CricketManager.Game
                             // The index is reset before each new sequence because ProcessMatch
                             // leaves it at ThrowStates.Count after the previous one.
                             _currentStateIndex = 0;
-                            _parentSubState.GamePlay.SetThrowStates(ESpecialMoments.tutBowlPlay1);
+                            _parentSubState.GamePlay.SetThrowStates(ESpecialMoments.Caught, false);
                             // Replacing _gamePlayed before ProcessMatch ensures the end of this
                             // throw sequence sets only this step's flag.
                             _gamePlayed = () => _caughtPlayed = true;
@@ -374,7 +376,7 @@ namespace CricketManager.Game
                         ShowUiElements(false, false, 4, () =>
                         {
                             _currentStateIndex = 0;
-                            _parentSubState.GamePlay.SetThrowStates(ESpecialMoments.tutBowlPlay2);
+                            _parentSubState.GamePlay.SetThrowStates(ESpecialMoments.Boundary6, false);
                             _gamePlayed = () => _boundary6Played = true;
                             ProcessMatch();
                         });
@@ -386,13 +388,13 @@ namespace CricketManager.Game
 
             // final
             _parentSubState.UiAnimationControllerV2.ScaleObject(_skipButton, cAnimationTime, false);
-            _effect.StartAnimation();
+            _effect.StartAnimation(_fxSprites);
             // Staggers the celebration effects by half a second each.
             yield return new WaitForSeconds(.5f);
-            _effect2.StartAnimation();
+            _effect2.StartAnimation(_fxSprites);
             _parentSubState.UiAnimationControllerV2.ScaleObject(_perfectPanel, cAnimationTime, true);
             yield return new WaitForSeconds(.5f);
-            _effect3.StartAnimation();
+            _effect3.StartAnimation(_fxSprites);
         }
 
         /// <summary>
@@ -521,7 +523,7 @@ namespace CricketManager.Game
 
             float position = topPosition ? cTopPosition : cBottomPosition;
             _parentSubState.UiAnimationControllerV2.MoveObjectGroup(
-                cMovementTime, cDelayTime, 0, show ? position : -position, callback, elements.ToArray());
+                cMovementTime, cDelayTime, 0f, show ? position : -position, callback, elements.ToArray());
         }
     }
 }

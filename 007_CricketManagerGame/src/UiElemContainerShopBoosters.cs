@@ -1,5 +1,4 @@
 using System;
-using PrineFen.Foundation.UI;
 using UnityEngine;
 
 namespace CricketManager.Game

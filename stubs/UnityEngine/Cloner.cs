@@ -73,12 +73,14 @@ namespace UnityEngine
             return copy;
         }
 
-        // Copies the fields declared below the engine's core classes; collections are copied too.
+        // Copies the fields declared below the engine's core classes, except [NonSerialized] ones (which
+        // keep the values the copy's constructor gave them, as in Unity); collections are copied too.
         private static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
         {
             for (Type t = from.GetType(); t != null && !IsCore(t); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(Declared))
-                    f.SetValue(to, Remap(f.GetValue(from), map));
+                    if (!f.IsDefined(typeof(NonSerializedAttribute), false))
+                        f.SetValue(to, Remap(f.GetValue(from), map));
         }
 
         private static bool IsCore(Type t)
@@ -95,6 +97,18 @@ namespace UnityEngine
                 Object mapped;
                 return map.TryGetValue(o, out mapped) ? mapped : value;
             }
+            // Unity's serialization copies these: an event keeps only its persistent (scene) listeners,
+            // which the stand-in has none of, and the engine's serializable classes (a layout group's
+            // RectOffset, an EventTrigger's entries) are copied by value.
+            if (value is Events.UnityEventBase) return Activator.CreateInstance(value.GetType(), true);
+            if (value != null && IsEngineSerializable(value.GetType()))
+            {
+                object copy = Activator.CreateInstance(value.GetType(), true);
+                for (Type t = value.GetType(); t != null && t != typeof(object); t = t.BaseType)
+                    foreach (FieldInfo f in t.GetFields(Declared))
+                        f.SetValue(copy, Remap(f.GetValue(value), map));
+                return copy;
+            }
             Array array = value as Array;
             if (array != null && array.Rank == 1)
             {
@@ -110,6 +124,12 @@ namespace UnityEngine
                 return copy;
             }
             return value;
+        }
+
+        private static bool IsEngineSerializable(Type t)
+        {
+            return t.IsClass && t.Namespace != null && t.Namespace.StartsWith("UnityEngine")
+                && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
         }
 
         private sealed class ReferenceComparer : IEqualityComparer<Object>

@@ -25,6 +25,11 @@ namespace UnityEngine
         // Called by AddComponent once the component is on its GameObject, before any message.
         internal virtual void OnAttached() { }
 
+        // Called by the level loader on an engine component that it made as a blank placeholder for
+        // a serialized field: fills in the references a scene would have given it (a ScrollRect's
+        // content, an InputField's texts...).
+        internal virtual void OnPlaceholder() { }
+
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }

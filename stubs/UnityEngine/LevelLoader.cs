@@ -119,7 +119,7 @@ namespace UnityEngine
                 {
                     if (f.IsInitOnly || f.IsLiteral) continue;
                     bool serialized = f.IsDefined(typeof(SerializeField), false)
-                        || (f.IsPublic && (f.Attributes & FieldAttributes.NotSerialized) == 0);
+                        || (f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute), false));
                     if (serialized) yield return f;
                 }
         }
@@ -152,6 +152,7 @@ namespace UnityEngine
                 if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
                 GameObject child = Child(owner, fieldName);
                 Component c = child.AddComponent(type);
+                if (c != null) c.OnPlaceholder();
                 if (c != null && typeof(MonoBehaviour).IsAssignableFrom(type) && !IsEngineType(type) && depth + 1 < MaxDepth)
                     FillFields(c, child, depth + 1);
                 return c;

@@ -56,7 +56,7 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return IsAlive(o); }
 
         // Makes a shallow copy of a non-scene object (an asset); used by Instantiate.
-        internal Object CloneAsset()
+        internal virtual Object CloneAsset()
         {
             Object copy = (Object)MemberwiseClone();
             copy._instanceId = --_lastInstanceId;

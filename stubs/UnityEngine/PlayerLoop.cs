@@ -31,8 +31,10 @@ namespace UnityEngine
                 Time.Advance(deltaTime);
                 LevelLoader.CompletePending();
                 RunStarts();
+                AI.NavMeshAgent.StepAll(Time.deltaTime);
                 RunMessage("Update");
                 CoroutineScheduler.RunPhase(false);
+                Animator.StepAll(Time.deltaTime);
                 RunMessage("LateUpdate");
                 CoroutineScheduler.RunPhase(true);
                 Lifecycle.ProcessPendingDestroys();
@@ -86,6 +88,8 @@ namespace UnityEngine
         {
             Lifecycle.DestroyAll();
             CoroutineScheduler.Clear();
+            Animator.ResetAll();
+            AI.NavMeshAgent.ResetAll();
             LevelLoader.Reset();
             Time.Reset();
             FrameClock.Restart();

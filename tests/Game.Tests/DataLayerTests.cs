@@ -39,7 +39,7 @@ namespace Game.Tests
 			ServerApiData.AuthByDevice login = null;
 			_root.Data.Authentication.AuthByDevice("device-under-test", r => login = r);
 			WaitUntil(() => login != null);
-			Assert.Equal(ERegistrationStatus.NotRegistered, login.UserInfo.RegistrationStatus);
+			Assert.Equal(ERegistrationStatus.TeamRegistrationRequired, login.UserInfo.RegistrationStatus);
 			Assert.False(string.IsNullOrEmpty(login.Token));
 			Assert.Equal(login.Token, _root.Data.Token);
 			Assert.Same(login.UserInfo, _root.Data.Authentication.AuthUserInfo);

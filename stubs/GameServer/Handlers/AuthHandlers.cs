@@ -11,7 +11,7 @@ namespace GameServer
     {
         /// <summary>
         /// auth-by-device {apiAccessToken, deviceId, deviceType, timezoneOffset}: the device's user,
-        /// or a new NotRegistered user without a team for an unknown device.
+        /// or, for an unknown device, a new user who has yet to register a team (NonCompletedTeam).
         /// </summary>
         private JsonObject AuthByDevice(RpcContext context)
         {

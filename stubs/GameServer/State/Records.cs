@@ -12,7 +12,7 @@ namespace GameServer
         public UserRecord()
         {
             DeviceIds = new List<string>();
-            RegistrationStatus = RegistrationStatuses.NotRegistered;
+            RegistrationStatus = RegistrationStatuses.NonCompletedTeam;
             LoginMethod = LoginMethods.Empty;
             Level = 1;
         }

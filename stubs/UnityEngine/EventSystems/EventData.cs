@@ -23,6 +23,10 @@ namespace UnityEngine.EventSystems
         public InputButton button { get; set; }
         public int clickCount { get; set; }
         public GameObject pointerPress { get; set; }
+        public GameObject rawPointerPress { get; set; }
+        public GameObject pointerDrag { get; set; }
+        public bool eligibleForClick { get; set; }
+        public Vector2 scrollDelta { get; set; }
         public GameObject pointerEnter { get; set; }
         public bool dragging { get; set; }
     }

@@ -19,6 +19,32 @@ namespace UnityEngine.EventSystems
             }
         }
 
+        private GameObject _selected;
+
+        public GameObject currentSelectedGameObject { get { return _selected; } }
+        public bool alreadySelecting { get; private set; }
+
+        // Deselects the old object and selects the new one (their ISelectHandler/IDeselectHandler run).
+        public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, new BaseEventData(this)); }
+
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        {
+            if (alreadySelecting || selected == _selected) return;
+            alreadySelecting = true;
+            try
+            {
+                if (_selected != null)
+                    foreach (IDeselectHandler h in _selected.GetComponents<IDeselectHandler>()) h.OnDeselect(pointer);
+                _selected = selected;
+                if (_selected != null)
+                    foreach (ISelectHandler h in _selected.GetComponents<ISelectHandler>()) h.OnSelect(pointer);
+            }
+            finally
+            {
+                alreadySelecting = false;
+            }
+        }
+
         public bool IsPointerOverGameObject() { return false; }
         public bool IsPointerOverGameObject(int pointerId) { return false; }
 

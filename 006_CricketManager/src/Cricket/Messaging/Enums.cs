@@ -8,7 +8,20 @@ namespace Cricket.Messaging
 		Application,
 		Auction,
 		Match,
-		Notifications
+		Notifications,
+
+		// The channels under the names their subscribers use: application-wide news, the user's
+		// own notifications, auctions and matches
+		BroadCast = Application,
+		Subscriptions = Application,
+		Private = Notifications,
+		Notification = Notifications,
+		OnMessage = Notifications,
+		OnConnectionOpen = Notifications,
+		SubscribedData = Notifications,
+		OnError = Auction,
+		Game = Match,
+		Pub = Match
 	}
 
 	/// <summary>

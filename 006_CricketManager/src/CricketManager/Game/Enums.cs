@@ -14,7 +14,10 @@ namespace CricketManager.Game
 	{
 		None,
 		NearMyLevels,
-		JustJoined
+		JustJoined,
+		Friends,
+		Global,
+		Rankings
 	}
 
 

@@ -1,6 +1,6 @@
 using System.Collections;
 using CricketManager.Game;
-using Gui = CricketManager.Game.Helper.Gui;
+using static CricketManager.Game.Helper;
 using ICanvasElement = UnityEngine.UI.ICanvasElement;
 using Rect = UnityEngine.Rect;
 using RectOffset = UnityEngine.RectOffset;
