@@ -102,7 +102,8 @@ namespace UnityEngine
         // Every Animator made (by AddComponent or Instantiate), for the frame loop's step.
         private static readonly List<Animator> Live = new List<Animator>();
 
-        // Stand-in only: the state an animator starts in and goes back to after a played state.
+        // Stand-in only: the state an animator starts in and goes back to after a played state
+        // (PlayerLoop.Reset sets it back to "Idle Tree").
         public static string standInIdleStateName = "Idle Tree";
 
         private sealed class Parameter
@@ -356,6 +357,10 @@ namespace UnityEngine
             }
         }
 
-        internal static void ResetAll() { Live.Clear(); }
+        internal static void ResetAll()
+        {
+            Live.Clear();
+            standInIdleStateName = "Idle Tree";
+        }
     }
 }

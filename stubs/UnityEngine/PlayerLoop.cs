@@ -31,10 +31,10 @@ namespace UnityEngine
                 Time.Advance(deltaTime);
                 LevelLoader.CompletePending();
                 RunStarts();
-                AI.NavMeshAgent.StepAll(Time.deltaTime);
+                AI.NavMeshAgent.StepAll(Time.deltaTime);   // agents move before Update
                 RunMessage("Update");
                 CoroutineScheduler.RunPhase(false);
-                Animator.StepAll(Time.deltaTime);
+                Animator.StepAll(Time.deltaTime);          // animation runs between Update and LateUpdate
                 RunMessage("LateUpdate");
                 CoroutineScheduler.RunPhase(true);
                 Lifecycle.ProcessPendingDestroys();
