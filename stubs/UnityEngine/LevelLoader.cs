@@ -65,10 +65,41 @@ namespace UnityEngine
             LoadedLevelName = string.Empty;
         }
 
+        // An object of the first scene, which Unity builds from the scene file before any script
+        // runs: made inactive, given its components and their serialized fields' placeholders,
+        // then activated when asked (under an inactive parent its Awake waits for the parent).
+        internal static GameObject BuildSceneObject(string name, Transform parent, bool active, params Type[] components)
+        {
+            GameObject go = new GameObject(name);
+            go._activeSelf = false;
+            if (parent != null) go.transform.SetParent(parent, false);
+            foreach (Type type in components)
+            {
+                Component c = go.GetComponent(type) ?? go.AddComponent(type);
+                if (c != null) FillFields(c, go, 0);
+            }
+            if (active) go.SetActive(true);
+            return go;
+        }
+
+        // A data asset that is not there: a blank instance whose serialized fields are empty.
+        internal static ScriptableObject BlankAsset(Type type)
+        {
+            var asset = (ScriptableObject)Activator.CreateInstance(type, true);
+            FillFields(asset, null, 0);
+            return asset;
+        }
+
         private static void Build(string sceneName)
         {
             GameObject root = new GameObject(sceneName);
             root._activeSelf = false;
+            // What every scene of the game holds besides its view: its root is a UI canvas, and it
+            // has a camera.
+            root.AddComponent<Canvas>();
+            root.AddComponent<UI.CanvasScaler>();
+            root.AddComponent<UI.GraphicRaycaster>();
+            Child(root, "Camera").AddComponent<Camera>();
             Type viewType = FindViewType(sceneName + "Behaviour");
             if (viewType != null)
             {
@@ -146,6 +177,7 @@ namespace UnityEngine
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             if (type == typeof(AnimationCurve)) return new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f));
             if (type.IsAbstract || type.IsInterface || type.IsValueType) return null;
+            if (owner == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))) return null;
             if (type == typeof(GameObject)) return Child(owner, fieldName);
             if (typeof(Component).IsAssignableFrom(type))
             {
@@ -169,7 +201,8 @@ namespace UnityEngine
 
         private static GameObject Child(GameObject owner, string name)
         {
-            GameObject child = new GameObject(name);
+            // A scene's objects sit in its canvas, so they are UI objects.
+            GameObject child = new GameObject(name, typeof(RectTransform));
             child._transform._parent = owner._transform;
             owner._transform._children.Add(child._transform);
             return child;

@@ -3,7 +3,8 @@ using System;
 
 namespace UnityEngine
 {
-    // There are no assets: Load returns null, except for art types, which get a blank placeholder named after the path.
+    // There are no assets: Load returns null, except for art types and data assets, which get a blank
+    // placeholder named after the path.
     public static class Resources
     {
         public static Object Load(string path) { return null; }
@@ -19,6 +20,8 @@ namespace UnityEngine
                 placeholder = new Material(Shader.Find("Standard"));
             else if (systemTypeInstance == typeof(AudioClip))
                 placeholder = new AudioClip();
+            else if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance) && !systemTypeInstance.IsAbstract)
+                placeholder = LevelLoader.BlankAsset(systemTypeInstance);
             if (placeholder != null) placeholder.name = path;
             return placeholder;
         }

@@ -113,15 +113,14 @@ namespace Cricket.Messaging
 			socket.Send(data);
 		}
 
+		/// <summary>
+		/// Closes the connection; websocket-sharp's asynchronous close does not run on this
+		/// platform, so a forced close is the same close.
+		/// </summary>
 		public void Close(bool forced = false)
 		{
 			WebSocket socket = _socket;
-			if (socket == null)
-				return;
-
-			if (forced)
-				socket.CloseAsync();
-			else
+			if (socket != null)
 				socket.Close();
 		}
 
