@@ -18,7 +18,8 @@ namespace CricketManager.Game
 		#region Methods
 		public void RunOnMainThread(Action action)
 		{
-			_mainThreadExecutionQueue.Enqueue(action);
+			// Actions come from other threads, so the queue is locked while it changes.
+			lock (_mainThreadExecutionQueue) _mainThreadExecutionQueue.Enqueue(action);
 		}
 
 		/// <summary>
@@ -27,9 +28,15 @@ namespace CricketManager.Game
 		/// </summary>
 		private void Update()
 		{
-			while (_mainThreadExecutionQueue.Count > 0) 
+			while (true)
 			{
-				Action successor = _mainThreadExecutionQueue.Dequeue();
+				Action successor;
+				lock (_mainThreadExecutionQueue)
+				{
+					if (_mainThreadExecutionQueue.Count == 0)
+						break;
+					successor = _mainThreadExecutionQueue.Dequeue();
+				}
 				successor();
 				successor = null;
 			}

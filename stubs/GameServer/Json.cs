@@ -121,5 +121,15 @@ namespace GameServer
         {
             return utc.ToUniversalTime().ToString(DateTimeFormat, CultureInfo.InvariantCulture);
         }
+
+        /// <summary>A "yyyy-MM-dd HH:mm:ss" or "yyyy-MM-dd" UTC text; the default when empty or unreadable.</summary>
+        public static DateTime ParseDate(string text, DateTime defaultValue)
+        {
+            DateTime result;
+            if (!string.IsNullOrWhiteSpace(text) && DateTime.TryParseExact(text.Trim(), new[] { DateTimeFormat, "yyyy-MM-dd" },
+                CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out result))
+                return result;
+            return defaultValue;
+        }
     }
 }

@@ -34,6 +34,99 @@ namespace GameServer
         /// <summary>The token of the last log-in; null when signed out. Not seeded.</summary>
         public string Token;
         public int ConfirmationEmailsSent;
+
+        /// <summary>The balance: soft currency (coins) and hard currency (boosters, "banknotes").</summary>
+        public int Coins;
+        public int Boosters;
+        public System.DateTime CreatedAt;
+
+        /// <summary>Tutorial states by lower-case tutorial name; a name not here is not completed.</summary>
+        public Dictionary<string, TutorialRecord> Tutorials = new Dictionary<string, TutorialRecord>();
+
+        /// <summary>The chosen avatar (0: the catalogue's default) and the avatars bought.</summary>
+        public int AvatarId;
+        public List<int> BoughtAvatarIds = new List<int>();
+        /// <summary>The chosen frame (0: none) and the frames bought.</summary>
+        public int FrameId;
+        public List<int> BoughtFrameIds = new List<int>();
+
+        public bool DisablePushNotifications;
+        public bool DisableMatchResultNotifications;
+        /// <summary>Push registration ids by device id.</summary>
+        public Dictionary<string, string> PushRegistrations = new Dictionary<string, string>();
+
+        /// <summary>Trophy ids won.</summary>
+        public List<int> TrophyIds = new List<int>();
+        /// <summary>Achievement progress by achievement id, and the levels whose reward was collected.</summary>
+        public Dictionary<int, int> AchievementProgress = new Dictionary<int, int>();
+        public Dictionary<int, int> AchievementRewardsCollected = new Dictionary<int, int>();
+
+        /// <summary>Daily bonus: the index of the next day to collect (0-based, wraps) and the UTC date last collected.</summary>
+        public int DailyBonusDay;
+        public System.DateTime DailyBonusCollectedOn;
+        /// <summary>The UTC date of the last log-in bonus (get-daily-bonus-info) and its amount.</summary>
+        public System.DateTime LoginBonusOn;
+        public int LoginBonusAmount;
+        /// <summary>Daily quests: progress by quest id and the ids collected, for DailyQuestsDate (UTC date).</summary>
+        public System.DateTime DailyQuestsDate;
+        public Dictionary<int, int> QuestProgress = new Dictionary<int, int>();
+        public List<int> QuestsCollected = new List<int>();
+        public bool MainQuestCollected;
+
+        /// <summary>Boosters bought, by booster id: when each expires (UTC).</summary>
+        public Dictionary<int, System.DateTime> BoosterExpiry = new Dictionary<int, System.DateTime>();
+    }
+
+    /// <summary>One tutorial of a user.</summary>
+    internal sealed class TutorialRecord
+    {
+        public bool IsCompleted;
+        public bool IsTutorialPlayed;
+        public bool IsReseted;
+    }
+
+    /// <summary>
+    /// A player. TeamId 0 is a free agent (on the market); otherwise the team that owns him.
+    /// Specializations hold ESpecializationType member names; Aggression an EAggressionLevel name.
+    /// </summary>
+    internal sealed class PlayerRecord
+    {
+        public int PlayerId;
+        public int TeamId;
+        public string FirstName;
+        public string LastName;
+        public string NickName;
+        public string DateOfBirth;
+        public string Handedness;
+        /// <summary>Image file name under images/.</summary>
+        public string Avatar;
+        public int Level = 1;
+        public int Experience;
+        public int Salary;
+        public List<string> Specializations = new List<string>();
+        public int Batting;
+        public int Bowling;
+        public int Keeping;
+        public int Fielding;
+        public int Power;
+        public int Agility;
+        public int Speed;
+        public int Stamina;
+        public int Health = 100;
+        public int Morale = 100;
+        public int CostSoft;
+        public int CostHard;
+        public List<int> AvailableSkillIds = new List<int>();
+        public List<int> TrainedSkillIds = new List<int>();
+        public string Aggression = "Normal";
+        /// <summary>An active squad member (IsMarketPlayerActive).</summary>
+        public bool IsActive = true;
+        public bool IsInjured;
+        public bool IsOnTraining;
+        public bool IsInHospital;
+        public int Matches;
+        public int Runs;
+        public int Wickets;
     }
 
     /// <summary>A team; Country holds an ECountryName member name.</summary>
@@ -50,6 +143,31 @@ namespace GameServer
         /// <summary>Image file name under images/ (served by this server).</summary>
         public string Logo;
         public bool IsBot;
+        /// <summary>The league (leagues in tournaments.json) the team plays in; 0 none.</summary>
+        public int LeagueId;
+
+        /// <summary>Building levels and custom names by building type (stadium, hospital, training_camp).</summary>
+        public Dictionary<string, BuildingRecord> Buildings = new Dictionary<string, BuildingRecord>();
+        public int TicketPrice;
+        public int Fans;
+        /// <summary>Training ground indexes of the premium grounds bought.</summary>
+        public List<int> PremiumGroundsBought = new List<int>();
+        /// <summary>The player form: pattern id and colour names; the pattern ids bought.</summary>
+        public int FormPatternId;
+        public string PrimaryColor;
+        public string PatternColor;
+        public List<int> BoughtPatternIds = new List<int>();
+    }
+
+    /// <summary>One building of a team; a null name or description means the catalogue's.</summary>
+    internal sealed class BuildingRecord
+    {
+        public int Level = 1;
+        public string Name;
+        public string Description;
+        /// <summary>Set while an upgrade runs (UTC); MinValue when none.</summary>
+        public System.DateTime UpgradeStart;
+        public System.DateTime UpgradeEnd;
     }
 
     /// <summary>A bundle folder under Data/bundles/ that the client downloads as a zip.</summary>

@@ -102,15 +102,24 @@ namespace Cricket.Messaging
 			}
 		}
 
+		/// <summary>
+		/// A frame sent while the connection is not open is lost, and the loss is logged: the
+		/// frames are sent from threads of their own, where an exception would end the process.
+		/// </summary>
 		public void Send(string data)
 		{
 			WebSocket socket = _socket;
-			if (socket == null || socket.ReadyState != WebSocketState.Open)
+			try
 			{
-				throw new InvalidOperationException("The connection is not open");
-			}
+				if (socket == null || socket.ReadyState != WebSocketState.Open)
+					throw new InvalidOperationException("The connection is not open");
 
-			socket.Send(data);
+				socket.Send(data);
+			}
+			catch (InvalidOperationException e)
+			{
+				UnityEngine.Debug.LogException(e);
+			}
 		}
 
 		/// <summary>

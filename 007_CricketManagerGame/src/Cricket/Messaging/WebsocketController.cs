@@ -725,7 +725,8 @@ namespace Cricket.Messaging
                 {
                     try
                     {
-                        var data = _offlineRequestsQueue.Dequeue();
+                        DelayedRequestData data;
+                        lock (_offlineRequestsQueue) data = _offlineRequestsQueue.Dequeue();
                         var request = data.Request;
                         _client.Send(request.ToString());
                     }
@@ -900,7 +901,8 @@ namespace Cricket.Messaging
             }
             else
             {
-                _offlineRequestsQueue.Enqueue(requestData);
+                // Requests are sent from threads of their own, so the queue is shared between them.
+                lock (_offlineRequestsQueue) _offlineRequestsQueue.Enqueue(requestData);
                 _client.Connect();
             }
         }

@@ -1,0 +1,75 @@
+using System.IO;
+using System.Linq;
+using CricketManager.Game;
+using PrineFen.Foundation;
+using PrineFen.Foundation.Unity;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The game started as the player starts it, from its first scene, against the game-server
+	/// stand-in.
+	/// </summary>
+	public class ScreenTests : ServerTest
+	{
+		private IAppStateManager States
+		{
+			get
+			{
+				var manager = Object.FindObjectOfType<UnityAppStateManager>();
+				return manager != null ? UnityDependencyResolver.Resolve<IAppStateManager>(manager.gameObject) : null;
+			}
+		}
+
+		private void StartGame()
+		{
+			Player.FirstScene.Load();
+			WaitUntil(() => States != null && States.ActiveState is LoginSceneState, 30f);
+		}
+
+		[Fact]
+		public void NewDeviceLogsInAndIsAskedForItsTeam()
+		{
+			StartGame();
+			var login = (LoginSceneState)States.ActiveState;
+			WaitUntil(() => Object.FindObjectOfType<LoginScreenState>() != null, 30f);
+
+			// The level was loaded by name with its view, and the sub-scenes its view lists.
+			Assert.Equal("LoginScene", login.Name);
+			Assert.NotNull(Object.FindObjectOfType<LoginSceneBehaviour>());
+			Assert.NotNull(GameObject.Find("LoginScreen"));
+			Assert.Equal(ERegistrationStatus.TeamRegistrationRequired,
+				Object.FindObjectOfType<LoginScreenState>().RegistrationStatus);
+			Assert.Null(Object.FindObjectOfType<StartMenuScreenState>());
+		}
+
+		[Fact]
+		public void RegisteredDeviceGoesOnToTheStartMenu()
+		{
+			Directory.CreateDirectory(DataFolder);
+			File.WriteAllText(Path.Combine(DataFolder, "device-id"), "registered-device");
+
+			StartGame();
+			WaitUntil(() => Object.FindObjectOfType<StartMenuScreenState>() != null, 30f);
+			Assert.Null(Object.FindObjectOfType<LoginScreenState>());
+		}
+
+		[Fact]
+		public void ExitPopupHandsBackTheButtonPressed()
+		{
+			StartGame();
+			WaitUntil(() => Object.FindObjectOfType<LoginScreenBehaviour>() != null && Object.FindObjectOfType<LoginScreenState>() != null, 30f);
+
+			// The login screen's exit button opens the exit popup as a state of its own.
+			Object.FindObjectOfType<LoginScreenBehaviour>().OnExit();
+			WaitUntil(() => Object.FindObjectOfType<ExitPopupBehaviour>() != null);
+			Assert.IsType<CricketPopupState>(States.ActiveState);
+
+			// Its Ok is the yes that quits the game.
+			Object.FindObjectOfType<ExitPopupBehaviour>().OnOk();
+			WaitUntil(() => PlayerLoop.IsQuitting);
+		}
+	}
+}
