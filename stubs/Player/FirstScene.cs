@@ -20,28 +20,17 @@ namespace Player
             GameObject root = LevelLoader.BuildSceneObject("AppRoot", null, false, typeof(AppRoot));
             GameObject splash = LevelLoader.BuildSceneObject("SplashCanvas", root.transform, true,
                 typeof(Canvas), typeof(CanvasScaler), typeof(CanvasGroup), typeof(SpriteHolder));
-            // The splash's art: its fading panel is an image, and it has a plain and a stadium
-            // background.
-            var holder = splash.GetComponent<SpriteHolder>();
-            holder.FadingPanel.AddComponent<Image>();
-            SetField(holder, "_bgTextures", new Texture[] { new Texture2D(1, 1), new Texture2D(1, 1) });
+            // The splash's art: a plain and a stadium background.
+            SetField(splash.GetComponent<SpriteHolder>(), "_bgTextures", new Texture[] { new Texture2D(1, 1), new Texture2D(1, 1) });
             LevelLoader.BuildSceneObject("NoInternetCanvas", root.transform, true, typeof(Canvas));
             LevelLoader.BuildSceneObject("MaintenanceWarningWindow", root.transform, false, typeof(MaintenanceWarningWindow));
-            GameObject startLoader = LevelLoader.BuildSceneObject("ApplicationStartLoader", null, false, typeof(ApplicationStartLoader));
-            // The start loader's fading panel is an image too.
-            ((GameObject)GetField(startLoader.GetComponent<ApplicationStartLoader>(), "_fadingPanel")).AddComponent<Image>();
-            startLoader.SetActive(true);
+            LevelLoader.BuildSceneObject("ApplicationStartLoader", null, true, typeof(ApplicationStartLoader));
 
             root.SetActive(true);
             return root.GetComponent<AppRoot>();
         }
 
         private const BindingFlags cFields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-
-        private static object GetField(object target, string name)
-        {
-            return target.GetType().GetField(name, cFields).GetValue(target);
-        }
 
         private static void SetField(object target, string name, object value)
         {

@@ -178,7 +178,13 @@ namespace UnityEngine
             if (type == typeof(AnimationCurve)) return new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f));
             if (type.IsAbstract || type.IsInterface || type.IsValueType) return null;
             if (owner == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))) return null;
-            if (type == typeof(GameObject)) return Child(owner, fieldName);
+            // An object a view refers to is a UI element of its canvas: a blank image.
+            if (type == typeof(GameObject))
+            {
+                GameObject element = Child(owner, fieldName);
+                element.AddComponent<UI.Image>();
+                return element;
+            }
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;

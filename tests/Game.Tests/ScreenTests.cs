@@ -57,6 +57,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void RegisteredPlayerReachesTheGameMenu()
+		{
+			Directory.CreateDirectory(DataFolder);
+			File.WriteAllText(Path.Combine(DataFolder, "device-id"), "registered-device");
+
+			// From the first scene through the log-in, the start menu and the loading screen.
+			StartGame();
+			WaitUntil(() => States.ActiveState is GameMenuState, 60f);
+			WaitUntil(() => Object.FindObjectOfType<GameMenuUIState>() != null);
+		}
+
+		[Fact]
 		public void ExitPopupHandsBackTheButtonPressed()
 		{
 			StartGame();

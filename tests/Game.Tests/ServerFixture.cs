@@ -87,8 +87,9 @@ namespace Game.Tests
 		/// The game activates the websocket once its connection check has passed, frames after
 		/// start-up, when every service has started.
 		/// </summary>
-		private void Start()
+		private System.Collections.IEnumerator Start()
 		{
+			yield return null;
 			WebSocket.Activate(() => Activated = true);
 		}
 

@@ -34,6 +34,62 @@ namespace GameServer
             Register("ResendRegistrationEmail", ResendRegistrationEmail);
             Register("RegisterTeam", RegisterTeam);
             Register("Logout", Logout);
+
+            // Tutorials (Handlers/TutorialHandlers.cs)
+            Register("GetTutorialState", GetTutorialState);
+            Register("SaveTutorialState", SaveTutorialState);
+            Register("SkipTutorialState", SkipTutorialState);
+            Register("ResetTutorialState", ResetTutorialState);
+
+            // User, profile, options, counters, hints (Handlers/ProfileHandlers.cs)
+            Register("GetUserInfo", GetUserInfo);
+            Register("GetProfileInfo", GetProfileInfo);
+            Register("GetAvailableAvatars", GetAvailableAvatars);
+            Register("GetAvailableFrames", GetAvailableFrames);
+            Register("GetProfileTrophies", GetProfileTrophies);
+            Register("GetUserAchievements", GetUserAchievements);
+            Register("GetUserOptions", GetUserOptions);
+            Register("SetUserOptions", SetUserOptions);
+            Register("RegisterPushNotification", RegisterPushNotification);
+            Register("UpdateMarkCounters", UpdateMarkCounters);
+            Register("GetLoadingHints", GetLoadingHints);
+
+            // Players, market, skills, forms, transfers (Handlers/TeamHandlers.cs)
+            Register("GetMarketPlayers", GetMarketPlayers);
+            Register("BuyMarketPlayers", BuyMarketPlayers);
+            Register("UserPlayers", UserPlayers);
+            Register("AvailableSkills", AvailableSkills);
+            Register("GetPlayerForms", GetPlayerForms);
+            Register("GetFreeAgents", GetFreeAgents);
+            Register("CheckTransfersAvailability", CheckTransfersAvailability);
+
+            // Balance and shop lists (Handlers/ShopHandlers.cs)
+            Register("Balance", Balance);
+            Register("GetSoftCurrencyList", GetSoftCurrencyList);
+            Register("GetHardCurrencyList", GetHardCurrencyList);
+            Register("GetBoostersList", GetBoostersList);
+
+            // Buildings, training grounds, finance (Handlers/BuildingHandlers.cs)
+            Register("GetStadiumInfo", GetStadiumInfo);
+            Register("GetHospitalInfo", GetHospitalInfo);
+            Register("GetTrainingInfo", GetTrainingInfo);
+            Register("GetTrainingSlots", GetTrainingSlots);
+            Register("GetFinanceStadiumInfo", GetFinanceStadiumInfo);
+            Register("GetDailyReport", GetDailyReport);
+            Register("GetSeasonReport", GetSeasonReport);
+
+            // Daily rewards (Handlers/DailyHandlers.cs)
+            Register("GetDailyBonusInfo", GetDailyBonusInfo);
+            Register("GetDailyBonusesInfo", GetDailyBonusesInfo);
+            Register("CollectDailyBonus", CollectDailyBonus);
+            Register("GetDailyQuestInfo", GetDailyQuestInfo);
+            Register("CollectDailyQuest", CollectDailyQuest);
+
+            // League (Handlers/TournamentHandlers.cs)
+            Register("GetCurrentTournamentInfo", GetCurrentTournamentInfo);
+            Register("GetTournamentStatistics", GetTournamentStatistics);
+            Register("GetScheduledMatches", GetScheduledMatches);
+            Register("GetPlayOffMatches", GetPlayOffMatches);
         }
 
         /// <summary>The urls answered, for the log and the tests.</summary>

@@ -9,7 +9,7 @@ namespace GameServer
     /// member name; nested classes as nested objects. Members that hold engine objects (sprites)
     /// are not sent. Image urls point at this server.
     /// </summary>
-    internal static class ReplyShapes
+    internal static partial class ReplyShapes
     {
         /// <summary>ClientVersionData (reply of get-client-version).</summary>
         public static JsonObject ClientVersion(string supportedClientVersion)
@@ -79,17 +79,19 @@ namespace GameServer
         }
 
         /// <summary>
-        /// ProfileUserInfo (002): Logo, LogoUrl, Level, FrameInfo (UserFrameInfo: FrameId, BoughtId,
-        /// FrameColor as a colour's r/g/b/a, Cost), ExperienceInfo (below). LogoSprite is an engine object and is not sent.
+        /// ProfileUserInfo (002): Logo, LogoUrl, Level, FrameInfo (UserFrameInfo of the user's frame:
+        /// FrameId, BoughtId, FrameColor as a colour's r/g/b/a, Cost), ExperienceInfo (below).
+        /// LogoSprite is an engine object and is not sent.
         /// </summary>
         public static JsonObject ProfileUserInfo(RpcContext context, UserRecord user)
         {
+            JsonObject frame = Catalog.FindById(context.State.Catalog.Frames, "frameId", user.FrameId);
             return new JsonObject
             {
                 ["logo"] = user.Logo ?? string.Empty,
                 ["logoUrl"] = ImageUrl(context, user.Logo),
                 ["level"] = user.Level,
-                ["frameInfo"] = new JsonObject
+                ["frameInfo"] = frame != null ? Frame(user, frame) : new JsonObject
                 {
                     ["frameId"] = 0,
                     ["boughtId"] = 0,

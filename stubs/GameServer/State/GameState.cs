@@ -144,10 +144,23 @@ namespace GameServer
             user.Coins = NewUserCoins;
             user.Boosters = NewUserBoosters;
             user.CreatedAt = DateTime.UtcNow;
+            user.FrameId = FirstId(_catalog.Frames, "frameId", f => Json.Int(f["cost"], 0) == 0);
             if (!string.IsNullOrEmpty(deviceId))
                 user.DeviceIds.Add(deviceId);
             AddUser(user);
             return user;
+        }
+
+        /// <summary>The id of the first catalogue item that matches, or 0.</summary>
+        private static int FirstId(IEnumerable<JsonObject> items, string key, Predicate<JsonObject> match)
+        {
+            foreach (JsonObject item in items)
+            {
+                if (match(item))
+                    return Json.Int(item[key], 0);
+            }
+
+            return 0;
         }
 
         /// <summary>The device now signs in to this user only.</summary>
@@ -218,7 +231,7 @@ namespace GameServer
             return _teams.Find(t => t.TeamId == teamId);
         }
 
-        /// <summary>The teams of a league, the given team's own first.</summary>
+        /// <summary>The teams of a league.</summary>
         public List<TeamRecord> TeamsOfLeague(int leagueId)
         {
             return _teams.FindAll(t => t.LeagueId == leagueId);
@@ -424,6 +437,8 @@ namespace GameServer
                 Aggression = Json.Text(item["aggression"]) ?? "Normal",
                 IsActive = Json.Bool(item["isActive"], true),
                 IsInjured = Json.Bool(item["isInjured"], false),
+                IsOnTraining = Json.Bool(item["isOnTraining"], false),
+                IsInHospital = Json.Bool(item["isInHospital"], false),
                 Matches = Json.Int(item["matches"], 0),
                 Runs = Json.Int(item["runs"], 0),
                 Wickets = Json.Int(item["wickets"], 0),
@@ -453,7 +468,6 @@ namespace GameServer
                 Coins = Json.Int(item["coins"], 0),
                 Boosters = Json.Int(item["boosters"], 0),
                 CreatedAt = Json.ParseDate(Json.Text(item["createdAt"]), DateTime.UtcNow),
-                AvatarId = Json.Int(item["avatarId"], 0),
                 FrameId = Json.Int(item["frameId"], 0),
                 DisablePushNotifications = Json.Bool(item["disablePushNotifications"], false),
                 DisableMatchResultNotifications = Json.Bool(item["disableMatchResultNotifications"], false),
@@ -528,6 +542,8 @@ namespace GameServer
                         Level = Json.Int(building["level"], 1),
                         Name = Json.Text(building["name"]),
                         Description = Json.Text(building["description"]),
+                        UpgradeStart = Json.ParseDate(Json.Text(building["upgradeStart"]), DateTime.MinValue),
+                        UpgradeEnd = Json.ParseDate(Json.Text(building["upgradeEnd"]), DateTime.MinValue),
                     };
                 }
             }

@@ -43,8 +43,7 @@ namespace GameServer
         /// <summary>Tutorial states by lower-case tutorial name; a name not here is not completed.</summary>
         public Dictionary<string, TutorialRecord> Tutorials = new Dictionary<string, TutorialRecord>();
 
-        /// <summary>The chosen avatar (0: the catalogue's default) and the avatars bought.</summary>
-        public int AvatarId;
+        /// <summary>The avatars (profile.json) the user bought.</summary>
         public List<int> BoughtAvatarIds = new List<int>();
         /// <summary>The chosen frame (0: none) and the frames bought.</summary>
         public int FrameId;
@@ -210,6 +209,16 @@ namespace GameServer
         {
             return id > 0 && id < Names.Count ? Names[id] : null;
         }
+    }
+
+    /// <summary>The building types of a team, as buildings.json names them.</summary>
+    internal static class BuildingTypes
+    {
+        public const string Stadium = "stadium";
+        public const string Hospital = "hospital";
+        public const string TrainingCamp = "training_camp";
+
+        public static readonly IList<string> All = new[] { Stadium, Hospital, TrainingCamp };
     }
 
     /// <summary>EAssetBundleTargetPlatform member names (002).</summary>

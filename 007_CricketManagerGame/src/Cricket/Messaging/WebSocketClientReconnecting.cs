@@ -87,7 +87,21 @@ namespace Cricket.Messaging
 
 				socket = new WebSocket(ServerUrl);
 				socket.Log.Output = (data, path) => { };
-				socket.OnOpen += SocketOnOpen;
+				// The owner sends frames when the connection opens; websocket-sharp hands on a reply
+				// that arrives while it is still opening in a way this platform does not support,
+				// so the opening is reported once websocket-sharp is done with it; a handler's fault is
+				// logged, as websocket-sharp logs it.
+				socket.OnOpen += (sender, e) => System.Threading.ThreadPool.QueueUserWorkItem(state =>
+				{
+					try
+					{
+						SocketOnOpen(sender, e);
+					}
+					catch (Exception exception)
+					{
+						UnityEngine.Debug.LogException(exception);
+					}
+				});
 				socket.OnMessage += (sender, e) => Raise(OnMessage, e);
 				socket.OnError += (sender, e) => Raise(OnError, e);
 				socket.OnClose += SocketOnClose;
