@@ -65,17 +65,27 @@ namespace Cricket.Messaging
 		public event EventHandler<MessageEventArgs> OnMessage;
 		public event EventHandler OnOpen;
 
+		/// <summary>
+		/// Open only once websocket-sharp has finished opening the connection: until then a reply
+		/// would reach websocket-sharp while it is still opening, which it hands on in a way this
+		/// platform does not support, so the connection counts as connecting.
+		/// </summary>
 		public WebSocketState State
 		{
 			get
 			{
 				WebSocket socket = _socket;
-				return socket != null ? socket.ReadyState : WebSocketState.Closed;
+				if (socket == null)
+					return WebSocketState.Closed;
+
+				WebSocketState state = socket.ReadyState;
+				return state == WebSocketState.Open && !_opened ? WebSocketState.Connecting : state;
 			}
 		}
 
 		/// <summary>
-		/// Opens a connection unless one is open or opening; returns when the attempt has ended.
+		/// Opens a connection unless one is open or opening; returns when the attempt has ended,
+		/// after the opening has been reported.
 		/// </summary>
 		public void Connect()
 		{
@@ -87,32 +97,30 @@ namespace Cricket.Messaging
 
 				socket = new WebSocket(ServerUrl);
 				socket.Log.Output = (data, path) => { };
-				// The owner sends frames when the connection opens; websocket-sharp hands on a reply
-				// that arrives while it is still opening in a way this platform does not support,
-				// so the opening is reported once websocket-sharp is done with it; a handler's fault is
-				// logged, as websocket-sharp logs it.
-				socket.OnOpen += (sender, e) => System.Threading.ThreadPool.QueueUserWorkItem(state =>
-				{
-					try
-					{
-						SocketOnOpen(sender, e);
-					}
-					catch (Exception exception)
-					{
-						UnityEngine.Debug.LogException(exception);
-					}
-				});
 				socket.OnMessage += (sender, e) => Raise(OnMessage, e);
 				socket.OnError += (sender, e) => Raise(OnError, e);
 				socket.OnClose += SocketOnClose;
+				_opened = false;
 				_socket = socket;
 
 				socket.Connect();
+				_opened = socket.ReadyState == WebSocketState.Open;
 			}
 
-			if (socket.ReadyState != WebSocketState.Open)
+			if (!_opened)
 			{
 				RaiseStateChanged(socket.ReadyState);
+				return;
+			}
+
+			// A handler's fault is logged, as websocket-sharp logs it.
+			try
+			{
+				SocketOnOpen(socket, EventArgs.Empty);
+			}
+			catch (Exception exception)
+			{
+				UnityEngine.Debug.LogException(exception);
 			}
 		}
 
@@ -125,7 +133,7 @@ namespace Cricket.Messaging
 			WebSocket socket = _socket;
 			try
 			{
-				if (socket == null || socket.ReadyState != WebSocketState.Open)
+				if (socket == null || State != WebSocketState.Open)
 					throw new InvalidOperationException("The connection is not open");
 
 				socket.Send(data);
@@ -154,6 +162,7 @@ namespace Cricket.Messaging
 		private readonly object _lock = new object();
 		private readonly bool _reconnecting;
 		private WebSocket _socket;
+		private volatile bool _opened;
 		private bool _wasOpened;
 		private WebSocketState _lastState = WebSocketState.Closed;
 
@@ -173,6 +182,7 @@ namespace Cricket.Messaging
 
 		private void SocketOnClose(object sender, CloseEventArgs e)
 		{
+			_opened = false;
 			Raise(OnClose, e);
 			RaiseStateChanged(WebSocketState.Closed);
 		}
