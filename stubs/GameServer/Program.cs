@@ -7,17 +7,24 @@ using System.Threading;
 namespace GameServer
 {
     /// <summary>
-    /// Console start of the stand-in: <c>GameServer [port] [--no-stdin]</c>. It runs until standard
-    /// input closes, Ctrl+C or SIGTERM; with <c>--no-stdin</c> only the signals stop it.
+    /// Console start of the stand-in: <c>GameServer [port] [--no-stdin] [--match-delay=MS]
+    /// [--match-timer=S]</c>. It runs until standard input closes, Ctrl+C or SIGTERM; with
+    /// <c>--no-stdin</c> only the signals stop it. The match options override settings.json's
+    /// step delay between match events and the length of a match's timers.
     /// </summary>
     public static class Program
     {
         private const int cDefaultPort = 8080;
+        private const string cUsage = "Usage: GameServer [port] [--no-stdin] [--match-delay=MS] [--match-timer=S]   (port defaults to {0})";
+        private const string cMatchDelayOption = "--match-delay=";
+        private const string cMatchTimerOption = "--match-timer=";
 
         public static int Main(string[] args)
         {
             int port = cDefaultPort;
             bool watchStdin = true;
+            int matchDelay = -1;
+            int matchTimer = -1;
             foreach (string arg in args ?? new string[0])
             {
                 if (arg == "--no-stdin")
@@ -27,9 +34,21 @@ namespace GameServer
                 }
 
                 int parsed;
-                if (!int.TryParse(arg, NumberStyles.Integer, CultureInfo.InvariantCulture, out parsed) || parsed <= 0 || parsed > 65535)
+                if (arg.StartsWith(cMatchDelayOption, StringComparison.Ordinal) && TryNumber(arg.Substring(cMatchDelayOption.Length), 0, out parsed))
                 {
-                    Console.Error.WriteLine("Usage: GameServer [port] [--no-stdin]   (port defaults to {0})", cDefaultPort);
+                    matchDelay = parsed;
+                    continue;
+                }
+
+                if (arg.StartsWith(cMatchTimerOption, StringComparison.Ordinal) && TryNumber(arg.Substring(cMatchTimerOption.Length), 1, out parsed))
+                {
+                    matchTimer = parsed;
+                    continue;
+                }
+
+                if (!TryNumber(arg, 1, out parsed) || parsed > 65535)
+                {
+                    Console.Error.WriteLine(cUsage, cDefaultPort);
                     return 2;
                 }
 
@@ -39,6 +58,10 @@ namespace GameServer
             var stop = new ManualResetEventSlim(false);
             using (var server = new StandInServer(port))
             {
+                if (matchDelay >= 0)
+                    server.MatchStepDelayMs = matchDelay;
+                if (matchTimer > 0)
+                    server.MatchTimerSeconds = matchTimer;
                 server.Start();
                 Console.WriteLine("Game-server stand-in listening on {0}", server.WebSocketUrl);
 
@@ -81,6 +104,11 @@ namespace GameServer
             }
 
             return 0;
+        }
+
+        private static bool TryNumber(string text, int minimum, out int value)
+        {
+            return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) && value >= minimum;
         }
     }
 }

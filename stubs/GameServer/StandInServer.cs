@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Text.Json.Nodes;
+using System.Threading;
 using WebSocketSharp;
 using WebSocketSharp.Server;
 
@@ -90,6 +91,34 @@ namespace GameServer
 
         internal GameState State { get { return _state; } }
 
+        /// <summary>
+        /// The pause (ms) between two match events; settings.json "match.stepDelayMs" by default
+        /// (0 for tests that want a match at once).
+        /// </summary>
+        public int MatchStepDelayMs
+        {
+            get { lock (_state.Sync) return _state.MatchStepDelayMs; }
+            set { lock (_state.Sync) _state.MatchStepDelayMs = Math.Max(0, value); }
+        }
+
+        /// <summary>
+        /// The length (s) of a match's coin-side, team-role and settings timers (a choice not made
+        /// in time is made by the stand-in; an over is played when both sides are ready or its
+        /// settings timer ends). Reads the settings timer; sets all three.
+        /// </summary>
+        public int MatchTimerSeconds
+        {
+            get { lock (_state.Sync) return _state.SettingsTimerSeconds; }
+            set
+            {
+                lock (_state.Sync)
+                {
+                    _state.TossTimerSeconds = Math.Max(1, value);
+                    _state.SettingsTimerSeconds = Math.Max(1, value);
+                }
+            }
+        }
+
         public void Start()
         {
             lock (_lifeSync)
@@ -131,6 +160,12 @@ namespace GameServer
             lock (_sessionsSync)
             {
                 _sessions.Clear();
+            }
+
+            // Match runners waiting on the state wake up and stop.
+            lock (_state.Sync)
+            {
+                Monitor.PulseAll(_state.Sync);
             }
         }
 

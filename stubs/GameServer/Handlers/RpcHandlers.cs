@@ -90,6 +90,35 @@ namespace GameServer
             Register("GetTournamentStatistics", GetTournamentStatistics);
             Register("GetScheduledMatches", GetScheduledMatches);
             Register("GetPlayOffMatches", GetPlayOffMatches);
+
+            // Friendly matches, played by MatchRunner (Handlers/MatchHandlers.cs)
+            RegisterUrl("match/send-invite", SendMatchInvite);
+            RegisterUrl("match/process-invite", ProcessMatchInvite);
+            RegisterUrl("game-setup/check-coinside-chooser", CheckCoinSideChooser);
+            RegisterUrl("game-setup/coin-toss", CoinToss);
+            RegisterUrl("game-setup/choose-bat-field", ChooseBatField);
+            RegisterUrl("game-setup/set-ready-to-match", SetReadyToMatch);
+            Register("QuitFromMatch", QuitFromMatch);
+            Register("InitMatchInfo", InitMatchInfo);
+            Register("GetMatchLogResult", GetMatchLogResult);
+            Register("MatchKeyMoment", MatchKeyMoment);
+            Register("GetMatchStatistics", GetMatchStatistics);
+
+            // Match tactics (Handlers/TacticsHandlers.cs)
+            Register("FieldingStrategy", FieldingStrategy);
+            Register("GetDefaultStrategy", GetDefaultStrategy);
+            Register("GetDefaultBowlers", GetDefaultBowlers);
+            Register("GetDefaultBatsmenOrder", GetDefaultBatsmenOrder);
+            Register("SaveDefaultTactics", SaveDefaultTactics);
+            Register("SaveDefaultBowlers", SaveDefaultBowlers);
+            Register("SaveDefaultBatsmenOrder", SaveDefaultBatsmenOrder);
+            Register("GetMatchStrategy", GetMatchStrategy);
+            Register("GetMatchBowlers", GetMatchBowlers);
+            Register("GetMatchBatsmenOrder", GetMatchBatsmenOrder);
+            Register("SaveGameTactics", SaveGameTactics);
+            Register("ChangeBowler", ChangeBowler);
+            RegisterUrl("save-match-bowlers", SaveMatchBowlers);
+            RegisterUrl("save-match-batsmen-order", SaveMatchBatsmenOrder);
         }
 
         /// <summary>The urls answered, for the log and the tests.</summary>

@@ -8,8 +8,8 @@ namespace GameServer
 {
     /// <summary>
     /// The team's league (tournaments.json "leagues"; a team's leagueId): its table from the
-    /// teams' wins and losses and its group-stage schedule. The stand-in plays no matches and
-    /// holds no play-off.
+    /// teams' wins and losses and its group-stage schedule. The stand-in plays no league matches
+    /// (only friendlies, Handlers/MatchHandlers.cs) and holds no play-off.
     /// </summary>
     internal sealed partial class RpcHandlers
     {

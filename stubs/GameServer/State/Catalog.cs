@@ -35,6 +35,8 @@ namespace GameServer
             FormDefaults = new JsonObject();
             Leagues = new List<JsonObject>();
             Squad = new List<JsonObject>();
+            Overs = new List<JsonObject>();
+            FieldingStrategies = new List<JsonObject>();
             Stadium = new JsonObject();
             Finance = new JsonObject();
         }
@@ -103,6 +105,27 @@ namespace GameServer
 
         /// <summary>players.json "squad": the players every team gets when it is registered.</summary>
         public List<JsonObject> Squad { get; private set; }
+
+        /// <summary>overs.json "overs": each {"balls":[{kind, runs, direction}]}; a match plays them in turn (wrapping).</summary>
+        public List<JsonObject> Overs { get; private set; }
+
+        /// <summary>fielding.json "strategies": strategyId (its place in the list, as the client indexes them), name, isDefault, side, positions {number: name}.</summary>
+        public List<JsonObject> FieldingStrategies { get; private set; }
+
+        /// <summary>The id of the default fielding strategy (isDefault, else the first), or 0.</summary>
+        public int DefaultStrategyId
+        {
+            get
+            {
+                foreach (JsonObject strategy in FieldingStrategies)
+                {
+                    if (Json.Bool(strategy["isDefault"], false))
+                        return Json.Int(strategy["strategyId"], 0);
+                }
+
+                return FieldingStrategies.Count > 0 ? Json.Int(FieldingStrategies[0]["strategyId"], 0) : 0;
+            }
+        }
 
         public JsonObject FindBuilding(string type)
         {

@@ -27,6 +27,11 @@ namespace GameServer
         private int _nextUserId = 1;
         private int _nextTeamId = 1;
         private int _nextPlayerId = 1;
+        private readonly List<MatchRecord> _matches = new List<MatchRecord>();
+        private readonly List<InviteRecord> _invites = new List<InviteRecord>();
+        private readonly Random _random = new Random();
+        private int _nextMatchId = 1001;
+        private int _nextBallId = 1;
 
         private GameState(string dataFolder)
         {
@@ -58,6 +63,23 @@ namespace GameServer
         public bool TransferWindowOpen { get; set; }
         public DateTime TransferWindowStart { get; set; }
 
+        /// <summary>
+        /// settings.json "match": the pause between two match events (ms), the overs of an innings,
+        /// and the length (s) of the coin-side and team-role timers and of the settings timer
+        /// before each over.
+        /// </summary>
+        public int MatchStepDelayMs { get; set; }
+        public int OversPerInnings { get; set; }
+        public int TossTimerSeconds { get; set; }
+        public int SettingsTimerSeconds { get; set; }
+
+        public IList<MatchRecord> Matches { get { return _matches; } }
+
+        public IList<InviteRecord> Invites { get { return _invites; } }
+
+        /// <summary>For the coin and a bot's choices; use under <see cref="Sync"/>.</summary>
+        public Random Random { get { return _random; } }
+
         public static GameState Load(string dataFolder)
         {
             var state = new GameState(dataFolder);
@@ -72,6 +94,12 @@ namespace GameServer
             state.NewUserBoosters = Json.Int(newUser["boosters"], 0);
             state.TransferWindowOpen = Json.Bool(settings["transferWindowOpen"], true);
             state.TransferWindowStart = Json.ParseDate(Json.Text(settings["transferWindowStart"]), DateTime.UtcNow.Date);
+
+            JsonObject match = settings["match"] as JsonObject ?? new JsonObject();
+            state.MatchStepDelayMs = Math.Max(0, Json.Int(match["stepDelayMs"], 1500));
+            state.OversPerInnings = Math.Max(1, Json.Int(match["oversPerInnings"], 2));
+            state.TossTimerSeconds = Math.Max(1, Json.Int(match["tossTimerSeconds"], 15));
+            state.SettingsTimerSeconds = Math.Max(1, Json.Int(match["settingsTimerSeconds"], 20));
 
             LoadCatalog(state._catalog, dataFolder);
 
@@ -316,6 +344,72 @@ namespace GameServer
 
         #endregion Buildings
 
+        #region Matches
+
+        public MatchRecord FindMatch(int matchId)
+        {
+            return _matches.Find(m => m.MatchId == matchId);
+        }
+
+        /// <summary>The user's match that is not over yet, or null.</summary>
+        public MatchRecord RunningMatchOfUser(int userId)
+        {
+            return _matches.Find(m => !m.Ended && m.SideOfUser(userId) != null);
+        }
+
+        /// <summary>
+        /// A new match, the host calling the coin side; it starts in the inited phase. A user's
+        /// match still running is ended first (a user plays one match at a time).
+        /// </summary>
+        public MatchRecord CreateMatch(TeamRecord host, TeamRecord guest)
+        {
+            foreach (TeamRecord team in new[] { host, guest })
+            {
+                MatchRecord running = team.IsBot ? null : RunningMatchOfUser(team.UserId);
+                if (running != null)
+                {
+                    running.Ended = true;
+                    running.Phase = MatchPhases.Finished;
+                    running.FinishedAt = DateTime.UtcNow;
+                }
+            }
+
+            var match = new MatchRecord
+            {
+                MatchId = _nextMatchId++,
+                Host = new MatchSide { Team = host, UserId = host.IsBot ? 0 : host.UserId },
+                Guest = new MatchSide { Team = guest, UserId = guest.IsBot ? 0 : guest.UserId },
+                StartedAt = DateTime.UtcNow,
+                OversPerInnings = OversPerInnings,
+                ChooserTeamId = host.TeamId,
+            };
+            _matches.Add(match);
+            return match;
+        }
+
+        /// <summary>A new id for a ball (its log id and its key-moment id).</summary>
+        public int NewBallId()
+        {
+            return _nextBallId++;
+        }
+
+        /// <summary>The ball (LastOverItem) with that log or key-moment id, or null.</summary>
+        public JsonObject FindBall(int ballId)
+        {
+            foreach (MatchRecord match in _matches)
+            {
+                foreach (JsonObject ball in match.Balls)
+                {
+                    if (Json.Int(ball["log"]?["matchLogId"], 0) == ballId)
+                        return ball;
+                }
+            }
+
+            return null;
+        }
+
+        #endregion Matches
+
         #region Loading
 
         private void AddUser(UserRecord user)
@@ -405,6 +499,8 @@ namespace GameServer
             catalog.Finance = tournaments["finance"] as JsonObject ?? new JsonObject();
 
             catalog.Squad.AddRange(Items(ReadFile(dataFolder, "players.json"), "squad"));
+            catalog.Overs.AddRange(Items(ReadFile(dataFolder, "overs.json"), "overs"));
+            catalog.FieldingStrategies.AddRange(Items(ReadFile(dataFolder, "fielding.json"), "strategies"));
         }
 
         private static PlayerRecord ReadPlayer(JsonObject item)

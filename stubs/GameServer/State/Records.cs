@@ -156,6 +156,11 @@ namespace GameServer
         public string PrimaryColor;
         public string PatternColor;
         public List<int> BoughtPatternIds = new List<int>();
+
+        /// <summary>The default match tactics (save-default-*): a fielding strategy id (-1: the catalogue's default) and orders (empty: made from the squad).</summary>
+        public int DefaultStrategyId = -1;
+        public List<TacticsRecord> DefaultBatsmenOrder = new List<TacticsRecord>();
+        public List<TacticsRecord> DefaultBowlers = new List<TacticsRecord>();
     }
 
     /// <summary>One building of a team; a null name or description means the catalogue's.</summary>

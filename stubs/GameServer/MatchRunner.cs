@@ -1,0 +1,388 @@
+// Part of the game-server stand-in: a plain stand-in for the game's server, not the real server.
+using System;
+using System.Globalization;
+using System.Text.Json.Nodes;
+using System.Threading;
+
+namespace GameServer
+{
+    /// <summary>
+    /// Plays one match on a thread of its own, pushing its events on the "match.*" channel to the
+    /// users of both sides in the order the client's MatchEventHandler expects:
+    /// inited, coinside_timer_started, cointoss_result, team_role_timer_started,
+    /// cointoss_teamside_choosen, settings_timer_started (over 1), ready_to_match, then for each
+    /// over over_played, settings_timer_started (the next over) and the ready events, and at the
+    /// end finished. A step waits the step delay; a choice waits for the side that makes it (the
+    /// rpc handlers pulse the state lock) or for its timer, when the stand-in chooses; a bot
+    /// chooses after one step. A quit ends the match: opponent_left_match to the other side if
+    /// it is a user, then finished.
+    /// </summary>
+    internal sealed class MatchRunner
+    {
+        public const string Channel = "match.*";
+
+        private static readonly TimeSpan sWaitSlice = TimeSpan.FromMilliseconds(250);
+
+        private readonly StandInServer _server;
+        private readonly GameState _state;
+        private readonly MatchRecord _match;
+        private readonly RpcContext _context;
+
+        private MatchRunner(StandInServer server, MatchRecord match)
+        {
+            _server = server;
+            _state = server.State;
+            _match = match;
+            _context = new RpcContext(server, "match", null, null);
+        }
+
+        /// <summary>Starts playing the match (call under the state lock or not; the thread waits for it).</summary>
+        public static void Start(StandInServer server, MatchRecord match)
+        {
+            var runner = new MatchRunner(server, match);
+            var thread = new Thread(runner.Run);
+            thread.IsBackground = true;
+            thread.Name = "match " + match.MatchId;
+            thread.Start();
+        }
+
+        private bool Interrupted
+        {
+            get { return _match.Ended || !_server.IsListening; }
+        }
+
+        private void Run()
+        {
+            try
+            {
+                Play();
+                MatchSide quitter;
+                lock (_state.Sync)
+                {
+                    quitter = _match.QuitBy;
+                }
+
+                if (quitter != null && _server.IsListening)
+                {
+                    MatchSide other = _match.Other(quitter);
+                    if (!other.IsBot)
+                        Push(other, "opponent_left_match", new JsonObject { ["matchId"] = _match.MatchId });
+                    PushAll("finished", new JsonObject { ["matchId"] = _match.MatchId });
+                }
+            }
+            catch (Exception e)
+            {
+                _server.WriteLog("match " + _match.MatchId + " failed in the stand-in: " + e);
+            }
+        }
+
+        /// <summary>The match from its start to its end; returns early when it is quit or the server stops.</summary>
+        private void Play()
+        {
+            JsonObject data;
+            if (!Pause())
+                return;
+
+            lock (_state.Sync)
+            {
+                data = new JsonObject
+                {
+                    ["matchInfo"] = ReplyShapes.MatchInfo(_context, _match),
+                    ["coinsideChooserTeamInfo"] = ReplyShapes.RivalTeam(_context, _match.SideOfTeam(_match.ChooserTeamId).Team),
+                };
+            }
+
+            PushAll("inited", data);
+            if (!Pause() || !Toss() || !Pause() || !TeamRole() || !Pause())
+                return;
+
+            // The strategy screen's timer before over 1; both sides ready start the match.
+            lock (_state.Sync)
+            {
+                _match.Phase = MatchPhases.Strategy;
+                data = StartSettingsTimer(1, 1);
+            }
+
+            PushAll("settings_timer_started", data);
+            if (!WaitForReady(true))
+                return;
+
+            lock (_state.Sync)
+            {
+                _match.Phase = MatchPhases.Playing;
+            }
+
+            while (true)
+            {
+                if (!Pause())
+                    return;
+
+                JsonObject over;
+                JsonObject timer = null;
+                bool playedOut;
+                lock (_state.Sync)
+                {
+                    if (Interrupted)
+                        return;
+
+                    over = MatchPlay.PlayOver(_context, _match);
+                    playedOut = MatchPlay.IsPlayedOut(_match);
+                    if (!playedOut)
+                    {
+                        int inning, next;
+                        MatchPlay.NextOver(_match, out inning, out next);
+                        timer = StartSettingsTimer(inning, next);
+                    }
+                }
+
+                foreach (MatchSide side in _match.Sides)
+                {
+                    var sideOver = (JsonObject)over.DeepClone();
+                    sideOver["inningType"] = _match.BattingSide(_match.Inning) == side ? "Batting" : "Bowling";
+                    Push(side, "over_played", sideOver);
+                }
+
+                if (playedOut)
+                    break;
+
+                PushAll("settings_timer_started", timer);
+                if (!WaitForReady(false))
+                    return;
+            }
+
+            if (!Pause())
+                return;
+
+            lock (_state.Sync)
+            {
+                if (Interrupted)
+                    return;
+                MatchPlay.Finish(_match, null);
+            }
+
+            PushAll("finished", new JsonObject { ["matchId"] = _match.MatchId });
+        }
+
+        /// <summary>coinside_timer_started, the call (the chooser's, a bot's, or "heads" when the timer ends), cointoss_result.</summary>
+        private bool Toss()
+        {
+            MatchSide chooser;
+            JsonObject data;
+            lock (_state.Sync)
+            {
+                _match.Phase = MatchPhases.CoinSide;
+                _match.Deadline = DateTime.UtcNow.AddSeconds(_state.TossTimerSeconds);
+                chooser = _match.SideOfTeam(_match.ChooserTeamId);
+                data = ReplyShapes.MatchTimer(_match);
+            }
+
+            PushAll("coinside_timer_started", data);
+            bool waited = chooser.IsBot ? Pause() : WaitUntil(() => _match.CoinSide != null, _match.Deadline);
+            if (!waited)
+                return false;
+
+            lock (_state.Sync)
+            {
+                if (_match.CoinSide == null)
+                    MatchPlay.CallCoin(_state, _match, chooser.IsBot && _state.Random.Next(2) == 1 ? "tails" : "heads");
+            }
+
+            if (!Pause())
+                return false;
+
+            foreach (MatchSide side in _match.Sides)
+            {
+                lock (_state.Sync)
+                {
+                    data = new JsonObject
+                    {
+                        ["matchId"] = _match.MatchId,
+                        ["matchInfo"] = ReplyShapes.MatchInfo(_context, _match),
+                        ["tossResult"] = _match.TossWinnerTeamId == side.Team.TeamId ? "won" : "lost",
+                        ["coinSide"] = _match.CoinSide,
+                        ["coinSideChooserTeam"] = ReplyShapes.RivalTeam(_context, chooser.Team),
+                    };
+                }
+
+                Push(side, "cointoss_result", data);
+            }
+
+            return true;
+        }
+
+        /// <summary>team_role_timer_started, the toss winner's choice (a bot's, or "bat" when the timer ends), cointoss_teamside_choosen.</summary>
+        private bool TeamRole()
+        {
+            MatchSide winner;
+            JsonObject data;
+            lock (_state.Sync)
+            {
+                _match.Phase = MatchPhases.TeamRole;
+                _match.Deadline = DateTime.UtcNow.AddSeconds(_state.TossTimerSeconds);
+                winner = _match.SideOfTeam(_match.TossWinnerTeamId);
+                data = ReplyShapes.MatchTimer(_match);
+            }
+
+            PushAll("team_role_timer_started", data);
+            bool waited = winner.IsBot ? Pause() : WaitUntil(() => _match.WinnerRole != null, _match.Deadline);
+            if (!waited)
+                return false;
+
+            lock (_state.Sync)
+            {
+                if (_match.WinnerRole == null)
+                    MatchPlay.ChooseRole(_match, winner.IsBot && _state.Random.Next(2) == 1 ? "field" : "bat");
+            }
+
+            if (!Pause())
+                return false;
+
+            foreach (MatchSide side in _match.Sides)
+            {
+                lock (_state.Sync)
+                {
+                    data = new JsonObject
+                    {
+                        ["matchId"] = _match.MatchId,
+                        ["matchInfo"] = ReplyShapes.MatchInfo(_context, _match),
+                        ["teamRole"] = MatchPlay.RoleOf(side),
+                        ["teamRoleForChooserTeam"] = MatchPlay.RoleOf(winner),
+                        ["teamRoleForRivalTeam"] = MatchPlay.RoleOf(_match.Other(winner)),
+                    };
+                }
+
+                Push(side, "cointoss_teamside_choosen", data);
+            }
+
+            return true;
+        }
+
+        /// <summary>Starts the settings timer before an over (sides not ready again); returns settings_timer_started's data. Under the lock.</summary>
+        private JsonObject StartSettingsTimer(int inning, int over)
+        {
+            _match.Host.Ready = false;
+            _match.Guest.Ready = false;
+            _match.Deadline = DateTime.UtcNow.AddSeconds(_state.SettingsTimerSeconds);
+            JsonObject data = ReplyShapes.MatchTimer(_match);
+            data["over"] = over;
+            data["inning"] = inning;
+            return data;
+        }
+
+        /// <summary>
+        /// Waits until every user side is ready (set-ready-to-match) or the settings timer ends.
+        /// Before over 1 all ready is told by ready_to_match; between overs each change by
+        /// user_ready_to_next_over and all ready by both_users_ready_to_next_over.
+        /// </summary>
+        private bool WaitForReady(bool beforeFirstOver)
+        {
+            int seen = 0;
+            while (true)
+            {
+                int ready;
+                bool allReady;
+                bool timeUp;
+                JsonObject readyInfo;
+                lock (_state.Sync)
+                {
+                    while (!Interrupted && ReadyMask() == seen && DateTime.UtcNow < _match.Deadline)
+                        Monitor.Wait(_state.Sync, Slice(_match.Deadline));
+
+                    if (Interrupted)
+                        return false;
+
+                    ready = ReadyMask();
+                    allReady = _match.AllReady;
+                    timeUp = DateTime.UtcNow >= _match.Deadline;
+                    readyInfo = new JsonObject
+                    {
+                        ["matchId"] = _match.MatchId,
+                        ["readyInfo"] = new JsonObject
+                        {
+                            ["hostTeam"] = new JsonObject { ["teamId"] = _match.Host.Team.TeamId, ["isReady"] = _match.Host.IsBot || _match.Host.Ready },
+                            ["guestTeam"] = new JsonObject { ["teamId"] = _match.Guest.Team.TeamId, ["isReady"] = _match.Guest.IsBot || _match.Guest.Ready },
+                        },
+                    };
+                }
+
+                if (ready != seen)
+                {
+                    seen = ready;
+                    if (beforeFirstOver)
+                    {
+                        if (allReady)
+                            PushAll("ready_to_match", new JsonObject { ["matchId"] = _match.MatchId });
+                    }
+                    else
+                    {
+                        PushAll("user_ready_to_next_over", readyInfo);
+                        if (allReady)
+                            PushAll("both_users_ready_to_next_over", new JsonObject { ["matchId"] = _match.MatchId });
+                    }
+                }
+
+                if (allReady || timeUp)
+                    return true;
+            }
+        }
+
+        private int ReadyMask()
+        {
+            return (_match.Host.Ready ? 1 : 0) | (_match.Guest.Ready ? 2 : 0);
+        }
+
+        /// <summary>One step: the step delay; false when the match was ended meanwhile.</summary>
+        private bool Pause()
+        {
+            DateTime until;
+            lock (_state.Sync)
+            {
+                until = DateTime.UtcNow.AddMilliseconds(_state.MatchStepDelayMs);
+            }
+
+            return WaitUntil(() => false, until);
+        }
+
+        /// <summary>Waits (on the state lock, which the handlers pulse) until the condition holds or the time is up; false when interrupted.</summary>
+        private bool WaitUntil(Func<bool> condition, DateTime until)
+        {
+            lock (_state.Sync)
+            {
+                while (true)
+                {
+                    if (Interrupted)
+                        return false;
+                    if (condition() || DateTime.UtcNow >= until)
+                        return true;
+                    Monitor.Wait(_state.Sync, Slice(until));
+                }
+            }
+        }
+
+        private static TimeSpan Slice(DateTime until)
+        {
+            TimeSpan left = until - DateTime.UtcNow;
+            if (left < TimeSpan.Zero)
+                return TimeSpan.Zero;
+            return left < sWaitSlice ? left : sWaitSlice;
+        }
+
+        /// <summary>The event to every side played by a user.</summary>
+        private void PushAll(string eventType, JsonObject data)
+        {
+            foreach (MatchSide side in _match.Sides)
+                Push(side, eventType, data);
+        }
+
+        /// <summary>The event to the side's user (nothing for a bot side).</summary>
+        private void Push(MatchSide side, string eventType, JsonObject data)
+        {
+            if (side.IsBot)
+                return;
+
+            int sent = _server.PushEvent(side.UserId.ToString(CultureInfo.InvariantCulture), Channel, eventType, data);
+            if (sent == 0)
+                _server.WriteLog("match " + _match.MatchId + ": " + eventType + " not sent (user " + side.UserId + " has no connection subscribed to " + Channel + ")");
+        }
+    }
+}
