@@ -5,11 +5,13 @@ namespace UnityEngine
 {
     // Sends nothing outside this machine: it ignores the address the code names and asks the
     // address of the stand-in's setting (CRICKET_PING_ADDRESS, loopback by default).
-    // isDone becomes true when a reply comes back; on failure it stays false.
+    // isDone becomes true when a reply comes back, at the soonest in the frame after the one that
+    // made the ping, as the engine's ping is never done at once; on failure it stays false.
     public sealed class Ping
     {
         private volatile bool _isDone;
         private volatile int _time = -1;
+        private readonly int _frame = Time.frameCount;
 
         public Ping(string address)
         {
@@ -36,7 +38,7 @@ namespace UnityEngine
             });
         }
 
-        public bool isDone { get { return _isDone; } }
+        public bool isDone { get { return _isDone && Time.frameCount > _frame; } }
         public int time { get { return _time; } }
         public string ip { get; private set; }
 

@@ -58,8 +58,8 @@ namespace Game.Tests
 			ServerApiData.AuthByDevice login = null;
 			Root.Data.Authentication.AuthByDevice("registered-device", r => login = r);
 			WaitUntil(() => login != null);
-			// What the menu's get-user-info and user-players replies would have stored (the
-			// stand-in does not answer those yet): the user's team and two of its batsmen.
+			// What the menu's get-user-info and user-players replies would have stored: the
+			// user's team and two of its batsmen.
 			Root.Data.UserInfo = new UserInfo { TeamInfo = login.TeamInfo };
 			Root.Data.UserPlayers = new[] { new PlayerInfo { PlayerId = 11 }, new PlayerInfo { PlayerId = 12 } };
 

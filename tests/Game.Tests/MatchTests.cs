@@ -173,7 +173,7 @@ namespace Game.Tests
 			Assert.True(Sent("\"url\":\"get-match-statistics\""));
 			Assert.True(Sent("\"matchId\":\"" + MatchId + "\""));
 
-			// The stand-in does not answer it yet: its reply is read as the server API reads one.
+			// A reply with every figure, read as the server API reads one.
 			statistics = ServerApiRoot.CreateJsonRequestSerializer().DeserializeResponse<ServerApiData.GetMatchStatistics>(
 				"{\"success\":true,\"data\":{\"matchInfo\":{\"matchId\":42,\"league\":\"County League\",\"startedAt\":\"2024-05-01 10:00:00\",\"finishedAt\":\"2024-05-01 10:40:00\"},"
 				+ "\"hostTeamInfo\":{\"teamId\":1,\"teamName\":\"Harbour Strikers\",\"isWinner\":true,\"runs\":151,\"wickets\":6,\"firstInningBatting\":true,"
@@ -199,6 +199,34 @@ namespace Game.Tests
 			WaitUntil(() => Popups.Shown.Exists(p => p.Key == ENotificationType.MatchFinishedNotification));
 			Assert.Equal(MatchId, Popups.Arguments[Popups.Arguments.Count - 1][0]);
 			WaitForRefetch(2);
+		}
+
+		[Fact]
+		public void InviteToABotIsPlayedOutByTheServerUpToItsStatistics()
+		{
+			Server.MatchStepDelayMs = 0;
+			Server.MatchTimerSeconds = 1;
+			Root.WebSocket.SendMatchInvite(101);
+			WaitUntil(() => Match.CurrentMatchData != null);
+			InitializedMatchData match = Match.CurrentMatchData;
+			Assert.True(match.IsHost);
+			Assert.True(match.IsPlayingWithBot);
+
+			// No screen answers: the timers call the coin and the role; then the overs and the finish.
+			WaitUntil(() => match.IsMatchFinished, 60f);
+			// Each over is kept with its settings timer for the game scene, and the scores follow it.
+			Assert.Equal(4, match.SyncList.FindAll(s => s.IsValid).Count);
+			Assert.True(match.HostTeam.Runs + match.GuestTeam.Runs > 0);
+			WaitForRefetch(1);
+
+			MatchStatisticsData statistics = null;
+			Root.Data.Statistics.GetMatchStatistics(match.MatchId, s => statistics = s);
+			WaitUntil(() => statistics != null);
+			Assert.Equal(match.MatchId, statistics.MatchId);
+			Assert.Equal(1, statistics.HostTeam.TeamId);
+			Assert.Equal(101, statistics.GuestTeam.TeamId);
+			Assert.NotEmpty(statistics.HostTeam.BattingStats);
+			Assert.NotEmpty(statistics.HostTeam.BowlingStats);
 		}
 
 		[Fact]
