@@ -167,29 +167,11 @@ namespace GameServer
         private bool Toss()
         {
             MatchSide chooser;
+            if (!WaitForChoice(MatchPhases.CoinSide, _match.ChooserTeamId, "coinside_timer_started", () => _match.CoinSide != null,
+                    other => MatchPlay.CallCoin(_state, _match, other ? "tails" : "heads"), out chooser))
+                return false;
+
             JsonObject data;
-            lock (_state.Sync)
-            {
-                _match.Phase = MatchPhases.CoinSide;
-                _match.Deadline = DateTime.UtcNow.AddSeconds(_state.TossTimerSeconds);
-                chooser = _match.SideOfTeam(_match.ChooserTeamId);
-                data = ReplyShapes.MatchTimer(_match);
-            }
-
-            PushAll("coinside_timer_started", data);
-            bool waited = chooser.IsBot ? Pause() : WaitUntil(() => _match.CoinSide != null, _match.Deadline);
-            if (!waited)
-                return false;
-
-            lock (_state.Sync)
-            {
-                if (_match.CoinSide == null)
-                    MatchPlay.CallCoin(_state, _match, chooser.IsBot && _state.Random.Next(2) == 1 ? "tails" : "heads");
-            }
-
-            if (!Pause())
-                return false;
-
             foreach (MatchSide side in _match.Sides)
             {
                 lock (_state.Sync)
@@ -214,29 +196,11 @@ namespace GameServer
         private bool TeamRole()
         {
             MatchSide winner;
+            if (!WaitForChoice(MatchPhases.TeamRole, _match.TossWinnerTeamId, "team_role_timer_started", () => _match.WinnerRole != null,
+                    other => MatchPlay.ChooseRole(_match, other ? "field" : "bat"), out winner))
+                return false;
+
             JsonObject data;
-            lock (_state.Sync)
-            {
-                _match.Phase = MatchPhases.TeamRole;
-                _match.Deadline = DateTime.UtcNow.AddSeconds(_state.TossTimerSeconds);
-                winner = _match.SideOfTeam(_match.TossWinnerTeamId);
-                data = ReplyShapes.MatchTimer(_match);
-            }
-
-            PushAll("team_role_timer_started", data);
-            bool waited = winner.IsBot ? Pause() : WaitUntil(() => _match.WinnerRole != null, _match.Deadline);
-            if (!waited)
-                return false;
-
-            lock (_state.Sync)
-            {
-                if (_match.WinnerRole == null)
-                    MatchPlay.ChooseRole(_match, winner.IsBot && _state.Random.Next(2) == 1 ? "field" : "bat");
-            }
-
-            if (!Pause())
-                return false;
-
             foreach (MatchSide side in _match.Sides)
             {
                 lock (_state.Sync)
@@ -255,6 +219,37 @@ namespace GameServer
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// Starts the choice's timer (timerEvent), then waits for the choosing team's call, a bot's
+        /// after one step, or the timer's end; a call not made is made by choose (true: a bot's
+        /// other option). False when the match ended meanwhile.
+        /// </summary>
+        private bool WaitForChoice(string phase, int teamId, string timerEvent, Func<bool> chosen, Action<bool> choose, out MatchSide chooser)
+        {
+            JsonObject data;
+            lock (_state.Sync)
+            {
+                _match.Phase = phase;
+                _match.Deadline = DateTime.UtcNow.AddSeconds(_state.TossTimerSeconds);
+                chooser = _match.SideOfTeam(teamId);
+                data = ReplyShapes.MatchTimer(_match);
+            }
+
+            PushAll(timerEvent, data);
+            MatchSide side = chooser;
+            bool waited = side.IsBot ? Pause() : WaitUntil(chosen, _match.Deadline);
+            if (!waited)
+                return false;
+
+            lock (_state.Sync)
+            {
+                if (!chosen())
+                    choose(side.IsBot && _state.Random.Next(2) == 1);
+            }
+
+            return Pause();
         }
 
         /// <summary>Starts the settings timer before an over (sides not ready again); returns settings_timer_started's data. Under the lock.</summary>
