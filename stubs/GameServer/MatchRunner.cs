@@ -158,6 +158,7 @@ namespace GameServer
                 if (Interrupted)
                     return;
                 MatchPlay.Finish(_match, null);
+                _state.AddMatchReports(_match);
             }
 
             PushAll("finished", new JsonObject { ["matchId"] = _match.MatchId });

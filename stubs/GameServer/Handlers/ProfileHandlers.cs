@@ -155,7 +155,14 @@ namespace GameServer
             {
                 ["finance"] = 0,
                 ["training"] = freeGrounds,
-                ["mailbox"] = new JsonObject { ["finance"] = 0, ["news"] = 0, ["offers"] = 0, ["stadium"] = 0, ["team"] = 0 },
+                ["mailbox"] = new JsonObject
+                {
+                    ["finance"] = UnreadLetters(context.State, user.UserId, "Finance"),
+                    ["news"] = UnreadLetters(context.State, user.UserId, "News"),
+                    ["offers"] = UnreadLetters(context.State, user.UserId, "Offers"),
+                    ["stadium"] = UnreadLetters(context.State, user.UserId, "Stadium"),
+                    ["team"] = UnreadLetters(context.State, user.UserId, "Team"),
+                },
                 ["hospital"] = new JsonObject { ["total"] = injured, ["health"] = injured, ["morale"] = 0 },
                 ["stadium"] = new JsonObject
                 {

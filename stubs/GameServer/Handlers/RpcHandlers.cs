@@ -69,6 +69,29 @@ namespace GameServer
             Register("GetHardCurrencyList", GetHardCurrencyList);
             Register("GetBoostersList", GetBoostersList);
 
+            // Shop purchases, commercials, promo gifts (Handlers/PurchaseHandlers.cs)
+            Register("BuyBooster", BuyBooster);
+            Register("BuyCurrency", BuyCurrency);
+            Register("StartCommercial", StartCommercial);
+            Register("ReceiveGift", ReceiveGift);
+
+            // Mail, feedback, transfer offers between friends (Handlers/MailHandlers.cs)
+            Register("GetMailMessages", GetMailMessages);
+            Register("SetMessageRead", SetMessageRead);
+            Register("DeleteMessage", DeleteMessage);
+            Register("ClearMessages", ClearMessages);
+            Register("SendFeedback", SendFeedback);
+            Register("SendTransferBuyOffer", SendTransferBuyOffer);
+            Register("SendTransferSellOffer", SendTransferSellOffer);
+            Register("SendOfferResponse", SendOfferResponse);
+            Register("GetTransferOffers", GetTransferOffers);
+            Register("GetTransferOfferDelails", GetTransferOfferDelails);
+
+            // Friends and Facebook friends (Handlers/FriendHandlers.cs)
+            Register("GetFriendsList", GetFriendsList);
+            Register("GetFacebookFriends", GetFacebookFriends);
+            Register("SendFriendIds", SendFriendIds);
+
             // Buildings, training grounds, finance (Handlers/BuildingHandlers.cs)
             Register("GetStadiumInfo", GetStadiumInfo);
             Register("GetHospitalInfo", GetHospitalInfo);

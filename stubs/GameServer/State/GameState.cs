@@ -14,7 +14,7 @@ namespace GameServer
     /// file is an empty list). Every read and write takes <see cref="Sync"/>; rpc handlers
     /// already run under it.
     /// </summary>
-    internal sealed class GameState
+    internal sealed partial class GameState
     {
         private const string cDefaultClientVersion = "1.0.0";
 
@@ -129,6 +129,7 @@ namespace GameServer
                 });
             }
 
+            state.LoadSocial(dataFolder);
             return state;
         }
 

@@ -74,6 +74,12 @@ namespace GameServer
 
         /// <summary>Boosters bought, by booster id: when each expires (UTC).</summary>
         public Dictionary<int, System.DateTime> BoosterExpiry = new Dictionary<int, System.DateTime>();
+
+        /// <summary>Friends (user ids, users.json "friendIds"), the Facebook ids invited, the last commercial token and the store transactions credited.</summary>
+        public List<int> FriendIds = new List<int>();
+        public List<string> InvitedFacebookIds = new List<string>();
+        public string CommercialToken;
+        public List<string> CreditedTransactions = new List<string>();
     }
 
     /// <summary>One tutorial of a user.</summary>

@@ -4,7 +4,8 @@
 // never succeeds on its own. A test's own call can change that through the stand-in-only
 // UnityPurchasing.StandInBillingAvailable (Initialize then reports OnInitialized with the
 // configured products) and UnityPurchasing.StandInPurchasesSucceed (InitiatePurchase then calls
-// ProcessPurchase with a receipt instead of OnPurchaseFailed). Callbacks run at once.
+// ProcessPurchase with a receipt naming its transaction and product instead of OnPurchaseFailed).
+// Callbacks run at once.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -272,7 +273,7 @@ namespace UnityEngine.Purchasing
             private readonly IStoreListener _listener;
             private readonly StandInStore _store;
             private readonly ProductCollection _products;
-            private int _transactions;
+            private static int _transactions;
 
             public StandInController(IStoreListener listener, ConfigurationBuilder builder)
             {
@@ -305,7 +306,7 @@ namespace UnityEngine.Purchasing
                 }
                 _transactions++;
                 product.transactionID = "stand-in-" + _transactions;
-                product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + (payload ?? string.Empty) + "\"}";
+                product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"ProductId\":\"" + product.definition.storeSpecificId + "\",\"Payload\":\"" + (payload ?? string.Empty) + "\"}";
                 PurchaseProcessingResult result = _listener.ProcessPurchase(new PurchaseEventArgs(product));
                 if (result == PurchaseProcessingResult.Complete) product.receipt = null;
             }
