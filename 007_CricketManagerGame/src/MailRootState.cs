@@ -150,6 +150,15 @@ namespace CricketManager.Game
                 _currentUiScene = sceneName;
             };
 
+            // The news and contacts tabs show the letters of their category from the mail cache,
+            // so a category not loaded yet gets its first page before its tab opens.
+            ELetterCategory category = sceneName == cMailNewsScene ? ELetterCategory.News : ELetterCategory.Offers;
+            if (sceneName != cMailTeamScene && UserGameDataController.Mail.MailSectionInfos[category].Messages == null)
+            {
+                Action openScene = switchSceneAction;
+                switchSceneAction = () => UserGameDataController.Mail.GetMailMessages(new[] { category }, 1, 10, true, data => openScene());
+            }
+
             // When a scene is already open, its finisher runs the switch after its closing
             // animation. If that behaviour is not an ISceneFinisher, no switch happens.
             if (!string.IsNullOrEmpty(_currentUiScene))

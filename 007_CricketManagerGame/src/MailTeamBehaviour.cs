@@ -1088,14 +1088,9 @@ namespace CricketManager.Game
         {
             _parentSubState.SplashScreen.HideSceneSplashScreen();
             _isMailsLoading = false;
+            // The mail cache has appended the new page to the section list already. The pooled
+            // buttons and controller are then rebuilt for the larger count.
             _lettersData = GetFilteredLetters();
-            // The new page is appended to the cached section list. The pooled buttons and
-            // controller are then rebuilt for the larger count.
-            foreach (var letter in getMailMessages.Letters)
-            {
-                _lettersData.Add(letter);
-            }
-
             _uiScrollingController.ContentCount = _lettersData.Count;
             FillLetterData();
             InitializeBehaviourData(_lettersData.Count);
