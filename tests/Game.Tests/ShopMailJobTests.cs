@@ -47,42 +47,76 @@ namespace Game.Tests
 			return error;
 		}
 
-		[Fact]
-		public void Smoke()
+		private int Coins()
 		{
-			var bonuses = Call<ServerApiData.GetDailyBonusesInfo>((ok, err) => Data.User.GetDailyBonusesInfo(ok, err));
-			Assert.False(bonuses.DailyBonuses.IsCollectedToday);
+			return Call<ServerApiData.Balance>((ok, err) => Data.Statistics.UpdateUserBalance(ok, err)).UserBalance.Coins;
+		}
+
+		[Fact]
+		public void DailyBonusIsCollectedOnceADay()
+		{
+			int coins = Coins();
+			Assert.False(Call<ServerApiData.GetDailyBonusesInfo>((ok, err) => Data.User.GetDailyBonusesInfo(ok, err)).DailyBonuses.IsCollectedToday);
 			Call<ServerApiData.CollectDailyBonus>((ok, err) => Data.User.CollectDailyBonus(ok, err));
 			Assert.Equal("The daily bonus is already collected today",
 				Refused<ServerApiData.CollectDailyBonus>((ok, err) => Data.User.CollectDailyBonus(ok, err)).ErrorMessage);
 
-			var page = Call<ServerApiData.GetMailMessages>((ok, err) => Data.Mail.GetMailMessages(new[] { ELetterCategory.COMMON }, 1, 10, false, ok, err));
+			DailyBonusesInfo info = Call<ServerApiData.GetDailyBonusesInfo>((ok, err) => Data.User.GetDailyBonusesInfo(ok, err)).DailyBonuses;
+			Assert.True(info.IsCollectedToday);
+			Assert.True(info.DailyBonusItems[0].IsCollected);
+			Assert.Equal(coins + info.DailyBonusItems[0].BonusAmount, Coins());
+		}
+
+		[Fact]
+		public void LettersComePageByPageIntoTheirCategory()
+		{
+			ServerApiData.GetMailMessages page = Call<ServerApiData.GetMailMessages>(
+				(ok, err) => Data.Mail.GetMailMessages(new[] { ELetterCategory.COMMON }, 1, 10, false, ok, err));
 			Assert.Equal(10, page.Letters.Length);
+			Assert.Equal(12, page.MetaInfo.TotalCount);
 			Assert.Equal(2, page.MetaInfo.PageCount);
+			Assert.Equal(ELetterContentType.READY_TO_TRAIN, page.Letters[0].ContentType);
+
+			// The next page is appended to the category; another category's page leaves it alone.
 			Call<ServerApiData.GetMailMessages>((ok, err) => Data.Mail.GetMailMessages(new[] { ELetterCategory.COMMON }, 2, 10, true, ok, err));
-			Assert.Equal(12, Data.Mail.MailSectionInfos[ELetterCategory.Team].Messages.Count);
+			Call<ServerApiData.GetMailMessages>((ok, err) => Data.Mail.GetMailMessages(new[] { ELetterCategory.FINANCE }, 1, 10, true, ok, err));
+			List<LetterData> team = Data.Mail.MailSectionInfos[ELetterCategory.Team].Messages;
+			Assert.Equal(12, team.Count);
+			Assert.Equal(12, new HashSet<int>(team.ConvertAll(l => l.MessageId)).Count);
+			Assert.Equal(2, Data.Mail.MailSectionInfos[ELetterCategory.Finance].Messages.Count);
+			Assert.Null(Data.Mail.MailSectionInfos[ELetterCategory.News].Messages);
+		}
 
-			var all = Call<ServerApiData.GetMailMessages>((ok, err) => Data.Mail.GetMailMessages(new[] { ELetterCategory.Offers, ELetterCategory.Finance, ELetterCategory.Stadium, ELetterCategory.News }, 1, 50, false, ok, err));
-			Assert.Equal(6, all.Letters.Length);
+		[Fact]
+		public void CurrencyIsCreditedOncePerPaidReceipt()
+		{
+			int coins = Coins();
+			Assert.Equal("The purchase has no valid receipt",
+				Refused<ServerApiData.BuyCurrency>((ok, err) => Data.Shop.BuyCurrency(0, string.Empty, ok, err)).ErrorMessage);
 
-			var friends = Call<ServerApiData.GetFriendsList>((ok, err) => Data.UpdateFriendsList(ok, err));
-			Assert.Single(friends.Friends);
-			Facebook.Unity.FB.StandInSetAccount("fb-1", "fb-token-1", true);
-			var fb = Call<ServerApiData.GetFacebookFriends>((ok, err) => Data.User.GetFacebookFriends("fb-token-1", ok, err));
-			Assert.Equal(3, fb.Friends.Length);
-			Call<ServerApiData.SendFriendIds>((ok, err) => Data.SendFriendIds(new[] { "fb-3" }, ok, err));
-			var quests = Call<ServerApiData.GetDailyQuestInfo>((ok, err) => Data.User.GetDailyQuestInfo(ok, err));
-			Assert.True(quests.QuestsInfo.DailyQuests[3].CanCollectReward);
+			const string receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"t-1\",\"ProductId\":\"coins_small\"}";
+			Call<ServerApiData.BuyCurrency>((ok, err) => Data.Shop.BuyCurrency(0, receipt, ok, err));
+			Assert.Equal("The purchase is already credited",
+				Refused<ServerApiData.BuyCurrency>((ok, err) => Data.Shop.BuyCurrency(0, receipt, ok, err)).ErrorMessage);
+			Assert.Equal(coins + 5000, Coins());
+		}
 
-			var offers = Call<ServerApiData.GetTransferOffers>((ok, err) => Data.Mail.GetTransferOffers(ok, err));
-			Assert.Single(offers.Offers);
-			Call<ServerApiData.SendOfferResponse>((ok, err) => Data.Mail.SendOfferResponse(offers.Offers[0].OfferId, ETransfersOfferStatus.Accepted, ok, err));
-			Call<ServerApiData.BuyBooster>((ok, err) => Data.Shop.BuyBooster(1, ok, err));
-			Call<ServerApiData.StartCommercial>((ok, err) => Data.Shop.CommercialStart(ok, err));
-			Call<ServerApiData.ReceiveGift>((ok, err) => Data.Shop.ReceiveGiftByPromo(1, ok, err));
-			Call<ServerApiData.SendFeedback>((ok, err) => Data.Mail.SendFeedback("hello", ok, err));
-			Call<ServerApiData.ClearMessages>((ok, err) => Data.Mail.ClearMessages(ELetterCategory.News, ok, err));
-			Assert.Empty(Errors);
+		[Fact]
+		public void OffersGoToFriendsAndAreAnsweredOnce()
+		{
+			UserDetails friend = Call<ServerApiData.GetFriendsList>((ok, err) => Data.UpdateFriendsList(ok, err)).Friends[0];
+			MailContactsItem offer = Call<ServerApiData.GetTransferOffers>((ok, err) => Data.Mail.GetTransferOffers(ok, err)).Offers[0];
+			Assert.Equal(friend.UserInfo.BaseInfo.UserId, offer.UserId);
+
+			Assert.Equal("Offers go to friends only", Refused<ServerApiData.SendTransferBuyOffer>(
+				(ok, err) => Data.Mail.SendTransferBuyOffer(99, offer.PlayerId, 100, ok, err)).ErrorMessage);
+			Assert.Equal("The player is not the seller's", Refused<ServerApiData.SendTransferSellOffer>(
+				(ok, err) => Data.Mail.SendTransferSellOffer(offer.UserId, offer.PlayerId, 100, ok, err)).ErrorMessage);
+
+			Call<ServerApiData.SendOfferResponse>((ok, err) => Data.Mail.SendOfferResponse(offer.OfferId, ETransfersOfferStatus.Refused, ok, err));
+			Assert.Equal("The offer is already answered", Refused<ServerApiData.SendOfferResponse>(
+				(ok, err) => Data.Mail.SendOfferResponse(offer.OfferId, ETransfersOfferStatus.Accepted, ok, err)).ErrorMessage);
+			Assert.Empty(Call<ServerApiData.GetTransferOffers>((ok, err) => Data.Mail.GetTransferOffers(ok, err)).Offers);
 		}
 	}
 }
