@@ -332,8 +332,8 @@ namespace CricketManager.Game
         public void GetTutorialState(ETutorialState state, Action<ServerApiData.GetTutorialState> onDataUpdated = null,
                                     Action<RequestErrorData> onRequestFailed = null)
         {
-            // A cached state answers without a request. The reply is a new object carrying only
-            // the completion flag, with IsReseted always false.
+            // A cached state answers without a request. The reply is a new object carrying the
+            // completion and played flags, with IsReseted always false.
             if (TutorialStates.ContainsKey(state))
             {
                 ServerApiData.GetTutorialState callback = new ServerApiData.GetTutorialState
@@ -341,6 +341,7 @@ namespace CricketManager.Game
                     TutorialInfo = new UserTutorialInfo
                     {
                         IsCompleted = TutorialStates[state].IsCompleted,
+                        IsTutorialPlayed = TutorialStates[state].IsTutorialPlayed,
                         IsReseted = false
                     }
                 };

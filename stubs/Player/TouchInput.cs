@@ -1,9 +1,12 @@
 // The start's stand-in for the touch screen. With no scene, nothing wires a button to its handler,
-// so typed lines do what a tap would: "views" lists the active views and their public On...
-// handlers (the methods the scene's buttons call), "click View Handler [args]" calls a handler as
-// its button would, "type View field text" types text into a view's input field, "quit" quits.
+// so typed lines do what a tap would: "views" lists the active views and project components with
+// public On... handlers (the methods the scene's buttons call) and the active buttons and toggles,
+// "click View Handler [args]" calls a handler as its button would, "press Name" taps a button or
+// toggle by its object name, "type View field text" types text into a view's input field, "quit"
+// quits. Where several share a name, "Name#N" picks the Nth.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -11,6 +14,7 @@ using System.Reflection;
 using System.Threading;
 using PrineFen.Foundation.Unity;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Player
@@ -66,15 +70,20 @@ namespace Player
             switch (words[0])
             {
                 case "views":
-                    foreach (UnitySceneBehaviour view in ActiveViews())
+                    foreach (IGrouping<Type, MonoBehaviour> group in ActiveViews().GroupBy(v => v.GetType()))
                     {
-                        string handlers = string.Join(", ", Handlers(view).Select(m =>
+                        string handlers = string.Join(", ", Handlers(group.Key).Select(m =>
                             m.Name + "(" + string.Join(", ", m.GetParameters().Select(p => p.ParameterType.Name)) + ")"));
-                        _output.WriteLine("> " + view.GetType().Name + ": " + handlers);
+                        _output.WriteLine("> " + group.Key.Name + (group.Count() > 1 ? " x" + group.Count() : "") + ": " + handlers);
                     }
+                    _output.WriteLine("> buttons: " + string.Join(", ", Controls<Button>().Select(b => b.name).Distinct()));
+                    _output.WriteLine("> toggles: " + string.Join(", ", Controls<Toggle>().Select(t => t.name + (t.isOn ? " (on)" : "")).Distinct()));
                     break;
                 case "click":
                     Click(FindView(words[1]), words[2], words.Skip(3).ToArray());
+                    break;
+                case "press":
+                    Press(words[1]);
                     break;
                 case "type":
                     TypeText(FindView(words[1]), words[2], string.Join(" ", words.Skip(3)));
@@ -83,35 +92,69 @@ namespace Player
                     Application.Quit();
                     break;
                 default:
-                    _output.WriteLine("> commands: views | click View Handler [args] | type View field text | quit");
+                    _output.WriteLine("> commands: views | click View Handler [args] | press Name | type View field text | quit");
                     break;
             }
         }
 
-        private static UnitySceneBehaviour[] ActiveViews()
+        /// <summary>
+        /// The scene views, and the project's components that have handlers (sub-panels, list
+        /// items, popups).
+        /// </summary>
+        private static MonoBehaviour[] ActiveViews()
         {
-            return UnityEngine.Object.FindObjectsOfType<UnitySceneBehaviour>();
+            return UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()
+                .Where(v => v is UnitySceneBehaviour || Handlers(v.GetType()).Length > 0).ToArray();
         }
 
-        private static MethodInfo[] Handlers(UnitySceneBehaviour view)
+        private static T[] Controls<T>() where T : Selectable
         {
-            return view.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-                .Where(m => m.Name.StartsWith("On") && !m.IsSpecialName && m.DeclaringType.Assembly == view.GetType().Assembly
-                    && !cMessages.Contains(m.Name))
+            return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.IsActive()).ToArray();
+        }
+
+        private static MethodInfo[] Handlers(Type type)
+        {
+            return type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
+                .Where(m => m.Name.StartsWith("On") && !m.IsSpecialName && m.DeclaringType.Assembly == typeof(TouchInput).Assembly
+                    && !cMessages.Contains(m.Name) && (m.DeclaringType.Namespace == null || !m.DeclaringType.Namespace.StartsWith("UnityEngine")))
                 .ToArray();
         }
 
-        private static UnitySceneBehaviour FindView(string name)
+        /// <summary>
+        /// "Name" or "Name#N": the Nth (from 1) of those whose type or object name is Name.
+        /// </summary>
+        private static T Pick<T>(IEnumerable<T> candidates, string name, Func<T, string> typeName) where T : Component
         {
-            UnitySceneBehaviour view = ActiveViews().FirstOrDefault(v => v.GetType().Name == name || v.gameObject.name == name);
-            if (view == null)
-                throw new ArgumentException("No active view " + name);
-            return view;
+            string[] parts = name.Split('#');
+            int index = parts.Length > 1 ? int.Parse(parts[1], CultureInfo.InvariantCulture) - 1 : 0;
+            T found = candidates.Where(c => typeName(c) == parts[0] || c.name == parts[0]).Skip(index).FirstOrDefault();
+            if (found == null)
+                throw new ArgumentException("No active " + typeof(T).Name + " " + name);
+            return found;
         }
 
-        private void Click(UnitySceneBehaviour view, string handlerName, string[] args)
+        private static MonoBehaviour FindView(string name)
         {
-            MethodInfo handler = Handlers(view).FirstOrDefault(m => m.Name == handlerName && m.GetParameters().Length == args.Length);
+            return Pick(ActiveViews(), name, v => v.GetType().Name);
+        }
+
+        /// <summary>
+        /// A tap on a button or toggle: its pointer click, which fires onClick or flips the toggle.
+        /// </summary>
+        private void Press(string name)
+        {
+            Selectable control = Pick(Controls<Button>().Cast<Selectable>().Concat(Controls<Toggle>()), name, c => c.GetType().Name);
+            var tap = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+            if (control is Button)
+                ((Button)control).OnPointerClick(tap);
+            else
+                ((Toggle)control).OnPointerClick(tap);
+            _output.WriteLine("> pressed " + name + (control is Toggle ? (((Toggle)control).isOn ? " (on)" : " (off)") : ""));
+        }
+
+        private void Click(MonoBehaviour view, string handlerName, string[] args)
+        {
+            MethodInfo handler = Handlers(view.GetType()).FirstOrDefault(m => m.Name == handlerName && m.GetParameters().Length == args.Length);
             if (handler == null)
                 throw new ArgumentException(view.GetType().Name + " has no handler " + handlerName + " taking " + args.Length + " arguments");
 
@@ -127,7 +170,7 @@ namespace Player
         /// <summary>
         /// The input field is the view's field or property of that name, or the child of that name.
         /// </summary>
-        private void TypeText(UnitySceneBehaviour view, string fieldName, string text)
+        private void TypeText(MonoBehaviour view, string fieldName, string text)
         {
             InputField input = null;
             for (Type type = view.GetType(); type != null && input == null; type = type.BaseType)

@@ -49,6 +49,7 @@ namespace UnityEngine
             }
             copy._activeSelf = parent != null && source._activeSelf;
             copy.tag = source.tag;
+            copy._placeholder = source._placeholder;
             copy.layer = source.layer;
             copy._transform.CopyFrom(source._transform);
             if (parent != null)

@@ -209,6 +209,15 @@ namespace UnityEngine
             }
         }
 
+        // A finished level load resumes at once the coroutines waiting on it, as the engine's does:
+        // they see the loaded scene before its objects' first Start and Update.
+        public static void ResumeWaitingOn(AsyncOperation operation)
+        {
+            foreach (Coroutine w in Running.ToArray())
+                if (!w._finished && w._wait == Coroutine.Wait.Done && w._waitOn == operation)
+                    Step(w);
+        }
+
         // A routine that ends by itself resumes at once the coroutines waiting on it.
         private static void Finish(Coroutine c)
         {

@@ -11,6 +11,9 @@ namespace UnityEngine
         internal bool _activeSelf = true;
         internal bool _dontDestroyOnLoad;
         internal bool _destroying;
+        // A blank placeholder of the level loader (or a clone of one): it gives the project
+        // component that the code asks of it, as the scene's object would have held it.
+        internal bool _placeholder;
         private string _tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
@@ -83,6 +86,12 @@ namespace UnityEngine
 
         public Component GetComponent(Type type)
         {
+            Component c = FindComponent(type);
+            return c != null || !_placeholder ? c : LevelLoader.AddBlank(this, type);
+        }
+
+        private Component FindComponent(Type type)
+        {
             foreach (Component c in _components)
                 if (type.IsInstanceOfType(c)) return c;
             return null;
@@ -117,12 +126,18 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy) return null;
-            Component c = GetComponent(type);
+            Component c = FindInChildren(type, includeInactive);
+            return c != null || !_placeholder ? c : LevelLoader.AddBlank(this, type);
+        }
+
+        private Component FindInChildren(Type type, bool includeInactive)
+        {
+            Component c = FindComponent(type);
             if (c != null) return c;
             foreach (Transform child in _transform._children)
             {
                 if (!includeInactive && !child._gameObject._activeSelf) continue;
-                c = child._gameObject.GetComponentInChildren(type, includeInactive);
+                c = child._gameObject.FindInChildren(type, includeInactive);
                 if (c != null) return c;
             }
             return null;
@@ -145,6 +160,8 @@ namespace UnityEngine
             List<Component> list = new List<Component>();
             if (includeInactive || activeInHierarchy)
                 CollectInChildren(type, includeInactive, list);
+            if (list.Count == 0 && _placeholder && (includeInactive || activeInHierarchy))
+                list.AddRange(LevelLoader.AddBlankChildren(this, type));
             return list.ToArray();
         }
 
@@ -168,7 +185,7 @@ namespace UnityEngine
             for (Transform t = _transform; t != null; t = t._parent)
             {
                 if (!t._gameObject.activeInHierarchy) continue;
-                Component c = t._gameObject.GetComponent(type);
+                Component c = t._gameObject.FindComponent(type);
                 if (c != null) return c;
             }
             return null;

@@ -10,9 +10,12 @@ namespace UnityEngine
     // Application.LoadLevel*: there are no scene files. A load builds, in the next frame, a top-level
     // GameObject named after the scene carrying the project's "<name>Behaviour" MonoBehaviour (if any),
     // whose null serialized fields get blank placeholders, as the scene's data would have set them.
+    // A placeholder object (and each clone of it) gives any project component asked of it, and a
+    // serialized array or list holds BlankElements blank elements.
     internal static class LevelLoader
     {
         private const int MaxDepth = 3;
+        internal const int BlankElements = 20;
         private const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         private sealed class Load
@@ -23,6 +26,7 @@ namespace UnityEngine
         }
 
         private static readonly List<Load> Pending = new List<Load>();
+        private static readonly List<AsyncOperation> Completed = new List<AsyncOperation>();
         private static Dictionary<string, Type> _viewTypes;
 
         public static string LoadedLevelName { get; private set; } = string.Empty;
@@ -56,12 +60,24 @@ namespace UnityEngine
                     Debug.LogException(e);
                 }
                 load.Operation._isDone = true;
+                Completed.Add(load.Operation);
             }
+        }
+
+        // After the loaded scenes' Start: the coroutines waiting on their loads go on before
+        // the scenes' first Update.
+        public static void ResumeCompleted()
+        {
+            AsyncOperation[] operations = Completed.ToArray();
+            Completed.Clear();
+            foreach (AsyncOperation operation in operations)
+                CoroutineScheduler.ResumeWaitingOn(operation);
         }
 
         public static void Reset()
         {
             Pending.Clear();
+            Completed.Clear();
             LoadedLevelName = string.Empty;
         }
 
@@ -82,12 +98,78 @@ namespace UnityEngine
             return go;
         }
 
-        // A data asset that is not there: a blank instance whose serialized fields are empty.
+        // A data asset that is not there: a blank instance whose serialized fields are blank.
         internal static ScriptableObject BlankAsset(Type type)
         {
             var asset = (ScriptableObject)Activator.CreateInstance(type, true);
             FillFields(asset, null, 0);
             return asset;
+        }
+
+        // The project component (or UI component) that a placeholder object is asked for and lacks:
+        // a blank one, its serialized fields filled before it wakes. Null for other engine types.
+        internal static Component AddBlank(GameObject go, Type type)
+        {
+            if (!IsBlankable(type) || go._destroyed)
+                return null;
+            if (IsEngineType(type))
+            {
+                Component control = go.AddComponent(type);
+                if (control != null) control.OnPlaceholder();
+                MarkPlaceholder(go);
+                return control;
+            }
+            Component c = Lifecycle.Create(type);
+            if (c == null) return null;
+            Lifecycle.Attach(go, c);
+            c.OnAttached();
+            FillFields(c, go, 1);
+            if (go.activeInHierarchy) Lifecycle.Refresh((MonoBehaviour)c);
+            return c;
+        }
+
+        // The components that a placeholder object is asked for among its children and lacks:
+        // BlankElements blank children carrying one each, as a serialized array holds them.
+        internal static List<Component> AddBlankChildren(GameObject go, Type type)
+        {
+            List<Component> added = new List<Component>();
+            for (int i = 0; i < BlankElements && IsBlankable(type); i++)
+            {
+                Component c = AddBlank(Child(go, type.Name), type);
+                if (c != null) added.Add(c);
+            }
+            return added;
+        }
+
+        // The parts that a control's placeholder made for itself (a text, a scroll view's content)
+        // are placeholders too.
+        private static void MarkPlaceholder(GameObject go)
+        {
+            go._placeholder = true;
+            foreach (Transform child in go._transform._children)
+                MarkPlaceholder(child._gameObject);
+        }
+
+        private static bool IsBlankable(Type type)
+        {
+            bool ui = type == typeof(CanvasGroup) || (type.Namespace == "UnityEngine.UI" && typeof(Component).IsAssignableFrom(type));
+            return (ui || (typeof(MonoBehaviour).IsAssignableFrom(type) && !IsEngineType(type))) && !type.IsAbstract && !type.ContainsGenericParameters;
+        }
+
+        // A prefab that is not there: a blank placeholder object outside the scene (under an
+        // inactive holder, so it wakes only as a clone).
+        internal static GameObject BlankPrefab(string name)
+        {
+            GameObject holder = GameObject.Find("/Blank prefabs") ?? Lifecycle.GameObjects.FirstOrDefault(g => !g._destroyed && g.name == "Blank prefabs" && g._transform._parent == null);
+            if (holder == null)
+            {
+                holder = new GameObject("Blank prefabs");
+                holder._activeSelf = false;
+                holder._dontDestroyOnLoad = true;
+            }
+            GameObject prefab = Child(holder, name);
+            prefab.AddComponent<UI.Image>();
+            return prefab;
         }
 
         private static void Build(string sceneName)
@@ -164,7 +246,9 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in SerializedFields(target.GetType()))
             {
-                if (f.GetValue(target) != null) continue;
+                // A collection that the scene would fill counts as unset while it is empty.
+                object current = f.GetValue(target);
+                if (current != null && !((current is Array || current is System.Collections.IList) && ((System.Collections.ICollection)current).Count == 0)) continue;
                 object value = Placeholder(f.FieldType, f.Name, owner, depth);
                 if (value != null) f.SetValue(target, value);
             }
@@ -173,8 +257,16 @@ namespace UnityEngine
         private static object Placeholder(Type type, string fieldName, GameObject owner, int depth)
         {
             if (type == typeof(string)) return string.Empty;
-            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+            {
+                Type elementType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                // Elements that cannot be made blank leave it empty.
+                object first = Placeholder(elementType, fieldName, owner, depth);
+                Array elements = Array.CreateInstance(elementType, first != null || elementType.IsValueType ? BlankElements : 0);
+                for (int i = 0; i < elements.Length; i++)
+                    elements.SetValue(i == 0 ? first : Placeholder(elementType, fieldName, owner, depth), i);
+                return type.IsArray ? elements : Activator.CreateInstance(type, elements);
+            }
             if (type == typeof(AnimationCurve)) return new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f));
             if (type.IsAbstract || type.IsInterface || type.IsValueType) return null;
             if (owner == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))) return null;
@@ -191,11 +283,12 @@ namespace UnityEngine
                 GameObject child = Child(owner, fieldName);
                 Component c = child.AddComponent(type);
                 if (c != null) c.OnPlaceholder();
+                MarkPlaceholder(child);
                 if (c != null && typeof(MonoBehaviour).IsAssignableFrom(type) && !IsEngineType(type) && depth + 1 < MaxDepth)
                     FillFields(c, child, depth + 1);
                 return c;
             }
-            if (typeof(Object).IsAssignableFrom(type)) return null;
+            if (typeof(Object).IsAssignableFrom(type)) return Resources.Blank(type, fieldName);
             if (type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null && depth + 1 < MaxDepth)
             {
                 object instance = Activator.CreateInstance(type);
@@ -209,6 +302,7 @@ namespace UnityEngine
         {
             // A scene's objects sit in its canvas, so they are UI objects.
             GameObject child = new GameObject(name, typeof(RectTransform));
+            child._placeholder = true;
             child._transform._parent = owner._transform;
             owner._transform._children.Add(child._transform);
             return child;

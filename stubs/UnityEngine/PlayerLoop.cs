@@ -31,6 +31,7 @@ namespace UnityEngine
                 Time.Advance(deltaTime);
                 LevelLoader.CompletePending();
                 RunStarts();
+                LevelLoader.ResumeCompleted();
                 AI.NavMeshAgent.StepAll(Time.deltaTime);   // agents move before Update
                 RunMessage("Update");
                 CoroutineScheduler.RunPhase(false);

@@ -3,14 +3,21 @@ using System;
 
 namespace UnityEngine
 {
-    // There are no assets: Load returns null, except for art types and data assets, which get a blank
-    // placeholder named after the path.
+    // There are no assets: Load gives a blank placeholder of the type asked, named after the path
+    // (a prefab, art, a data asset), or null for other types.
     public static class Resources
     {
         public static Object Load(string path) { return null; }
 
         public static Object Load(string path, Type systemTypeInstance)
         {
+            return Blank(systemTypeInstance, path);
+        }
+
+        internal static Object Blank(Type systemTypeInstance, string path)
+        {
+            if (systemTypeInstance == typeof(GameObject))
+                return LevelLoader.BlankPrefab(AssetName(path));
             Object placeholder = null;
             if (systemTypeInstance == typeof(Sprite))
                 placeholder = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
@@ -22,8 +29,14 @@ namespace UnityEngine
                 placeholder = new AudioClip();
             else if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance) && !systemTypeInstance.IsAbstract)
                 placeholder = LevelLoader.BlankAsset(systemTypeInstance);
-            if (placeholder != null) placeholder.name = path;
+            if (placeholder != null) placeholder.name = AssetName(path);
             return placeholder;
+        }
+
+        // An asset is named without its folders, as in Unity.
+        private static string AssetName(string path)
+        {
+            return path == null ? string.Empty : path.Substring(path.LastIndexOf('/') + 1);
         }
 
         public static T Load<T>(string path)

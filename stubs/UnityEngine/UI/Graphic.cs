@@ -28,7 +28,12 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour, ICanvasElement
     {
         public virtual Color color { get; set; } = Color.white;
-        public virtual Material material { get; set; }
+        private Material _material;
+        private static Material _defaultMaterial;
+
+        // As in Unity: without a material of its own, the shared default UI material.
+        public virtual Material material { get { return _material ?? defaultMaterial; } set { _material = value; } }
+        public virtual Material defaultMaterial { get { return _defaultMaterial ?? (_defaultMaterial = new Material(Shader.Find("UI/Default"))); } }
         public virtual Material materialForRendering { get { return material; } }
         public virtual Texture mainTexture { get { return null; } }
         public bool raycastTarget { get; set; } = true;
