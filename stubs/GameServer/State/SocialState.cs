@@ -8,8 +8,8 @@ namespace GameServer
     /// <summary>
     /// The mail and friends side of the state: the users' letters and the transfer offers between
     /// friends (mail.json), the Facebook accounts and their friends (facebook.json, the graph the
-    /// stand-in's sign-in tokens open), the friends of each user (users.json "friendIds") and the
-    /// feedback sent.
+    /// stand-in's sign-in tokens open), the friends of each user and the progress of the day's
+    /// quests made at start (users.json "friendIds", "questProgressToday") and the feedback sent.
     /// </summary>
     internal sealed partial class GameState
     {
@@ -108,14 +108,21 @@ namespace GameServer
             return string.IsNullOrEmpty(facebookId) ? null : _users.Find(u => u.FacebookId == facebookId);
         }
 
-        /// <summary>Loads mail.json (letters, and offers of a squad player of the sender's team), facebook.json and the friends of users.json.</summary>
+        /// <summary>Loads mail.json (letters, and offers of a squad player of the sender's team), facebook.json and the friends and quest progress of users.json.</summary>
         private void LoadSocial(string dataFolder)
         {
             foreach (JsonObject item in Items(ReadFile(dataFolder, "users.json"), "users"))
             {
                 UserRecord user = FindUser(Json.Int(item["userId"], 0));
-                if (user != null)
-                    user.FriendIds.AddRange(Ints(item, "friendIds"));
+                if (user == null)
+                    continue;
+                user.FriendIds.AddRange(Ints(item, "friendIds"));
+                var progress = item["questProgressToday"] as JsonObject;
+                if (progress == null)
+                    continue;
+                user.DailyQuestsDate = DateTime.UtcNow.Date;
+                foreach (KeyValuePair<string, JsonNode> pair in progress)
+                    user.QuestProgress[int.Parse(pair.Key)] = Json.Int(pair.Value, 0);
             }
 
             _facebookAccounts.AddRange(Items(ReadFile(dataFolder, "facebook.json"), "accounts"));

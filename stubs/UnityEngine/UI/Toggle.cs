@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.UI): only the members the project uses.
 // A toggle keeps isOn and calls its onValueChanged listeners when it changes; in an active group
 // at most one toggle is on (and one always is unless the group allows switching off), as in Unity.
+// A blank scene's toggle asked for its group gets a blank one on its parent.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +20,7 @@ namespace UnityEngine.UI
         private bool _isOn;
         private ToggleGroup _group;
         private ToggleGroup _registeredIn;
+        private bool _placeholder;
 
         public ToggleTransition toggleTransition = ToggleTransition.Fade;
         public Graphic graphic;
@@ -26,7 +28,15 @@ namespace UnityEngine.UI
 
         public ToggleGroup group
         {
-            get { return _group; }
+            get
+            {
+                // A blank scene's toggle has no group from the inspector: the one the code asks
+                // of it is a blank group on its parent, shared with the parent's other toggles
+                // asked for theirs.
+                if (_group == null && _placeholder && transform.parent != null)
+                    group = transform.parent.GetComponent<ToggleGroup>() ?? transform.parent.gameObject.AddComponent<ToggleGroup>();
+                return _group;
+            }
             set
             {
                 _group = value;
@@ -103,6 +113,7 @@ namespace UnityEngine.UI
         internal override void OnPlaceholder()
         {
             base.OnPlaceholder();
+            _placeholder = true;
             if (graphic == null)
             {
                 GameObject mark = new GameObject("Checkmark");

@@ -1,0 +1,174 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CricketManager.Game;
+using Facebook.Unity;
+using PrineFen.Foundation;
+using PrineFen.Foundation.Unity;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The jobs reached from the game menu (daily bonus and quests, shop, mail, friends), the game
+	/// started as the player starts it for the seed user and driven by the Player's typed lines,
+	/// against the game-server stand-in.
+	/// </summary>
+	public class MenuJobTests : ServerTest
+	{
+		private readonly List<string> _frames = new List<string>();
+		private readonly List<string> _log = new List<string>();
+		private readonly StringWriter _output = new StringWriter();
+		private readonly Player.TouchInput _touch;
+
+		public MenuJobTests()
+		{
+			Server.Log = line => { lock (_frames) _frames.Add(line); };
+			Application.logMessageReceived += OnLog;
+			Directory.CreateDirectory(DataFolder);
+			File.WriteAllText(Path.Combine(DataFolder, "device-id"), "registered-device");
+			_touch = new Player.TouchInput(TextReader.Null, _output);
+			Player.FirstScene.Load();
+			// The menu has shown once it checks the day's log-in bonus.
+			WaitUntil(() => Sent("get-daily-bonus-info"), 60f);
+		}
+
+		public override void Dispose()
+		{
+			Application.logMessageReceived -= OnLog;
+			FB.StandInReset();
+			UnityPurchasing.StandInReset();
+			Advertisement.StandInReset();
+			base.Dispose();
+		}
+
+		private IUserGameData Data
+		{
+			get { return UnityDependencyResolver.Resolve<IUserGameData>(Object.FindObjectOfType<UnityAppStateManager>().gameObject); }
+		}
+
+		private IAppStateManager States
+		{
+			get { return UnityDependencyResolver.Resolve<IAppStateManager>(Object.FindObjectOfType<UnityAppStateManager>().gameObject); }
+		}
+
+		private void OnLog(string condition, string stackTrace, LogType type)
+		{
+			lock (_log) _log.Add(condition + (type == LogType.Exception ? stackTrace : ""));
+		}
+
+		private bool Sent(string url, int times = 1)
+		{
+			lock (_frames) return _frames.Count(f => f.StartsWith("#") && f.Contains("\"url\":\"" + url + "\"")) >= times;
+		}
+
+		private bool Logged(string text)
+		{
+			lock (_log) return _log.Any(l => l.Contains(text));
+		}
+
+		/// <summary>Typed lines, one after another, each after the frames its taps start.</summary>
+		private void Type(params string[] lines)
+		{
+			foreach (string line in lines)
+			{
+				_touch.Execute(line);
+				RunFrames(3);
+			}
+		}
+
+		[Fact]
+		public void DailyBonusOpensByItselfAndIsCollectedOnce()
+		{
+			WaitUntil(() => Data.User.IsBonusWarningShown && Data.User.DailyBonusesInfo != null);
+			DailyBonusItem today = Data.User.DailyBonusesInfo.DailyBonusItems[0];
+			int coins = Data.UserBalance.Coins;
+
+			// The balance shown before holds neither the day's log-in bonus nor this one.
+			Type("click DailyBonusItemPanel OnBonusClicked");
+			WaitUntil(() => today.IsCollected && Data.UserBalance.Coins >= coins + today.BonusAmount);
+			coins = Data.UserBalance.Coins;
+
+			Type("click DailyBonusItemPanel OnBonusClicked");
+			WaitUntil(() => Logged("Text='The daily bonus is already collected today'"));
+			Assert.Equal(coins, Data.UserBalance.Coins);
+		}
+
+		[Fact]
+		public void DailyQuestRewardsAndTheInvitesProgressEvent()
+		{
+			FB.StandInSetAccount("fb-1", "fb-token-1", true);
+			Type("click GameMenuUIBehaviour OnDailyQuestButtonClicked");
+			WaitUntil(() => Data.User.DailyQuestInfo != null);
+			DailyQuestInfo quests = Data.User.DailyQuestInfo;
+			Assert.Equal(new[] { true, true, true, false }, quests.DailyQuests.Select(q => q.CanCollectReward));
+
+			// The finished quests' rewards; the main one is not ready while the invite quest is open.
+			Type("click DailyQuestItemPanel#1 OnButtonClicked", "click DailyQuestItemPanel#2 OnButtonClicked", "click DailyQuestItemPanel#3 OnButtonClicked");
+			WaitUntil(() => quests.DailyQuests.Take(3).All(q => q.IsCollected));
+			Type("click DailyQuestInfoPanel OnTakeMainRewardClicked");
+			WaitUntil(() => Logged("Text='The main quest cannot be collected'"));
+
+			// Inviting the Facebook friends who do not play moves the invite quest on.
+			Type("click GameMenuUIBehaviour OnDailyQuestButtonClicked", "click GameMenuUIBehaviour OnFriendsButtonClicked");
+			WaitUntil(() => Logged("LogScreen: Friend_list_screen"));
+			Type("click FriendsListBehaviour OnBottomInviteClicked");
+			WaitUntil(() => Logged("LogScreen: Friend_invite_window"));
+			Type("click FriendsListBehaviour OnSendButtonClicked");
+			WaitUntil(() => Data.User.DailyQuestInfo != quests && Data.User.DailyQuestInfo.DailyQuests[3].CanCollectReward);
+
+			Type("click FriendsRootBehaviour OnBackButtonClicked");
+			WaitUntil(() => States.ActiveState is GameMenuState && Object.FindObjectOfType<GameMenuUIState>() != null, 30f);
+			int coins = Data.UserBalance.Coins;
+			Type("click GameMenuUIBehaviour OnDailyQuestButtonClicked", "click DailyQuestItemPanel#4 OnButtonClicked");
+			WaitUntil(() => Data.User.DailyQuestInfo.DailyQuests[3].IsCollected);
+			Type("click DailyQuestInfoPanel OnTakeMainRewardClicked");
+			WaitUntil(() => Data.User.DailyQuestInfo.IsCollected && Data.UserBalance.Coins == coins + 300);
+		}
+
+		/// <summary>The shop from the money panel's "+", its three lists loaded.</summary>
+		private ShopState OpenShop(string section)
+		{
+			Type("click GameMenuUIBehaviour OnAddCurrencyClicked " + section);
+			WaitUntil(() => States.ActiveState is ShopState && Object.FindObjectOfType<ShopBehaviour>() != null
+				&& Data.SoftCurrencyItems != null && Data.HardCurrencyItems != null && Data.BoosterItems != null, 30f);
+			RunFrames(20);
+			return (ShopState)States.ActiveState;
+		}
+
+		/// <summary>A tap on a button the code wired itself (as "press" does), found by its owner.</summary>
+		private void Tap(UnityEngine.UI.Button button)
+		{
+			button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
+			RunFrames(3);
+		}
+
+		[Fact]
+		public void ShopSellsBoostersAndItsUnpaidAndAdOffersGiveNothing()
+		{
+			OpenShop("SoftCurrency");
+			Assert.Equal(new[] { 3, 3, 4 }, new[] { Data.SoftCurrencyItems.Length, Data.HardCurrencyItems.Length, Data.BoosterItems.Length });
+
+			// The billing stand-in answers unpaid: the code's own failure, nothing sent or credited.
+			Type("press _buyButton");
+			WaitUntil(() => Logged("Text='Purchase not completed'"));
+			// No ad is ready: the commercial started is not shown and the code says so.
+			Type("click ShopBehaviour OnGetFreeClicked");
+			WaitUntil(() => Logged("Advertisement is not ready"));
+			Assert.True(Sent("start-commercial"));
+
+			int banknotes = Data.UserBalance.Boosters;
+			Type("click ShopBehaviour OnToggleClicked True 2");
+			WaitUntil(() => Object.FindObjectsOfType<ShopBoosterSlot>().Any(b => b.BoosterData != null));
+			Tap(Object.FindObjectsOfType<ShopBoosterSlot>().First(b => b.BoosterData != null && b.BoosterData.BoosterId == 1).BuyButton);
+			WaitUntil(() => Data.BoosterItems[0].IsBought && Data.UserBalance.Boosters == banknotes - Data.BoosterItems[0].Price);
+
+			Type("click ShopBehaviour OnBackButtonClicked");
+			WaitUntil(() => States.ActiveState is GameMenuState, 30f);
+			Assert.False(Sent("buy-currency") || Sent("reward-commercial"));
+		}
+	}
+}
