@@ -170,5 +170,104 @@ namespace Game.Tests
 			WaitUntil(() => States.ActiveState is GameMenuState, 30f);
 			Assert.False(Sent("buy-currency") || Sent("reward-commercial"));
 		}
+
+		[Fact]
+		public void PaidCurrencyIsCreditedAndConfirmedADeclinedOneIsNot()
+		{
+			// A test's own call gives the billing stand-in a store that declines, then one that pays.
+			UnityPurchasing.StandInBillingAvailable = true;
+			ShopState shop = OpenShop("SoftCurrency");
+			Type("press _buyButton");
+			WaitUntil(() => Logged("Text='Purchase not completed'"));
+			Assert.False(Sent("buy-currency"));
+
+			UnityPurchasing.StandInPurchasesSucceed = true;
+			int coins = Data.UserBalance.Coins;
+			Type("press _buyButton");
+			WaitUntil(() => Sent("buy-currency") && Data.UserBalance.Coins > coins);
+			object controller = typeof(ShopState).GetField("_inAppPurchaseController", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(shop);
+			var store = (IStoreController)typeof(InAppPurchaseController).GetField("_storeController", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(controller);
+			Product product = store.products.WithID(Data.SoftCurrencyItems[0].ProductId);
+			WaitUntil(() => !product.hasReceipt);
+		}
+
+		[Fact]
+		public void ReadyAdIsShownButItsClaimStopsWithoutAKey()
+		{
+			// A test's own call makes an ad ready: the shop shows it when the free coins are asked for.
+			Advertisement.StandInSetReady(true);
+			OpenShop("SoftCurrency");
+			int coins = Data.UserBalance.Coins;
+			Type("click ShopBehaviour OnGetFreeClicked");
+			WaitUntil(() => Logged("[SHOP] OnVideoPlayed: rsaCrypto == null"));
+			RunFrames(20);
+			Assert.True(Sent("start-commercial"));
+			Assert.False(Sent("reward-commercial"));
+			Assert.Equal(coins, Data.UserBalance.Coins);
+		}
+
+		private List<LetterData> Letters(ELetterCategory category)
+		{
+			return Data.Mail.MailSectionInfos[category].Messages;
+		}
+
+		[Fact]
+		public void MailLetterReadDeletedAndLinkedToTheHospital()
+		{
+			Type("click GameMenuUIBehaviour OnMailButtonClicked");
+			WaitUntil(() => Object.FindObjectOfType<MailTeamBehaviour>() != null && Letters(ELetterCategory.Team) != null, 30f);
+			RunFrames(20);
+			Assert.Equal(10, Letters(ELetterCategory.Team).Count);
+
+			// Read the first letter, delete the second.
+			Type("click MailTeamBehaviour OnUiElementClicked 0 0", "click MailTeamBehaviour OnDelete 1");
+			WaitUntil(() => Sent("set-message-read") && Sent("delete-message"));
+			Assert.True(Letters(ELetterCategory.Team)[0].IsRead);
+			Assert.Equal(9, Letters(ELetterCategory.Team).Count);
+
+			// The hospital letter leads to the hospital's insurance beds.
+			int hospital = Letters(ELetterCategory.Team).FindIndex(l => l.ContentType == ELetterContentType.HOSPITAL_READY);
+			Type("click MailTeamBehaviour OnInitUiElementContent " + hospital, "press _buttonElement(Clone)");
+			WaitUntil(() => Object.FindObjectOfType<HospitalSlotsState>() != null, 30f);
+			Assert.Contains(EHealingType.Insurance, Object.FindObjectOfType<HospitalSlotsState>().StateArguments.OfType<EHealingType>());
+		}
+
+		[Fact]
+		public void MailGiftAcceptedOfferFiltersAndClear()
+		{
+			Type("click GameMenuUIBehaviour OnMailButtonClicked");
+			WaitUntil(() => Object.FindObjectOfType<MailTeamBehaviour>() != null && Letters(ELetterCategory.Team) != null, 30f);
+			RunFrames(20);
+
+			// The news tab's promo letter gives its gift once.
+			Type("click MailRootBehaviour OnToggleClicked True 1");
+			WaitUntil(() => Object.FindObjectOfType<MailNewsBehaviour>() != null && Letters(ELetterCategory.News) != null, 30f);
+			RunFrames(40);
+			int coins = Data.UserBalance.Coins;
+			int banknotes = Data.UserBalance.Boosters;
+			Type("click MailNewsBehaviour OnInitUiElementContent 0", "click MailNewsBehaviour OnTakeGiftClicked");
+			WaitUntil(() => Data.UserBalance.Coins >= coins + 1000 && Data.UserBalance.Boosters == banknotes + 5);
+			Type("click MailNewsBehaviour OnTakeGiftClicked");
+			WaitUntil(() => Logged("The gift can no longer be taken"));
+
+			// The contacts tab: the friend's offer of a player, accepted at its price.
+			Type("click MailRootBehaviour OnToggleClicked True 2");
+			WaitUntil(() => Object.FindObjectOfType<MailContactsBehaviour>() != null && Letters(ELetterCategory.Offers) != null && Data.Friends != null, 30f);
+			RunFrames(40);
+			var offer = (MailContactsItem)Letters(ELetterCategory.Offers)[0].ContentParams[ELetterParamType.ItemData];
+			Type("click MailContactsBehaviour OnInitUiElementContent 0", "click MailContactsBehaviour OnProposalClicked");
+			WaitUntil(() => Sent("send-offer-response") && Data.UserPlayers != null && Data.UserPlayers.Any(p => p.PlayerId == offer.PlayerId));
+
+			// The team tab's finance and stadium filters load theirs; clear all empties the one shown.
+			Type("click MailRootBehaviour OnToggleClicked True 0");
+			WaitUntil(() => Object.FindObjectOfType<MailTeamState>() != null && Object.FindObjectOfType<MailTeamBehaviour>() != null, 30f);
+			RunFrames(40);
+			Type("click MailTeamBehaviour OnFilterToggleClicked 1");
+			WaitUntil(() => Letters(ELetterCategory.Finance) != null && Letters(ELetterCategory.Finance).Count == 2);
+			Type("click MailTeamBehaviour OnFilterToggleClicked 2");
+			WaitUntil(() => Letters(ELetterCategory.Stadium) != null && Letters(ELetterCategory.Stadium).Count == 1);
+			Type("click MailRootBehaviour OnClearAllMailClicked");
+			WaitUntil(() => Sent("clear-messages") && Letters(ELetterCategory.Stadium) == null);
+		}
 	}
 }
