@@ -12,23 +12,8 @@ namespace Game.Tests
 	/// The game started as the player starts it, from its first scene, against the game-server
 	/// stand-in.
 	/// </summary>
-	public class ScreenTests : ServerTest
+	public class ScreenTests : MenuTest
 	{
-		private IAppStateManager States
-		{
-			get
-			{
-				var manager = Object.FindObjectOfType<UnityAppStateManager>();
-				return manager != null ? UnityDependencyResolver.Resolve<IAppStateManager>(manager.gameObject) : null;
-			}
-		}
-
-		private void StartGame()
-		{
-			Player.FirstScene.Load();
-			WaitUntil(() => States != null && States.ActiveState is LoginSceneState, 30f);
-		}
-
 		[Fact]
 		public void NewDeviceLogsInAndIsAskedForItsTeam()
 		{

@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using System.IO;
+using CricketManager.Game;
+using PrineFen.Foundation;
+using PrineFen.Foundation.Unity;
+using UnityEngine;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The game started as the player starts it, from its first scene, against the game-server
+	/// stand-in, and driven by the Player's typed lines.
+	/// </summary>
+	public abstract class MenuTest : ServerTest
+	{
+		protected readonly StringWriter Output = new StringWriter();
+		protected readonly List<string> Exceptions = new List<string>();
+		protected readonly Player.TouchInput Touch;
+
+		protected MenuTest()
+		{
+			Touch = new Player.TouchInput(TextReader.Null, Output);
+			Application.logMessageReceived += OnException;
+		}
+
+		public override void Dispose()
+		{
+			Application.logMessageReceived -= OnException;
+			base.Dispose();
+		}
+
+		protected IAppStateManager States
+		{
+			get
+			{
+				var manager = Object.FindObjectOfType<UnityAppStateManager>();
+				return manager != null ? UnityDependencyResolver.Resolve<IAppStateManager>(manager.gameObject) : null;
+			}
+		}
+
+		protected void StartGame()
+		{
+			Player.FirstScene.Load();
+			WaitUntil(() => States != null && States.ActiveState is LoginSceneState, 30f);
+		}
+
+		/// <summary>
+		/// The seeded registered device logs in and goes on to the game menu, its panels filled.
+		/// </summary>
+		protected void StartAtGameMenu()
+		{
+			Directory.CreateDirectory(DataFolder);
+			File.WriteAllText(Path.Combine(DataFolder, "device-id"), "registered-device");
+			StartGame();
+			WaitForMenu(60f);
+		}
+
+		protected void WaitForMenu(float seconds = 15f)
+		{
+			WaitUntil(() => States.ActiveState is GameMenuState && Object.FindObjectOfType<GameMenuUIState>() != null
+				&& Object.FindObjectOfType<GameMenuUIBehaviour>() != null, seconds);
+			// The menu's panels fill in the frames after its state is set.
+			PlayerLoop.RunUntil(() => false, 1f);
+		}
+
+		/// <summary>
+		/// A typed line of the Player, as a tap.
+		/// </summary>
+		protected void Tap(string line)
+		{
+			Touch.Execute(line);
+		}
+
+		protected T WaitFor<T>(float seconds = 15f) where T : Object
+		{
+			T found = null;
+			WaitUntil(() => (found = Object.FindObjectOfType<T>()) != null, seconds);
+			return found;
+		}
+
+		private void OnException(string condition, string stackTrace, LogType type)
+		{
+			if (type == LogType.Exception)
+				Exceptions.Add(condition + "\n" + stackTrace);
+		}
+	}
+}
