@@ -154,7 +154,10 @@ namespace Player
 
         private void Click(MonoBehaviour view, string handlerName, string[] args)
         {
-            MethodInfo handler = Handlers(view.GetType()).FirstOrDefault(m => m.Name == handlerName && m.GetParameters().Length == args.Length);
+            // A handler, or another public method of the project's that a scene's event calls.
+            MethodInfo handler = view.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+                .FirstOrDefault(m => m.Name == handlerName && m.GetParameters().Length == args.Length && m.DeclaringType.Assembly == typeof(TouchInput).Assembly
+                    && (m.DeclaringType.Namespace == null || !m.DeclaringType.Namespace.StartsWith("UnityEngine")));
             if (handler == null)
                 throw new ArgumentException(view.GetType().Name + " has no handler " + handlerName + " taking " + args.Length + " arguments");
 
@@ -195,6 +198,20 @@ namespace Player
 
         private static object Convert(string text, Type type)
         {
+            // An event's data: a tap on the active object of that name (Name#N).
+            if (typeof(BaseEventData).IsAssignableFrom(type))
+            {
+                GameObject target = Pick(UnityEngine.Object.FindObjectsOfType<Transform>(), text, t => t.name).gameObject;
+                return new PointerEventData(EventSystem.current)
+                {
+                    button = PointerEventData.InputButton.Left,
+                    pointerPress = target,
+                    rawPointerPress = target,
+                    pointerEnter = target,
+                    selectedObject = target,
+                    position = target.transform.position
+                };
+            }
             if (type.IsEnum)
                 return Enum.Parse(type, text, true);
             return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);

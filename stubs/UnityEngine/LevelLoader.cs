@@ -181,7 +181,8 @@ namespace UnityEngine
             root.AddComponent<Canvas>();
             root.AddComponent<UI.CanvasScaler>();
             root.AddComponent<UI.GraphicRaycaster>();
-            Child(root, "Camera").AddComponent<Camera>();
+            // The canvas draws with the scene's camera.
+            root.GetComponent<Canvas>().worldCamera = Child(root, "Camera").AddComponent<Camera>();
             Type viewType = FindViewType(sceneName + "Behaviour");
             if (viewType != null)
             {
@@ -273,14 +274,14 @@ namespace UnityEngine
             // An object a view refers to is a UI element of its canvas: a blank image.
             if (type == typeof(GameObject))
             {
-                GameObject element = Child(owner, fieldName);
+                GameObject element = Child(Holder(owner, fieldName), fieldName);
                 element.AddComponent<UI.Image>();
                 return element;
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
-                GameObject child = Child(owner, fieldName);
+                GameObject child = Child(Holder(owner, fieldName), fieldName);
                 Component c = child.AddComponent(type);
                 if (c != null) c.OnPlaceholder();
                 MarkPlaceholder(child);
@@ -296,6 +297,13 @@ namespace UnityEngine
                 return instance;
             }
             return null;
+        }
+
+        // Each field's object sits in a panel of its own, as a scene groups its elements, so that
+        // code that shows or hides an element's parent touches that element only.
+        private static GameObject Holder(GameObject owner, string fieldName)
+        {
+            return Child(owner, fieldName + " panel");
         }
 
         private static GameObject Child(GameObject owner, string name)

@@ -165,6 +165,19 @@ namespace UnityEngine.UI
                 c.transform.SetParent(viewport, false);
                 content = (RectTransform)c.transform;
             }
+            if (horizontalScrollbar == null) horizontalScrollbar = PlaceholderScrollbar("Scrollbar Horizontal", Scrollbar.Direction.LeftToRight);
+            if (verticalScrollbar == null) verticalScrollbar = PlaceholderScrollbar("Scrollbar Vertical", Scrollbar.Direction.BottomToTop);
+        }
+
+        // A scroll view's scrollbar, as the engine's default scroll view has one of each.
+        private Scrollbar PlaceholderScrollbar(string name, Scrollbar.Direction direction)
+        {
+            GameObject bar = new GameObject(name, typeof(RectTransform));
+            bar.transform.SetParent(transform, false);
+            Scrollbar scrollbar = bar.AddComponent<Scrollbar>();
+            scrollbar.direction = direction;
+            scrollbar.OnPlaceholder();
+            return scrollbar;
         }
     }
 
