@@ -43,14 +43,14 @@ namespace GameServer
             return new JsonObject { ["buildingInfo"] = ReplyShapes.Building(context, team, BuildingTypes.TrainingCamp) };
         }
 
-        /// <summary>get-training-slots {token}: {"trainingGrounds":[...]}, each free or locked by the camp's level and the premium grounds bought.</summary>
+        /// <summary>get-training-slots {token}: {"trainingGrounds":[...]}, each busy with its training, or free or locked by the camp's level and the premium grounds bought.</summary>
         private JsonObject GetTrainingSlots(RpcContext context)
         {
             TeamRecord team = RequireTeam(context);
             int campLevel = context.State.Building(team, BuildingTypes.TrainingCamp).Level;
             var grounds = new JsonArray();
             foreach (JsonObject ground in context.State.Catalog.TrainingGrounds)
-                grounds.Add(ReplyShapes.TrainingGround(team, campLevel, ground));
+                grounds.Add(ReplyShapes.TrainingSlot(context, team, campLevel, ground));
             return new JsonObject { ["trainingGrounds"] = grounds };
         }
 

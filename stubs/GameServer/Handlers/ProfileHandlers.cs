@@ -129,7 +129,7 @@ namespace GameServer
                 int campLevel = context.State.Building(team, BuildingTypes.TrainingCamp).Level;
                 foreach (JsonObject ground in context.State.Catalog.TrainingGrounds)
                 {
-                    if (Json.Text(ReplyShapes.TrainingGround(team, campLevel, ground)["status"]) == "free")
+                    if (Json.Text(ReplyShapes.TrainingSlot(context, team, campLevel, ground)["status"]) == "free")
                         freeGrounds++;
                 }
 

@@ -5,8 +5,8 @@ using System.Text.Json.Nodes;
 
 namespace GameServer
 {
-    /// <summary>One rpc url's answer: the reply's "data" object (null means {}), or an RpcException.</summary>
-    internal delegate JsonObject RpcHandler(RpcContext context);
+    /// <summary>One rpc url's answer: the reply's "data" object or array (null means {}), or an RpcException.</summary>
+    internal delegate JsonNode RpcHandler(RpcContext context);
 
     /// <summary>
     /// The table of rpc handlers by url. Each handler is one small method in a partial file of
@@ -119,6 +119,34 @@ namespace GameServer
             Register("ChangeBowler", ChangeBowler);
             RegisterUrl("save-match-bowlers", SaveMatchBowlers);
             RegisterUrl("save-match-batsmen-order", SaveMatchBatsmenOrder);
+
+            // Trainings on the training grounds (Handlers/TrainingHandlers.cs)
+            Register("AddSkillTraining", AddSkillTraining);
+            Register("AddCharacteristicTraining", AddCharacteristicTraining);
+            Register("StartTraining", StartTraining);
+            Register("BoostTraining", BoostTraining);
+            Register("CancelTraining", CancelTraining);
+            Register("AcceptTraining", AcceptTraining);
+            Register("BuyPremiumTraining", BuyPremiumTraining);
+
+            // Hospital players and beds (Handlers/HospitalHandlers.cs)
+            Register("GetHospitalPlayers", GetHospitalPlayers);
+            Register("GetHealingSlots", GetHealingSlots);
+            Register("AddHealing", AddHealing);
+            Register("StartHealing", StartHealing);
+            Register("BoostHealing", BoostHealing);
+            Register("CancelHealing", CancelHealing);
+            Register("AcceptHealing", AcceptHealing);
+
+            // Building names and upgrades (Handlers/StadiumHandlers.cs)
+            Register("SaveStadiumInfo", SaveStadiumInfo);
+            Register("SaveHospitalInfo", SaveHospitalInfo);
+            Register("SaveTrainingInfo", SaveTrainingInfo);
+            Register("UpgradeStadium", UpgradeStadium);
+            Register("UpgradeHospital", UpgradeHospital);
+            Register("UpgradeTraining", UpgradeTraining);
+            Register("BoostBuildingUpgrade", BoostBuildingUpgrade);
+            Register("ApplyBuildingUpgrade", ApplyBuildingUpgrade);
         }
 
         /// <summary>The urls answered, for the log and the tests.</summary>

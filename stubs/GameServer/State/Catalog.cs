@@ -21,6 +21,9 @@ namespace GameServer
             Boosters = new List<JsonObject>();
             Buildings = new List<JsonObject>();
             TrainingGrounds = new List<JsonObject>();
+            HospitalBeds = new List<JsonObject>();
+            Healing = new JsonObject();
+            CharacteristicTraining = new JsonObject();
             Hints = new List<string>();
             TutorialNames = new List<string>();
             Avatars = new List<JsonObject>();
@@ -59,6 +62,15 @@ namespace GameServer
 
         /// <summary>buildings.json "trainingGrounds": index, isPremium, unlockLevel, costHardCurrency.</summary>
         public List<JsonObject> TrainingGrounds { get; private set; }
+
+        /// <summary>buildings.json "hospitalBeds": index, unlockLevel (the same beds for fitness and for morale).</summary>
+        public List<JsonObject> HospitalBeds { get; private set; }
+
+        /// <summary>buildings.json "healing": secondsPerPoint, softPerPoint (a point restored), boostCost.</summary>
+        public JsonObject Healing { get; set; }
+
+        /// <summary>buildings.json "characteristicTraining": secondsPerPoint, softPerPoint (of the value trained), boostCost.</summary>
+        public JsonObject CharacteristicTraining { get; set; }
 
         /// <summary>hints.json "hints": texts.</summary>
         public List<string> Hints { get; private set; }

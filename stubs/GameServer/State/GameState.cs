@@ -14,7 +14,7 @@ namespace GameServer
     /// file is an empty list). Every read and write takes <see cref="Sync"/>; rpc handlers
     /// already run under it.
     /// </summary>
-    internal sealed class GameState
+    internal sealed partial class GameState
     {
         private const string cDefaultClientVersion = "1.0.0";
 
@@ -470,6 +470,9 @@ namespace GameServer
             catalog.Buildings.AddRange(Items(buildings, "buildings"));
             catalog.TrainingGrounds.AddRange(Items(buildings, "trainingGrounds"));
             catalog.Stadium = buildings["stadium"] as JsonObject ?? new JsonObject();
+            catalog.HospitalBeds.AddRange(Items(buildings, "hospitalBeds"));
+            catalog.Healing = buildings["healing"] as JsonObject ?? new JsonObject();
+            catalog.CharacteristicTraining = buildings["characteristicTraining"] as JsonObject ?? new JsonObject();
 
             catalog.Hints.AddRange(Texts(ReadFile(dataFolder, "hints.json"), "hints"));
             foreach (string name in Texts(ReadFile(dataFolder, "tutorials.json"), "tutorials"))

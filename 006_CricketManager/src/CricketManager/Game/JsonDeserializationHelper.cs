@@ -126,9 +126,13 @@ namespace CricketManager.Game
 			return default(DateTime);
 		}
 
+		/// <summary>
+		/// A Unix time stamp as the time since DateTime's zero point, the timeline on which the
+		/// callers build dates (new DateTime(span.Ticks)) and compare them with UtcNow.
+		/// </summary>
 		public static TimeSpan TimeSpanFromTimeStamp(int timeStamp)
 		{
-			return TimeSpan.FromSeconds(timeStamp);
+			return new DateTime(1970, 1, 1).AddSeconds(timeStamp) - DateTime.MinValue;
 		}
 		#endregion - Values -
 
