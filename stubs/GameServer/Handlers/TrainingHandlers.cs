@@ -53,8 +53,9 @@ namespace GameServer
         /// <summary>
         /// add-characteristic-training {playerId, characteristic (strength, agility, speed),
         /// trainingGroundIndex, token}: the player waits on the ground to raise it by one; from
-        /// its value v, buildings.json "characteristicTraining" gives (v + 1) × secondsPerPoint
-        /// seconds, v × softPerPoint coins and the boost cost; {}.
+        /// its value v, as the client's own estimate, buildings.json "characteristicTraining"
+        /// gives (v + 1) × secondsPerPoint seconds, v × softPerPoint coins and a boost of
+        /// (v + 1) × boostPerPoint boosters; {}.
         /// </summary>
         private JsonObject AddCharacteristicTraining(RpcContext context)
         {
@@ -76,7 +77,7 @@ namespace GameServer
                 Before = value,
                 DurationSeconds = (value + 1) * Json.Int(prices["secondsPerPoint"], 1),
                 CostSoft = value * Json.Int(prices["softPerPoint"], 0),
-                BoostCost = Json.Int(prices["boostCost"], 0),
+                BoostCost = (value + 1) * Json.Int(prices["boostPerPoint"], 1),
             });
             player.IsOnTraining = true;
             return null;

@@ -69,7 +69,7 @@ namespace GameServer
         /// <summary>buildings.json "healing": secondsPerPoint, softPerPoint (a point restored), boostCost.</summary>
         public JsonObject Healing { get; set; }
 
-        /// <summary>buildings.json "characteristicTraining": secondsPerPoint, softPerPoint (of the value trained), boostCost.</summary>
+        /// <summary>buildings.json "characteristicTraining": secondsPerPoint, softPerPoint, boostPerPoint (of the value trained).</summary>
         public JsonObject CharacteristicTraining { get; set; }
 
         /// <summary>hints.json "hints": texts.</summary>
