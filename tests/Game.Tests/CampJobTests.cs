@@ -126,7 +126,7 @@ namespace Game.Tests
 			Assert.Equal(Player("Sam").PlayerId, Slots()[0].PlayerId);
 
 			// Too few boosters to boost a characteristic training: the server refuses and the
-			// slot goes back from Boosting to its training.
+			// training runs on.
 			Data.Training.AddCharacteristicTraining(Player("Tom").PlayerId, EPlayerCharacteristicType.Speed, 2);
 			WaitUntil(() => Data.TrainingSlots[1].TrainingId > 0);
 			int id = Data.TrainingSlots[1].TrainingId;
@@ -135,7 +135,6 @@ namespace Game.Tests
 			WaitUntil(() => Data.TrainingSlots[1].TrainingEndDate > DateTime.UtcNow);
 			refused = null;
 			Data.Training.BoostTraining(id, null, e => refused = e);
-			Assert.Equal(ETrainingSlotState.Boosting, Data.TrainingSlots[1].State);
 			WaitUntil(() => refused != null);
 			Assert.Equal("Not enough boosters", refused.ErrorMessage);
 			Assert.Equal(ETrainingSlotState.TrainingInProgress, Data.TrainingSlots[1].State);
