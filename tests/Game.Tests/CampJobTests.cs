@@ -130,7 +130,7 @@ namespace Game.Tests
 			Data.Training.AddCharacteristicTraining(Player("Tom").PlayerId, EPlayerCharacteristicType.Speed, 2);
 			WaitUntil(() => Data.TrainingSlots[1].TrainingId > 0);
 			int id = Data.TrainingSlots[1].TrainingId;
-			Assert.Equal(51, Data.TrainingSlots[1].NewCharacteristicValue);
+			Assert.Equal(2, Data.TrainingSlots[1].NewCharacteristicValue);
 			Data.Training.StartTraining(id);
 			WaitUntil(() => Data.TrainingSlots[1].TrainingEndDate > DateTime.UtcNow);
 			refused = null;

@@ -286,8 +286,8 @@ namespace GameServer
 
         /// <summary>
         /// PlayerSkill (002): SkillId, Name, Effect, Description, IconUrl, ActivityType,
-        /// SkillSpecializationType, TrainingDuration (s), the costs, Sort and Tactics. The client's
-        /// reader cannot build CostSkillPoints (an IDictionary), so it is not sent.
+        /// SkillSpecializationType, TrainingDuration (s), the costs (CostSkillPoints by
+        /// specialization name, none when skills.json gives none), Sort and Tactics.
         /// </summary>
         public static JsonObject Skill(RpcContext context, JsonObject skill)
         {
@@ -303,6 +303,7 @@ namespace GameServer
                 ["trainingDuration"] = Json.Int(skill["trainingDuration"], 0),
                 ["costSoftCurrency"] = Json.Int(skill["costSoftCurrency"], 0),
                 ["costHardCurrency"] = Json.Int(skill["costHardCurrency"], 0),
+                ["costSkillPoints"] = Json.Clone(skill["costSkillPoints"]) ?? new JsonObject(),
                 ["sort"] = Json.Int(skill["sort"], 0),
                 ["tactics"] = Json.Clone(skill["tactics"]) ?? new JsonArray(),
             };

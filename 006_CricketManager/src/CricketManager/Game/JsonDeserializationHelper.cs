@@ -212,6 +212,8 @@ namespace CricketManager.Game
 				return ReadList(type.GetGenericArguments()[0], node, false);
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
 				return ReadDictionary(type, node);
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IDictionary<,>))
+				return ReadDictionary(typeof(Dictionary<,>).MakeGenericType(type.GetGenericArguments()), node);
 
 			return ReadObject(type, node);
 		}
