@@ -207,7 +207,7 @@ namespace CricketManager.Game
                     _healingSlotItems = slots.SlotItems;
                     SetHealingSlotsData();
                     _parentSubState.SplashScreen.HideSceneSplashScreen();
-                }, _parentSubState.OnRequestFailed, false);
+                }, _parentSubState.OnRequestFailed, true);
         }
 
         private void GenerateHealingSlots()
