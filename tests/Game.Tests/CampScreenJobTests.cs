@@ -1,0 +1,248 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using CricketManager.Game;
+using PrineFen.Foundation.Unity;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Training, hospital and stadium, each job from the game menu: the Player's typed lines and
+	/// the screens' handlers, against the game-server stand-in.
+	/// </summary>
+	public class CampScreenJobTests : ServerTest
+	{
+		private readonly List<string> _frames = new List<string>();
+		private readonly StringWriter _out = new StringWriter();
+		private readonly global::Player.TouchInput _touch;
+
+		public CampScreenJobTests()
+		{
+			Server.Log = line => { lock (_frames) _frames.Add(line); };
+			_touch = new global::Player.TouchInput(new StringReader(string.Empty), _out);
+			Directory.CreateDirectory(DataFolder);
+			File.WriteAllText(Path.Combine(DataFolder, "device-id"), "registered-device");
+			global::Player.FirstScene.Load();
+			WaitUntil(() => Find<GameMenuUIBehaviour>() != null && Find<GameMenuUIState>() != null, 60f);
+			RunFrames(20);
+		}
+
+		private IUserGameData Data
+		{
+			get { return UnityDependencyResolver.Resolve<IUserGameData>(Find<UnityAppStateManager>().gameObject); }
+		}
+
+		private static T Find<T>() where T : UnityEngine.Object
+		{
+			return UnityEngine.Object.FindObjectOfType<T>();
+		}
+
+		private int Sent(string url)
+		{
+			lock (_frames) return _frames.Count(f => f.Contains("\"url\":\"" + url + "\""));
+		}
+
+		private UserBalance Balance()
+		{
+			ServerApiData.Balance balance = null;
+			Data.Statistics.UpdateUserBalance(b => balance = b);
+			WaitUntil(() => balance != null);
+			return balance.UserBalance;
+		}
+
+		/// <summary>The code's own message box showing that text; its Ok closes it.</summary>
+		private void WaitForMessage(string text)
+		{
+			WaitUntil(() => Find<MessageBoxBehaviour>() != null
+				&& Find<MessageBoxBehaviour>().GetComponentsInChildren<Text>(true).Any(t => t.text == text));
+			Type("click MessageBoxBehaviour OnOk");
+			WaitUntil(() => Find<MessageBoxBehaviour>() == null);
+		}
+
+		private void Type(string line)
+		{
+			_touch.Execute(line);
+			RunFrames(5);
+		}
+
+		/// <summary>
+		/// A tap on a slot's button. The blank scene hides a training slot once it shows a player
+		/// (the level badge it hides is a placeholder right under the slot), so the tap goes to
+		/// the button's listeners as the visible button would pass it on.
+		/// </summary>
+		private void Tap(Component slot, string button)
+		{
+			slot.GetComponentsInChildren<Button>(true).First(b => b.name == button).onClick.Invoke();
+			RunFrames(5);
+		}
+
+		private TrainingSlot TrainingSlot(int index)
+		{
+			TrainingSlotsBehaviour slots = Find<TrainingSlotsBehaviour>();
+			return slots == null ? null : slots.GetComponentsInChildren<TrainingSlot>(true).FirstOrDefault(s => s.SlotData != null && s.SlotData.Index == index);
+		}
+
+		private HealingSlot Bed(int index)
+		{
+			HospitalSlotsBehaviour beds = Find<HospitalSlotsBehaviour>();
+			return beds == null ? null : beds.GetComponentsInChildren<HealingSlot>(true).FirstOrDefault(s => s.SlotData != null && s.SlotData.Index == index);
+		}
+
+		/// <summary>A tap on the player panel of the training list that shows that player.</summary>
+		private void PickTrainingPlayer(string firstName)
+		{
+			WaitUntil(() => Find<TrainingPlayersState>() != null && UnityEngine.Object.FindObjectsOfType<TrainingPlayersPanel>().Length > 0);
+			RunFrames(40);
+			int index = Array.FindIndex(Data.UserPlayers, p => p.FirstName == firstName);
+			TrainingPlayersPanel panel = UnityEngine.Object.FindObjectsOfType<TrainingPlayersPanel>().First(p => p.ContentIndex == index);
+			Find<TrainingPlayersBehaviour>().OnClick(new PointerEventData(EventSystem.current) { rawPointerPress = panel.gameObject });
+			RunFrames(40);
+		}
+
+		/// <summary>
+		/// The first bed's button opens the list of players (loaded afresh, lowest value first);
+		/// the player at that place goes into the bed, whose button then starts the healing.
+		/// </summary>
+		private void StartHealingInFirstBed(int place, string shortName)
+		{
+			int asked = Sent("get-hospital-players");
+			Type("press _button");
+			WaitUntil(() => Find<HospitalPlayersState>() != null && Sent("get-hospital-players") > asked && Data.Hospital.FitnessPlayerInfos != null);
+			RunFrames(40);
+			Type("click HospitalPlayersBehaviour OnUiElementClicked 0 " + place);
+			WaitForBed(1, EHealingSlotState.Player);
+			Assert.Equal(shortName, Bed(1).SlotData.PlayerName);
+			Type("press _button");
+			WaitForBed(1, EHealingSlotState.IsHealing);
+		}
+
+		private void WaitForSlot(int index, ETrainingSlotState state)
+		{
+			WaitUntil(() => TrainingSlot(index) != null && TrainingSlot(index).SlotData.State == state && Data.Training.CanAcceptSlot(index));
+			RunFrames(5);
+		}
+
+		private void WaitForBed(int index, EHealingSlotState state)
+		{
+			WaitUntil(() => Bed(index) != null && Bed(index).SlotData.State == state);
+			RunFrames(5);
+		}
+
+		[Fact]
+		public void TrainingJob()
+		{
+			Type("click GameMenuUIBehaviour OnTrainingButtonClicked");
+			WaitUntil(() => UnityEngine.Object.FindObjectsOfType<TrainingSlot>().Length == 4);
+			int coins = Balance().Coins;
+
+			// A skill for Sam on the first ground: started, boosted (its event refreshes the
+			// slots), accepted (he has it; the share popup has its text).
+			Type("press _windowAddPlayerButton");
+			PickTrainingPlayer("Sam");
+			Type("press _referenceSkill(Clone)");
+			WaitForSlot(1, ETrainingSlotState.InProgress);
+			Assert.Equal("S. Bishop", TrainingSlot(1).SlotData.PlayerName);
+			Tap(TrainingSlot(1), "_button");
+			WaitForSlot(1, ETrainingSlotState.Boosted);
+			Tap(TrainingSlot(1), "_button");
+			WaitForSlot(1, ETrainingSlotState.Ready);
+			lock (_frames) Assert.Contains(_frames, f => f.Contains("\"eventType\":\"training_finished\""));
+			Tap(TrainingSlot(1), "_button");
+			WaitUntil(() => Data.Training.AcceptedTrainingSharePopupInfo != null && TrainingSlot(1).SlotData.State == ETrainingSlotState.Empty);
+			WaitUntil(() => Data.UserPlayers.First(p => p.FirstName == "Sam").TrainedSkillIndexes.Contains(1));
+			Assert.Equal(coins - 500, Balance().Coins);
+
+			// Speed for Sam on the second ground: started, its boost costs more boosters than there
+			// are (the screen's own check), cancelled.
+			Type("press _windowAddPlayerButton#2");
+			PickTrainingPlayer("Sam");
+			Type("click TrainingPlayersBehaviour OnTrainCharacteristicClicked 2");
+			WaitForSlot(2, ETrainingSlotState.InProgress);
+			Assert.Equal(2, TrainingSlot(2).SlotData.NewCharacteristicValue);
+			Tap(TrainingSlot(2), "_button");
+			WaitForSlot(2, ETrainingSlotState.Boosted);
+			Tap(TrainingSlot(2), "_button");
+			WaitForMessage("Not enough hard currency");
+			Assert.Equal(1, Sent("boost-training"));
+			Tap(TrainingSlot(2), "_cancelButton");
+			WaitForSlot(2, ETrainingSlotState.Empty);
+
+			// The premium ground, bought: free.
+			Tap(TrainingSlot(4), "_windowUnlockButton");
+			WaitForSlot(4, ETrainingSlotState.Empty);
+			Assert.Equal(35 - 5 - 10, Balance().Boosters);
+		}
+
+		[Fact]
+		public void HospitalJob()
+		{
+			Type("click GameMenuUIBehaviour OnHealthButtonClicked");
+			WaitUntil(() => Find<HospitalTeamState>() != null && Data.Hospital.FitnessPlayerInfos != null);
+			RunFrames(40);
+			Assert.Equal(70, Data.Hospital.FitnessPlayerInfos.First(p => p.FirstName == "Sam").Fitness);
+
+			// Fitness: Sam, the lowest, in the first bed; started, boosted, accepted.
+			Type("click HospitalRootBehaviour OnToggleClicked true 1");
+			WaitForBed(1, EHealingSlotState.Empty);
+			Assert.Equal(EHealingSlotState.Locked, Bed(3).SlotData.State);
+			StartHealingInFirstBed(0, "S. Bishop");
+			Type("press _button");
+			WaitForBed(1, EHealingSlotState.Healed);
+			Type("press _button");
+			WaitUntil(() => Sent("accept-healing") == 1 && Bed(1).SlotData.State == EHealingSlotState.Empty);
+			Type("click HospitalRootBehaviour OnToggleClicked true 0");
+			WaitUntil(() => Data.Hospital.FitnessPlayerInfos != null && Data.Hospital.FitnessPlayerInfos.First(p => p.FirstName == "Sam").Fitness == 100);
+
+			// Morale: Harry's healing ends by itself and its event refreshes the bed; then he is
+			// taken out of it.
+			Type("click HospitalRootBehaviour OnToggleClicked true 2");
+			WaitForBed(1, EHealingSlotState.Empty);
+			StartHealingInFirstBed(2, "H. Ellis");
+			WaitForBed(1, EHealingSlotState.Healed);
+			Assert.Equal(1, Sent("boost-healing"));
+			Tap(Bed(1), "_crossButton");
+			WaitForBed(1, EHealingSlotState.Empty);
+		}
+
+		[Fact]
+		public void StadiumJob()
+		{
+			Type("click GameMenuUIBehaviour OnStadiumButtonClicked");
+			WaitUntil(() => Find<StadiumUiState>() != null && Data.HospitalInfo != null && Data.TrainingInfo != null);
+			RunFrames(40);
+			int coins = Balance().Coins;
+
+			// The hospital: renamed, upgraded (not yet to be applied), boosted (its event clears
+			// the cached beds), applied: level 2.
+			Data.Hospital.GetHealingSlots(EHealingType.Fitness);
+			Type("click StadiumUiBehaviour OnToggleClicked true 2");
+			RunFrames(40);
+			Type("click StadiumUiBehaviour OnEditClick");
+			Type("type StadiumUiBehaviour userNameInput Clinic");
+			Find<StadiumUiBehaviour>().ExitNameEdit(true);
+			WaitUntil(() => Data.HospitalInfo.Name == "Clinic" && Data.Hospital.FitnessSlotItems != null);
+			Type("click StadiumUiBehaviour OnUpgradeButtonClicked");
+			WaitUntil(() => Data.HospitalInfo.InProgress);
+			Assert.Equal(coins - 1500, Balance().Coins);
+			Type("click StadiumUiBehaviour OnBoostButtonClicked");
+			WaitUntil(() => Data.HospitalInfo.IsReadyToApply && Data.Hospital.FitnessSlotItems == null);
+			RunFrames(5);
+			Type("click StadiumUiBehaviour OnApplyButtonClicked");
+			WaitUntil(() => Data.HospitalInfo.Level == 2);
+
+			// The training camp: an upgrade applied before it is done meets the server's refusal.
+			Type("click StadiumUiBehaviour OnToggleClicked true 1");
+			RunFrames(40);
+			Type("click StadiumUiBehaviour OnUpgradeButtonClicked");
+			WaitUntil(() => Data.TrainingInfo.InProgress);
+			Type("click StadiumUiBehaviour OnApplyButtonClicked");
+			WaitForMessage("The upgrade is not finished");
+			Assert.Equal(1, Data.TrainingInfo.Level - 1);
+		}
+	}
+}
