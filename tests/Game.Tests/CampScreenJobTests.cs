@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using CricketManager.Game;
 using PrineFen.Foundation.Unity;
@@ -15,21 +14,14 @@ namespace Game.Tests
 	/// Training, hospital and stadium, each job from the game menu: the Player's typed lines and
 	/// the screens' handlers, against the game-server stand-in.
 	/// </summary>
-	public class CampScreenJobTests : ServerTest
+	public class CampScreenJobTests : MenuTest
 	{
 		private readonly List<string> _frames = new List<string>();
-		private readonly StringWriter _out = new StringWriter();
-		private readonly global::Player.TouchInput _touch;
 
 		public CampScreenJobTests()
 		{
 			Server.Log = line => { lock (_frames) _frames.Add(line); };
-			_touch = new global::Player.TouchInput(new StringReader(string.Empty), _out);
-			Directory.CreateDirectory(DataFolder);
-			File.WriteAllText(Path.Combine(DataFolder, "device-id"), "registered-device");
-			global::Player.FirstScene.Load();
-			WaitUntil(() => Find<GameMenuUIBehaviour>() != null && Find<GameMenuUIState>() != null, 60f);
-			RunFrames(20);
+			StartAtGameMenu();
 		}
 
 		private IUserGameData Data
@@ -66,7 +58,7 @@ namespace Game.Tests
 
 		private void Type(string line)
 		{
-			_touch.Execute(line);
+			Tap(line);
 			RunFrames(5);
 		}
 
@@ -75,7 +67,7 @@ namespace Game.Tests
 		/// (the level badge it hides is a placeholder right under the slot), so the tap goes to
 		/// the button's listeners as the visible button would pass it on.
 		/// </summary>
-		private void Tap(Component slot, string button)
+		private void TapHidden(Component slot, string button)
 		{
 			slot.GetComponentsInChildren<Button>(true).First(b => b.name == button).onClick.Invoke();
 			RunFrames(5);
@@ -147,12 +139,12 @@ namespace Game.Tests
 			Type("press _referenceSkill(Clone)");
 			WaitForSlot(1, ETrainingSlotState.InProgress);
 			Assert.Equal("S. Bishop", TrainingSlot(1).SlotData.PlayerName);
-			Tap(TrainingSlot(1), "_button");
+			TapHidden(TrainingSlot(1), "_button");
 			WaitForSlot(1, ETrainingSlotState.Boosted);
-			Tap(TrainingSlot(1), "_button");
+			TapHidden(TrainingSlot(1), "_button");
 			WaitForSlot(1, ETrainingSlotState.Ready);
 			lock (_frames) Assert.Contains(_frames, f => f.Contains("\"eventType\":\"training_finished\""));
-			Tap(TrainingSlot(1), "_button");
+			TapHidden(TrainingSlot(1), "_button");
 			WaitUntil(() => Data.Training.AcceptedTrainingSharePopupInfo != null && TrainingSlot(1).SlotData.State == ETrainingSlotState.Empty);
 			WaitUntil(() => Data.UserPlayers.First(p => p.FirstName == "Sam").TrainedSkillIndexes.Contains(1));
 			Assert.Equal(coins - 500, Balance().Coins);
@@ -164,16 +156,16 @@ namespace Game.Tests
 			Type("click TrainingPlayersBehaviour OnTrainCharacteristicClicked 2");
 			WaitForSlot(2, ETrainingSlotState.InProgress);
 			Assert.Equal(2, TrainingSlot(2).SlotData.NewCharacteristicValue);
-			Tap(TrainingSlot(2), "_button");
+			TapHidden(TrainingSlot(2), "_button");
 			WaitForSlot(2, ETrainingSlotState.Boosted);
-			Tap(TrainingSlot(2), "_button");
+			TapHidden(TrainingSlot(2), "_button");
 			WaitForMessage("Not enough hard currency");
 			Assert.Equal(1, Sent("boost-training"));
-			Tap(TrainingSlot(2), "_cancelButton");
+			TapHidden(TrainingSlot(2), "_cancelButton");
 			WaitForSlot(2, ETrainingSlotState.Empty);
 
 			// The premium ground, bought: free.
-			Tap(TrainingSlot(4), "_windowUnlockButton");
+			TapHidden(TrainingSlot(4), "_windowUnlockButton");
 			WaitForSlot(4, ETrainingSlotState.Empty);
 			Assert.Equal(35 - 5 - 10, Balance().Boosters);
 		}
@@ -205,7 +197,7 @@ namespace Game.Tests
 			StartHealingInFirstBed(2, "H. Ellis");
 			WaitForBed(1, EHealingSlotState.Healed);
 			Assert.Equal(1, Sent("boost-healing"));
-			Tap(Bed(1), "_crossButton");
+			Type("press _crossButton");
 			WaitForBed(1, EHealingSlotState.Empty);
 		}
 
