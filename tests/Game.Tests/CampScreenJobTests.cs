@@ -56,6 +56,11 @@ namespace Game.Tests
 			WaitUntil(() => Find<MessageBoxBehaviour>() == null);
 		}
 
+		private int Pushed(string eventType)
+		{
+			lock (_frames) return _frames.Count(f => f.Contains("\"eventType\":\"" + eventType + "\""));
+		}
+
 		private void Type(string line)
 		{
 			Tap(line);
@@ -113,6 +118,22 @@ namespace Game.Tests
 			WaitForBed(1, EHealingSlotState.IsHealing);
 		}
 
+		/// <summary>
+		/// An empty ground's add button (the Nth shown, the grounds before it being busy or not)
+		/// opens the players; the player's skill button puts him on the ground for that skill;
+		/// the slot's button starts it.
+		/// </summary>
+		private void StartSkillTraining(int ground, string player, string skillButton, string skillName)
+		{
+			Type("press _windowAddPlayerButton#" + ground);
+			PickTrainingPlayer(player);
+			Type("press " + skillButton);
+			WaitForSlot(ground, ETrainingSlotState.InProgress);
+			Assert.Equal(skillName, TrainingSlot(ground).SlotData.SkillName);
+			TapHidden(TrainingSlot(ground), "_button");
+			WaitForSlot(ground, ETrainingSlotState.Boosted);
+		}
+
 		private void WaitForSlot(int index, ETrainingSlotState state)
 		{
 			WaitUntil(() => TrainingSlot(index) != null && TrainingSlot(index).SlotData.State == state && Data.Training.CanAcceptSlot(index));
@@ -134,16 +155,11 @@ namespace Game.Tests
 
 			// A skill for Sam on the first ground: started, boosted (its event refreshes the
 			// slots), accepted (he has it; the share popup has its text).
-			Type("press _windowAddPlayerButton");
-			PickTrainingPlayer("Sam");
-			Type("press _referenceSkill(Clone)");
-			WaitForSlot(1, ETrainingSlotState.InProgress);
+			StartSkillTraining(1, "Sam", "_referenceSkill(Clone)", "Cover Drive");
 			Assert.Equal("S. Bishop", TrainingSlot(1).SlotData.PlayerName);
 			TapHidden(TrainingSlot(1), "_button");
-			WaitForSlot(1, ETrainingSlotState.Boosted);
-			TapHidden(TrainingSlot(1), "_button");
 			WaitForSlot(1, ETrainingSlotState.Ready);
-			lock (_frames) Assert.Contains(_frames, f => f.Contains("\"eventType\":\"training_finished\""));
+			Assert.Equal(1, Pushed("training_finished"));
 			TapHidden(TrainingSlot(1), "_button");
 			WaitUntil(() => Data.Training.AcceptedTrainingSharePopupInfo != null && TrainingSlot(1).SlotData.State == ETrainingSlotState.Empty);
 			WaitUntil(() => Data.UserPlayers.First(p => p.FirstName == "Sam").TrainedSkillIndexes.Contains(1));
@@ -168,6 +184,13 @@ namespace Game.Tests
 			TapHidden(TrainingSlot(4), "_windowUnlockButton");
 			WaitForSlot(4, ETrainingSlotState.Empty);
 			Assert.Equal(35 - 5 - 10, Balance().Boosters);
+
+			// A short skill for Tom on the third ground, left to run: it ends at its time and its
+			// event has the slots fetched again.
+			StartSkillTraining(3, "Tom", "_referenceSkill(Clone)#2", "Steady Defence");
+			int fetched = Sent("get-training-slots");
+			WaitUntil(() => Pushed("training_finished") == 2 && Sent("get-training-slots") > fetched);
+			WaitForSlot(3, ETrainingSlotState.Ready);
 		}
 
 		[Fact]
@@ -234,7 +257,23 @@ namespace Game.Tests
 			WaitUntil(() => Data.TrainingInfo.InProgress);
 			Type("click StadiumUiBehaviour OnApplyButtonClicked");
 			WaitForMessage("The upgrade is not finished");
-			Assert.Equal(1, Data.TrainingInfo.Level - 1);
+			Assert.Equal(2, Data.TrainingInfo.Level);
+
+			// Boosted, its event has the training slots fetched again; applied: level 3.
+			int fetched = Sent("get-training-slots");
+			Type("click StadiumUiBehaviour OnBoostButtonClicked");
+			WaitUntil(() => Data.TrainingInfo.IsReadyToApply && Sent("get-training-slots") > fetched);
+			RunFrames(5);
+			Type("click StadiumUiBehaviour OnApplyButtonClicked");
+			WaitUntil(() => Data.TrainingInfo.Level == 3);
+
+			// The stadium: renamed.
+			Type("click StadiumUiBehaviour OnToggleClicked true 0");
+			RunFrames(40);
+			Type("click StadiumUiBehaviour OnEditClick");
+			Type("type StadiumUiBehaviour userNameInput Lions Park");
+			Find<StadiumUiBehaviour>().ExitNameEdit(true);
+			WaitUntil(() => Data.StadiumInfo.Name == "Lions Park");
 		}
 	}
 }
