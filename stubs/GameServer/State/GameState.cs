@@ -471,6 +471,9 @@ namespace GameServer
             catalog.Buildings.AddRange(Items(buildings, "buildings"));
             catalog.TrainingGrounds.AddRange(Items(buildings, "trainingGrounds"));
             catalog.Stadium = buildings["stadium"] as JsonObject ?? new JsonObject();
+            catalog.HospitalBeds.AddRange(Items(buildings, "hospitalBeds"));
+            catalog.Healing = buildings["healing"] as JsonObject ?? new JsonObject();
+            catalog.CharacteristicTraining = buildings["characteristicTraining"] as JsonObject ?? new JsonObject();
 
             catalog.Hints.AddRange(Texts(ReadFile(dataFolder, "hints.json"), "hints"));
             foreach (string name in Texts(ReadFile(dataFolder, "tutorials.json"), "tutorials"))
