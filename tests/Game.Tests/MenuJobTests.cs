@@ -269,5 +269,46 @@ namespace Game.Tests
 			Type("click MailRootBehaviour OnClearAllMailClicked");
 			WaitUntil(() => Sent("clear-messages") && Letters(ELetterCategory.Stadium) == null);
 		}
+
+		[Fact]
+		public void FriendsNeedFacebookAndOpenAFriendsInformation()
+		{
+			// Signed out: the code's own branch, the invite asks for a log-in that the stand-in cancels.
+			Type("click GameMenuUIBehaviour OnFriendsButtonClicked");
+			WaitUntil(() => Object.FindObjectOfType<FriendsListBehaviour>() != null && Logged("LogScreen: Friend_list_screen"), 30f);
+			Type("click FriendsListBehaviour OnGreenInviteClicked");
+			WaitUntil(() => Logged("Facebook login failed"));
+			Assert.False(Sent("get-facebook-friends"));
+
+			// A test's own call signs an account in: the log-in goes through and the friends come.
+			FB.StandInSetAccount("fb-1", "fb-token-1", false);
+			Type("click FriendsListBehaviour OnGreenInviteClicked");
+			System.Reflection.FieldInfo list = typeof(FriendsListBehaviour).GetField("_friendsInfo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			WaitUntil(() => Sent("get-facebook-friends") && ((FriendInfo[])list.GetValue(Object.FindObjectOfType<FriendsListBehaviour>())).Length == 1);
+			RunFrames(20);
+
+			// The one friend who plays opens his information, his team's players included.
+			Type("click FriendsListBehaviour OnUiElementClicked 0 0");
+			WaitUntil(() => States.ActiveState is InformationRootState, 30f);
+			WaitUntil(() => { lock (_frames) return _frames.Any(f => f.Contains("\"url\":\"get-user-info\"") && f.Contains("\"userId\":\"2\"")); });
+		}
+
+		[Fact]
+		public void FeedbackIsSentThenCoolsDown()
+		{
+			Type("click GameMenuUIBehaviour OnSettingsButtonClicked");
+			WaitUntil(() => Object.FindObjectOfType<SettingsBehaviour>() != null && Object.FindObjectOfType<SettingsState>() != null, 30f);
+			RunFrames(20);
+			Type("click SettingsBehaviour OnFeedbackButtonClick", "type SettingsBehaviour _feedbackText Great game", "click SettingsBehaviour OnSendFeedbackClicked");
+			WaitUntil(() => Sent("send-feedback"));
+			RunFrames(20);
+
+			// The code's cool-down: a second feedback is refused on the client, nothing is sent.
+			Type("click SettingsBehaviour OnFeedbackButtonClick");
+			var lockText = (UnityEngine.UI.Text)typeof(SettingsBehaviour).GetField("_feedbackLockText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.GetValue(Object.FindObjectOfType<SettingsBehaviour>());
+			Assert.StartsWith("You can't Send the Feedback message", lockText.text);
+			Assert.False(Sent("send-feedback", 2));
+		}
 	}
 }
