@@ -731,9 +731,6 @@ namespace CricketManager.Game
                 // The automatic bonus check starts only after bonus data is available, since it
                 // reads IsCollectedToday.
                 InitializeDailyBonusPanel(() => StartCoroutine(StartDailyBonusCheck()));
-                // The log-in bonus of the day comes with its share popup, shown once per bonus.
-                _parentSubState.UserGameDataController.Authentication.CheckAuthDailyBonus(
-                    _parentSubState.UserGameDataController.UserInfo.BaseInfo.LoginMethod, OnDailyBonusChecked);
             }
             else
             {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using CricketManager.Game;
 using Facebook.Unity;
@@ -17,23 +16,16 @@ namespace Game.Tests
 	/// started as the player starts it for the seed user and driven by the Player's typed lines,
 	/// against the game-server stand-in.
 	/// </summary>
-	public class MenuJobTests : ServerTest
+	public class MenuJobTests : MenuTest
 	{
 		private readonly List<string> _frames = new List<string>();
 		private readonly List<string> _log = new List<string>();
-		private readonly StringWriter _output = new StringWriter();
-		private readonly Player.TouchInput _touch;
 
 		public MenuJobTests()
 		{
 			Server.Log = line => { lock (_frames) _frames.Add(line); };
 			Application.logMessageReceived += OnLog;
-			Directory.CreateDirectory(DataFolder);
-			File.WriteAllText(Path.Combine(DataFolder, "device-id"), "registered-device");
-			_touch = new Player.TouchInput(TextReader.Null, _output);
-			Player.FirstScene.Load();
-			// The menu has shown once it checks the day's log-in bonus.
-			WaitUntil(() => Sent("get-daily-bonus-info"), 60f);
+			StartAtGameMenu();
 		}
 
 		public override void Dispose()
@@ -48,11 +40,6 @@ namespace Game.Tests
 		private IUserGameData Data
 		{
 			get { return UnityDependencyResolver.Resolve<IUserGameData>(Object.FindObjectOfType<UnityAppStateManager>().gameObject); }
-		}
-
-		private IAppStateManager States
-		{
-			get { return UnityDependencyResolver.Resolve<IAppStateManager>(Object.FindObjectOfType<UnityAppStateManager>().gameObject); }
 		}
 
 		private void OnLog(string condition, string stackTrace, LogType type)
@@ -75,7 +62,7 @@ namespace Game.Tests
 		{
 			foreach (string line in lines)
 			{
-				_touch.Execute(line);
+				Tap(line);
 				RunFrames(3);
 			}
 		}
@@ -309,6 +296,25 @@ namespace Game.Tests
 				.GetValue(Object.FindObjectOfType<SettingsBehaviour>());
 			Assert.StartsWith("You can't Send the Feedback message", lockText.text);
 			Assert.False(Sent("send-feedback", 2));
+		}
+
+		[Fact]
+		public void MatchReportLetterOpensTheMatchStatistics()
+		{
+			// A friendly against a bot, played out by the server while the menu is up.
+			Server.MatchStepDelayMs = 0;
+			Server.MatchTimerSeconds = 1;
+			UnityDependencyResolver.Resolve<Cricket.Messaging.IWebSocketRequests>(Object.FindObjectOfType<UnityAppStateManager>().gameObject).SendMatchInvite(101);
+			WaitUntil(() => Data.Match.CurrentMatchData != null && Data.Match.CurrentMatchData.IsMatchFinished, 60f);
+			int matchId = Data.Match.CurrentMatchData.MatchId;
+
+			Type("click GameMenuUIBehaviour OnMailButtonClicked");
+			WaitUntil(() => Object.FindObjectOfType<MailTeamBehaviour>() != null && Letters(ELetterCategory.Team) != null, 30f);
+			RunFrames(20);
+			Assert.Equal(ELetterContentType.MATCH_RESULT, Letters(ELetterCategory.Team)[0].ContentType);
+			Type("click MailTeamBehaviour OnInitUiElementContent 0", "press _buttonElement(Clone)");
+			WaitUntil(() => States.ActiveState is GameStatisticsRootState, 30f);
+			lock (_frames) Assert.Contains(_frames, f => f.Contains("\"url\":\"get-match-statistics\"") && f.Contains("\"matchId\":\"" + matchId + "\""));
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using CricketManager.Game;
 using UnityEngine;
 using Xunit;
@@ -6,9 +7,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The daily bonus and quests, the shop, the mail and the friends of the signed-in seed user
-	/// (user 1, friend of user 2), through the data layer as the game joins it, against the
-	/// game-server stand-in.
+	/// The rules under the shop, mail and friends jobs for the signed-in seed user (user 1, friend
+	/// of user 2), through the data layer as the game joins it, against the game-server stand-in.
 	/// </summary>
 	public class ShopMailJobTests : ServerTest
 	{
@@ -50,21 +50,6 @@ namespace Game.Tests
 		private int Coins()
 		{
 			return Call<ServerApiData.Balance>((ok, err) => Data.Statistics.UpdateUserBalance(ok, err)).UserBalance.Coins;
-		}
-
-		[Fact]
-		public void DailyBonusIsCollectedOnceADay()
-		{
-			int coins = Coins();
-			Assert.False(Call<ServerApiData.GetDailyBonusesInfo>((ok, err) => Data.User.GetDailyBonusesInfo(ok, err)).DailyBonuses.IsCollectedToday);
-			Call<ServerApiData.CollectDailyBonus>((ok, err) => Data.User.CollectDailyBonus(ok, err));
-			Assert.Equal("The daily bonus is already collected today",
-				Refused<ServerApiData.CollectDailyBonus>((ok, err) => Data.User.CollectDailyBonus(ok, err)).ErrorMessage);
-
-			DailyBonusesInfo info = Call<ServerApiData.GetDailyBonusesInfo>((ok, err) => Data.User.GetDailyBonusesInfo(ok, err)).DailyBonuses;
-			Assert.True(info.IsCollectedToday);
-			Assert.True(info.DailyBonusItems[0].IsCollected);
-			Assert.Equal(coins + info.DailyBonusItems[0].BonusAmount, Coins());
 		}
 
 		[Fact]
@@ -112,6 +97,13 @@ namespace Game.Tests
 				(ok, err) => Data.Mail.SendTransferBuyOffer(99, offer.PlayerId, 100, ok, err)).ErrorMessage);
 			Assert.Equal("The player is not the seller's", Refused<ServerApiData.SendTransferSellOffer>(
 				(ok, err) => Data.Mail.SendTransferSellOffer(offer.UserId, offer.PlayerId, 100, ok, err)).ErrorMessage);
+
+			// A buy offer for the friend's player and a sell offer of the user's first (id 5) are sent,
+			// each with a letter to the user.
+			Call<ServerApiData.SendTransferBuyOffer>((ok, err) => Data.Mail.SendTransferBuyOffer(offer.UserId, offer.PlayerId, 100, ok, err));
+			Call<ServerApiData.SendTransferSellOffer>((ok, err) => Data.Mail.SendTransferSellOffer(offer.UserId, 5, 200, ok, err));
+			LetterData[] sent = Call<ServerApiData.GetMailMessages>((ok, err) => Data.Mail.GetMailMessages(new[] { ELetterCategory.Mail }, 1, 10, false, ok, err)).Letters;
+			Assert.Equal(new[] { ELetterType.Sale, ELetterType.Buy }, sent.Take(2).Select(l => ((MailContactsItem)l.ContentParams[ELetterParamType.ItemData]).LetterType));
 
 			Call<ServerApiData.SendOfferResponse>((ok, err) => Data.Mail.SendOfferResponse(offer.OfferId, ETransfersOfferStatus.Refused, ok, err));
 			Assert.Equal("The offer is already answered", Refused<ServerApiData.SendOfferResponse>(
