@@ -20,6 +20,7 @@ namespace Game.Tests
 			{
 				Tuple.Create("click GameMenuUIBehaviour OnTeamButtonClicked", typeof(TeamRootState), "click TeamRootBehaviour OnBackButtonClicked"),
 				Tuple.Create("click GameMenuUIBehaviour OnTrainingButtonClicked", typeof(TrainingRootState), "click TrainingSlotsBehaviour OnBackButtonClicked"),
+				Tuple.Create("click GameMenuUIBehaviour OnHealthButtonClicked", typeof(HospitalRootState), "click HospitalRootBehaviour OnBackButtonClicked"),
 				Tuple.Create("click GameMenuUIBehaviour OnTransfersButtonClicked", typeof(TransfersRootState), "click TransfersRootBehaviour OnBackButtonClicked"),
 				Tuple.Create("click GameMenuUIBehaviour OnStadiumButtonClicked", typeof(StadiumRootState), "click StadiumUiBehaviour OnBackButtonClicked"),
 				Tuple.Create("click GameMenuUIBehaviour OnFinanceButtonClicked", typeof(FinanceRootState), "click FinanceRootBehaviour OnBackButtonClicked"),
