@@ -3,8 +3,8 @@ namespace CricketManager.Game {
 		Premium,
 		Default,
 
-		// A slot raised by VIP is premium; a regular one is the default
-		RaiseVip = Premium,
+		// A regular slot opens as the training camp's level is raised; a premium one is bought
+		RaiseVip = Default,
 		Regular = Default
 	}
 }

@@ -351,7 +351,7 @@ namespace CricketManager.Game {
         {
             _windowAddPlayerButton.gameObject.SetActive(slot.State == ETrainingSlotState.Empty);
             _windowRequirementImage.SetActive(slot.State == ETrainingSlotState.Locked && slot.Type == ETrainingSlotType.RaiseVip);
-            _windowUnlockButton.gameObject.SetActive(slot.State == ETrainingSlotState.Locked && slot.Type == ETrainingSlotType.Default);
+            _windowUnlockButton.gameObject.SetActive(slot.State == ETrainingSlotState.Locked && slot.Type == ETrainingSlotType.Premium);
             WindowLockImage.SetActive(slot.State == ETrainingSlotState.Locked);
             _windowPlayerInfo.gameObject.SetActive(slot.State == ETrainingSlotState.InProgress ||
                                                       slot.State == ETrainingSlotState.LastMinute ||

@@ -4,7 +4,6 @@ using System.Linq;
 using CricketManager.Game;
 using PrineFen.Foundation.Unity;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -67,17 +66,6 @@ namespace Game.Tests
 			RunFrames(5);
 		}
 
-		/// <summary>
-		/// A tap on a slot's button. The blank scene hides a training slot once it shows a player
-		/// (the level badge it hides is a placeholder right under the slot), so the tap goes to
-		/// the button's listeners as the visible button would pass it on.
-		/// </summary>
-		private void TapHidden(Component slot, string button)
-		{
-			slot.GetComponentsInChildren<Button>(true).First(b => b.name == button).onClick.Invoke();
-			RunFrames(5);
-		}
-
 		private TrainingSlot TrainingSlot(int index)
 		{
 			TrainingSlotsBehaviour slots = Find<TrainingSlotsBehaviour>();
@@ -90,14 +78,15 @@ namespace Game.Tests
 			return beds == null ? null : beds.GetComponentsInChildren<HealingSlot>(true).FirstOrDefault(s => s.SlotData != null && s.SlotData.Index == index);
 		}
 
-		/// <summary>A tap on the player panel of the training list that shows that player.</summary>
-		private void PickTrainingPlayer(string firstName)
+		/// <summary>
+		/// A tap on a player panel of the training list (a row's `_leftPanel` or `_rightPanel`):
+		/// the list passes it on with the panel tapped.
+		/// </summary>
+		private void PickTrainingPlayer(string panel)
 		{
 			WaitUntil(() => Find<TrainingPlayersState>() != null && UnityEngine.Object.FindObjectsOfType<TrainingPlayersPanel>().Length > 0);
 			RunFrames(40);
-			int index = Array.FindIndex(Data.UserPlayers, p => p.FirstName == firstName);
-			TrainingPlayersPanel panel = UnityEngine.Object.FindObjectsOfType<TrainingPlayersPanel>().First(p => p.ContentIndex == index);
-			Find<TrainingPlayersBehaviour>().OnClick(new PointerEventData(EventSystem.current) { rawPointerPress = panel.gameObject });
+			Type("click TrainingPlayersBehaviour OnClick " + panel);
 			RunFrames(40);
 		}
 
@@ -119,18 +108,18 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// An empty ground's add button (the Nth shown, the grounds before it being busy or not)
-		/// opens the players; the player's skill button puts him on the ground for that skill;
-		/// the slot's button starts it.
+		/// An empty ground's add button (the Nth shown, the grounds before it being empty) opens
+		/// the players; the player's skill button puts him on the ground for that skill; the
+		/// ground's button (`_button#N`, one a ground) starts it.
 		/// </summary>
-		private void StartSkillTraining(int ground, string player, string skillButton, string skillName)
+		private void StartSkillTraining(int ground, string panel, string skillButton, string skillName)
 		{
 			Type("press _windowAddPlayerButton#" + ground);
-			PickTrainingPlayer(player);
+			PickTrainingPlayer(panel);
 			Type("press " + skillButton);
 			WaitForSlot(ground, ETrainingSlotState.InProgress);
 			Assert.Equal(skillName, TrainingSlot(ground).SlotData.SkillName);
-			TapHidden(TrainingSlot(ground), "_button");
+			Type("press _button#" + ground);
 			WaitForSlot(ground, ETrainingSlotState.Boosted);
 		}
 
@@ -153,41 +142,42 @@ namespace Game.Tests
 			WaitUntil(() => UnityEngine.Object.FindObjectsOfType<TrainingSlot>().Length == 4);
 			int coins = Balance().Coins;
 
-			// A skill for Sam on the first ground: started, boosted (its event refreshes the
-			// slots), accepted (he has it; the share popup has its text).
-			StartSkillTraining(1, "Sam", "_referenceSkill(Clone)", "Cover Drive");
-			Assert.Equal("S. Bishop", TrainingSlot(1).SlotData.PlayerName);
-			TapHidden(TrainingSlot(1), "_button");
+			// A skill for Ollie (the first row's right panel) on the first ground: started, boosted
+			// (its event refreshes the slots), accepted (he has it; the share popup has its text).
+			StartSkillTraining(1, "_rightPanel", "_referenceSkill(Clone)", "Cover Drive");
+			Assert.Equal("O. Carter", TrainingSlot(1).SlotData.PlayerName);
+			Type("press _button#1");
 			WaitForSlot(1, ETrainingSlotState.Ready);
 			Assert.Equal(1, Pushed("training_finished"));
-			TapHidden(TrainingSlot(1), "_button");
+			Type("press _button#1");
 			WaitUntil(() => Data.Training.AcceptedTrainingSharePopupInfo != null && TrainingSlot(1).SlotData.State == ETrainingSlotState.Empty);
-			WaitUntil(() => Data.UserPlayers.First(p => p.FirstName == "Sam").TrainedSkillIndexes.Contains(1));
+			WaitUntil(() => Data.UserPlayers.First(p => p.FirstName == "Ollie").TrainedSkillIndexes.Contains(1));
 			Assert.Equal(coins - 500, Balance().Coins);
 
-			// Speed for Sam on the second ground: started, its boost costs more boosters than there
-			// are (the screen's own check), cancelled.
+			// Speed for Ollie on the second ground: started, its boost costs more boosters than
+			// there are (the screen's own check), cancelled.
 			Type("press _windowAddPlayerButton#2");
-			PickTrainingPlayer("Sam");
+			PickTrainingPlayer("_rightPanel");
 			Type("click TrainingPlayersBehaviour OnTrainCharacteristicClicked 2");
 			WaitForSlot(2, ETrainingSlotState.InProgress);
-			Assert.Equal(2, TrainingSlot(2).SlotData.NewCharacteristicValue);
-			TapHidden(TrainingSlot(2), "_button");
+			Assert.Equal(3, TrainingSlot(2).SlotData.NewCharacteristicValue);
+			Type("press _button#2");
 			WaitForSlot(2, ETrainingSlotState.Boosted);
-			TapHidden(TrainingSlot(2), "_button");
+			Type("press _button#2");
 			WaitForMessage("Not enough hard currency");
 			Assert.Equal(1, Sent("boost-training"));
-			TapHidden(TrainingSlot(2), "_cancelButton");
+			Type("press _cancelButton#2");
 			WaitForSlot(2, ETrainingSlotState.Empty);
 
 			// The premium ground, bought: free.
-			TapHidden(TrainingSlot(4), "_windowUnlockButton");
+			Type("press _windowUnlockButton");
 			WaitForSlot(4, ETrainingSlotState.Empty);
 			Assert.Equal(35 - 5 - 10, Balance().Boosters);
 
-			// A short skill for Tom on the third ground, left to run: it ends at its time and its
-			// event has the slots fetched again.
-			StartSkillTraining(3, "Tom", "_referenceSkill(Clone)#2", "Steady Defence");
+			// A short skill for Tom (the first row's left panel) on the third ground, left to run:
+			// it ends at its time and its event has the slots fetched again.
+			StartSkillTraining(3, "_leftPanel", "_referenceSkill(Clone)#2", "Steady Defence");
+			Assert.Equal("T. Archer", TrainingSlot(3).SlotData.PlayerName);
 			int fetched = Sent("get-training-slots");
 			WaitUntil(() => Pushed("training_finished") == 2 && Sent("get-training-slots") > fetched);
 			WaitForSlot(3, ETrainingSlotState.Ready);
@@ -239,7 +229,7 @@ namespace Game.Tests
 			RunFrames(40);
 			Type("click StadiumUiBehaviour OnEditClick");
 			Type("type StadiumUiBehaviour userNameInput Clinic");
-			Find<StadiumUiBehaviour>().ExitNameEdit(true);
+			Type("click StadiumUiBehaviour ExitNameEdit true");
 			WaitUntil(() => Data.HospitalInfo.Name == "Clinic" && Data.Hospital.FitnessSlotItems != null);
 			Type("click StadiumUiBehaviour OnUpgradeButtonClicked");
 			WaitUntil(() => Data.HospitalInfo.InProgress);
@@ -272,7 +262,7 @@ namespace Game.Tests
 			RunFrames(40);
 			Type("click StadiumUiBehaviour OnEditClick");
 			Type("type StadiumUiBehaviour userNameInput Lions Park");
-			Find<StadiumUiBehaviour>().ExitNameEdit(true);
+			Type("click StadiumUiBehaviour ExitNameEdit true");
 			WaitUntil(() => Data.StadiumInfo.Name == "Lions Park");
 		}
 	}

@@ -130,6 +130,12 @@ namespace UnityEngine.UI
         public virtual float preferredWidth { get { return overrideSprite == null ? 0f : overrideSprite.rect.width; } }
         public virtual float preferredHeight { get { return overrideSprite == null ? 0f : overrideSprite.rect.height; } }
 
+        // A blank placeholder, as a scene would give it: an image with its (blank) art.
+        internal override void OnPlaceholder()
+        {
+            if (sprite == null) sprite = (Sprite)Resources.Blank(typeof(Sprite), name);
+        }
+
         public override void SetNativeSize()
         {
             if (overrideSprite != null)
