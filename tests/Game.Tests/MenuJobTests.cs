@@ -220,7 +220,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MailGiftAcceptedOfferFiltersAndClear()
+		public void MailGiftAcceptedOfferAndClear()
 		{
 			Type("click GameMenuUIBehaviour OnMailButtonClicked");
 			WaitUntil(() => Object.FindObjectOfType<MailTeamBehaviour>() != null && Letters(ELetterCategory.Team) != null, 30f);
@@ -245,16 +245,9 @@ namespace Game.Tests
 			Type("click MailContactsBehaviour OnInitUiElementContent 0", "click MailContactsBehaviour OnProposalClicked");
 			WaitUntil(() => Sent("send-offer-response") && Data.UserPlayers != null && Data.UserPlayers.Any(p => p.PlayerId == offer.PlayerId));
 
-			// The team tab's finance and stadium filters load theirs; clear all empties the one shown.
-			Type("click MailRootBehaviour OnToggleClicked True 0");
-			WaitUntil(() => Object.FindObjectOfType<MailTeamState>() != null && Object.FindObjectOfType<MailTeamBehaviour>() != null, 30f);
-			RunFrames(40);
-			Type("click MailTeamBehaviour OnFilterToggleClicked 1");
-			WaitUntil(() => Letters(ELetterCategory.Finance) != null && Letters(ELetterCategory.Finance).Count == 2);
-			Type("click MailTeamBehaviour OnFilterToggleClicked 2");
-			WaitUntil(() => Letters(ELetterCategory.Stadium) != null && Letters(ELetterCategory.Stadium).Count == 1);
+			// Clear all empties the open tab's category.
 			Type("click MailRootBehaviour OnClearAllMailClicked");
-			WaitUntil(() => Sent("clear-messages") && Letters(ELetterCategory.Stadium) == null);
+			WaitUntil(() => Sent("clear-messages") && Letters(ELetterCategory.Offers) == null);
 		}
 
 		[Fact]
@@ -315,6 +308,18 @@ namespace Game.Tests
 			Type("click MailTeamBehaviour OnInitUiElementContent 0", "press _buttonElement(Clone)");
 			WaitUntil(() => States.ActiveState is GameStatisticsRootState, 30f);
 			lock (_frames) Assert.Contains(_frames, f => f.Contains("\"url\":\"get-match-statistics\"") && f.Contains("\"matchId\":\"" + matchId + "\""));
+		}
+
+		[Fact]
+		public void MailTeamTabFiltersLoadFinanceAndStadiumLetters()
+		{
+			Type("click GameMenuUIBehaviour OnMailButtonClicked");
+			WaitUntil(() => Object.FindObjectOfType<MailTeamBehaviour>() != null && Letters(ELetterCategory.Team) != null, 30f);
+			RunFrames(20);
+			Type("click MailTeamBehaviour OnFilterToggleClicked 1");
+			WaitUntil(() => Letters(ELetterCategory.Finance) != null && Letters(ELetterCategory.Finance).Count == 2);
+			Type("click MailTeamBehaviour OnFilterToggleClicked 2");
+			WaitUntil(() => Letters(ELetterCategory.Stadium) != null && Letters(ELetterCategory.Stadium).Count == 1);
 		}
 	}
 }
