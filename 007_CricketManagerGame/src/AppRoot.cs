@@ -792,6 +792,7 @@ namespace CricketManager.Game
             {
                 return;
             }
+            _dataController.MaintenanceEnabled = true;
             // Game and private events stop while in maintenance. Broadcast stays subscribed so
             // that maintenance_finished can still arrive.
             _websocket.Unsubscribe(_websocket[EWebSocketEventType.Game]);

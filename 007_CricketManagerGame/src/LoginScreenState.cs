@@ -302,7 +302,7 @@ namespace CricketManager.Game
         {
             // Accepts 2 to 25 characters from word characters and the listed punctuation; spaces
             // are never allowed.
-            var emailRegex = new Regex("^(\\w|#|\\.|~|`|\\,|\\*|\\!|\\&|\\?|\\%|\\_|\\)|\\(|\\{|\\}|\\[|\\]|\\^|\\$|\\:|\\;|\\|){2,25}$");
+            var emailRegex = new Regex("^(\\w|#|\\.|~|`|\\,|\\*|\\!|\\&|\\?|\\%|_|\\)|\\(|\\{|\\}|\\[|\\]|\\^|\\$|\\:|\\;|\\|){2,25}$");
             return emailRegex.IsMatch(userName);
         }
     }

@@ -94,6 +94,8 @@ namespace CricketManager.Game
 
         public static void CancelAllNotifications()
         {
+            AndroidJavaClass notificationManager = new AndroidJavaClass(cFullClassName);
+            notificationManager.CallStatic(EJavaStaticFunctions.CancelAll.ToString());
         }
     }
 }

@@ -9,7 +9,8 @@ namespace GameServer
     /// <summary>
     /// Console start of the stand-in: <c>GameServer [port] [--no-stdin] [--match-delay=MS]
     /// [--match-timer=S]</c>. It runs until standard input closes, Ctrl+C or SIGTERM; with
-    /// <c>--no-stdin</c> only the signals stop it. The match options override settings.json's
+    /// <c>--no-stdin</c> only the signals stop it. Each line typed on standard input is an operator's
+    /// line (OperatorConsole). The match options override settings.json's
     /// step delay between match events and the length of a match's timers.
     /// </summary>
     public static class Program
@@ -82,8 +83,12 @@ namespace GameServer
                         {
                             try
                             {
-                                while (Console.In.ReadLine() != null)
+                                string line;
+                                while ((line = Console.In.ReadLine()) != null)
                                 {
+                                    string reply = OperatorConsole.Execute(server, line);
+                                    if (reply.Length > 0)
+                                        Console.WriteLine(reply);
                                 }
                             }
                             catch (Exception)

@@ -35,6 +35,10 @@ namespace GameServer
             Register("RegisterTeam", RegisterTeam);
             Register("Logout", Logout);
 
+            // Facebook and Google sign-in (Handlers/SocialAuthHandlers.cs)
+            Register("AuthByFacebook", AuthByFacebook);
+            Register("AuthByGoogle", AuthByGoogle);
+
             // Tutorials (Handlers/TutorialHandlers.cs)
             Register("GetTutorialState", GetTutorialState);
             Register("SaveTutorialState", SaveTutorialState);

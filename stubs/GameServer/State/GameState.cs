@@ -146,6 +146,11 @@ namespace GameServer
             return _users.Find(u => u.Token != null && string.Equals(u.Token, token, StringComparison.Ordinal));
         }
 
+        public UserRecord FindUserWhere(Predicate<UserRecord> match)
+        {
+            return _users.Find(match);
+        }
+
         public UserRecord FindUserByDevice(string deviceId)
         {
             if (string.IsNullOrEmpty(deviceId))

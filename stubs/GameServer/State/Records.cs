@@ -26,6 +26,7 @@ namespace GameServer
         public string LoginMethod;
         public bool IsConfirmed;
         public string FacebookId;
+        public string GoogleId;
         /// <summary>Image file name under images/ (served by this server).</summary>
         public string Logo;
         public int Level;

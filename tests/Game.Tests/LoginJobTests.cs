@@ -1,0 +1,140 @@
+using System.Collections.Generic;
+using System.Reflection;
+using CricketManager.Game;
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The log-in screen and the start menu, from the game's first scene against the game-server
+	/// stand-in.
+	/// </summary>
+	public class LoginJobTests : ServerTest
+	{
+		private const BindingFlags cFields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+		private readonly List<string> _frames = new List<string>();
+
+		public LoginJobTests()
+		{
+			Server.Log = line => { lock (_frames) _frames.Add(line); };
+		}
+
+		/// <summary>Whether the stand-in's frame log holds a line with that text.</summary>
+		protected bool Logged(string text)
+		{
+			lock (_frames) return _frames.Exists(f => f.Contains(text));
+		}
+
+		public override void Dispose()
+		{
+			FB.StandInReset();
+			base.Dispose();
+		}
+
+		/// <summary>Starts the game with a new device and waits for its log-in screen (the team panel).</summary>
+		protected LoginScreenBehaviour StartAtLoginScreen()
+		{
+			Player.FirstScene.Load();
+			WaitUntil(() => Object.FindObjectOfType<LoginScreenState>() != null && Object.FindObjectOfType<LoginScreenBehaviour>() != null, 30f);
+			RunFrames(20);
+			return Object.FindObjectOfType<LoginScreenBehaviour>();
+		}
+
+		protected static T Field<T>(object view, string name)
+		{
+			return (T)view.GetType().GetField(name, cFields).GetValue(view);
+		}
+
+		protected static void Type(object view, string field, string text)
+		{
+			Field<InputField>(view, field).text = text;
+		}
+
+		/// <summary>The text of the log-in screen's own notice, once it shows.</summary>
+		private string WaitForNotice(LoginScreenBehaviour login, string text)
+		{
+			Text notice = Field<Text>(login, "_customNotificationText");
+			Assert.True(PlayerLoop.RunUntil(() => notice.text.Contains(text), 15f), "notice: " + notice.text);
+			return notice.text;
+		}
+
+		[Fact]
+		public void EmailSignInRefusesAWrongPasswordThenGoesOnToTheStartMenu()
+		{
+			LoginScreenBehaviour login = StartAtLoginScreen();
+
+			// From the team panel back to the log-in buttons, then to the sign-in panel.
+			login.OnRegisterBackClick();
+			RunFrames(20);
+			login.OnSignInClicked();
+			RunFrames(20);
+			Type(login, "_emailSignInInput", "player@example.com");
+			Type(login, "_passwordSignInInput", "wrongpass");
+			login.OnSignInClicked();
+			WaitForNotice(login, "Wrong email or password");
+			Assert.NotNull(Object.FindObjectOfType<LoginScreenState>());
+
+			Type(login, "_passwordSignInInput", "secret");
+			login.OnSignInClicked();
+			WaitUntil(() => Object.FindObjectOfType<StartMenuScreenState>() != null, 30f);
+		}
+
+		[Fact]
+		public void RegistrationChecksItsFieldsAndTheConfirmationIsResentAfterItsCoolDown()
+		{
+			LoginScreenBehaviour login = StartAtLoginScreen();
+			login.OnRegisterBackClick();
+			RunFrames(20);
+			login.OnRegisterBackClick();
+			RunFrames(20);
+
+			// The code's own checks, before any request: the name, then the e-mail, then the password.
+			Type(login, "_userNameInput", string.Empty);
+			login.OnSignInClicked();
+			WaitForNotice(login, "User name is incorrect");
+			Type(login, "_userNameInput", "Newcomer");
+			Type(login, "_emailInput", "not-an-address");
+			login.OnSignInClicked();
+			WaitForNotice(login, "Email format is incorrect");
+			Type(login, "_emailInput", "newcomer@example.com");
+			Type(login, "_passwordInput", "12345");
+			login.OnSignInClicked();
+			WaitForNotice(login, "Password must contain");
+
+			Type(login, "_passwordInput", "123456");
+			login.OnSignInClicked();
+			Button resend = Field<Button>(login, "_resendButton");
+			WaitUntil(() => resend.gameObject.activeSelf);
+
+			// The resend button shows only after its cool-down; a resend locks it for another one.
+			RunUntil(() => resend.transform.localScale.x > 0.99f, 40f);
+			login.OnResendButtonClicked();
+			WaitUntil(() => !resend.interactable);
+			RunUntil(() => resend.interactable, 40f);
+			Assert.True(Logged("\"url\":\"resend-registration-email\""));
+		}
+
+		[Fact]
+		public void FacebookSignInTakesTheSignedOutBranchUntilAnAccountIsSignedIn()
+		{
+			LoginScreenBehaviour login = StartAtLoginScreen();
+			login.OnRegisterBackClick();
+			RunFrames(20);
+
+			// No account: the plug-in reports the login failed and no request goes out.
+			login.OnFacebookClicked();
+			RunFrames(20);
+			Assert.False(Logged("auth-by-facebook"));
+
+			FB.StandInSetAccount("1001", "fb-token-1", false);
+			login.OnFacebookClicked();
+			WaitUntil(() => Logged("auth-by-facebook"));
+			// The device's new user has no team yet: the team panel comes after the success panel.
+			WaitUntil(() => Field<GameObject>(login, "_registrationSuccessPanel").activeSelf);
+		}
+	}
+}
