@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using CricketManager.Game;
 using Facebook.Unity;
@@ -9,16 +11,16 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The log-in screen and the start menu, from the game's first scene against the game-server
-	/// stand-in.
+	/// A job run from the game's first scene against the game-server stand-in, whose frames are
+	/// logged.
 	/// </summary>
-	public class LoginJobTests : ServerTest
+	public abstract class JobTest : ServerTest
 	{
 		private const BindingFlags cFields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
 		private readonly List<string> _frames = new List<string>();
 
-		public LoginJobTests()
+		protected JobTest()
 		{
 			Server.Log = line => { lock (_frames) _frames.Add(line); };
 		}
@@ -54,6 +56,26 @@ namespace Game.Tests
 			Field<InputField>(view, field).text = text;
 		}
 
+		/// <summary>Starts the game with the seeded user's device and waits for the game menu.</summary>
+		protected GameMenuUIBehaviour StartAtGameMenu()
+		{
+			Directory.CreateDirectory(DataFolder);
+			File.WriteAllText(Path.Combine(DataFolder, "device-id"), "registered-device");
+			Player.FirstScene.Load();
+			WaitUntil(() => Object.FindObjectOfType<GameMenuUIState>() != null && Object.FindObjectOfType<GameMenuUIBehaviour>() != null, 60f);
+			RunFrames(20);
+			return Object.FindObjectOfType<GameMenuUIBehaviour>();
+		}
+
+		protected static T View<T>() where T : Object
+		{
+			return Object.FindObjectOfType<T>();
+		}
+	}
+
+	/// <summary>The log-in screen and the start menu.</summary>
+	public class LoginJobTests : JobTest
+	{
 		/// <summary>The text of the log-in screen's own notice, once it shows.</summary>
 		private string WaitForNotice(LoginScreenBehaviour login, string text)
 		{
@@ -135,6 +157,36 @@ namespace Game.Tests
 			WaitUntil(() => Logged("auth-by-facebook"));
 			// The device's new user has no team yet: the team panel comes after the success panel.
 			WaitUntil(() => Field<GameObject>(login, "_registrationSuccessPanel").activeSelf);
+		}
+
+		[Fact]
+		public void StartMenuKeepsItsSettingsSchedulesTheRemindersAndLogsOut()
+		{
+			Directory.CreateDirectory(DataFolder);
+			File.WriteAllText(Path.Combine(DataFolder, "device-id"), "registered-device");
+			Player.FirstScene.Load();
+			WaitUntil(() => View<StartMenuScreenState>() != null && View<StartMenuScreenBehaviour>() != null, 30f);
+			var menu = View<StartMenuScreenBehaviour>();
+
+			// The reminders are scheduled as the menu opens.
+			Assert.Equal(new[] { 1, 2, 3 }, AndroidJavaClass.StandInNotifications.Keys.OrderBy(k => k));
+
+			menu.OnSettingsClicked();
+			menu.OnGraphicsLevelChanged(2);
+			Field<Toggle>(menu, "_notificationToggle").isOn = false;
+			menu.OnNotificationClick();
+			menu.OnBackClicked();
+			Assert.Equal(8, QualitySettings.GetQualityLevel());
+			IApplicationSettings settings = View<StartMenuScreenState>().ApplicationSettings;
+			settings.CurrentGraphicLevel = EGraphicLevel.Low;
+			settings.LoadSettings();
+			Assert.Equal(EGraphicLevel.High, settings.CurrentGraphicLevel);
+			Assert.False(settings.IsNotificationEnabled);
+
+			menu.OnLogoutClicked();
+			WaitUntil(() => View<LoginScreenState>() != null && View<LoginScreenBehaviour>() != null, 30f);
+			Assert.Equal(ERegistrationStatus.None, View<LoginScreenState>().RegistrationStatus);
+			Assert.True(Logged("\"url\":\"logout\""));
 		}
 	}
 }
