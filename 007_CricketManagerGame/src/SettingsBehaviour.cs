@@ -364,6 +364,8 @@ namespace CricketManager.Game
         public void OnLogoutClicked()
         {
             _parentSubState.SoundController.PlayButtonClickSound();
+            // Cleared before the logout, which resets the user data at once.
+            _parentSubState.UserGameDataController.UserInfo.ProfileUserInfo = null;
 
             _parentSubState.UserGameDataController.Authentication.Logout((data) =>
             {
@@ -398,8 +400,6 @@ namespace CricketManager.Game
             {
                 PlayGamesPlatform.Instance.SignOut();
             }
-
-            _parentSubState.UserGameDataController.UserInfo.ProfileUserInfo = null;
         }
 
         /// <summary>
