@@ -696,7 +696,8 @@ namespace CricketManager.Game
 
             _websocket.SubscribeProcessor(_websocket[EWebSocketEventType.BroadCast], "maintenance_finished", (node) =>
             {
-                OnMaintenanceFinished(dataController, splashScreenController);
+                // The splash is made after the bundles are loaded, later than this subscription.
+                OnMaintenanceFinished(dataController, _splashScreen);
             });
 
             _websocket.SubscribeProcessor(_websocket[EWebSocketEventType.Private], "update_mark_counters", OnMarkCountersUpdateEventRecieved);
