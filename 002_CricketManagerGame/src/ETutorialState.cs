@@ -29,7 +29,6 @@ namespace CricketManager.Game {
 		TutorialTraining,
 		HospitalTrain,
 		TUTORIAL_HOSPITAL,
-		Transfers,
 		TransferAgent,
 		ETutorial_SALARY,
 		FinanceSalaryStep,

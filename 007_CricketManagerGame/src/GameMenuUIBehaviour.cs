@@ -869,7 +869,7 @@ namespace CricketManager.Game
                     _popupFadingPanel.SetActive(true);
                     _parentSubState.UiAnimationControllerV2.FadeObject(_popupFadingPanel, cAnimationTime, 0.5f);
                     _parentSubState.UiAnimationControllerV2.RotateObjectInfinitely(_popupGlowEffect, 7f);
-                }, "", "", ETutorialState.Transfers, 8);
+                }, "", "", ETutorialState.Transfer, 8);
             }
 
             if (_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.PlayAfterFinish].IsTutorialPlayed == false)
@@ -904,7 +904,7 @@ namespace CricketManager.Game
 
             object[] message = new object[] 
             { 
-                ETutorialState.Transfers, 0, _transfersButton.GetComponent<RectTransform>(), 
+                ETutorialState.Transfer, 0, _transfersButton.GetComponent<RectTransform>(), 
                 new Action(OnTransfersButtonClicked), _parentSubState.UserGameDataController.UserInfo.BaseInfo.DisplayName 
             };
             _parentSubState.PopupController.ShowMessageBox(ENotificationType.TutorialPopup, type => { }, "", "", message);

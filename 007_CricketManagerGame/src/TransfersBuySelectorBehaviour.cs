@@ -54,13 +54,13 @@ namespace CricketManager.Game
             // can point at buttons already on screen.
             ShowSelectionButtons(true, () =>
                 {
-                    if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Transfers].IsTutorialPlayed)
+                    if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Transfer].IsTutorialPlayed)
                     {
                         // The popup reads these as the tutorial id, a step index starting at 0,
                         // and the three buttons to highlight, in this order.
                         object[] parameters =
                             {
-                                ETutorialState.Transfers,
+                                ETutorialState.Transfer,
                                 0,
                                 _auctionButton,
                                 _agentsButton,

@@ -220,7 +220,7 @@ namespace CricketManager.Game
             // Until the match-won tutorial is played, the player is in the first-team purchase,
             // which also counts as being on the tutorial and forces availability on.
             IsBuyTeam = !UserGameDataController.User.TutorialStates[ETutorialState.MatchWon].IsTutorialPlayed;
-            _isOnTutorial = IsBuyTeam || !UserGameDataController.User.TutorialStates[ETutorialState.Transfers].IsTutorialPlayed;
+            _isOnTutorial = IsBuyTeam || !UserGameDataController.User.TutorialStates[ETutorialState.Transfer].IsTutorialPlayed;
             IsAvailable = IsBuyTeam || _isOnTutorial;
             if (args.Length > 0)
             {

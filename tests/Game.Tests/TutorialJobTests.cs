@@ -1,0 +1,30 @@
+using CricketManager.Game;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The tutorials of a new team's first run.</summary>
+	public class TutorialJobTests : JobTest
+	{
+		[Fact]
+		public void NewTeamsGameMenuShowsTheTransfersTutorialUntilItIsTapped()
+		{
+			LoginScreenBehaviour login = StartAtLoginScreen();
+			Field<InputField>(login, "_teamNameInputField").text = "Lions";
+			login.OnCountryToggleClicked(3);
+			login.OnNextClicked();
+
+			// The new team is not on the main tutorial (its squad is full), so the game menu ends the
+			// transfers tutorial with its last step.
+			WaitUntil(() => View<TutorialPopupBehaviour>() != null && View<GameMenuUIBehaviour>() != null, 60f);
+			Assert.Equal(ETutorialState.Transfer, Field<ETutorialState>(View<TutorialPopupBehaviour>(), "_selectedTutorial"));
+			Assert.True(Logged("\"tutorialName\":\"managescreentutorial\""));
+
+			RunFrames(40);
+			View<TutorialPopupBehaviour>().OnTutorialTap();
+			WaitUntil(() => View<TutorialPopupBehaviour>() == null);
+		}
+	}
+}
