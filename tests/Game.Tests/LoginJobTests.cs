@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using CricketManager.Game;
 using Facebook.Unity;
+using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -34,6 +35,7 @@ namespace Game.Tests
 		public override void Dispose()
 		{
 			FB.StandInReset();
+			PlayGamesPlatform.StandInReset();
 			base.Dispose();
 		}
 
@@ -141,7 +143,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FacebookSignInTakesTheSignedOutBranchUntilAnAccountIsSignedIn()
+		public void FacebookAndGoogleSignInTakeTheSignedOutBranchUntilAnAccountIsSignedIn()
 		{
 			LoginScreenBehaviour login = StartAtLoginScreen();
 			login.OnRegisterBackClick();
@@ -157,6 +159,13 @@ namespace Game.Tests
 			WaitUntil(() => Logged("auth-by-facebook"));
 			// The device's new user has no team yet: the team panel comes after the success panel.
 			WaitUntil(() => Field<GameObject>(login, "_registrationSuccessPanel").activeSelf);
+
+			login.OnGoogleClicked();
+			RunFrames(20);
+			Assert.False(Logged("auth-by-google"));
+			PlayGamesPlatform.StandInSignIn("g-1", "Player G", "google-id-token", "auth-code");
+			login.OnGoogleClicked();
+			WaitUntil(() => Logged("\"googleId\":\"google-id-token\""));
 		}
 
 		[Fact]
