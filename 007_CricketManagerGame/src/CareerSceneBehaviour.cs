@@ -105,9 +105,9 @@ namespace CricketManager.Game {
             ParentState.UiAnimationController.MoveObject(_panel, cAnimationTime, 0F, cCenterPosition);
             ParentState.UiAnimationController.ScaleObject(_backButton, cAnimationTime, true);
             // The tutorial is shown every time the hub starts until its state is marked as played.
-            if (!ParentState.UserGameDataController.User.TutorialStates[ETutorialState.TournamentTutorial].IsTutorialPlayed) {
+            if (!ParentState.UserGameDataController.User.TutorialStates[ETutorialState.Career].IsTutorialPlayed) {
                 object[] paramObjects = {
-                    ETutorialState.TournamentTutorial,
+                    ETutorialState.Career,
                     cScheduleSceneIndex,
                     _toggles[cScheduleSceneIndex].gameObject,
                     _toggles[cGroupSceneIndex].gameObject,

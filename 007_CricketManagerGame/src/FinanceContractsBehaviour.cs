@@ -167,13 +167,13 @@ namespace CricketManager.Game
 
             // The first signing is guided while the DailyChallenge tutorial has not been played;
             // this flag also suppresses the share popup after signing.
-            _isOnTutorial = !_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.DailyChallenge].IsTutorialPlayed;
+            _isOnTutorial = !_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Finance].IsTutorialPlayed;
             
             if (_isOnTutorial)
             {
                 // Indexes item 0, so at least one contract must have been generated for this to
                 // work.
-                _parentSubState.PopupController.ShowMessageBox(ENotificationType.TutorialPopup, ETutorialState.DailyChallenge, 5, _contractItems[0].gameObject, _contractItems[0].PurchaseButton, (System.Action)SignTutorialContract);
+                _parentSubState.PopupController.ShowMessageBox(ENotificationType.TutorialPopup, ETutorialState.Finance, 5, _contractItems[0].gameObject, _contractItems[0].PurchaseButton, (System.Action)SignTutorialContract);
             }
 
             _softMask.SetMaskComponents();

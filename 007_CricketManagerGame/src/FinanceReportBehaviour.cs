@@ -164,7 +164,7 @@ namespace CricketManager.Game
 
             // Before the DailyChallenge tutorial is played, a popup sends the player on by calling
             // SceneSwitcher(1) on any button.
-            if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.DailyChallenge].IsTutorialPlayed)
+            if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Finance].IsTutorialPlayed)
             {
                 _parentSubState.PopupController.ShowMessageBox(
                     ENotificationType.TutorialPopup,
@@ -173,7 +173,7 @@ namespace CricketManager.Game
                     }),
                     string.Empty,
                     string.Empty,
-                    ETutorialState.DailyChallenge, 0);
+                    ETutorialState.Finance, 0);
             }
 
             AppRoot.LogScreen("Finance_report_screen");

@@ -79,7 +79,7 @@ namespace CricketManager.Game
 			ParentState.OnSceneStarted(StartScene);
 			ParentState.LevelOverlayCamera = _camera;
 			// The side panel stays locked until the salary tutorial has been played.
-			_sidePanelLocker.SetActive(!ParentState.UserGameDataController.User.TutorialStates[ETutorialState.ETutorial_SALARY].IsTutorialPlayed);
+			_sidePanelLocker.SetActive(!ParentState.UserGameDataController.User.TutorialStates[ETutorialState.Finance].IsTutorialPlayed);
 
 			_moneyPanel.InitializeMoneyPanel(ParentState, ParentState.UiAnimationController);
 			ParentState.UserGameDataController.User.UpdateMarkCounters(UpdateMarkCounters);

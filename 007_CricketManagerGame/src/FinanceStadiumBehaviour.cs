@@ -154,11 +154,11 @@ namespace CricketManager.Game
 					EnableInputLock(false);
 				});
 
-			if(!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.ETutorial_SALARY].IsTutorialPlayed)
+			if(!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Finance].IsTutorialPlayed)
 			{
 				// 3 is the stadium scene index; the tutorial popup's callback switches with the
 				// same value.
-				object[] parameters = new object[] { ETutorialState.ETutorial_SALARY, 3, _stadiumPanel, _ticketPrice.gameObject };
+				object[] parameters = new object[] { ETutorialState.Finance, 3, _stadiumPanel, _ticketPrice.gameObject };
 				_parentSubState.PopupController.ShowMessageBox(ENotificationType.TutorialPopup, (type) =>
 					{
 						_parentSubState.SceneSwitcher(3);

@@ -204,9 +204,9 @@ namespace CricketManager.Game{
 
             // First visit only: the tutorial popup points at the first player row and opens that
             // player's panel on both of its actions.
-            if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.FinanceSalaryStep].IsTutorialPlayed){
+            if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Finance].IsTutorialPlayed){
                 var args = new object[]{
-                    ETutorialState.FinanceSalaryStep,
+                    ETutorialState.Finance,
                     1,
                     _players[0],
                     _infoPanel,

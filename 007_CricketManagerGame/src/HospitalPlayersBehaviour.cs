@@ -381,7 +381,7 @@ namespace CricketManager.Game
 
             // The tutorial flag is read once when the scene is enabled; StartSceneActions checks
             // the same flag again after the list has shown.
-            _isOnTutorial = !_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TUTORIAL_HOSPITAL].IsTutorialPlayed;
+            _isOnTutorial = !_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Hospital].IsTutorialPlayed;
             _uiScrollingController = GameControllerRoot.InitializeUiScrollingController(gameObject);
         }
         
@@ -493,13 +493,13 @@ namespace CricketManager.Game
         {
             _uiScrollingController.UiAnimationState = UiScrollingController.EUiAnimationState.NONE;
             
-            if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TUTORIAL_HOSPITAL].IsTutorialPlayed)
+            if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Hospital].IsTutorialPlayed)
             {
                 var button = _elementUiComponents[0] as UiElementHospitalPlayers;
                 // The tutorial shows a fixed price on the first button, whatever the bed's real
                 // cost.
                 _buttons[0].Panel.HealCostText.text = Convert.ToString(8000);
-                object[] highLight = {ETutorialState.TUTORIAL_HOSPITAL, 4,
+                object[] highLight = {ETutorialState.Hospital, 4,
                     button.UiGameObject, button.Panel.HealButton.gameObject};
                 
                 _parentSubState.PopupController.ShowMessageBox(ENotificationType.TutorialPopup, type =>

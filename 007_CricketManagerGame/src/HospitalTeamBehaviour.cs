@@ -49,7 +49,7 @@ namespace CricketManager.Game
             _parentSubState = GetParentState<HospitalTeamState>();
 
             // Check if tutorial is not played yet
-            _isOnTutorial = !_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.HospitalTrain].IsTutorialPlayed;
+            _isOnTutorial = !_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Hospital].IsTutorialPlayed;
 
             // Change first player stats
             if (_isOnTutorial)
@@ -104,13 +104,13 @@ namespace CricketManager.Game
             _parentSubState.UiAnimationControllerV2.ScaleObject(_panel, cAnimationTime, true, true, null);
 
             // For players who have not played the tutorial yet
-            if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.HospitalTrain].IsTutorialPlayed)
+            if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Hospital].IsTutorialPlayed)
             {
                 // The tutorial popup is given the first row and first player to point at, which
                 // requires at least one player to have been loaded.
                 object[] tutorialPopupArgs =
                 {
-                    ETutorialState.HospitalTrain,
+                    ETutorialState.Hospital,
                     0,
                     _holders[0],
                     _players[0],

@@ -328,14 +328,14 @@ namespace CricketManager.Game
             _parentSubState.SoundController.PlayButtonClickSound();
             // The tutorial step is advanced to page 2 when editing ends, but only while that
             // tutorial has not been played.
-            if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.GiveStageBuildingName].IsTutorialPlayed)
+            if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Stadium].IsTutorialPlayed)
             {
                 _parentSubState.PopupController.ShowMessageBox(
                     ENotificationType.TutorialPopup,
                     type => { },
                     string.Empty,
                     string.Empty,
-                    ETutorialState.GiveStageBuildingName,
+                    ETutorialState.Stadium,
                     2);
             }
 
@@ -376,14 +376,14 @@ namespace CricketManager.Game
 
             base.ResetSceneState();
 
-            if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.GiveStageBuildingName].IsTutorialPlayed)
+            if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Stadium].IsTutorialPlayed)
             {
                 _parentSubState.PopupController.ShowMessageBox(
                     ENotificationType.TutorialPopup,
                     type => { },
                     string.Empty,
                     string.Empty,
-                    ETutorialState.GiveStageBuildingName,
+                    ETutorialState.Stadium,
                     0,
                     _nameInputBackground,
                     (Action)OnEditClick,

@@ -202,13 +202,13 @@ namespace CricketManager.Game
 					// The tutorial resumes at step 2 after closing the logo editor and at step 4
 					// after closing the kit editor. It is not opened while one is already shown;
 					// the popup's close callback clears the reference.
-					if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TeamInfoTutorialState].IsTutorialPlayed
+					if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Team].IsTutorialPlayed
 						&& _tutorialPopup == null)
 					{
 						var stepNumber = teamLogo ? 2 : 4;
 						object[] arguments =
 						{
-							ETutorialState.TeamInfoTutorialState,
+							ETutorialState.Team,
 							stepNumber,
 							_teamLogo.gameObject,
 							_userFormImage.gameObject,
@@ -739,12 +739,12 @@ namespace CricketManager.Game
 
 			ShowSceneObjects(true, () => EnableInputLock(false));
 
-			if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TeamInfoTutorialState].IsTutorialPlayed
+			if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Team].IsTutorialPlayed
 				&& _tutorialPopup == null)
 			{
 				object[] arguments =
 				{
-					ETutorialState.TeamInfoTutorialState,
+					ETutorialState.Team,
 					0,
 					_teamLogo.gameObject,
 					_userFormImage.gameObject,

@@ -617,9 +617,9 @@ namespace CricketManager.Game
 			{
 				// During the training tutorial, step 3 points at the first skill entry recorded in
 				// GenerateSkills and gets the action that completes the training.
-				if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TutorialTraining].IsTutorialPlayed)
+				if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Training].IsTutorialPlayed)
 				{
-					object[] data = new object[] { ETutorialState.TutorialTraining, 3, _skillObject, _skillButtonObject, _tutorialLearnSkill };
+					object[] data = new object[] { ETutorialState.Training, 3, _skillObject, _skillButtonObject, _tutorialLearnSkill };
 					_parentSubState.PopupController.ShowMessageBox(ENotificationType.TutorialPopup, type => { },
 					string.Empty, string.Empty, data);
 				}
@@ -800,7 +800,7 @@ namespace CricketManager.Game
 		{
 			EnableInputLock(false);
 			_uiScrollingController.UiAnimationState = UiScrollingController.EUiAnimationState.InActive;
-			if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TutorialTraining].IsTutorialPlayed)
+			if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Training].IsTutorialPlayed)
 			{
 				// In the tutorial the first left panel is forced selectable and marked with the
 				// arrow, whatever its player's training state.
@@ -810,7 +810,7 @@ namespace CricketManager.Game
 				_selectedPanel = _buttons[0].LeftPanel;
 				// Tutorial step 2 highlights that panel. Its action opens it as if it had been
 				// clicked.
-				object[] data = new object[] { ETutorialState.TutorialTraining, 2, _buttons[0].LeftPanel.gameObject, (Action)(() => 
+				object[] data = new object[] { ETutorialState.Training, 2, _buttons[0].LeftPanel.gameObject, (Action)(() => 
 				{
 					OnUiElementClicked(0, 0);
 				}) };
@@ -946,7 +946,7 @@ namespace CricketManager.Game
 				skillObject.transform.localScale = Vector3.one;
 				// Only the first skill generated while the tutorial is unplayed is kept for it.
 				// Its id is written into the first training slot.
-				if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TutorialTraining].IsTutorialPlayed &&
+				if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Training].IsTutorialPlayed &&
 				_skillObject == null)
 				{
 					_skillObject = skillObject;

@@ -183,7 +183,7 @@ namespace CricketManager.Game
                 {
                     if (_parentSubState.UserGameData.Training.CanAcceptSlot(slotItem.Index))
                     {
-                        _slots[i].SetSlotState(slotItem, _parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TrainingSchedule].IsTutorialPlayed);
+                        _slots[i].SetSlotState(slotItem, _parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Training].IsTutorialPlayed);
                     }
                 }
                 else if (_slots[i].IsCancelling)
@@ -195,13 +195,13 @@ namespace CricketManager.Game
                     if (_parentSubState.UserGameData.Training.CanAcceptSlot(slotItem.Index) || !_slots[i].FirstUpdateAfterCancelling)
                     {
                         _slots[i].FirstUpdateAfterCancelling = true;
-                        _slots[i].SetSlotState(slotItem, _parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TrainingSchedule].IsTutorialPlayed);
+                        _slots[i].SetSlotState(slotItem, _parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Training].IsTutorialPlayed);
                     }
                 }
                 else
                 {
                     _slots[i].FirstUpdateAfterCancelling = false;
-                    _slots[i].SetSlotState(slotItem, _parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TrainingSchedule].IsTutorialPlayed);
+                    _slots[i].SetSlotState(slotItem, _parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Training].IsTutorialPlayed);
                 }
             }
             _softMask.SetMaskComponents();
@@ -265,7 +265,7 @@ namespace CricketManager.Game
                 slot.SetUserDataController(_parentSubState.UserGameDataController);
                 slot.SkillSetter = SetSkillData;
                 slot.PlayerSetter = SetPlayerData;
-                slot.SetSlotState(slotItem, _parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TrainingSchedule].IsTutorialPlayed);
+                slot.SetSlotState(slotItem, _parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Training].IsTutorialPlayed);
 
                 Action<TrainingSlot> onPremiumSlotAdd = null;
                 if (slotItem.Type == ETrainingSlotType.Premium)
@@ -308,7 +308,7 @@ namespace CricketManager.Game
         private void OnSlotButtonClicked(TrainingSlot slot)
         {
             _parentSubState.SoundController.PlayButtonClickSound();
-            bool tutorialPlayed = _parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TrainingSchedule].IsTutorialPlayed;
+            bool tutorialPlayed = _parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Training].IsTutorialPlayed;
             switch (slot.SlotData.State)
             {
                 // During the second tutorial stage the server calls are only simulated. Each click
@@ -720,7 +720,7 @@ namespace CricketManager.Game
             _slotScrollRect.content.localPosition = new Vector3(transformSize.x, 0);
             _parentSubState.SplashScreen.HideSceneSplashScreen();
 
-            if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TrainingSchedule].IsTutorialPlayed)
+            if (!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Training].IsTutorialPlayed)
             {
                 // Tutorial step 0 on the first build and step 4 on the second. _firstStagePassed
                 // is set here, so every later build during the tutorial uses the simulated path.
@@ -729,7 +729,7 @@ namespace CricketManager.Game
                 _firstStagePassed = true;
                 // The tutorial's click action calls OnSlotButtonClicked on slot 0 directly, so it
                 // goes down the same path as a real click.
-                var arguments = new object[] { ETutorialState.TrainingSchedule, stateIndex, _slots[0].Holder, _slots[0].BottomButton.gameObject, (Action)(() => { OnSlotButtonClicked(_slots[0]); }) , _slots[2].WindowLockImage};
+                var arguments = new object[] { ETutorialState.Training, stateIndex, _slots[0].Holder, _slots[0].BottomButton.gameObject, (Action)(() => { OnSlotButtonClicked(_slots[0]); }) , _slots[2].WindowLockImage};
                 _parentSubState.PopupController.ShowMessageBox(ENotificationType.TutorialPopup, type => { }, string.Empty, string.Empty, arguments);
                     _softMask.SetMaskComponents();
                 }

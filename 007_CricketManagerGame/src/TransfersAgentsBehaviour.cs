@@ -116,7 +116,7 @@ namespace CricketManager.Game
         public void OnFreeAgentButtonClicked(bool hardCurrency) {
             _parentSubState.SoundController.PlayButtonClickSound();
 
-            if (_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TransferAgent].IsTutorialPlayed) {
+            if (_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Transfer].IsTutorialPlayed) {
                 int localUserBalance = hardCurrency ? _parentSubState.UserGameDataController.UserBalance.Boosters : _parentSubState.UserGameDataController.UserBalance.Coins;
                 int playerCost = hardCurrency ? _selectedItem.TransfersPriceHard : _selectedItem.TransfersPriceSoft;
                 if (localUserBalance < playerCost) {
@@ -231,7 +231,7 @@ namespace CricketManager.Game
                     // The callback is boxed as object because the popup accepts either a ToggleTab
                     // or an Action in this slot.
                     var callback = _playerFilterIndex == 1 ? (object) _toggleTab : (object) (Action) OnTeamBought;
-                    _parentSubState.PopupController.ShowMessageBox(ENotificationType.TutorialPopup, (type) => { }, string.Empty, string.Empty, ETutorialState.TransferAgent, requiredPlayerCount, callback , (Action)(() => {
+                    _parentSubState.PopupController.ShowMessageBox(ENotificationType.TutorialPopup, (type) => { }, string.Empty, string.Empty, ETutorialState.Transfer, requiredPlayerCount, callback , (Action)(() => {
                         OnPlayerToggleClicked(true, 0);
                     }));
                 }
@@ -258,7 +258,7 @@ namespace CricketManager.Game
         /// Dragging an empty list is ignored.
         /// </summary>
         public void OnDrag(BaseEventData data) {
-            bool isTutorialPlayed = !_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TransferAgent].IsTutorialPlayed;
+            bool isTutorialPlayed = !_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Transfer].IsTutorialPlayed;
 
             if ((!isTutorialPlayed && _players.Length > 0) || (isTutorialPlayed && _tutorialPlayers.Length > 0)) {
                 _uiScrollingController.OnDrag(data);
@@ -269,7 +269,7 @@ namespace CricketManager.Game
             // As in OnDrag, isTutorialPlayed is true only while the tutorial is still pending.
             // With an empty active list there is nothing to index, so the element is left as it
             // is.
-            bool isTutorialPlayed = !_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TransferAgent].IsTutorialPlayed;
+            bool isTutorialPlayed = !_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Transfer].IsTutorialPlayed;
 
             if ((!isTutorialPlayed && _players.Length == 0) || (isTutorialPlayed && _tutorialPlayers.Length == 0)) {
                 return;
@@ -370,7 +370,7 @@ namespace CricketManager.Game
         /// </summary>
         private void OnBalanceUpdated(Balance balance) {
             _parentSubState.SplashScreen.ShowSceneSplashScreen(string.Empty);
-            if (_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TransferAgent].IsTutorialPlayed) {
+            if (_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Transfer].IsTutorialPlayed) {
                 GetTransferPlayers();
             }
             else {
@@ -577,7 +577,7 @@ namespace CricketManager.Game
         private void StartSceneActions() {
             _uiScrollingController.UiAnimationState = UiScrollingController.EUiAnimationState.Idle;
             if (_parentSubState.IsOnTutorial) {
-                _parentSubState.PopupController.ShowMessageBox(ENotificationType.TutorialPopup, ETutorialState.TransferAgent, 4, _toggleTab);
+                _parentSubState.PopupController.ShowMessageBox(ENotificationType.TutorialPopup, ETutorialState.Transfer, 4, _toggleTab);
             }
         }
 
@@ -606,7 +606,7 @@ namespace CricketManager.Game
         /// reset to white.
         /// </summary>
         private void SetPlayerInfo(int elementIndex, int playerIndex) {
-            bool isTutorialPlayed = !_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TransferAgent].IsTutorialPlayed;
+            bool isTutorialPlayed = !_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Transfer].IsTutorialPlayed;
 
             if ((!isTutorialPlayed && _players.Length == 0) || (isTutorialPlayed && _tutorialPlayers.Length == 0)) {
                 ShowPlayerInfoPanel(false);
@@ -625,7 +625,7 @@ namespace CricketManager.Game
 
             // After the tutorial, both currency buttons show the transfer prices. During the
             // tutorial only the tutorial soft-currency button is shown, with the player's Cost.
-            if (_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TransferAgent].IsTutorialPlayed) {
+            if (_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Transfer].IsTutorialPlayed) {
                 player = _players[playerIndex];
                 _selectedItem = player;
 
@@ -830,7 +830,7 @@ namespace CricketManager.Game
         /// active.
         /// </summary>
         private void ApplyPlayerFilter(int index) {
-            if (_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TransferAgent].IsTutorialPlayed) {
+            if (_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Transfer].IsTutorialPlayed) {
                 FilterPlayers();
             } else {
                 FilterTutorialPlayers();
@@ -846,7 +846,7 @@ namespace CricketManager.Game
                     _players = _bowlers;
                     break;
             }
-            _contentCount = Mathf.CeilToInt(!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.TransferAgent].IsTutorialPlayed ? _tutorialPlayers.Length : _players.Length);
+            _contentCount = Mathf.CeilToInt(!_parentSubState.UserGameDataController.User.TutorialStates[ETutorialState.Transfer].IsTutorialPlayed ? _tutorialPlayers.Length : _players.Length);
         }
 
         /// <summary>

@@ -295,10 +295,11 @@ namespace CricketManager.Game
 			_tutorialObjects.Add(ETutorialState.Transfer, _transfer);
 			_tutorialObjects.Add(ETutorialState.Stadium, _stadium);
 			_tutorialObjects.Add(ETutorialState.Shop, _shop);
-			// ShopSc and ShopHc reuse the shop containers, so their popups come from the same
-			// _shop indices as Shop.
+			// ShopSc, ShopHc and ShopBoosters reuse the shop containers, so their popups come from
+			// the same _shop indices as Shop.
 			_tutorialObjects.Add(ETutorialState.ShopSc, _shop);
 			_tutorialObjects.Add(ETutorialState.ShopHc, _shop);
+			_tutorialObjects.Add(ETutorialState.ShopBoosters, _shop);
 			_tutorialObjects.Add(ETutorialState.Tooltips, _tooltips);
 
 			_uiAnimationController = ParentState.ResolveDependency<IUiAnimation>();
@@ -947,6 +948,7 @@ namespace CricketManager.Game
 				{ ETutorialState.Shop, ParseShopArguments },
 				{ ETutorialState.ShopSc, ParseShopArguments },
 				{ ETutorialState.ShopHc, ParseShopArguments },
+				{ ETutorialState.ShopBoosters, ParseShopArguments },
 				{ ETutorialState.Tooltips, ParseTooltipsArguments }
 			};
 

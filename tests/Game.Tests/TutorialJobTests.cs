@@ -9,7 +9,7 @@ namespace Game.Tests
 	public class TutorialJobTests : JobTest
 	{
 		[Fact]
-		public void NewTeamsGameMenuShowsTheTransfersTutorialUntilItIsTapped()
+		public void NewTeamsGameMenuAndCareerTutorialsAreTappedOrSkipped()
 		{
 			LoginScreenBehaviour login = StartAtLoginScreen();
 			Field<InputField>(login, "_teamNameInputField").text = "Lions";
@@ -25,6 +25,16 @@ namespace Game.Tests
 			RunFrames(40);
 			View<TutorialPopupBehaviour>().OnTutorialTap();
 			WaitUntil(() => View<TutorialPopupBehaviour>() == null);
+
+			// The career's own tutorial, skipped: saved as the career tutorial.
+			View<GameMenuUIBehaviour>().OnCareerButtonClicked();
+			WaitUntil(() => View<TutorialPopupBehaviour>() != null && View<CareerSceneBehaviour>() != null, 30f);
+			Assert.Equal(ETutorialState.Career, Field<ETutorialState>(View<TutorialPopupBehaviour>(), "_selectedTutorial"));
+			RunFrames(40);
+			View<TutorialPopupBehaviour>().OnSkipClicked();
+			View<TutorialPopupBehaviour>().OnSkipConfirmed();
+			WaitUntil(() => Logged("\"url\":\"save-tutorial-state\"") && View<TutorialPopupBehaviour>() == null);
+			Assert.True(Logged("\"tutorialName\":\"career\""));
 		}
 	}
 }
