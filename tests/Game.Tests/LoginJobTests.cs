@@ -15,7 +15,7 @@ namespace Game.Tests
 	/// A job run from the game's first scene against the game-server stand-in, whose frames are
 	/// logged.
 	/// </summary>
-	public abstract class JobTest : ServerTest
+	public abstract class JobTest : MenuTest
 	{
 		private const BindingFlags cFields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
@@ -56,17 +56,6 @@ namespace Game.Tests
 		protected static void Type(object view, string field, string text)
 		{
 			Field<InputField>(view, field).text = text;
-		}
-
-		/// <summary>Starts the game with the seeded user's device and waits for the game menu.</summary>
-		protected GameMenuUIBehaviour StartAtGameMenu()
-		{
-			Directory.CreateDirectory(DataFolder);
-			File.WriteAllText(Path.Combine(DataFolder, "device-id"), "registered-device");
-			Player.FirstScene.Load();
-			WaitUntil(() => Object.FindObjectOfType<GameMenuUIState>() != null && Object.FindObjectOfType<GameMenuUIBehaviour>() != null, 60f);
-			RunFrames(20);
-			return Object.FindObjectOfType<GameMenuUIBehaviour>();
 		}
 
 		protected static T View<T>() where T : Object
