@@ -406,7 +406,7 @@ namespace CricketManager.Game
 		/// </summary>
 		private void FinishTutorial(ETutorialState state, Action<ServerApiData.SaveTutorialState> callback = null)
 		{
-			_dataController.User.TutorialStates[state] = new UserTutorialInfo { IsCompleted = true, IsReseted = false };
+			_dataController.User.TutorialStates[state] = new UserTutorialInfo { IsCompleted = true, IsReseted = false, IsTutorialPlayed = true };
 			_dataController.User.SaveTutorialState(state, callback);
 		}
 

@@ -35,6 +35,15 @@ namespace Game.Tests
 			View<TutorialPopupBehaviour>().OnSkipConfirmed();
 			WaitUntil(() => Logged("\"url\":\"save-tutorial-state\"") && View<TutorialPopupBehaviour>() == null);
 			Assert.True(Logged("\"tutorialName\":\"career\""));
+
+			// Once finished it does not show again.
+			View<CareerSceneBehaviour>().OnBackButtonClicked();
+			WaitUntil(() => View<GameMenuUIBehaviour>() != null && View<CareerSceneBehaviour>() == null, 30f);
+			RunFrames(40);
+			View<GameMenuUIBehaviour>().OnCareerButtonClicked();
+			WaitUntil(() => View<CareerSceneBehaviour>() != null, 30f);
+			PlayerLoop.RunUntil(() => false, 2f);
+			Assert.Null(View<TutorialPopupBehaviour>());
 		}
 	}
 }
