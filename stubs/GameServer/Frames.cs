@@ -25,7 +25,7 @@ namespace GameServer
     /// </summary>
     internal static class Frames
     {
-        public static JsonObject RpcSuccess(JsonNode requestId, JsonObject data)
+        public static JsonObject RpcSuccess(JsonNode requestId, JsonNode data)
         {
             return new JsonObject
             {

@@ -78,7 +78,7 @@ namespace GameServer
             var context = new RpcContext(this, url, Json.Text(frame["token"]), frame["params"] as JsonObject);
             try
             {
-                JsonObject data;
+                JsonNode data;
                 lock (_state.Sync)
                 {
                     data = handler(context) ?? new JsonObject();

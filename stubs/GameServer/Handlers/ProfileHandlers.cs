@@ -114,7 +114,7 @@ namespace GameServer
         /// <summary>
         /// update-mark-counters {token}: the menu's badges, counted from the state: training =
         /// free training grounds, hospital = injured players, stadium = building upgrades ready
-        /// to apply, mailbox = 0 (the stand-in keeps no mail), finance = 0.
+        /// to apply, mailbox = 0 (the stand-in keeps no mail), finance = sponsor contracts offered.
         /// </summary>
         private JsonObject UpdateMarkCounters(RpcContext context)
         {
@@ -153,7 +153,7 @@ namespace GameServer
             readyByType.TryGetValue(BuildingTypes.TrainingCamp, out readyTraining);
             return new JsonObject
             {
-                ["finance"] = 0,
+                ["finance"] = OfferedContracts(user),
                 ["training"] = freeGrounds,
                 ["mailbox"] = new JsonObject { ["finance"] = 0, ["news"] = 0, ["offers"] = 0, ["stadium"] = 0, ["team"] = 0 },
                 ["hospital"] = new JsonObject { ["total"] = injured, ["health"] = injured, ["morale"] = 0 },

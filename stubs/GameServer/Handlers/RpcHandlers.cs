@@ -5,8 +5,8 @@ using System.Text.Json.Nodes;
 
 namespace GameServer
 {
-    /// <summary>One rpc url's answer: the reply's "data" object (null means {}), or an RpcException.</summary>
-    internal delegate JsonObject RpcHandler(RpcContext context);
+    /// <summary>One rpc url's answer: the reply's "data" object or array (null means {}), or an RpcException.</summary>
+    internal delegate JsonNode RpcHandler(RpcContext context);
 
     /// <summary>
     /// The table of rpc handlers by url. Each handler is one small method in a partial file of
@@ -77,6 +77,23 @@ namespace GameServer
             Register("GetFinanceStadiumInfo", GetFinanceStadiumInfo);
             Register("GetDailyReport", GetDailyReport);
             Register("GetSeasonReport", GetSeasonReport);
+
+            // Transfer auction and free agents (Handlers/TransferHandlers.cs)
+            Register("GetAuctionLots", GetAuctionLots);
+            Register("CreateBid", CreateBid);
+            Register("SellPlayerToAuction", SellPlayerToAuction);
+            Register("CancelLot", CancelLot);
+            Register("BuyFreeAgent", BuyFreeAgent);
+            Register("SellFreeAgent", SellFreeAgent);
+
+            // Sponsor contracts, salaries, ticket price (Handlers/FinanceHandlers.cs)
+            Register("GetContracts", GetContracts);
+            Register("ConfirmContract", ConfirmContract);
+            Register("DeclineContract", DeclineContract);
+            Register("GetFinancePlayers", GetFinancePlayers);
+            Register("GetFinancePlayerInfo", GetFinancePlayerInfo);
+            Register("ChangePlayerSalary", ChangePlayerSalary);
+            Register("ChangeTicketPrice", ChangeTicketPrice);
 
             // Daily rewards (Handlers/DailyHandlers.cs)
             Register("GetDailyBonusInfo", GetDailyBonusInfo);

@@ -184,10 +184,11 @@ namespace GameServer
         /// <summary>
         /// PlayerInfo (002, with GeneralPlayerInfo): names, avatar, level and experience, salary,
         /// the game and body skills, cost, specializations, the skill ids available and trained,
-        /// the squad flags and the match figures. The skills container is built by the client.
+        /// the squad flags, the open auction lot and the match figures. The skills container is built by the client.
         /// </summary>
         public static JsonObject Player(RpcContext context, PlayerRecord player)
         {
+            LotRecord lot = context.Server.Market.OpenLotOfPlayer(player.PlayerId);
             string first = player.FirstName ?? string.Empty;
             string last = player.LastName ?? string.Empty;
             string shortName = first.Length > 0 ? first.Substring(0, 1) + ". " + last : last;
@@ -236,10 +237,10 @@ namespace GameServer
                 ["specializations"] = specializations,
                 ["availableSkillIndexes"] = IntArray(player.AvailableSkillIds),
                 ["trainedSkillIndexes"] = IntArray(player.TrainedSkillIds),
-                ["auctionPrice"] = 0,
-                ["isOnAuction"] = false,
+                ["auctionPrice"] = lot == null ? 0 : lot.NextPrice,
+                ["isOnAuction"] = lot != null,
                 ["isInjured"] = player.IsInjured,
-                ["auctionLotId"] = 0,
+                ["auctionLotId"] = lot == null ? 0 : lot.LotId,
                 ["transfersPriceSoft"] = player.CostSoft,
                 ["transfersPriceHard"] = player.CostHard,
                 ["isOnTraining"] = player.IsOnTraining,

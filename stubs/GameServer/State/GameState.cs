@@ -676,7 +676,7 @@ namespace GameServer
             }
         }
 
-        private static JsonObject ReadFile(string dataFolder, string fileName)
+        internal static JsonObject ReadFile(string dataFolder, string fileName)
         {
             string path = Path.Combine(dataFolder ?? string.Empty, fileName);
             if (!File.Exists(path))
@@ -693,7 +693,7 @@ namespace GameServer
             }
         }
 
-        private static IEnumerable<JsonObject> Items(JsonObject file, string key)
+        internal static IEnumerable<JsonObject> Items(JsonObject file, string key)
         {
             var array = file[key] as JsonArray;
             if (array == null)

@@ -1,0 +1,174 @@
+using System;
+using System.Linq;
+using CricketManager.Game;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The transfer market's and the finances' data calls as the screens make them, against the
+	/// game-server stand-in: the rules and refusals the jobs rest on.
+	/// </summary>
+	public class TransfersJobTests : ServerTest
+	{
+		private readonly DataAppRoot _root;
+
+		public TransfersJobTests()
+		{
+			_root = new GameObject("AppRoot").AddComponent<DataAppRoot>();
+			WaitUntil(() => _root.Activated);
+			Call<ServerApiData.AuthByDevice>((ok, failed) => _root.Data.Authentication.AuthByDevice("registered-device", ok, failed));
+			Call<ServerApiData.AvailableSkills>((ok, failed) => _root.Data.Training.GetAvailableSkills(ok, failed));
+		}
+
+		private IUserGameData Data { get { return _root.Data; } }
+
+		/// <summary>Makes a data call and waits for its reply; fails on an error reply.</summary>
+		private T Call<T>(Action<Action<T>, Action<RequestErrorData>> call) where T : class
+		{
+			T reply = null;
+			RequestErrorData error = null;
+			call(r => reply = r, e => error = e);
+			WaitUntil(() => reply != null || error != null);
+			Assert.True(error == null, error == null ? null : error.ErrorMessage);
+			return reply;
+		}
+
+		/// <summary>Makes a data call that the server must refuse; its message.</summary>
+		private string Refused<T>(Action<Action<T>, Action<RequestErrorData>> call) where T : class
+		{
+			RequestErrorData error = null;
+			call(r => Assert.Fail("not refused"), e => error = e);
+			WaitUntil(() => error != null);
+			return error.ErrorMessage;
+		}
+
+		private PlayerInfo[] Squad()
+		{
+			return Call<PlayerInfo[]>((ok, failed) => Data.Team.UpdateUserPlayers(-1, false, ok, failed));
+		}
+
+		private UserBalance Balance()
+		{
+			return Call<ServerApiData.Balance>((ok, failed) => Data.Statistics.UpdateUserBalance(ok, failed)).UserBalance;
+		}
+
+		[Fact]
+		public void HighestBidWinsTheLotWhenItCloses()
+		{
+			JSONNode newBid = null, won = null;
+			_root.WebSocket.SubscribeProcessor("auction.*", "lot_new_bid", n => newBid = n);
+			_root.WebSocket.SubscribeProcessor("auction.*", "lot_won", n => won = n);
+			AuctionItem lot = Call<ServerApiData.GetAuctionLots>((ok, failed) => Data.Transfers.GetAuctionLots(ok, failed)).Lots[0];
+			int coins = Balance().Coins;
+
+			Assert.Equal("The bid must be at least " + lot.NextPrice,
+				Refused<ServerApiData.CreateBid>((ok, failed) => Data.Transfers.CreateBid(lot.AuctionId, lot.NextPrice - 1, ok, failed)));
+			Assert.Equal("Not enough coins",
+				Refused<ServerApiData.CreateBid>((ok, failed) => Data.Transfers.CreateBid(lot.AuctionId, coins + 1, ok, failed)));
+
+			Call<ServerApiData.CreateBid>((ok, failed) => Data.Transfers.CreateBid(lot.AuctionId, lot.NextPrice, ok, failed));
+			WaitUntil(() => newBid != null);
+			Assert.Equal(lot.NextPrice, newBid["bets"][0]["currencyAmount"].AsInt);
+
+			// The lot closes at its time: the bidder wins the player and pays the bid.
+			Server.AuctionLotSeconds = 1;
+			WaitUntil(() => won != null);
+			Assert.Equal("Lot won", JsonDeserializationHelper.GetsReferenceType<SharePopupInfo>(won, "sharePopupInfo").Title);
+			Assert.Contains(Squad(), p => p.PlayerId == lot.PlayerId);
+			Assert.Equal(coins - lot.NextPrice, Balance().Coins);
+			Assert.DoesNotContain(Call<ServerApiData.GetAuctionLots>((ok, failed) => Data.Transfers.GetAuctionLots(ok, failed)).Lots,
+				l => l.AuctionId == lot.AuctionId);
+		}
+
+		[Fact]
+		public void PlayerPutUpForAuctionIsOnItUntilTheLotIsCancelled()
+		{
+			PlayerInfo player = Squad()[0];
+			Call<ServerApiData.SellPlayerToAuction>((ok, failed) => Data.Transfers.SellPlayerToAuction(player.PlayerId, ok, failed));
+			PlayerInfo onAuction = Squad().First(p => p.PlayerId == player.PlayerId);
+			Assert.True(onAuction.IsOnAuction);
+
+			// Neither a second lot, a bid on one's own lot, nor a sale to the agents while it is on.
+			Assert.Equal("The player is already on auction",
+				Refused<ServerApiData.SellPlayerToAuction>((ok, failed) => Data.Transfers.SellPlayerToAuction(player.PlayerId, ok, failed)));
+			Assert.Equal("You cannot bid on your own lot",
+				Refused<ServerApiData.CreateBid>((ok, failed) => Data.Transfers.CreateBid(onAuction.AuctionLotId, 100000, ok, failed)));
+			Assert.Equal("The player is on auction",
+				Refused<ServerApiData.SellFreeAgent>((ok, failed) => Data.Transfers.SellFreeAgent(player.PlayerId, ok, failed)));
+
+			AuctionItem other = Call<ServerApiData.GetAuctionLots>((ok, failed) => Data.Transfers.GetAuctionLots(ok, failed)).Lots[0];
+			Assert.Equal("Not your lot", Refused<ServerApiData.CancelLot>((ok, failed) => Data.Transfers.CancelLot(other.AuctionId, ok, failed)));
+			Call<ServerApiData.CancelLot>((ok, failed) => Data.Transfers.CancelLot(onAuction.AuctionLotId, ok, failed));
+			Assert.False(Squad().First(p => p.PlayerId == player.PlayerId).IsOnAuction);
+		}
+
+		[Fact]
+		public void FreeAgentsAreBoughtWithEitherCurrencyAndSoldBack()
+		{
+			PlayerInfo[] agents = Call<ServerApiData.GetFreeAgents>((ok, failed) => Data.Transfers.GetFreeAgents(ok, failed)).Agents;
+			UserBalance before = Balance();
+			int coins = before.Coins, boosters = before.Boosters;
+
+			ServerApiData.BuyFreeAgent bought = Call<ServerApiData.BuyFreeAgent>((ok, failed) => Data.Transfers.BuyFreeAgent(agents[0].PlayerId, false, ok, failed));
+			Assert.Contains(agents[0].LastName, bought.SharePopupInfo.Description);
+			Call<ServerApiData.BuyFreeAgent>((ok, failed) => Data.Transfers.BuyFreeAgent(agents[1].PlayerId, true, ok, failed));
+			UserBalance after = Balance();
+			Assert.Equal(coins - agents[0].TransfersPriceSoft, after.Coins);
+			Assert.Equal(boosters - agents[1].TransfersPriceHard, after.Boosters);
+			Assert.Equal(2, Squad().Count(p => p.PlayerId == agents[0].PlayerId || p.PlayerId == agents[1].PlayerId));
+
+			// An agent dearer than the banknotes left is refused.
+			PlayerInfo dear = agents.First(a => a.TransfersPriceHard > after.Boosters);
+			Assert.Equal("Not enough banknotes", Refused<ServerApiData.BuyFreeAgent>((ok, failed) => Data.Transfers.BuyFreeAgent(dear.PlayerId, true, ok, failed)));
+
+			Call<ServerApiData.SellFreeAgent>((ok, failed) => Data.Transfers.SellFreeAgent(agents[0].PlayerId, ok, failed));
+			Assert.Equal(after.Coins + agents[0].TransfersPriceSoft, Balance().Coins);
+			Assert.DoesNotContain(Squad(), p => p.PlayerId == agents[0].PlayerId);
+		}
+
+		[Fact]
+		public void ContractsAreSignedOrDeclinedAndTheMarksFollow()
+		{
+			JSONNode marks = null;
+			_root.WebSocket.SubscribeProcessor("notifications.*", "update_mark_counters", n => marks = n);
+			FinanceContractItem[] contracts = Call<ServerApiData.GetContracts>((ok, failed) => Data.UserFinance.GetFinanceContracts(ok, failed)).Contracts;
+			Assert.Equal(3, contracts.Length);
+			FinanceContractItem locked = contracts.First(c => c.IsLocked);
+			Assert.Equal("The stadium's level is too low for this contract",
+				Refused<ServerApiData.ConfirmContract>((ok, failed) => Data.UserFinance.ConfirmContract(locked.Id, ok, failed)));
+
+			Call<ServerApiData.ConfirmContract>((ok, failed) => Data.UserFinance.ConfirmContract(contracts[0].Id, ok, failed));
+			Assert.Equal("New sponsor", Data.UserFinance.ConfirmedContractSharePopupInfo.Title);
+			WaitUntil(() => marks != null);
+			Assert.Equal(2, marks["finance"].AsInt);
+
+			Call<ServerApiData.DeclineContract>((ok, failed) => Data.UserFinance.DeclineContract(contracts[1].Id, ok, failed));
+			Assert.Equal("The contract is not offered",
+				Refused<ServerApiData.DeclineContract>((ok, failed) => Data.UserFinance.DeclineContract(contracts[0].Id, ok, failed)));
+			contracts = Call<ServerApiData.GetContracts>((ok, failed) => Data.UserFinance.GetFinanceContracts(ok, failed)).Contracts;
+			Assert.Equal(new[] { true, false }, contracts.Select(c => c.IsSigned));
+			Assert.Equal(1, Call<ServerApiData.UpdateMarkCounters>((ok, failed) => Data.User.UpdateMarkCounters(ok, failed)).MarkCountersInfo.FinanceCounter);
+		}
+
+		[Fact]
+		public void SalaryAndTicketPriceChangeWithinTheirLimits()
+		{
+			PlayerInfo player = Squad()[0];
+			Call<ServerApiData.ChangePlayerSalary>((ok, failed) => Data.UserFinance.ChangePlayerSalary(player.PlayerId, 555, ok, failed));
+			Assert.Equal("The salary must be above 0",
+				Refused<ServerApiData.ChangePlayerSalary>((ok, failed) => Data.UserFinance.ChangePlayerSalary(player.PlayerId, 0, ok, failed)));
+			player.IsUpdateRequired = true;
+			Assert.Equal(555, Call<ServerApiData.GetFinancePlayerInfo>((ok, failed) => Data.UserFinance.GetFinancePlayerInfo(player.PlayerId, ok, failed)).FinancePlayerInfo.Salary);
+
+			FinanceStadiumData stadium = Call<ServerApiData.GetFinanceStadiumInfo>((ok, failed) => Data.UserFinance.GetStadiumInfo(-1, ok, failed)).StadiumData;
+			Assert.Equal("The ticket price must be between " + stadium.MinTicketPrice + " and " + stadium.MaxTicketPrice,
+				Refused<ServerApiData.ChangeTicketPrice>((ok, failed) => Data.UserFinance.ChangeStadiumTicketPrice(stadium.MaxTicketPrice + 1, ok, failed)));
+			Call<ServerApiData.ChangeTicketPrice>((ok, failed) => Data.UserFinance.ChangeStadiumTicketPrice(stadium.MinTicketPrice, ok, failed));
+			WaitUntil(() => Data.FinanceStadiumData != null);
+			Assert.Equal(stadium.MinTicketPrice, Data.FinanceStadiumData.TicketPrice);
+		}
+	}
+}
