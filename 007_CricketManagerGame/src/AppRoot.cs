@@ -751,9 +751,11 @@ namespace CricketManager.Game
             {
                 ((MailRootState)_stateManager.ActiveState).UpdateMarkCounters(updateMarkCounters);
             }
-            if (string.Equals(contextName, "GameMenu") == true)
+            // The game menu's root state is GameMenuState; its counters are on its GameMenuUI substate.
+            GameMenuUIState gameMenuUI = FindObjectOfType<GameMenuUIState>();
+            if (string.Equals(contextName, "GameMenu") == true && gameMenuUI != null)
             {
-                ((GameMenuUIState)_stateManager.ActiveState).UpdateMarkCounters(updateMarkCounters);
+                gameMenuUI.UpdateMarkCounters(updateMarkCounters);
             }
             if (string.Equals(contextName, "FinanceRoot") == true)
             {
