@@ -52,6 +52,7 @@ namespace CricketManager.Game
 
         public void ShowSharingPopup(EContractTypes contractType, SharePopupInfo sharePopupInfo)
         {
+            SharePopup.ShowContractPopup(contractType, sharePopupInfo, OnShareClick);
         }
 
         /// <summary>

@@ -42,12 +42,19 @@ namespace GameServer
             }
         }
 
-        /// <summary>Starts the closing timer of each open lot that has none yet; under the state's lock.</summary>
+        /// <summary>
+        /// Closes the open lots whose time is up and starts the closing timer of each other open
+        /// lot that has none yet; under the state's lock.
+        /// </summary>
         internal void ScheduleLots()
         {
             foreach (LotRecord lot in Market.OpenLots())
             {
-                if (lot.Timer == null)
+                if (DateTime.UtcNow >= lot.EndTime)
+                {
+                    RpcHandlers.CloseLot(new RpcContext(this, "auction", null, null), lot);
+                }
+                else if (lot.Timer == null)
                 {
                     LotRecord closing = lot;
                     lot.Timer = new Timer(_ => CloseLotWhenDue(closing), null, DueMs(lot), Timeout.Infinite);

@@ -109,6 +109,7 @@ namespace GameServer
 
             player.TeamId = team.TeamId;
             player.IsActive = true;
+            PushBalance(context, user);
             return new JsonObject { ["sharePopupInfo"] = SharePopup(context, "New player", FullName(player) + " joins " + team.Name, player.Avatar) };
         }
 
@@ -122,6 +123,7 @@ namespace GameServer
 
             user.Coins += player.CostSoft;
             player.TeamId = 0;
+            PushBalance(context, user);
             return new JsonObject();
         }
 
@@ -149,15 +151,19 @@ namespace GameServer
                 JsonObject won = AuctionItem(context, lot);
                 won["sharePopupInfo"] = SharePopup(context, "Lot won", FullName(lot.Player) + " joins " + winner.Name, lot.Player.Avatar);
                 context.Server.PushEvent(best.User.UserId.ToString(), AuctionChannel, "lot_won", won);
-                foreach (UserRecord user in new[] { best.User, seller })
-                {
-                    if (user != null)
-                        context.Server.PushEvent(user.UserId.ToString(), NotificationsChannel, "balance_changed",
-                            new JsonObject { ["coins"] = user.Coins, ["boosters"] = user.Boosters });
-                }
+                PushBalance(context, best.User);
+                if (seller != null)
+                    PushBalance(context, seller);
             }
 
             context.Server.PushEventToAll(AuctionChannel, "lot_closed", AuctionItem(context, lot));
+        }
+
+        /// <summary>balance_changed {coins, boosters} to the user, whose balance the client shows.</summary>
+        private static void PushBalance(RpcContext context, UserRecord user)
+        {
+            context.Server.PushEvent(user.UserId.ToString(), NotificationsChannel, "balance_changed",
+                new JsonObject { ["coins"] = user.Coins, ["boosters"] = user.Boosters });
         }
 
         /// <summary>
