@@ -1,21 +1,127 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using CricketManager.Game;
 using SimpleJSON;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
 	/// <summary>
+	/// The transfer screens, tapped through the Player's typed lines from the game menu against the
+	/// game-server stand-in.
+	/// </summary>
+	public class TransfersJobTests : MenuTest
+	{
+		private IUserGameData Data { get { return Object.FindObjectOfType<TransfersRootState>().UserGameDataController; } }
+
+		/// <summary>
+		/// The scroll view that holds a view's skill icons in the scene: the blank scene has none
+		/// above the placeholder and GetComponentInParent does not make one.
+		/// </summary>
+		private static void GiveSkillsScrollView<T>() where T : MonoBehaviour
+		{
+			T view = WaitForView<T>();
+			var content = (Component)typeof(T).GetField("_skillContent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
+			if (content.GetComponentInParent<ScrollRect>() == null)
+				content.transform.parent.gameObject.AddComponent<ScrollRect>();
+		}
+
+		private static T WaitForView<T>() where T : MonoBehaviour
+		{
+			T view = null;
+			Assert.True(PlayerLoop.RunUntil(() => (view = Object.FindObjectOfType<T>()) != null, 15f));
+			return view;
+		}
+
+		private void OpenTransfers(string selectorButton)
+		{
+			StartAtGameMenu();
+			Tap("click GameMenuUIBehaviour OnTransfersButtonClicked");
+			// The transfer window is open: the availability check chooses the buy selector.
+			WaitFor<TransfersBuySelectorBehaviour>();
+			PlayerLoop.RunUntil(() => false, 1f);
+			if (selectorButton != null)
+				Tap("click TransfersBuySelectorBehaviour " + selectorButton);
+		}
+
+		[Fact]
+		public void BidOnALotWinsThePlayerWhenTheLotCloses()
+		{
+			OpenTransfers("OnAuctionButtonClicked");
+			AuctionPlayersPanel panel = null;
+			WaitUntil(() => (panel = Object.FindObjectsOfType<AuctionPlayersPanel>().FirstOrDefault(p => p.Item != null && !p.Item.IsEmpty)) != null);
+			AuctionItem lot = panel.Item;
+			int price = lot.NextPrice;
+
+			// The panel's bid button: the bid goes out at the lot's next price, lot_new_bid updates the lot.
+			Object.FindObjectOfType<TransfersAuctionBehaviour>().OnBetClicked(panel.gameObject);
+			WaitUntil(() => lot.Bets.Length == 1 && lot.NextPrice > price);
+			Assert.Equal(price, lot.Bets[0].CurrencyAmount);
+
+			// The lot closes at its time: lot_won shows its share popup, the player is in the team.
+			Server.AuctionLotSeconds = 1;
+			WaitFor<ShareBoxFix>();
+			PlayerInfo[] squad = null;
+			Data.Team.UpdateUserPlayers(-1, false, players => squad = players);
+			WaitUntil(() => squad != null);
+			Assert.Contains(squad, p => p.PlayerId == lot.PlayerId);
+		}
+
+		[Fact]
+		public void FreeAgentsAreBoughtForCoinsAndForBanknotes()
+		{
+			OpenTransfers("OnAgentsButtonClicked");
+			GiveSkillsScrollView<TransfersAgentsBehaviour>();
+			PlayerLoop.RunUntil(() => false, 2f);
+			UserBalance balance = Data.UserBalance;
+			int coins = balance.Coins, boosters = balance.Boosters;
+			int squadSize = Data.UserPlayers.Length;
+
+			Tap("click TransfersAgentsBehaviour OnUiElementClicked 0 0");
+			Tap("click TransfersAgentsBehaviour OnFreeAgentButtonClicked false");
+			WaitUntil(() => Data.UserBalance.Coins < coins);
+			Tap("click TransfersAgentsBehaviour OnUiElementClicked 0 0");
+			Tap("click TransfersAgentsBehaviour OnFreeAgentButtonClicked true");
+			WaitUntil(() => Data.UserBalance.Boosters < boosters);
+			Assert.Equal(squadSize + 2, Data.UserPlayers.Length);
+		}
+
+		[Fact]
+		public void PlayerIsPutUpForAuctionThenSoldToTheAgents()
+		{
+			OpenTransfers(null);
+			Tap("click TransfersRootBehaviour OnToggleClicked true 1");
+			GiveSkillsScrollView<TransfersSellBehaviour>();
+			PlayerLoop.RunUntil(() => false, 2f);
+			int playerId = Data.UserPlayers[0].PlayerId;
+
+			Tap("click TransfersSellBehaviour OnUiElementClicked 0 0");
+			Tap("click TransfersSellBehaviour OnAuctionButtonClicked");
+			WaitUntil(() => Data.UserPlayers.First(p => p.PlayerId == playerId).IsOnAuction);
+			Tap("click TransfersSellBehaviour OnAuctionButtonClicked");
+			WaitUntil(() => !Data.UserPlayers.First(p => p.PlayerId == playerId).IsOnAuction);
+
+			// Sold to the agents: he leaves the team, the coins rise.
+			int coins = Data.UserBalance.Coins;
+			Tap("click TransfersSellBehaviour OnFreeAgentButtonClicked");
+			WaitUntil(() => Data.UserBalance.Coins > coins);
+			Assert.DoesNotContain(Data.UserPlayers, p => p.PlayerId == playerId);
+		}
+	}
+
+	/// <summary>
 	/// The transfer market's and the finances' data calls as the screens make them, against the
 	/// game-server stand-in: the rules and refusals the jobs rest on.
 	/// </summary>
-	public class TransfersJobTests : ServerTest
+	public class MarketRuleTests : ServerTest
 	{
 		private readonly DataAppRoot _root;
 
-		public TransfersJobTests()
+		public MarketRuleTests()
 		{
 			_root = new GameObject("AppRoot").AddComponent<DataAppRoot>();
 			WaitUntil(() => _root.Activated);

@@ -165,6 +165,12 @@ namespace UnityEngine.UI
                 c.transform.SetParent(viewport, false);
                 content = (RectTransform)c.transform;
             }
+            if (verticalScrollbar == null)
+            {
+                GameObject bar = new GameObject("Scrollbar Vertical", typeof(RectTransform));
+                bar.transform.SetParent(transform, false);
+                verticalScrollbar = bar.AddComponent<Scrollbar>();
+            }
         }
     }
 
