@@ -249,14 +249,14 @@ namespace Game.Tests
 			Call<ServerApiData.ConfirmContract>((ok, failed) => Data.UserFinance.ConfirmContract(contracts[0].Id, ok, failed));
 			Assert.Equal("New sponsor", Data.UserFinance.ConfirmedContractSharePopupInfo.Title);
 			WaitUntil(() => marks != null);
-			Assert.Equal(2, marks["finance"].AsInt);
+			Assert.Equal(1, marks["finance"].AsInt);
 
 			Call<ServerApiData.DeclineContract>((ok, failed) => Data.UserFinance.DeclineContract(contracts[1].Id, ok, failed));
 			Assert.Equal("The contract is not offered",
 				Refused<ServerApiData.DeclineContract>((ok, failed) => Data.UserFinance.DeclineContract(contracts[0].Id, ok, failed)));
 			contracts = Call<ServerApiData.GetContracts>((ok, failed) => Data.UserFinance.GetFinanceContracts(ok, failed)).Contracts;
 			Assert.Equal(new[] { true, false }, contracts.Select(c => c.IsSigned));
-			Assert.Equal(1, Call<ServerApiData.UpdateMarkCounters>((ok, failed) => Data.User.UpdateMarkCounters(ok, failed)).MarkCountersInfo.FinanceCounter);
+			Assert.Equal(0, Call<ServerApiData.UpdateMarkCounters>((ok, failed) => Data.User.UpdateMarkCounters(ok, failed)).MarkCountersInfo.FinanceCounter);
 		}
 
 		[Fact]

@@ -118,14 +118,16 @@ namespace GameServer
             return new JsonObject();
         }
 
-        /// <summary>The contracts offered to the user: not signed, not declined.</summary>
+        /// <summary>The contracts the user can sign: not signed, not declined, not locked by the stadium's level.</summary>
         private int OfferedContracts(UserRecord user)
         {
+            TeamRecord team = _server.State.FindTeamOfUser(user.UserId);
+            int stadiumLevel = team == null ? 0 : _server.State.Building(team, BuildingTypes.Stadium).Level;
             int offered = 0;
             foreach (JsonObject contract in _server.Market.Contracts)
             {
                 int id = Json.Int(contract["id"], 0);
-                if (!Signed(user).ContainsKey(id) && !Declined(user).Contains(id))
+                if (!Signed(user).ContainsKey(id) && !Declined(user).Contains(id) && Json.Int(contract["stadiumLevel"], 1) <= stadiumLevel)
                     offered++;
             }
 

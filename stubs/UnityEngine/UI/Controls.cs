@@ -114,6 +114,13 @@ namespace UnityEngine.UI
             base.OnDisable();
         }
 
+        // A control added blank to a placeholder object (a project's button class asked of it) is
+        // a placeholder too.
+        internal override void OnAttached()
+        {
+            if (gameObject._placeholder) OnPlaceholder();
+        }
+
         // A blank placeholder, as a scene would give it: the graphic on its own object.
         internal override void OnPlaceholder()
         {

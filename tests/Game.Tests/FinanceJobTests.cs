@@ -1,0 +1,108 @@
+using System.Linq;
+using System.Reflection;
+using CricketManager.Game;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The finance screens, tapped through the Player's typed lines from the game menu against the
+	/// game-server stand-in.
+	/// </summary>
+	public class FinanceJobTests : MenuTest
+	{
+		private IUserGameData Data { get { return Object.FindObjectOfType<FinanceRootState>().UserGameDataController; } }
+
+		/// <summary>A view's serialized field, as the scene holds it.</summary>
+		private static T Field<T>(object view, string name)
+		{
+			return (T)view.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
+		}
+
+		/// <summary>Opens the finance screen (its reports first), then the tab of that index.</summary>
+		private T OpenFinance<T>(int tab) where T : MonoBehaviour
+		{
+			StartAtGameMenu();
+			Tap("click GameMenuUIBehaviour OnFinanceButtonClicked");
+			WaitFor<FinanceReportBehaviour>();
+			PlayerLoop.RunUntil(() => false, 1f);
+			if (tab > 0)
+				Tap("click FinanceRootBehaviour OnToggleClicked " + tab);
+			T view = WaitFor<T>();
+			PlayerLoop.RunUntil(() => false, 2f);
+			return view;
+		}
+
+		[Fact]
+		public void ReportShowsTheDayThenTheSeason()
+		{
+			var report = OpenFinance<FinanceReportBehaviour>(0);
+			Text tickets = Field<Text>(report, "_incomeTickets");
+			int day = Data.FinanceDailyReport.Income.Tickets;
+			Assert.True(day > 0);
+			WaitUntil(() => tickets.text == day.ToString());
+
+			Tap("click FinanceReportBehaviour OnFilterToggleClicked 1");
+			WaitUntil(() => tickets.text == (7 * day).ToString());
+		}
+
+		[Fact]
+		public void SignedContractsShowTheirPopupAndClearTheBadge()
+		{
+			OpenFinance<FinanceContractsBehaviour>(3);
+			GameObject badge = Field<Image>(Object.FindObjectOfType<FinanceRootBehaviour>(), "_contractsCounterImage").gameObject;
+			Assert.True(badge.activeSelf);
+
+			Tap("press _purchaseButton");
+			WaitUntil(() => Data.UserFinance.ConfirmedContractSharePopupInfo != null);
+			WaitFor<ShareBoxFix>();
+			Assert.True(Data.AvailableContracts[0].Purchased);
+
+			// The second contract signed, none is left to sign: update_mark_counters hides the badge.
+			PlayerLoop.RunUntil(() => false, 2f);
+			Tap("press _purchaseButton");
+			WaitUntil(() => !badge.activeSelf);
+		}
+
+		[Fact]
+		public void SalaryIsChangedWhenThePlayerPanelCloses()
+		{
+			var team = OpenFinance<FinanceTeamBehaviour>(1);
+			int playerId = Data.UserPlayers[0].PlayerId;
+			Tap("press _referencePlayer(Clone)");
+			PlayerLoop.RunUntil(() => false, 2f);
+
+			// The slider dragged to 555 (its range as the scene sets it).
+			var slider = Field<Slider>(team, "_salarySlider");
+			slider.maxValue = 1000;
+			slider.value = 555;
+			Tap("click FinanceTeamBehaviour OnSalaryChanged");
+			Tap("click FinanceTeamBehaviour OnLockPanelClicked");
+
+			PlayerInfo[] squad = null;
+			WaitUntil(() =>
+			{
+				Data.Team.UpdateUserPlayers(-1, false, players => squad = players);
+				PlayerLoop.RunUntil(() => squad != null, 5f);
+				return squad.First(p => p.PlayerId == playerId).Salary == 555;
+			});
+		}
+
+		[Fact]
+		public void TicketPriceIsChangedWhenTheStadiumTabIsLeft()
+		{
+			var stadium = OpenFinance<FinanceStadiumBehaviour>(2);
+			var slider = Field<Slider>(stadium, "_ticketPriceSlider");
+			Assert.Equal(Data.FinanceStadiumData.MaxTicketPrice, (int)slider.maxValue);
+			slider.value = slider.maxValue;
+			Tap("click FinanceStadiumBehaviour OnTicketValueChanged");
+
+			IUserGameData data = Data;
+			Tap("click FinanceRootBehaviour OnBackButtonClicked");
+			WaitUntil(() => data.FinanceStadiumData != null && data.FinanceStadiumData.TicketPrice == (int)slider.maxValue);
+		}
+	}
+}
