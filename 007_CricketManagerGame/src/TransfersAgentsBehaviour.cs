@@ -409,7 +409,8 @@ namespace CricketManager.Game
 
         private void OnTeamBought() {
             _parentSubState.RootSceneFinisher(true);
-            _parentSubState.SubSceneSwitcher.SwitchToScene("TutorialScreenCards", _boughtPlayers.ToArray());
+            // One argument, the array: passed alone, it would be taken as the params array itself.
+            _parentSubState.SubSceneSwitcher.SwitchToScene("TutorialScreenCards", (object)_boughtPlayers.ToArray());
         }
 
         #endregion

@@ -49,6 +49,44 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void NewTeamBuysItsFirstPlayersFromTheCards()
+		{
+			StartGame();
+			WaitFor<LoginScreenState>(30f);
+			Tap("type LoginScreenBehaviour teamNameInputField Lions");
+			Tap("click LoginScreenBehaviour OnCountryToggleClicked 3");
+			Tap("click LoginScreenBehaviour OnNextClicked");
+			WaitForMenu(60f);
+
+			// A team whose first match is not won yet buys its players among the agents.
+			Tap("click GameMenuUIBehaviour OnTransfersButtonClicked");
+			GiveSkillsScrollView<TransfersAgentsBehaviour>();
+			PlayerLoop.RunUntil(() => false, 2f);
+			IUserGameData data = Data;
+			int squadSize = data.UserPlayers.Length;
+			for (int i = 0; i < 8; i++)
+			{
+				Tap("click TransfersAgentsBehaviour OnUiElementClicked 0 0");
+				Tap("click TransfersAgentsBehaviour OnFreeAgentButtonClicked false");
+				PlayerLoop.RunUntil(() => false, 1f);
+			}
+
+			// The batsmen bought, the tutorial popup's last step hands them to the cards (its call,
+			// made here: the popup has no steps for this tutorial yet).
+			typeof(TransfersAgentsBehaviour).GetMethod("OnTeamBought", BindingFlags.Instance | BindingFlags.NonPublic)
+				.Invoke(Object.FindObjectOfType<TransfersAgentsBehaviour>(), null);
+			TutorialScreenCardsBehaviour cards = WaitForView<TutorialScreenCardsBehaviour>();
+			PlayerLoop.RunUntil(() => false, 2f);
+			cards.ProceedToTraining();
+			WaitUntil(() => States.ActiveState is SplashScreenState);
+
+			PlayerInfo[] squad = null;
+			data.Team.UpdateUserPlayers(-1, false, players => squad = players);
+			WaitUntil(() => squad != null);
+			Assert.Equal(squadSize + 8, squad.Length);
+		}
+
+		[Fact]
 		public void BidOnALotWinsThePlayerWhenTheLotCloses()
 		{
 			OpenTransfers("OnAuctionButtonClicked");
