@@ -16,12 +16,6 @@ namespace Game.Tests
 	{
 		private IUserGameData Data { get { return Object.FindObjectOfType<FinanceRootState>().UserGameDataController; } }
 
-		/// <summary>A view's serialized field, as the scene holds it.</summary>
-		private static T Field<T>(object view, string name)
-		{
-			return (T)view.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
-		}
-
 		/// <summary>Opens the finance screen (its reports first), then the tab of that index.</summary>
 		private T OpenFinance<T>(int tab) where T : MonoBehaviour
 		{
@@ -40,7 +34,7 @@ namespace Game.Tests
 		public void ReportShowsTheDayThenTheSeason()
 		{
 			var report = OpenFinance<FinanceReportBehaviour>(0);
-			Text tickets = Field<Text>(report, "_incomeTickets");
+			Text tickets = TransfersJobTests.Field<Text>(report, "_incomeTickets");
 			int day = Data.FinanceDailyReport.Income.Tickets;
 			Assert.True(day > 0);
 			WaitUntil(() => tickets.text == day.ToString());
@@ -53,7 +47,7 @@ namespace Game.Tests
 		public void SignedContractsShowTheirPopupAndClearTheBadge()
 		{
 			OpenFinance<FinanceContractsBehaviour>(3);
-			GameObject badge = Field<Image>(Object.FindObjectOfType<FinanceRootBehaviour>(), "_contractsCounterImage").gameObject;
+			GameObject badge = TransfersJobTests.Field<Image>(Object.FindObjectOfType<FinanceRootBehaviour>(), "_contractsCounterImage").gameObject;
 			Assert.True(badge.activeSelf);
 
 			Tap("press _purchaseButton");
@@ -76,7 +70,7 @@ namespace Game.Tests
 			PlayerLoop.RunUntil(() => false, 2f);
 
 			// The slider dragged to 555 (its range as the scene sets it).
-			var slider = Field<Slider>(team, "_salarySlider");
+			var slider = TransfersJobTests.Field<Slider>(team, "_salarySlider");
 			slider.maxValue = 1000;
 			slider.value = 555;
 			Tap("click FinanceTeamBehaviour OnSalaryChanged");
@@ -95,7 +89,7 @@ namespace Game.Tests
 		public void TicketPriceIsChangedWhenTheStadiumTabIsLeft()
 		{
 			var stadium = OpenFinance<FinanceStadiumBehaviour>(2);
-			var slider = Field<Slider>(stadium, "_ticketPriceSlider");
+			var slider = TransfersJobTests.Field<Slider>(stadium, "_ticketPriceSlider");
 			Assert.Equal(Data.FinanceStadiumData.MaxTicketPrice, (int)slider.maxValue);
 			slider.value = slider.maxValue;
 			Tap("click FinanceStadiumBehaviour OnTicketValueChanged");

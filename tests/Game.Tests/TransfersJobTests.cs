@@ -30,6 +30,12 @@ namespace Game.Tests
 				content.transform.parent.gameObject.AddComponent<ScrollRect>();
 		}
 
+		/// <summary>A view's serialized field, as the scene holds it.</summary>
+		internal static T Field<T>(object view, string name)
+		{
+			return (T)view.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
+		}
+
 		private static T WaitForView<T>() where T : MonoBehaviour
 		{
 			T view = null;
@@ -119,7 +125,13 @@ namespace Game.Tests
 			int coins = balance.Coins, boosters = balance.Boosters;
 			int squadSize = Data.UserPlayers.Length;
 
+			// The first batsman costs more banknotes than the user has: the screen's own check.
 			Tap("click TransfersAgentsBehaviour OnUiElementClicked 0 0");
+			Tap("click TransfersAgentsBehaviour OnFreeAgentButtonClicked true");
+			Text message = Field<Text>(WaitForView<MessageBoxBehaviour>(), "_messageText");
+			WaitUntil(() => message.text.Contains("enough money"));
+			Assert.Equal(boosters, Data.UserBalance.Boosters);
+
 			Tap("click TransfersAgentsBehaviour OnFreeAgentButtonClicked false");
 			WaitUntil(() => Data.UserBalance.Coins < coins);
 			Tap("click TransfersAgentsBehaviour OnUiElementClicked 0 0");
@@ -255,6 +267,8 @@ namespace Game.Tests
 			PlayerInfo[] agents = Call<ServerApiData.GetFreeAgents>((ok, failed) => Data.Transfers.GetFreeAgents(ok, failed)).Agents;
 			UserBalance before = Balance();
 			int coins = before.Coins, boosters = before.Boosters;
+			PlayerInfo dear = agents.First(a => a.TransfersPriceHard > boosters);
+			agents = agents.Where(a => a != dear).ToArray();
 
 			ServerApiData.BuyFreeAgent bought = Call<ServerApiData.BuyFreeAgent>((ok, failed) => Data.Transfers.BuyFreeAgent(agents[0].PlayerId, false, ok, failed));
 			Assert.Contains(agents[0].LastName, bought.SharePopupInfo.Description);
@@ -265,7 +279,6 @@ namespace Game.Tests
 			Assert.Equal(2, Squad().Count(p => p.PlayerId == agents[0].PlayerId || p.PlayerId == agents[1].PlayerId));
 
 			// An agent dearer than the banknotes left is refused.
-			PlayerInfo dear = agents.First(a => a.TransfersPriceHard > after.Boosters);
 			Assert.Equal("Not enough banknotes", Refused<ServerApiData.BuyFreeAgent>((ok, failed) => Data.Transfers.BuyFreeAgent(dear.PlayerId, true, ok, failed)));
 
 			Call<ServerApiData.SellFreeAgent>((ok, failed) => Data.Transfers.SellFreeAgent(agents[0].PlayerId, ok, failed));
