@@ -136,6 +136,34 @@ namespace GameServer
             Register("ChangeBowler", ChangeBowler);
             RegisterUrl("save-match-bowlers", SaveMatchBowlers);
             RegisterUrl("save-match-batsmen-order", SaveMatchBatsmenOrder);
+
+            // Trainings on the training grounds (Handlers/TrainingHandlers.cs)
+            Register("AddSkillTraining", AddSkillTraining);
+            Register("AddCharacteristicTraining", AddCharacteristicTraining);
+            Register("StartTraining", StartTraining);
+            Register("BoostTraining", BoostTraining);
+            Register("CancelTraining", CancelTraining);
+            Register("AcceptTraining", AcceptTraining);
+            Register("BuyPremiumTraining", BuyPremiumTraining);
+
+            // Hospital players and beds (Handlers/HospitalHandlers.cs)
+            Register("GetHospitalPlayers", GetHospitalPlayers);
+            Register("GetHealingSlots", GetHealingSlots);
+            Register("AddHealing", AddHealing);
+            Register("StartHealing", StartHealing);
+            Register("BoostHealing", BoostHealing);
+            Register("CancelHealing", CancelHealing);
+            Register("AcceptHealing", AcceptHealing);
+
+            // Building names and upgrades (Handlers/StadiumHandlers.cs)
+            Register("SaveStadiumInfo", SaveStadiumInfo);
+            Register("SaveHospitalInfo", SaveHospitalInfo);
+            Register("SaveTrainingInfo", SaveTrainingInfo);
+            Register("UpgradeStadium", UpgradeStadium);
+            Register("UpgradeHospital", UpgradeHospital);
+            Register("UpgradeTraining", UpgradeTraining);
+            Register("BoostBuildingUpgrade", BoostBuildingUpgrade);
+            Register("ApplyBuildingUpgrade", ApplyBuildingUpgrade);
         }
 
         /// <summary>The urls answered, for the log and the tests.</summary>

@@ -225,14 +225,5 @@ namespace GameServer
                 throw new RpcException("The lot is closed");
             return lot;
         }
-
-        /// <summary>The team's player named by "playerId"; refuses any other.</summary>
-        private static PlayerRecord RequireOwnPlayer(RpcContext context, TeamRecord team)
-        {
-            PlayerRecord player = context.State.FindPlayer(context.ParamInt("playerId", 0));
-            if (player == null || player.TeamId != team.TeamId)
-                throw new RpcException("Not a player of your team");
-            return player;
-        }
     }
 }

@@ -126,9 +126,13 @@ namespace CricketManager.Game
 			return default(DateTime);
 		}
 
+		/// <summary>
+		/// A Unix time stamp as the time since DateTime's zero point, the timeline on which the
+		/// callers build dates (new DateTime(span.Ticks)) and compare them with UtcNow.
+		/// </summary>
 		public static TimeSpan TimeSpanFromTimeStamp(int timeStamp)
 		{
-			return TimeSpan.FromSeconds(timeStamp);
+			return new DateTime(1970, 1, 1).AddSeconds(timeStamp) - DateTime.MinValue;
 		}
 		#endregion - Values -
 
@@ -208,6 +212,8 @@ namespace CricketManager.Game
 				return ReadList(type.GetGenericArguments()[0], node, false);
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
 				return ReadDictionary(type, node);
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IDictionary<,>))
+				return ReadDictionary(typeof(Dictionary<,>).MakeGenericType(type.GetGenericArguments()), node);
 
 			return ReadObject(type, node);
 		}
