@@ -81,9 +81,9 @@ namespace Game.Tests
 			// made here: the popup has no steps for this tutorial yet).
 			typeof(TransfersAgentsBehaviour).GetMethod("OnTeamBought", BindingFlags.Instance | BindingFlags.NonPublic)
 				.Invoke(Object.FindObjectOfType<TransfersAgentsBehaviour>(), null);
-			TutorialScreenCardsBehaviour cards = WaitForView<TutorialScreenCardsBehaviour>();
+			WaitForView<TutorialScreenCardsBehaviour>();
 			PlayerLoop.RunUntil(() => false, 2f);
-			cards.ProceedToTraining();
+			Tap("click TutorialScreenCardsBehaviour ProceedToTraining");
 			WaitUntil(() => States.ActiveState is SplashScreenState);
 
 			PlayerInfo[] squad = null;
