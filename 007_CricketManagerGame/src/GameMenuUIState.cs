@@ -178,7 +178,7 @@ namespace CricketManager.Game
 
         public void UpdateMarkCounters(ServerApiData.UpdateMarkCounters markCounters)
         {
-            GetLevelBehaviour<GameMenuUIBehaviour>().UpdateMarkCounters(markCounters);
+            GetSceneBehaviour<GameMenuUIBehaviour>().UpdateMarkCounters(markCounters);
         }
 
         /// <summary>

@@ -62,6 +62,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void DeclinedContractsClearTheGameMenuBadge()
+		{
+			StartAtGameMenu();
+			GameObject badge = TransfersJobTests.Field<Image>(Object.FindObjectOfType<GameMenuUIBehaviour>(), "_financeCounterImage").gameObject;
+			WaitUntil(() => badge.activeSelf);
+
+			// No screen declines a contract: the data call, whose update_mark_counters reaches the menu.
+			IUserGameData data = Object.FindObjectOfType<GameMenuUIState>().UserGameDataController;
+			data.UserFinance.DeclineContract(1);
+			data.UserFinance.DeclineContract(2);
+			PlayerLoop.RunUntil(() => !badge.activeSelf, 10f);
+			Assert.True(!badge.activeSelf, string.Join("\n", Exceptions));
+		}
+
+		[Fact]
 		public void SalaryIsChangedWhenThePlayerPanelCloses()
 		{
 			var team = OpenFinance<FinanceTeamBehaviour>(1);
