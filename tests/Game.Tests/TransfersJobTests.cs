@@ -74,7 +74,7 @@ namespace Game.Tests
 			{
 				Tap("click TransfersAgentsBehaviour OnUiElementClicked 0 0");
 				Tap("click TransfersAgentsBehaviour OnFreeAgentButtonClicked false");
-				PlayerLoop.RunUntil(() => false, 1f);
+				PlayerLoop.RunUntil(() => false, 0.3f);
 			}
 
 			// The batsmen bought, the tutorial popup's last step hands them to the cards (its call,
