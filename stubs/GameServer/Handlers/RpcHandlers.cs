@@ -82,6 +82,23 @@ namespace GameServer
             Register("GetDailyReport", GetDailyReport);
             Register("GetSeasonReport", GetSeasonReport);
 
+            // Transfer auction and free agents (Handlers/TransferHandlers.cs)
+            Register("GetAuctionLots", GetAuctionLots);
+            Register("CreateBid", CreateBid);
+            Register("SellPlayerToAuction", SellPlayerToAuction);
+            Register("CancelLot", CancelLot);
+            Register("BuyFreeAgent", BuyFreeAgent);
+            Register("SellFreeAgent", SellFreeAgent);
+
+            // Sponsor contracts, salaries, ticket price (Handlers/FinanceHandlers.cs)
+            Register("GetContracts", GetContracts);
+            Register("ConfirmContract", ConfirmContract);
+            Register("DeclineContract", DeclineContract);
+            Register("GetFinancePlayers", GetFinancePlayers);
+            Register("GetFinancePlayerInfo", GetFinancePlayerInfo);
+            Register("ChangePlayerSalary", ChangePlayerSalary);
+            Register("ChangeTicketPrice", ChangeTicketPrice);
+
             // Daily rewards (Handlers/DailyHandlers.cs)
             Register("GetDailyBonusInfo", GetDailyBonusInfo);
             Register("GetDailyBonusesInfo", GetDailyBonusesInfo);
