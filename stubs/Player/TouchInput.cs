@@ -78,12 +78,17 @@ namespace Player
                     }
                     _output.WriteLine("> buttons: " + string.Join(", ", Controls<Button>().Select(b => b.name).Distinct()));
                     _output.WriteLine("> toggles: " + string.Join(", ", Controls<Toggle>().Select(t => t.name + (t.isOn ? " (on)" : "")).Distinct()));
+                    _output.WriteLine("> sliders: " + string.Join(", ", Controls<Slider>().Select(s => s.name + " " + s.value.ToString(CultureInfo.InvariantCulture)
+                        + " (" + s.minValue.ToString(CultureInfo.InvariantCulture) + ".." + s.maxValue.ToString(CultureInfo.InvariantCulture) + ")").Distinct()));
                     break;
                 case "click":
                     Click(FindView(words[1]), words[2], words.Skip(3).ToArray());
                     break;
                 case "press":
                     Press(words[1]);
+                    break;
+                case "slide":
+                    Slide(words[1], words[2]);
                     break;
                 case "type":
                     TypeText(FindView(words[1]), words[2], string.Join(" ", words.Skip(3)));
@@ -92,7 +97,7 @@ namespace Player
                     Application.Quit();
                     break;
                 default:
-                    _output.WriteLine("> commands: views | click View Handler [args] | press Name | type View field text | quit");
+                    _output.WriteLine("> commands: views | click View Handler [args] | press Name | slide Name value | type View field text | quit");
                     break;
             }
         }
@@ -168,6 +173,17 @@ namespace Player
 
             handler.Invoke(view, values);
             _output.WriteLine("> " + view.GetType().Name + "." + handlerName);
+        }
+
+        /// <summary>
+        /// A drag of the active slider of that name to a value (kept within its range), which
+        /// fires onValueChanged as a drag does.
+        /// </summary>
+        private void Slide(string name, string value)
+        {
+            Slider slider = Pick(Controls<Slider>(), name, s => s.GetType().Name);
+            slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+            _output.WriteLine("> " + name + " = " + slider.value.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>

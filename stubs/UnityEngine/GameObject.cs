@@ -188,7 +188,7 @@ namespace UnityEngine
                 Component c = t._gameObject.FindComponent(type);
                 if (c != null) return c;
             }
-            return null;
+            return _placeholder && activeInHierarchy ? LevelLoader.AddBlank(this, type) : null;
         }
 
         public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }

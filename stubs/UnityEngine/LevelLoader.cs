@@ -123,7 +123,7 @@ namespace UnityEngine
             if (c == null) return null;
             Lifecycle.Attach(go, c);
             c.OnAttached();
-            FillFields(c, go, 1);
+            FillFields(c, go, 0);
             if (go.activeInHierarchy) Lifecycle.Refresh((MonoBehaviour)c);
             return c;
         }
