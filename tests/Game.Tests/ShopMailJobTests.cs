@@ -98,10 +98,14 @@ namespace Game.Tests
 			Assert.Equal("The player is not the seller's", Refused<ServerApiData.SendTransferSellOffer>(
 				(ok, err) => Data.Mail.SendTransferSellOffer(offer.UserId, offer.PlayerId, 100, ok, err)).ErrorMessage);
 
-			// A buy offer for the friend's player and a sell offer of the user's first (id 5) are sent,
-			// each with a letter to the user.
+			// A buy offer for the friend's player and a sell offer of the user's first are sent, each
+			// with a letter to the user.
+			Call<ServerApiData.AvailableSkills>((ok, err) => Data.Training.GetAvailableSkills(ok, err));
+			PlayerInfo[] players = null;
+			Data.Team.UpdateUserPlayers(-1, false, p => players = p);
+			WaitUntil(() => players != null);
 			Call<ServerApiData.SendTransferBuyOffer>((ok, err) => Data.Mail.SendTransferBuyOffer(offer.UserId, offer.PlayerId, 100, ok, err));
-			Call<ServerApiData.SendTransferSellOffer>((ok, err) => Data.Mail.SendTransferSellOffer(offer.UserId, 5, 200, ok, err));
+			Call<ServerApiData.SendTransferSellOffer>((ok, err) => Data.Mail.SendTransferSellOffer(offer.UserId, players[0].PlayerId, 200, ok, err));
 			LetterData[] sent = Call<ServerApiData.GetMailMessages>((ok, err) => Data.Mail.GetMailMessages(new[] { ELetterCategory.Mail }, 1, 10, false, ok, err)).Letters;
 			Assert.Equal(new[] { ELetterType.Sale, ELetterType.Buy }, sent.Take(2).Select(l => ((MailContactsItem)l.ContentParams[ELetterParamType.ItemData]).LetterType));
 

@@ -1,6 +1,5 @@
 // Part of the game-server stand-in: a plain stand-in for the game's server, not the real server.
 using System;
-using System.Globalization;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -12,9 +11,6 @@ namespace GameServer
     /// </summary>
     internal sealed partial class RpcHandlers
     {
-        /// <summary>The channel of the user's own notifications (EWebSocketEventType.Notifications).</summary>
-        internal const string NotificationsChannel = "notifications.*";
-
         /// <summary>
         /// buy-booster {shopBoosterId, paymentToken, token}: takes the booster's price from the hard
         /// currency and runs the booster for its duration; refused for an unknown or running
@@ -117,13 +113,6 @@ namespace GameServer
             promo["isTaken"] = true;
             PushBalance(context, user);
             return new JsonObject();
-        }
-
-        /// <summary>balance_changed {coins, boosters} to the user's connections.</summary>
-        private static void PushBalance(RpcContext context, UserRecord user)
-        {
-            context.Server.PushEvent(user.UserId.ToString(CultureInfo.InvariantCulture), NotificationsChannel, "balance_changed",
-                new JsonObject { ["coins"] = user.Coins, ["boosters"] = user.Boosters });
         }
     }
 }

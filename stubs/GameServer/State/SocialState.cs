@@ -134,6 +134,11 @@ namespace GameServer
                     Json.Text(item["subject"]), Json.Text(item["body"]), Json.Int(item["senderUserId"], 0),
                     Json.Clone(item["params"]) as JsonObject);
                 letter.Image = Json.Text(item["image"]);
+                // An auction letter's player: the one at squadIndex of the user's team.
+                var lot = letter.Params == null ? null : letter.Params["auctionLotHistoryInfo"] as JsonObject;
+                TeamRecord team = FindTeamOfUser(letter.UserId);
+                if (lot != null && team != null && item["squadIndex"] != null)
+                    lot["playerId"] = PlayersOfTeam(team.TeamId)[Json.Int(item["squadIndex"], 0)].PlayerId;
                 letter.IsRead = Json.Bool(item["isRead"], false);
                 letter.CreatedAt = DateTime.UtcNow.AddMinutes(-Json.Int(item["minutesAgo"], 0));
             }
