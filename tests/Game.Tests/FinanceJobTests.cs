@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using CricketManager.Game;
 using UnityEngine;
 using UnityEngine.UI;
@@ -79,15 +78,14 @@ namespace Game.Tests
 		[Fact]
 		public void SalaryIsChangedWhenThePlayerPanelCloses()
 		{
-			var team = OpenFinance<FinanceTeamBehaviour>(1);
+			OpenFinance<FinanceTeamBehaviour>(1);
 			int playerId = Data.UserPlayers[0].PlayerId;
 			Tap("press _referencePlayer(Clone)");
 			PlayerLoop.RunUntil(() => false, 2f);
 
-			// The slider dragged to 555 (its range as the scene sets it).
-			var slider = TransfersJobTests.Field<Slider>(team, "_salarySlider");
-			slider.maxValue = 1000;
-			slider.value = 555;
+			// The slider dragged (the scene's range, which the code does not set, is the blank
+			// slider's 0..1), then its onValueChanged handler as the scene wires it.
+			Tap("slide _salarySlider 1");
 			Tap("click FinanceTeamBehaviour OnSalaryChanged");
 			Tap("click FinanceTeamBehaviour OnLockPanelClicked");
 
@@ -96,22 +94,22 @@ namespace Game.Tests
 			{
 				Data.Team.UpdateUserPlayers(-1, false, players => squad = players);
 				PlayerLoop.RunUntil(() => squad != null, 5f);
-				return squad.First(p => p.PlayerId == playerId).Salary == 555;
+				return squad.First(p => p.PlayerId == playerId).Salary == 1;
 			});
 		}
 
 		[Fact]
 		public void TicketPriceIsChangedWhenTheStadiumTabIsLeft()
 		{
-			var stadium = OpenFinance<FinanceStadiumBehaviour>(2);
-			var slider = TransfersJobTests.Field<Slider>(stadium, "_ticketPriceSlider");
-			Assert.Equal(Data.FinanceStadiumData.MaxTicketPrice, (int)slider.maxValue);
-			slider.value = slider.maxValue;
+			OpenFinance<FinanceStadiumBehaviour>(2);
+			// A drag past the maximum stops at it: the slider's range is the stadium's.
+			int max = Data.FinanceStadiumData.MaxTicketPrice;
+			Tap("slide _ticketPriceSlider " + (max + 100));
 			Tap("click FinanceStadiumBehaviour OnTicketValueChanged");
 
 			IUserGameData data = Data;
 			Tap("click FinanceRootBehaviour OnBackButtonClicked");
-			WaitUntil(() => data.FinanceStadiumData != null && data.FinanceStadiumData.TicketPrice == (int)slider.maxValue);
+			WaitUntil(() => data.FinanceStadiumData != null && data.FinanceStadiumData.TicketPrice == max);
 		}
 	}
 }

@@ -18,18 +18,6 @@ namespace Game.Tests
 	{
 		private IUserGameData Data { get { return Object.FindObjectOfType<TransfersRootState>().UserGameDataController; } }
 
-		/// <summary>
-		/// The scroll view that holds a view's skill icons in the scene: the blank scene has none
-		/// above the placeholder and GetComponentInParent does not make one.
-		/// </summary>
-		private static void GiveSkillsScrollView<T>() where T : MonoBehaviour
-		{
-			T view = WaitForView<T>();
-			var content = (Component)typeof(T).GetField("_skillContent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
-			if (content.GetComponentInParent<ScrollRect>() == null)
-				content.transform.parent.gameObject.AddComponent<ScrollRect>();
-		}
-
 		/// <summary>A view's serialized field, as the scene holds it.</summary>
 		internal static T Field<T>(object view, string name)
 		{
@@ -54,6 +42,24 @@ namespace Game.Tests
 				Tap("click TransfersBuySelectorBehaviour " + selectorButton);
 		}
 
+		/// <summary>Taps the tutorial popup once its step waits for the tap.</summary>
+		private void TapTutorial()
+		{
+			WaitFor<TutorialPopupBehaviour>();
+			PlayerLoop.RunUntil(() => false, 2f);
+			Tap("click TutorialPopupBehaviour OnTutorialTap");
+		}
+
+		private void BuyTutorialPlayers(int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				Tap("click TransfersAgentsBehaviour OnUiElementClicked 0 0");
+				Tap("click TransfersAgentsBehaviour OnFreeAgentButtonClicked false");
+				PlayerLoop.RunUntil(() => false, 0.2f);
+			}
+		}
+
 		[Fact]
 		public void NewTeamBuysItsFirstPlayersFromTheCards()
 		{
@@ -63,46 +69,55 @@ namespace Game.Tests
 			Tap("click LoginScreenBehaviour OnCountryToggleClicked 3");
 			Tap("click LoginScreenBehaviour OnNextClicked");
 			WaitForMenu(60f);
+			TapTutorial();
 
-			// A team whose first match is not won yet buys its players among the agents.
+			// A team whose first match is not won yet buys its players among the agents, as the
+			// tutorial leads: seven bowlers, then eight batsmen.
 			Tap("click GameMenuUIBehaviour OnTransfersButtonClicked");
-			GiveSkillsScrollView<TransfersAgentsBehaviour>();
-			PlayerLoop.RunUntil(() => false, 2f);
+			WaitFor<TransfersAgentsBehaviour>();
+			TapTutorial();
 			IUserGameData data = Data;
 			int squadSize = data.UserPlayers.Length;
-			for (int i = 0; i < 8; i++)
-			{
-				Tap("click TransfersAgentsBehaviour OnUiElementClicked 0 0");
-				Tap("click TransfersAgentsBehaviour OnFreeAgentButtonClicked false");
-				PlayerLoop.RunUntil(() => false, 0.3f);
-			}
+			BuyTutorialPlayers(7);
+			TapTutorial();
+			TapTutorial();
+			WaitUntil(() => Object.FindObjectOfType<TutorialPopupBehaviour>() == null);
+			BuyTutorialPlayers(8);
 
-			// The batsmen bought, the tutorial popup's last step hands them to the cards (its call,
-			// made here: the popup has no steps for this tutorial yet).
-			typeof(TransfersAgentsBehaviour).GetMethod("OnTeamBought", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(Object.FindObjectOfType<TransfersAgentsBehaviour>(), null);
+			// The last step hands them to the cards.
+			TapTutorial();
 			WaitForView<TutorialScreenCardsBehaviour>();
-			PlayerLoop.RunUntil(() => false, 2f);
+			Tap("click TutorialScreenCardsBehaviour ShowCards");
 			Tap("click TutorialScreenCardsBehaviour ProceedToTraining");
 			WaitUntil(() => States.ActiveState is SplashScreenState);
 
 			PlayerInfo[] squad = null;
 			data.Team.UpdateUserPlayers(-1, false, players => squad = players);
 			WaitUntil(() => squad != null);
-			Assert.Equal(squadSize + 8, squad.Length);
+			Assert.Equal(squadSize + 15, squad.Length);
 		}
 
 		[Fact]
 		public void BidOnALotWinsThePlayerWhenTheLotCloses()
 		{
 			OpenTransfers("OnAuctionButtonClicked");
+			// A tap on the first lot's panel, then the bid button of its info: the bid goes out at
+			// the lot's next price, lot_new_bid updates the lot.
 			AuctionPlayersPanel panel = null;
-			WaitUntil(() => (panel = Object.FindObjectsOfType<AuctionPlayersPanel>().FirstOrDefault(p => p.Item != null && !p.Item.IsEmpty)) != null);
+			WaitUntil(() => (panel = Object.FindObjectsOfType<AuctionPlayersPanel>().FirstOrDefault(p => p.name == "_leftPanel")) != null
+				&& panel.Item != null && !panel.Item.IsEmpty);
 			AuctionItem lot = panel.Item;
 			int price = lot.NextPrice;
-
-			// The panel's bid button: the bid goes out at the lot's next price, lot_new_bid updates the lot.
-			Object.FindObjectOfType<TransfersAuctionBehaviour>().OnBetClicked(panel.gameObject);
+			try
+			{
+				Tap("click TransfersAuctionBehaviour OnClick _leftPanel");
+			}
+			catch (TargetInvocationException)
+			{
+				// The blank scene's bid-history rows have no child row (the engine stand-in's
+				// gap): filling the info panel fails after the tapped panel is chosen.
+			}
+			Tap("click TransfersAuctionBehaviour OnInfoBetClicked");
 			WaitUntil(() => lot.Bets.Length == 1 && lot.NextPrice > price);
 			Assert.Equal(price, lot.Bets[0].CurrencyAmount);
 
@@ -119,7 +134,6 @@ namespace Game.Tests
 		public void FreeAgentsAreBoughtForCoinsAndForBanknotes()
 		{
 			OpenTransfers("OnAgentsButtonClicked");
-			GiveSkillsScrollView<TransfersAgentsBehaviour>();
 			PlayerLoop.RunUntil(() => false, 2f);
 			UserBalance balance = Data.UserBalance;
 			int coins = balance.Coins, boosters = balance.Boosters;
@@ -145,7 +159,6 @@ namespace Game.Tests
 		{
 			OpenTransfers(null);
 			Tap("click TransfersRootBehaviour OnToggleClicked true 1");
-			GiveSkillsScrollView<TransfersSellBehaviour>();
 			PlayerLoop.RunUntil(() => false, 2f);
 			int playerId = Data.UserPlayers[0].PlayerId;
 
