@@ -14,7 +14,7 @@ namespace UnityEngine
     // serialized array or list holds BlankElements blank elements.
     internal static class LevelLoader
     {
-        private const int MaxDepth = 3;
+        private const int MaxDepth = 4;
         internal const int BlankElements = 20;
         private const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -154,6 +154,14 @@ namespace UnityEngine
         {
             bool ui = type == typeof(CanvasGroup) || (type.Namespace == "UnityEngine.UI" && typeof(Component).IsAssignableFrom(type));
             return (ui || (typeof(MonoBehaviour).IsAssignableFrom(type) && !IsEngineType(type))) && !type.IsAbstract && !type.ContainsGenericParameters;
+        }
+
+        // A child that a placeholder object is asked for and lacks: a blank UI element.
+        internal static GameObject BlankChild(GameObject go)
+        {
+            GameObject child = Child(go, go.name + " child");
+            child.AddComponent<UI.Image>();
+            return child;
         }
 
         // A prefab that is not there: a blank placeholder object outside the scene (under an

@@ -104,7 +104,13 @@ namespace UnityEngine
 
         private static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-        public Transform GetChild(int index) { return _children[index]; }
+        // A blank placeholder gives the child it is asked for and lacks, as the scene held it.
+        public Transform GetChild(int index)
+        {
+            while (_gameObject._placeholder && index >= _children.Count && index >= 0)
+                LevelLoader.BlankChild(_gameObject);
+            return _children[index];
+        }
 
         // Looks among the children (inactive ones too); "a/b" walks a path.
         public Transform Find(string name)
