@@ -10,7 +10,8 @@ namespace GameServer
 {
     /// <summary>
     /// HTTP GETs: /bundles/NAME.zip is a zip made in memory from Data/bundles/NAME/ (entries
-    /// under "NAME/", so it unzips to NAME/...); /images/FILE is Data/images/FILE, or a 1x1 PNG
+    /// under "NAME/", so it unzips to NAME/...); /images/FILE is an image uploaded by the client
+    /// (upload-team-logo), else Data/images/FILE, or a 1x1 PNG
     /// when that file does not exist; anything else is 404.
     /// </summary>
     public sealed partial class StandInServer
@@ -51,7 +52,15 @@ namespace GameServer
                 {
                     string fileName = path.Substring(cImagesPrefix.Length);
                     string file = SafeChild(Path.Combine(_dataFolder, "images"), fileName);
-                    if (file != null)
+                    byte[] uploaded;
+                    lock (State.Sync)
+                        State.UploadedImages.TryGetValue(fileName, out uploaded);
+                    if (uploaded != null)
+                    {
+                        body = uploaded;
+                        contentType = "image/png";
+                    }
+                    else if (file != null)
                     {
                         if (File.Exists(file))
                         {

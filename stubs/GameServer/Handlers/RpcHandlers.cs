@@ -104,6 +104,22 @@ namespace GameServer
             Register("MatchKeyMoment", MatchKeyMoment);
             Register("GetMatchStatistics", GetMatchStatistics);
 
+            // Logo and kit constructors, player details, avatar, frame, name, achievement rewards (Handlers/TeamProfileHandlers.cs)
+            Register("LoadLogoConstructorInfo", LoadLogoConstructorInfo);
+            Register("BuyLogoElements", BuyLogoElements);
+            Register("SaveLogoConstructorInfo", SaveLogoConstructorInfo);
+            Register("UploadTeamLogo", UploadTeamLogo);
+            Register("BuyPlayerForm", BuyPlayerForm);
+            Register("SavePlayerForm", SavePlayerForm);
+            Register("GetPlayerInfo", GetPlayerInfo);
+            Register("ChooseAvatar", ChooseAvatar);
+            Register("GetAvatarInfo", GetAvatarInfo);
+            Register("SaveAvatarInfo", SaveAvatarInfo);
+            Register("BuyFrame", BuyFrame);
+            Register("SaveFrame", SaveFrame);
+            Register("ChangeUserName", ChangeUserName);
+            Register("CollectAchievementReward", CollectAchievementReward);
+
             // Match tactics (Handlers/TacticsHandlers.cs)
             Register("FieldingStrategy", FieldingStrategy);
             Register("GetDefaultStrategy", GetDefaultStrategy);

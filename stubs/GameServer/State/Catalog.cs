@@ -39,6 +39,7 @@ namespace GameServer
             FieldingStrategies = new List<JsonObject>();
             Stadium = new JsonObject();
             Finance = new JsonObject();
+            Logos = new JsonObject();
         }
 
         /// <summary>skills.json "skills": skillId, name, effect, description, icon, activityType, specialization, trainingDuration (s), costSoftCurrency, costHardCurrency, sort, tactics.</summary>
@@ -95,6 +96,9 @@ namespace GameServer
         public List<JsonObject> FormColors { get; private set; }
         public string FormTemplate { get; set; }
         public JsonObject FormDefaults { get; set; }
+
+        /// <summary>logos.json: "patterns", "shapes", "symbols" (id, title, image, mask?, cost), "colors" (name, cost), "defaults" (patternId, shapeId, symbolId, primaryColor, patternColor).</summary>
+        public JsonObject Logos { get; set; }
 
         /// <summary>tournaments.json "leagues": id, name, level, type (ETournamentLeagueType name); "newTeamLeagueId".</summary>
         public List<JsonObject> Leagues { get; private set; }

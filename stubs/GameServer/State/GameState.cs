@@ -29,6 +29,7 @@ namespace GameServer
         private int _nextPlayerId = 1;
         private readonly List<MatchRecord> _matches = new List<MatchRecord>();
         private readonly List<InviteRecord> _invites = new List<InviteRecord>();
+        private readonly Dictionary<string, byte[]> _uploadedImages = new Dictionary<string, byte[]>(StringComparer.Ordinal);
         private readonly Random _random = new Random();
         private int _nextMatchId = 1001;
         private int _nextBallId = 1;
@@ -76,6 +77,9 @@ namespace GameServer
         public IList<MatchRecord> Matches { get { return _matches; } }
 
         public IList<InviteRecord> Invites { get { return _invites; } }
+
+        /// <summary>Images uploaded by the client (upload-team-logo), served under images/ by file name.</summary>
+        public IDictionary<string, byte[]> UploadedImages { get { return _uploadedImages; } }
 
         /// <summary>For the coin and a bot's choices; use under <see cref="Sync"/>.</summary>
         public Random Random { get { return _random; } }
@@ -448,6 +452,15 @@ namespace GameServer
                 team.PatternColor = Json.Text(catalog.FormDefaults["patternColor"]) ?? "blue";
             if (team.FormPatternId > 0 && !team.BoughtPatternIds.Contains(team.FormPatternId))
                 team.BoughtPatternIds.Add(team.FormPatternId);
+            JsonObject logo = catalog.Logos["defaults"] as JsonObject ?? new JsonObject();
+            if (team.LogoPatternId <= 0)
+                team.LogoPatternId = Json.Int(logo["patternId"], 0);
+            if (team.LogoShapeId <= 0)
+                team.LogoShapeId = Json.Int(logo["shapeId"], 0);
+            if (team.LogoSymbolId <= 0)
+                team.LogoSymbolId = Json.Int(logo["symbolId"], 0);
+            team.LogoPrimaryColor = team.LogoPrimaryColor ?? Json.Text(logo["primaryColor"]) ?? "white";
+            team.LogoPatternColor = team.LogoPatternColor ?? Json.Text(logo["patternColor"]) ?? "blue";
             if (team.Fans <= 0)
                 team.Fans = Json.Int(catalog.Stadium["fansPerLevel"], 1000);
             if (string.IsNullOrEmpty(team.TournamentName))
@@ -492,6 +505,7 @@ namespace GameServer
             catalog.FormColors.AddRange(Items(forms, "colors"));
             catalog.FormTemplate = Json.Text(forms["template"]) ?? string.Empty;
             catalog.FormDefaults = forms["defaults"] as JsonObject ?? new JsonObject();
+            catalog.Logos = ReadFile(dataFolder, "logos.json");
 
             JsonObject tournaments = ReadFile(dataFolder, "tournaments.json");
             catalog.Leagues.AddRange(Items(tournaments, "leagues"));

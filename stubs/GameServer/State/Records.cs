@@ -156,6 +156,13 @@ namespace GameServer
         public string PrimaryColor;
         public string PatternColor;
         public List<int> BoughtPatternIds = new List<int>();
+        /// <summary>The team logo (logos.json): the element ids of its pattern, shape and symbol, its colour names, the element ids bought.</summary>
+        public int LogoPatternId;
+        public int LogoShapeId;
+        public int LogoSymbolId;
+        public string LogoPrimaryColor;
+        public string LogoPatternColor;
+        public List<int> BoughtLogoIds = new List<int>();
 
         /// <summary>The default match tactics (save-default-*): a fielding strategy id (-1: the catalogue's default) and orders (empty: made from the squad).</summary>
         public int DefaultStrategyId = -1;
