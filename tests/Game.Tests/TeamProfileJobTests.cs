@@ -1,5 +1,8 @@
 using System;
+using System.IO;
+using System.Net.Http;
 using CricketManager.Game;
+using PrineFen.Foundation.Unity;
 using UnityEngine;
 using Xunit;
 
@@ -86,6 +89,82 @@ namespace Game.Tests
 			_root.Data.Team.SaveLogoConstructorInfo(design, () => saved = true, e => error = e);
 			WaitUntil(() => saved || error != null);
 			Assert.Equal("The logo element 13 is not bought", error.ErrorMessage);
+		}
+	}
+
+	/// <summary>
+	/// The team, profile and information jobs, driven as the Player drives them (its typed lines;
+	/// the scene's own button calls where no typed line reaches them) from the game menu.
+	/// </summary>
+	public class TeamProfileScreenTests : ServerTest
+	{
+		private readonly StringWriter _output = new StringWriter();
+		private Player.TouchInput _touch;
+
+		private IUserGameData Data
+		{
+			get { return UnityDependencyResolver.Resolve<IUserGameData>(UnityEngine.Object.FindObjectOfType<AppRoot>().gameObject); }
+		}
+
+		private void StartAtGameMenu()
+		{
+			Directory.CreateDirectory(DataFolder);
+			File.WriteAllText(Path.Combine(DataFolder, "device-id"), "registered-device");
+			Player.FirstScene.Load();
+			_touch = new Player.TouchInput(TextReader.Null, _output);
+			WaitUntil(() => UnityEngine.Object.FindObjectOfType<GameMenuUIState>() != null && UnityEngine.Object.FindObjectOfType<GameMenuUIBehaviour>() != null, 60f);
+		}
+
+		private void Type(string line)
+		{
+			_touch.Execute(line);
+			PlayerLoop.RunFrame(Step);
+		}
+
+		private static T View<T>() where T : UnityEngine.Object
+		{
+			return UnityEngine.Object.FindObjectOfType<T>();
+		}
+
+		[Fact]
+		public void TeamLogoAndKitAreBoughtSavedAndTheLogoUploaded()
+		{
+			StartAtGameMenu();
+			Type("click GameMenuUIBehaviour OnTeamButtonClicked");
+			WaitUntil(() => View<TeamInfoBehaviour>() != null && Data.PlayerForms != null && _output.ToString().Length >= 0 && Data.LogoConstructorInfo != null);
+			RunFrames(40);
+			int banknotes = Data.UserBalance.Boosters;
+
+			// The logo: the star shape and a red primary colour (10 + 2 banknotes).
+			View<TeamInfoBehaviour>().EditTeamLogo(true);
+			RunFrames(20);
+			Type("click TeamInfoBehaviour OnFilterToggleClicked 2");
+			WaitUntil(() => GameObject.Find("2") != null);
+			Type("press 2");
+			Type("click TeamInfoBehaviour OnSelectLogoPrimaryColor 3");
+			Type("click TeamInfoBehaviour OnBuyButtonClicked");
+			WaitUntil(() => Data.UserInfo.TeamInfo.LogoUrl.EndsWith("team-1-logo-1.png"));
+			Assert.Equal(13, Data.LogoConstructorInfo.UserConstructorInfo.Shape.Id);
+			WaitUntil(() => Data.UserBalance.Boosters == banknotes - 12);
+			byte[] served = new HttpClient().GetByteArrayAsync(Data.UserInfo.TeamInfo.LogoUrl).Result;
+			Assert.Equal(0x89, served[0]);
+			Assert.Equal((byte)'P', served[1]);
+
+			// The kit: the hoops pattern (20) with a green primary colour (2), saved as the team's.
+			View<TeamInfoBehaviour>().EditTeamLogo(false);
+			RunFrames(20);
+			Type("click TeamInfoBehaviour OnFilterToggleClicked 1");
+			WaitUntil(() => GameObject.Find("2") != null);
+			Type("press 2");
+			Type("click TeamInfoBehaviour OnSelectFormPrimaryColor 4");
+			Type("click TeamInfoBehaviour OnFormBuyClicked");
+			WaitUntil(() => Data.UserBalance.Boosters == banknotes - 34 && Data.PlayerForms.UserFormConstructorInfo.PlayerFormInfo.Id == 3);
+			Data.PlayerForms = null;
+			ServerApiData.GetPlayerForms forms = null;
+			Data.Team.LoadFormConstructorInfo(f => forms = f);
+			WaitUntil(() => forms != null);
+			Assert.Equal(3, forms.PlayerForms.UserFormConstructorInfo.PlayerFormInfo.Id);
+			Assert.Equal("green", forms.PlayerForms.UserFormConstructorInfo.PrimaryColor);
 		}
 	}
 }

@@ -360,6 +360,7 @@ namespace GameServer
             else
                 user.Coins += amount;
             user.AchievementRewardsCollected[id] = collected + 1;
+            PushBalance(user);
             return new JsonObject();
         }
 
@@ -406,13 +407,24 @@ namespace GameServer
             return cost;
         }
 
-        /// <summary>Takes the coins and banknotes off the balance; refused when it is short of either.</summary>
-        private static void Pay(UserRecord user, int coins, int banknotes)
+        /// <summary>
+        /// Takes the coins and banknotes off the balance (refused when it is short of either) and
+        /// pushes the new balance.
+        /// </summary>
+        private void Pay(UserRecord user, int coins, int banknotes)
         {
             if (coins > user.Coins || banknotes > user.Boosters)
                 throw new RpcException("Not enough money");
             user.Coins -= coins;
             user.Boosters -= banknotes;
+            PushBalance(user);
+        }
+
+        /// <summary>balance_changed {coins, boosters} on "notifications.*" to the user's connections.</summary>
+        private void PushBalance(UserRecord user)
+        {
+            _server.PushEvent(user.UserId.ToString(), "notifications.*", "balance_changed",
+                new JsonObject { ["coins"] = user.Coins, ["boosters"] = user.Boosters });
         }
     }
 }
