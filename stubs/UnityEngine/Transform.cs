@@ -115,7 +115,16 @@ namespace UnityEngine
                 Transform next = null;
                 foreach (Transform c in t._children)
                     if (c.name == part) { next = c; break; }
-                if (next == null) return null;
+                if (next == null && !t._gameObject._placeholder) return null;
+                if (next == null)
+                {
+                    // A blank placeholder had the named children of its scene object: a blank one.
+                    GameObject blank = new GameObject(part, typeof(RectTransform));
+                    blank._placeholder = true;
+                    blank._transform._parent = t;
+                    t._children.Add(blank._transform);
+                    next = blank._transform;
+                }
                 t = next;
             }
             return t;

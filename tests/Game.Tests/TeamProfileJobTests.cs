@@ -46,12 +46,12 @@ namespace Game.Tests
 		{
 			int banknotes = Balance().UserBalance.Boosters;
 
-			// The seeded user has 35 banknotes; the blue frame costs 40.
+			// The seeded user has 35 banknotes; the purple frame costs 60.
 			RequestErrorData error;
 			ServerApiData.GetAvailableFrames frames = Call<ServerApiData.GetAvailableFrames>((ok, fail) => _root.Data.User.GetAvailableFrames(ok, fail), out error);
-			UserFrameInfo blue = Array.Find(frames.UserFrameInfos, f => f.FrameId == 3);
-			Assert.Equal(-1, blue.BoughtId);
-			Call<ServerApiData.BuyFrame>((ok, fail) => _root.Data.User.BuyFrame(blue, ok, fail), out error);
+			UserFrameInfo purple = Array.Find(frames.UserFrameInfos, f => f.FrameId == 4);
+			Assert.Equal(-1, purple.BoughtId);
+			Call<ServerApiData.BuyFrame>((ok, fail) => _root.Data.User.BuyFrame(purple, ok, fail), out error);
 			Assert.Equal("Not enough money", error.ErrorMessage);
 
 			Assert.Equal(banknotes, Balance().UserBalance.Boosters);
@@ -165,6 +165,57 @@ namespace Game.Tests
 			WaitUntil(() => forms != null);
 			Assert.Equal(3, forms.PlayerForms.UserFormConstructorInfo.PlayerFormInfo.Id);
 			Assert.Equal("green", forms.PlayerForms.UserFormConstructorInfo.PrimaryColor);
+		}
+	
+		[Fact]
+		public void ProfileAvatarFrameNameAndLogOut()
+		{
+			StartAtGameMenu();
+			Type("click GameMenuUIBehaviour OnProfileButtonClicked");
+			WaitUntil(() => View<ProfileUserBehaviour>() != null && Data.AvailableFrames != null);
+			RunFrames(40);
+			int coins = Data.UserBalance.Coins;
+
+			// The avatar (1500 coins) and the blue frame (30 banknotes) are bought together.
+			Type("click ProfileUserBehaviour OnChangeButtonClicked");
+			WaitUntil(() => GameObject.Find("4") != null);
+			Type("press 4");
+			Type("click ProfileUserBehaviour OnFilterToggleClicked 1");
+			WaitUntil(() => GameObject.Find("_referenceFrame(Clone)") != null);
+			RunFrames(10);
+			Type("press _referenceFrame(Clone)#3");
+			Type("click ProfileUserBehaviour OnAvatarBuyClicked");
+			WaitUntil(() => Data.UserInfo.ProfileUserInfo.LogoUrl.EndsWith("avatar-4.png") && Data.UserBalance.Coins == coins - 1500);
+			Assert.Equal(3, Data.UserInfo.ProfileUserInfo.FrameInfo.FrameId);
+			Assert.Equal(5, Data.UserBalance.Boosters);
+
+			// The owned gold frame is applied as the one shown.
+			RunFrames(40);
+			Type("click ProfileUserBehaviour OnChangeButtonClicked");
+			WaitUntil(() => GameObject.Find("4") != null);
+			Type("click ProfileUserBehaviour OnFilterToggleClicked 1");
+			WaitUntil(() => GameObject.Find("_referenceFrame(Clone)") != null);
+			RunFrames(10);
+			Type("press _referenceFrame(Clone)#2");
+			Type("click ProfileUserBehaviour OnAvatarBuyClicked");
+			WaitUntil(() => Data.UserInfo.ProfileUserInfo.FrameInfo.FrameId == 2);
+			RunFrames(40);
+			Data.AvailableFrames = null;
+			ServerApiData.GetUserInfo user = null;
+			Data.User.UpdateUserInfo(-1, u => user = u);
+			WaitUntil(() => user != null);
+			Assert.Equal(2, user.UserInfoData.ProfileUserInfo.FrameInfo.FrameId);
+
+			// The name, typed and confirmed by the name field's ok button.
+			Type("click ProfileUserBehaviour OnEditClick");
+			Type("type ProfileUserBehaviour _userNameInput Captain Blue");
+			View<ProfileUserBehaviour>().ExitNameEdit(true);
+			WaitUntil(() => Data.ProfileUser.UserName == "Captain Blue");
+			Assert.Equal("Captain Blue", Data.UserInfo.BaseInfo.DisplayName);
+
+			// A registered user's account button logs out to the log-in screen.
+			Type("click ProfileUserBehaviour OnLogoutClicked");
+			WaitUntil(() => View<LoginSceneState>() != null);
 		}
 	}
 }
