@@ -217,5 +217,31 @@ namespace Game.Tests
 			Type("click ProfileUserBehaviour OnLogoutClicked");
 			WaitUntil(() => View<LoginSceneState>() != null);
 		}
+	
+		[Fact]
+		public void AchievementRewardIsCollectedOnceAndTrophiesShow()
+		{
+			StartAtGameMenu();
+			Type("click GameMenuUIBehaviour OnProfileButtonClicked");
+			WaitUntil(() => View<ProfileUserBehaviour>() != null && Data.ProfileAchievements != null);
+			RunFrames(40);
+			int coins = Data.UserBalance.Coins;
+
+			// The first achievement's reached level pays 500 coins once; a second collect is refused.
+			Type("click ProfileRootBehaviour OnToggleClicked true 1");
+			RunFrames(60);
+			Type("click ProfileAchievementsBehaviour OnCollectButtonClicked 0");
+			WaitUntil(() => Data.UserBalance.Coins == coins + 500 && !Data.ProfileAchievements[0].CanCollectReward);
+			Assert.True(Data.ProfileAchievements[0].RewardCollected);
+			Type("click ProfileAchievementsBehaviour OnCollectButtonClicked 0");
+			WaitUntil(() => View<MessageBoxBehaviour>() != null);
+			Assert.Equal(coins + 500, Data.UserBalance.Coins);
+			Type("click MessageBoxBehaviour OnOk");
+
+			// The trophies shelf holds the catalogue's three cups, the won one completed.
+			Type("click ProfileRootBehaviour OnToggleClicked true 2");
+			WaitUntil(() => UnityEngine.Object.FindObjectsOfType<TooltipButton>().Length == 3);
+			Assert.Equal(new[] { true, false, false }, Array.ConvertAll(Data.ProfileTrophies, t => t.IsCompleted));
+		}
 	}
 }

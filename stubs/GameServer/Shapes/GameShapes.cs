@@ -123,7 +123,8 @@ namespace GameServer
 
         /// <summary>
         /// ProfileAchievementItem (002): the level reached so far (targets met), the progress
-        /// towards the next level's target, and its reward (AchievementRewardInfo).
+        /// towards the next level's target, and the reward to collect, else the next level's
+        /// (AchievementRewardInfo).
         /// </summary>
         public static JsonObject Achievement(UserRecord user, JsonObject achievement)
         {
@@ -137,13 +138,15 @@ namespace GameServer
             var levels = achievement["levels"] as JsonArray ?? new JsonArray();
             int next = Math.Min(reached, Math.Max(0, levels.Count - 1));
             JsonObject level = levels.Count > 0 ? levels[next] as JsonObject : null;
+            // The reward shown is the one a collect grants: the first level reached and not collected.
+            JsonObject rewardLevel = reached > collected ? levels[collected] as JsonObject : level;
             var rewards = new JsonArray();
-            if (level != null)
+            if (rewardLevel != null)
             {
                 rewards.Add(new JsonObject
                 {
-                    ["rewardType"] = Json.Text(level["rewardType"]) ?? "SoftCurrency",
-                    ["rewardAmount"] = Json.Int(level["rewardAmount"], 0),
+                    ["rewardType"] = Json.Text(rewardLevel["rewardType"]) ?? "SoftCurrency",
+                    ["rewardAmount"] = Json.Int(rewardLevel["rewardAmount"], 0),
                 });
             }
 
