@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Net.Http;
 using CricketManager.Game;
 using PrineFen.Foundation.Unity;
 using UnityEngine;
@@ -96,28 +95,17 @@ namespace Game.Tests
 	/// The team, profile and information jobs, driven as the Player drives them (its typed lines;
 	/// the scene's own button calls where no typed line reaches them) from the game menu.
 	/// </summary>
-	public class TeamProfileScreenTests : ServerTest
+	public class TeamProfileScreenTests : MenuTest
 	{
-		private readonly StringWriter _output = new StringWriter();
-		private Player.TouchInput _touch;
-
 		private IUserGameData Data
 		{
 			get { return UnityDependencyResolver.Resolve<IUserGameData>(UnityEngine.Object.FindObjectOfType<AppRoot>().gameObject); }
 		}
 
-		private void StartAtGameMenu()
-		{
-			Directory.CreateDirectory(DataFolder);
-			File.WriteAllText(Path.Combine(DataFolder, "device-id"), "registered-device");
-			Player.FirstScene.Load();
-			_touch = new Player.TouchInput(TextReader.Null, _output);
-			WaitUntil(() => UnityEngine.Object.FindObjectOfType<GameMenuUIState>() != null && UnityEngine.Object.FindObjectOfType<GameMenuUIBehaviour>() != null, 60f);
-		}
-
+		/// <summary>A typed line, then the frame in which a tap takes effect.</summary>
 		private void Type(string line)
 		{
-			_touch.Execute(line);
+			Tap(line);
 			PlayerLoop.RunFrame(Step);
 		}
 
@@ -131,7 +119,7 @@ namespace Game.Tests
 		{
 			StartAtGameMenu();
 			Type("click GameMenuUIBehaviour OnTeamButtonClicked");
-			WaitUntil(() => View<TeamInfoBehaviour>() != null && Data.PlayerForms != null && _output.ToString().Length >= 0 && Data.LogoConstructorInfo != null);
+			WaitUntil(() => View<TeamInfoBehaviour>() != null && Data.PlayerForms != null && Data.LogoConstructorInfo != null);
 			RunFrames(40);
 			int banknotes = Data.UserBalance.Boosters;
 
@@ -146,9 +134,10 @@ namespace Game.Tests
 			WaitUntil(() => Data.UserInfo.TeamInfo.LogoUrl.EndsWith("team-1-logo-1.png"));
 			Assert.Equal(13, Data.LogoConstructorInfo.UserConstructorInfo.Shape.Id);
 			WaitUntil(() => Data.UserBalance.Boosters == banknotes - 12);
-			byte[] served = new HttpClient().GetByteArrayAsync(Data.UserInfo.TeamInfo.LogoUrl).Result;
-			Assert.Equal(0x89, served[0]);
-			Assert.Equal((byte)'P', served[1]);
+			var served = new WWW(Data.UserInfo.TeamInfo.LogoUrl);
+			WaitUntil(() => served.isDone);
+			Assert.Equal(0x89, served.bytes[0]);
+			Assert.Equal((byte)'P', served.bytes[1]);
 
 			// The kit: the hoops pattern (20) with a green primary colour (2), saved as the team's.
 			View<TeamInfoBehaviour>().EditTeamLogo(false);
