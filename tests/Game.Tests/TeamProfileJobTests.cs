@@ -232,5 +232,42 @@ namespace Game.Tests
 			WaitUntil(() => UnityEngine.Object.FindObjectsOfType<TooltipButton>().Length == 3);
 			Assert.Equal(new[] { true, false, false }, Array.ConvertAll(Data.ProfileTrophies, t => t.IsCompleted));
 		}
+	
+		[Fact]
+		public void AnotherUsersInformationFromTheCareerTable()
+		{
+			StartAtGameMenu();
+			Type("click GameMenuUIBehaviour OnCareerButtonClicked");
+			WaitFor<CareerScheduleBehaviour>();
+			PlayerLoop.RunUntil(() => false, 1f);
+			Type("click CareerSceneBehaviour OnToggleClicked 1");
+			WaitUntil(() => Data.CareerGroups != null);
+			PlayerLoop.RunUntil(() => false, 1f);
+
+			// The table's first team (Riverside Hawks, 10 points) opens its user's information.
+			Type("click CareerGroupBehaviour OnUiElementClicked 0 0");
+			WaitUntil(() => View<InformationUserBehaviour>() != null && Data.ProfileRivalUser != null);
+			Assert.Equal("Hawks Bot", Data.ProfileRivalUser.UserName);
+			Assert.Equal("Riverside Hawks", Data.RivalUserInfo.TeamInfo.TeamName);
+			Assert.Equal(102, Data.UserFinance.NonUserStadiumInfo.Id);
+
+			Type("click InformationRootBehaviour OnToggleClicked 1");
+			WaitUntil(() => Data.RivalTeamUserPlayers != null);
+			Assert.Equal(15, Data.RivalTeamUserPlayers.Length);
+			Type("click InformationRootBehaviour OnToggleClicked 2");
+			PlayerLoop.RunUntil(() => false, 1f);
+			Type("click InformationRootBehaviour OnToggleClicked 3");
+			WaitUntil(() => Data.RivalUserProfileAchievements != null);
+			Assert.Equal(2, Array.Find(Data.RivalUserProfileAchievements, a => a.Name == "Coach").Level);
+			PlayerLoop.RunUntil(() => false, 1f);
+			Type("click InformationRootBehaviour OnToggleClicked 4");
+			WaitUntil(() => Data.RivalUserProfileTrophies != null);
+			Assert.Equal(new[] { false, false, true }, Array.ConvertAll(Data.RivalUserProfileTrophies, t => t.IsCompleted));
+
+			// Back returns to the career screen.
+			PlayerLoop.RunUntil(() => false, 1f);
+			Type("click InformationRootBehaviour OnBackButtonClicked");
+			WaitUntil(() => States.ActiveState is CareerSceneState);
+		}
 	}
 }

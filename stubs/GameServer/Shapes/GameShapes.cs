@@ -122,9 +122,9 @@ namespace GameServer
         }
 
         /// <summary>
-        /// ProfileAchievementItem (002): the level reached so far (targets met), the progress
-        /// towards the next level's target, and the reward to collect, else the next level's
-        /// (AchievementRewardInfo).
+        /// ProfileAchievementItem (002): the level in progress (1-based, the last once all are
+        /// reached; the client picks its level sprite from it), the progress towards its target,
+        /// and the reward to collect, else the next level's (AchievementRewardInfo).
         /// </summary>
         public static JsonObject Achievement(UserRecord user, JsonObject achievement)
         {
@@ -155,7 +155,7 @@ namespace GameServer
                 ["id"] = id,
                 ["name"] = Json.Text(achievement["name"]) ?? string.Empty,
                 ["description"] = Json.Text(achievement["description"]) ?? string.Empty,
-                ["level"] = reached,
+                ["level"] = Math.Min(reached + 1, Math.Max(1, levels.Count)),
                 ["currentProgress"] = progress,
                 ["totalProgress"] = level == null ? 0 : Json.Int(level["target"], 0),
                 ["canCollectReward"] = reached > collected,
