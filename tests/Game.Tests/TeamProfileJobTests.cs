@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.IO;
 using CricketManager.Game;
 using PrineFen.Foundation.Unity;
@@ -268,6 +269,46 @@ namespace Game.Tests
 			PlayerLoop.RunUntil(() => false, 1f);
 			Type("click InformationRootBehaviour OnBackButtonClicked");
 			WaitUntil(() => States.ActiveState is CareerSceneState);
+		}
+	
+		/// <summary>What a list row's event trigger hands the view when the row is tapped.</summary>
+		private static UnityEngine.EventSystems.BaseEventData RowTap(TeamStrategyBehaviour view, int row)
+		{
+			var rows = (System.Collections.Generic.List<IUIScrollingElement>)typeof(TeamStrategyBehaviour)
+				.GetField("_elementUiComponents", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view);
+			return new UnityEngine.EventSystems.BaseEventData(null) { selectedObject = rows[row].UiGameObject };
+		}
+
+		[Fact]
+		public void DefaultStrategyIsChangedSavedAndReadBack()
+		{
+			StartAtGameMenu();
+			Type("click GameMenuUIBehaviour OnTeamButtonClicked");
+			WaitFor<TeamInfoBehaviour>();
+			PlayerLoop.RunUntil(() => false, 1f);
+			Type("click TeamRootBehaviour OnToggleClicked true 2");
+			WaitUntil(() => Data.FieldingStrategies != null && Data.DefaultSettings.DefaultBatsmenOrder != null);
+			PlayerLoop.RunUntil(() => false, 1f);
+			TacticsItem[] order = Data.DefaultSettings.DefaultBatsmenOrder;
+			var view = View<TeamStrategyBehaviour>();
+
+			// The screen opens on the bowlers: the first player's row toggles him in; then the
+			// opener moves down the batting order; then the second fielding strategy is chosen.
+			view.OnClick(RowTap(view, 0));
+			Type("click TeamStrategyBehaviour OnFilterToggleClicked 0");
+			PlayerLoop.RunUntil(() => false, 1f);
+			view.OnArrowDownClicked(RowTap(view, 0));
+			PlayerLoop.RunUntil(() => false, 1f);
+			Type("click TeamStrategyBehaviour OnFilterToggleClicked 2");
+			PlayerLoop.RunUntil(() => false, 1f);
+			view.OnClick(RowTap(view, 1));
+			Type("click TeamStrategyBehaviour OnSaveClicked");
+
+			// Read back from the server after the saves: the saved choices.
+			WaitUntil(() => Data.DefaultSettings.DefaultStrategy == 1 && Data.DefaultSettings.DefaultBatsmenOrder != null && Data.DefaultSettings.DefaultBowlers != null);
+			Assert.Equal(new[] { order[1].PlayerId, order[0].PlayerId, order[2].PlayerId },
+				Array.ConvertAll(Data.DefaultSettings.DefaultBatsmenOrder, b => b.PlayerId).Take(3).ToArray());
+			Assert.Contains(Data.UserPlayers[0].PlayerId, Array.ConvertAll(Data.DefaultSettings.DefaultBowlers, b => b.PlayerId));
 		}
 	}
 }
