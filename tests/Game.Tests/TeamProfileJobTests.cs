@@ -93,8 +93,8 @@ namespace Game.Tests
 	}
 
 	/// <summary>
-	/// The team, profile and information jobs, driven as the Player drives them (its typed lines;
-	/// the scene's own button calls where no typed line reaches them) from the game menu.
+	/// The team, profile and information jobs, driven by the Player's typed lines from the game
+	/// menu against the game-server stand-in.
 	/// </summary>
 	public class TeamProfileScreenTests : MenuTest
 	{
@@ -125,7 +125,7 @@ namespace Game.Tests
 			int banknotes = Data.UserBalance.Boosters;
 
 			// The logo: the star shape and a red primary colour (10 + 2 banknotes).
-			View<TeamInfoBehaviour>().EditTeamLogo(true);
+			Type("click TeamInfoBehaviour EditTeamLogo true");
 			RunFrames(20);
 			Type("click TeamInfoBehaviour OnFilterToggleClicked 2");
 			WaitUntil(() => GameObject.Find("2") != null);
@@ -141,7 +141,7 @@ namespace Game.Tests
 			Assert.Equal((byte)'P', served.bytes[1]);
 
 			// The kit: the hoops pattern (20) with a green primary colour (2), saved as the team's.
-			View<TeamInfoBehaviour>().EditTeamLogo(false);
+			Type("click TeamInfoBehaviour EditTeamLogo false");
 			RunFrames(20);
 			Type("click TeamInfoBehaviour OnFilterToggleClicked 1");
 			WaitUntil(() => GameObject.Find("2") != null);
@@ -199,7 +199,7 @@ namespace Game.Tests
 			// The name, typed and confirmed by the name field's ok button.
 			Type("click ProfileUserBehaviour OnEditClick");
 			Type("type ProfileUserBehaviour _userNameInput Captain Blue");
-			View<ProfileUserBehaviour>().ExitNameEdit(true);
+			Type("click ProfileUserBehaviour ExitNameEdit true");
 			WaitUntil(() => Data.ProfileUser.UserName == "Captain Blue");
 			Assert.Equal("Captain Blue", Data.UserInfo.BaseInfo.DisplayName);
 
@@ -271,14 +271,6 @@ namespace Game.Tests
 			WaitUntil(() => States.ActiveState is CareerSceneState);
 		}
 	
-		/// <summary>What a list row's event trigger hands the view when the row is tapped.</summary>
-		private static UnityEngine.EventSystems.BaseEventData RowTap(TeamStrategyBehaviour view, int row)
-		{
-			var rows = (System.Collections.Generic.List<IUIScrollingElement>)typeof(TeamStrategyBehaviour)
-				.GetField("_elementUiComponents", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view);
-			return new UnityEngine.EventSystems.BaseEventData(null) { selectedObject = rows[row].UiGameObject };
-		}
-
 		[Fact]
 		public void DefaultStrategyIsChangedSavedAndReadBack()
 		{
@@ -290,18 +282,16 @@ namespace Game.Tests
 			WaitUntil(() => Data.FieldingStrategies != null && Data.DefaultSettings.DefaultBatsmenOrder != null);
 			PlayerLoop.RunUntil(() => false, 1f);
 			TacticsItem[] order = Data.DefaultSettings.DefaultBatsmenOrder;
-			var view = View<TeamStrategyBehaviour>();
-
 			// The screen opens on the bowlers: the first player's row toggles him in; then the
 			// opener moves down the batting order; then the second fielding strategy is chosen.
-			view.OnClick(RowTap(view, 0));
+			Type("click TeamStrategyBehaviour OnClick _elementGo#1");
 			Type("click TeamStrategyBehaviour OnFilterToggleClicked 0");
 			PlayerLoop.RunUntil(() => false, 1f);
-			view.OnArrowDownClicked(RowTap(view, 0));
+			Type("click TeamStrategyBehaviour OnArrowDownClicked _elementGo#1");
 			PlayerLoop.RunUntil(() => false, 1f);
 			Type("click TeamStrategyBehaviour OnFilterToggleClicked 2");
 			PlayerLoop.RunUntil(() => false, 1f);
-			view.OnClick(RowTap(view, 1));
+			Type("click TeamStrategyBehaviour OnClick _elementGo#2");
 			Type("click TeamStrategyBehaviour OnSaveClicked");
 
 			// Read back from the server after the saves: the saved choices.
