@@ -209,6 +209,22 @@ namespace Game.Tests
 		}
 	
 		[Fact]
+		public void GuestAccountButtonOpensTheLogInPopup()
+		{
+			Directory.CreateDirectory(DataFolder);
+			File.WriteAllText(Path.Combine(DataFolder, "device-id"), "guest-device");
+			StartGame();
+			WaitForMenu(60f);
+			Type("click GameMenuUIBehaviour OnProfileButtonClicked");
+			WaitUntil(() => View<ProfileUserBehaviour>() != null && Data.AvailableFrames != null);
+			PlayerLoop.RunUntil(() => false, 1f);
+			Assert.Equal(ELoginMethod.Empty, Data.UserInfo.BaseInfo.LoginMethod);
+
+			Type("click ProfileUserBehaviour OnAccountButtonClicked");
+			WaitFor<LoginPopupBehaviour>();
+		}
+
+		[Fact]
 		public void AchievementRewardIsCollectedOnceAndTrophiesShow()
 		{
 			StartAtGameMenu();
