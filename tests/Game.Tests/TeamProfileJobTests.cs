@@ -158,6 +158,23 @@ namespace Game.Tests
 		}
 	
 		[Fact]
+		public void TeamPlayersAreBrowsedWithTheirDetails()
+		{
+			StartAtGameMenu();
+			Type("click GameMenuUIBehaviour OnTeamButtonClicked");
+			WaitFor<TeamInfoBehaviour>();
+			PlayerLoop.RunUntil(() => false, 1f);
+			Type("click TeamRootBehaviour OnToggleClicked true 1");
+			PlayerLoop.RunUntil(() => false, 1f);
+
+			// The third player of the list: his details, skills and finance figures.
+			Type("click TeamPlayersBehaviour OnUiElementClicked 0 2");
+			WaitUntil(() => Data.FinancePlayerInfo == Data.UserPlayers[2]);
+			Assert.Equal(Data.UserPlayers[2].FullName, GameObject.Find("_playerNameText").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.True(Data.FinancePlayerInfo.Salary > 0);
+		}
+
+		[Fact]
 		public void ProfileAvatarFrameNameAndLogOut()
 		{
 			StartAtGameMenu();
