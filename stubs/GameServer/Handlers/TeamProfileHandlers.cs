@@ -240,10 +240,9 @@ namespace GameServer
             if (player == null)
                 throw new RpcException("Unknown player");
 
-            var data = new JsonObject { ["matches"] = player.Matches, ["innings"] = player.Matches, ["bowlingRuns"] = 0, ["wickets"] = player.Wickets };
-            foreach (string key in new[] { "notOuts", "highestScore", "strikeRate", "centuries", "halfCenturies", "overs", "maidens", "economyRate", "noBall", "wides", "catches", "runOuts", "stumpings" })
+            var data = new JsonObject { ["matches"] = player.Matches, ["innings"] = player.Matches, ["highestScore"] = player.Runs, ["wickets"] = player.Wickets };
+            foreach (string key in new[] { "notOuts", "strikeRate", "centuries", "halfCenturies", "overs", "maidens", "bowlingRuns", "economyRate", "noBall", "wides", "catches", "runOuts", "stumpings" })
                 data[key] = 0;
-            data["highestScore"] = player.Runs;
             return data;
         }
 
