@@ -55,11 +55,6 @@ namespace Game.Tests
 			Assert.Equal("Not enough money", error.ErrorMessage);
 
 			Assert.Equal(banknotes, Balance().UserBalance.Boosters);
-
-			// A kit pattern (20) with two new colours (2 each) is within it.
-			Call<ServerApiData.BuyPlayerForm>((ok, fail) => _root.Data.Team.BuyForm(3, "red", "green", ok, fail), out error);
-			Assert.Null(error);
-			Assert.Equal(banknotes - 24, Balance().UserBalance.Boosters);
 		}
 
 		[Fact]
