@@ -696,7 +696,8 @@ namespace CricketManager.Game
 
             _websocket.SubscribeProcessor(_websocket[EWebSocketEventType.BroadCast], "maintenance_finished", (node) =>
             {
-                OnMaintenanceFinished(dataController, splashScreenController);
+                // The splash is made after the bundles are loaded, later than this subscription.
+                OnMaintenanceFinished(dataController, _splashScreen);
             });
 
             _websocket.SubscribeProcessor(_websocket[EWebSocketEventType.Private], "update_mark_counters", OnMarkCountersUpdateEventRecieved);
@@ -751,9 +752,11 @@ namespace CricketManager.Game
             {
                 ((MailRootState)_stateManager.ActiveState).UpdateMarkCounters(updateMarkCounters);
             }
-            if (string.Equals(contextName, "GameMenu") == true)
+            // The game menu's root state is GameMenuState; its counters are on its GameMenuUI substate.
+            GameMenuUIState gameMenuUI = FindObjectOfType<GameMenuUIState>();
+            if (string.Equals(contextName, "GameMenu") == true && gameMenuUI != null)
             {
-                ((GameMenuUIState)_stateManager.ActiveState).UpdateMarkCounters(updateMarkCounters);
+                gameMenuUI.UpdateMarkCounters(updateMarkCounters);
             }
             if (string.Equals(contextName, "FinanceRoot") == true)
             {
@@ -792,6 +795,7 @@ namespace CricketManager.Game
             {
                 return;
             }
+            _dataController.MaintenanceEnabled = true;
             // Game and private events stop while in maintenance. Broadcast stays subscribed so
             // that maintenance_finished can still arrive.
             _websocket.Unsubscribe(_websocket[EWebSocketEventType.Game]);

@@ -35,6 +35,10 @@ namespace GameServer
             Register("RegisterTeam", RegisterTeam);
             Register("Logout", Logout);
 
+            // Facebook and Google sign-in (Handlers/SocialAuthHandlers.cs)
+            Register("AuthByFacebook", AuthByFacebook);
+            Register("AuthByGoogle", AuthByGoogle);
+
             // Tutorials (Handlers/TutorialHandlers.cs)
             Register("GetTutorialState", GetTutorialState);
             Register("SaveTutorialState", SaveTutorialState);
@@ -77,6 +81,23 @@ namespace GameServer
             Register("GetFinanceStadiumInfo", GetFinanceStadiumInfo);
             Register("GetDailyReport", GetDailyReport);
             Register("GetSeasonReport", GetSeasonReport);
+
+            // Transfer auction and free agents (Handlers/TransferHandlers.cs)
+            Register("GetAuctionLots", GetAuctionLots);
+            Register("CreateBid", CreateBid);
+            Register("SellPlayerToAuction", SellPlayerToAuction);
+            Register("CancelLot", CancelLot);
+            Register("BuyFreeAgent", BuyFreeAgent);
+            Register("SellFreeAgent", SellFreeAgent);
+
+            // Sponsor contracts, salaries, ticket price (Handlers/FinanceHandlers.cs)
+            Register("GetContracts", GetContracts);
+            Register("ConfirmContract", ConfirmContract);
+            Register("DeclineContract", DeclineContract);
+            Register("GetFinancePlayers", GetFinancePlayers);
+            Register("GetFinancePlayerInfo", GetFinancePlayerInfo);
+            Register("ChangePlayerSalary", ChangePlayerSalary);
+            Register("ChangeTicketPrice", ChangeTicketPrice);
 
             // Daily rewards (Handlers/DailyHandlers.cs)
             Register("GetDailyBonusInfo", GetDailyBonusInfo);

@@ -150,6 +150,11 @@ namespace GameServer
             return _users.Find(u => u.Token != null && string.Equals(u.Token, token, StringComparison.Ordinal));
         }
 
+        public UserRecord FindUserWhere(Predicate<UserRecord> match)
+        {
+            return _users.Find(match);
+        }
+
         public UserRecord FindUserByDevice(string deviceId)
         {
             if (string.IsNullOrEmpty(deviceId))
@@ -693,7 +698,7 @@ namespace GameServer
             }
         }
 
-        private static JsonObject ReadFile(string dataFolder, string fileName)
+        internal static JsonObject ReadFile(string dataFolder, string fileName)
         {
             string path = Path.Combine(dataFolder ?? string.Empty, fileName);
             if (!File.Exists(path))
@@ -710,7 +715,7 @@ namespace GameServer
             }
         }
 
-        private static IEnumerable<JsonObject> Items(JsonObject file, string key)
+        internal static IEnumerable<JsonObject> Items(JsonObject file, string key)
         {
             var array = file[key] as JsonArray;
             if (array == null)
