@@ -67,7 +67,7 @@ namespace GameServer
 
             cost += ChangedColorsCost(Json.Text(logoInfo["primaryColor"]), Json.Text(logoInfo["patternColor"]),
                 team.LogoPrimaryColor, team.LogoPatternColor, context.State.Catalog.Logos["colors"] as JsonArray);
-            Pay(user, 0, cost);
+            Pay(context, user, 0, cost);
             team.BoughtLogoIds.AddRange(bought);
             return new JsonObject();
         }
@@ -190,7 +190,7 @@ namespace GameServer
             bool owned = team.BoughtPatternIds.Contains(id) || Json.Int(pattern["cost"], 0) == 0;
             int cost = (owned ? 0 : Json.Int(pattern["cost"], 0)) + ChangedColorsCost(context.Param("primaryColor"),
                 context.Param("patternColor"), team.PrimaryColor, team.PatternColor, context.State.Catalog.FormColors);
-            Pay(user, 0, cost);
+            Pay(context, user, 0, cost);
             if (!owned)
                 team.BoughtPatternIds.Add(id);
             return new JsonObject();
@@ -261,7 +261,7 @@ namespace GameServer
             int id = Json.Int(avatar["avatarId"], 0);
             if (!user.BoughtAvatarIds.Contains(id))
             {
-                Pay(user, Json.Int(avatar["cost"], 0), 0);
+                Pay(context, user, Json.Int(avatar["cost"], 0), 0);
                 user.BoughtAvatarIds.Add(id);
             }
 
@@ -307,7 +307,7 @@ namespace GameServer
             if (ReplyShapes.OwnsFrame(user, frame))
                 throw new RpcException("The frame is already bought");
 
-            Pay(user, 0, Json.Int(frame["cost"], 0));
+            Pay(context, user, 0, Json.Int(frame["cost"], 0));
             user.BoughtFrameIds.Add(Json.Int(frame["frameId"], 0));
             user.FrameId = Json.Int(frame["frameId"], 0);
             return new JsonObject();
@@ -359,7 +359,7 @@ namespace GameServer
             else
                 user.Coins += amount;
             user.AchievementRewardsCollected[id] = collected + 1;
-            PushBalance(user);
+            PushBalance(context, user);
             return new JsonObject();
         }
 
@@ -410,20 +410,13 @@ namespace GameServer
         /// Takes the coins and banknotes off the balance (refused when it is short of either) and
         /// pushes the new balance.
         /// </summary>
-        private void Pay(UserRecord user, int coins, int banknotes)
+        private static void Pay(RpcContext context, UserRecord user, int coins, int banknotes)
         {
             if (coins > user.Coins || banknotes > user.Boosters)
                 throw new RpcException("Not enough money");
             user.Coins -= coins;
             user.Boosters -= banknotes;
-            PushBalance(user);
-        }
-
-        /// <summary>balance_changed {coins, boosters} on "notifications.*" to the user's connections.</summary>
-        private void PushBalance(UserRecord user)
-        {
-            _server.PushEvent(user.UserId.ToString(), "notifications.*", "balance_changed",
-                new JsonObject { ["coins"] = user.Coins, ["boosters"] = user.Boosters });
+            PushBalance(context, user);
         }
     }
 }
