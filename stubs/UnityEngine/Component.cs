@@ -44,14 +44,8 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type) { return _gameObject.GetComponentsInChildren(type); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return _gameObject.GetComponentsInChildren(type, includeInactive); }
 
-        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-
-        public Component GetComponentInParent(Type type)
-        {
-            // A blank placeholder's scene object had it in its parents: a blank one on itself.
-            Component c = _gameObject.GetComponentInParent(type);
-            return c != null || !_gameObject._placeholder ? c : LevelLoader.AddBlank(_gameObject, type);
-        }
+        public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
+        public Component GetComponentInParent(Type type) { return _gameObject.GetComponentInParent(type); }
         public T[] GetComponentsInParent<T>() { return _gameObject.GetComponentsInParent<T>(); }
         public T[] GetComponentsInParent<T>(bool includeInactive) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
     }
