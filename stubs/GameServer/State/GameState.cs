@@ -133,6 +133,7 @@ namespace GameServer
                 });
             }
 
+            state.LoadSocial(dataFolder);
             return state;
         }
 
