@@ -122,8 +122,9 @@ namespace GameServer
         }
 
         /// <summary>
-        /// ProfileAchievementItem (002): the level reached so far (targets met), the progress
-        /// towards the next level's target, and its reward (AchievementRewardInfo).
+        /// ProfileAchievementItem (002): the level in progress (1-based, the last once all are
+        /// reached; the client picks its level sprite from it), the progress towards its target,
+        /// and the reward to collect, else the next level's (AchievementRewardInfo).
         /// </summary>
         public static JsonObject Achievement(UserRecord user, JsonObject achievement)
         {
@@ -137,13 +138,15 @@ namespace GameServer
             var levels = achievement["levels"] as JsonArray ?? new JsonArray();
             int next = Math.Min(reached, Math.Max(0, levels.Count - 1));
             JsonObject level = levels.Count > 0 ? levels[next] as JsonObject : null;
+            // The reward shown is the one a collect grants: the first level reached and not collected.
+            JsonObject rewardLevel = reached > collected ? levels[collected] as JsonObject : level;
             var rewards = new JsonArray();
-            if (level != null)
+            if (rewardLevel != null)
             {
                 rewards.Add(new JsonObject
                 {
-                    ["rewardType"] = Json.Text(level["rewardType"]) ?? "SoftCurrency",
-                    ["rewardAmount"] = Json.Int(level["rewardAmount"], 0),
+                    ["rewardType"] = Json.Text(rewardLevel["rewardType"]) ?? "SoftCurrency",
+                    ["rewardAmount"] = Json.Int(rewardLevel["rewardAmount"], 0),
                 });
             }
 
@@ -152,7 +155,7 @@ namespace GameServer
                 ["id"] = id,
                 ["name"] = Json.Text(achievement["name"]) ?? string.Empty,
                 ["description"] = Json.Text(achievement["description"]) ?? string.Empty,
-                ["level"] = reached,
+                ["level"] = Math.Min(reached + 1, Math.Max(1, levels.Count)),
                 ["currentProgress"] = progress,
                 ["totalProgress"] = level == null ? 0 : Json.Int(level["target"], 0),
                 ["canCollectReward"] = reached > collected,
