@@ -152,14 +152,16 @@ namespace UnityEngine
 
         private static bool IsBlankable(Type type)
         {
-            bool ui = type == typeof(CanvasGroup) || (type.Namespace == "UnityEngine.UI" && typeof(Component).IsAssignableFrom(type));
+            // The UI's components, and the animator and agent that a model's code drives.
+            bool ui = type == typeof(CanvasGroup) || type == typeof(Animator) || type == typeof(AI.NavMeshAgent)
+                || (type.Namespace == "UnityEngine.UI" && typeof(Component).IsAssignableFrom(type));
             return (ui || (typeof(MonoBehaviour).IsAssignableFrom(type) && !IsEngineType(type))) && !type.IsAbstract && !type.ContainsGenericParameters;
         }
 
         // A child that a placeholder object is asked for and lacks: a blank UI element.
-        internal static GameObject BlankChild(GameObject go)
+        internal static GameObject BlankChild(GameObject go, string name)
         {
-            GameObject child = Child(go, go.name + " child");
+            GameObject child = Child(go, name);
             child.AddComponent<UI.Image>();
             return child;
         }

@@ -108,7 +108,7 @@ namespace UnityEngine
         public Transform GetChild(int index)
         {
             while (_gameObject._placeholder && index >= _children.Count && index >= 0)
-                LevelLoader.BlankChild(_gameObject);
+                LevelLoader.BlankChild(_gameObject, _gameObject.name + " child");
             return _children[index];
         }
 
@@ -122,15 +122,8 @@ namespace UnityEngine
                 foreach (Transform c in t._children)
                     if (c.name == part) { next = c; break; }
                 if (next == null && !t._gameObject._placeholder) return null;
-                if (next == null)
-                {
-                    // A blank placeholder had the named children of its scene object: a blank one.
-                    GameObject blank = new GameObject(part, typeof(RectTransform));
-                    blank._placeholder = true;
-                    blank._transform._parent = t;
-                    t._children.Add(blank._transform);
-                    next = blank._transform;
-                }
+                // A blank placeholder had the named children of its scene object: a blank one.
+                if (next == null) next = LevelLoader.BlankChild(t._gameObject, part)._transform;
                 t = next;
             }
             return t;
