@@ -10,7 +10,8 @@ namespace GameServer
     /// Console start of the stand-in: <c>GameServer [port] [--no-stdin] [--match-delay=MS]
     /// [--match-timer=S]</c>. It runs until standard input closes, Ctrl+C or SIGTERM; with
     /// <c>--no-stdin</c> only the signals stop it. The match options override settings.json's
-    /// step delay between match events and the length of a match's timers.
+    /// step delay between match events and the length of a match's timers. Each line typed on
+    /// standard input stands for another user (StandInServer.RunConsoleLine).
     /// </summary>
     public static class Program
     {
@@ -82,8 +83,11 @@ namespace GameServer
                         {
                             try
                             {
-                                while (Console.In.ReadLine() != null)
+                                string line;
+                                while ((line = Console.In.ReadLine()) != null)
                                 {
+                                    if (line.Trim().Length > 0)
+                                        Console.WriteLine(server.RunConsoleLine(line));
                                 }
                             }
                             catch (Exception)

@@ -46,6 +46,7 @@ namespace GameServer
                 : Path.GetFullPath(dataFolder);
             _state = GameState.Load(_dataFolder);
             _handlers = new RpcHandlers(this);
+            PlayOff = PlayOff.Load(this, _dataFolder);
         }
 
         public int Port { get { return _port; } }
@@ -90,6 +91,16 @@ namespace GameServer
         }
 
         internal GameState State { get { return _state; } }
+
+        /// <summary>The league's play-off (State/PlayOff.cs), played when the stand-in starts; null without playoff.json.</summary>
+        internal PlayOff PlayOff { get; private set; }
+
+        /// <summary>Runs a typed line of the console that stands for another user (Handlers/CareerHandlers.cs); returns what it did.</summary>
+        public string RunConsoleLine(string line)
+        {
+            lock (_state.Sync)
+                return RpcHandlers.ConsoleLine(this, line);
+        }
 
         /// <summary>
         /// The pause (ms) between two match events; settings.json "match.stepDelayMs" by default

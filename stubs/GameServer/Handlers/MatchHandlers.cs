@@ -38,6 +38,7 @@ namespace GameServer
 
             reply["status"] = "accepted";
             reply["matchId"] = StartMatch(context, team, rival).MatchId;
+            TellInviteAccepted(context.Server, team, rival);
             return reply;
         }
 
@@ -70,8 +71,7 @@ namespace GameServer
 
             if (status == "refused" || status == "denied")
             {
-                context.Server.PushEvent(inviter.UserId.ToString(), MatchRunner.Channel, "match_friendly_invite_refused",
-                    new JsonObject { ["senderInfo"] = new JsonObject { ["teamId"] = team.TeamId, ["name"] = team.Name } });
+                TellInviteRefused(context.Server, inviter, team);
                 return new JsonObject();
             }
 
@@ -230,12 +230,15 @@ namespace GameServer
         /// <summary>
         /// get-match-statistics {matchId, token}: {"matchInfo":{matchId, league, startedAt,
         /// finishedAt}, "hostTeamInfo", "guestTeamInfo" (TeamStatisticsData), "matchKeyMoments"
-        /// (LastOverItems of the balls that were not plain runs)}.
+        /// (LastOverItems of the balls that were not plain runs)} of any match (the play-off's
+        /// too).
         /// </summary>
         private JsonObject GetMatchStatistics(RpcContext context)
         {
-            MatchRecord match;
-            RequireMatchSide(context, out match);
+            context.RequireUser();
+            MatchRecord match = context.State.FindMatch(context.ParamInt("matchId", 0));
+            if (match == null)
+                throw new RpcException("Unknown match");
             var moments = new JsonArray();
             foreach (JsonObject ball in match.Balls)
             {
@@ -248,7 +251,7 @@ namespace GameServer
                 ["matchInfo"] = new JsonObject
                 {
                     ["matchId"] = match.MatchId,
-                    ["league"] = "Friendly",
+                    ["league"] = match.League ?? "Friendly",
                     ["startedAt"] = Json.Date(match.StartedAt),
                     ["finishedAt"] = match.Ended ? Json.Date(match.FinishedAt) : string.Empty,
                 },

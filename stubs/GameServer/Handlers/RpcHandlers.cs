@@ -119,6 +119,9 @@ namespace GameServer
             Register("ChangeBowler", ChangeBowler);
             RegisterUrl("save-match-bowlers", SaveMatchBowlers);
             RegisterUrl("save-match-batsmen-order", SaveMatchBatsmenOrder);
+
+            // Team search, play-off, invite notices (Handlers/CareerHandlers.cs)
+            Register("FindTeams", FindTeams);
         }
 
         /// <summary>The urls answered, for the log and the tests.</summary>

@@ -154,13 +154,7 @@ namespace GameServer
             return new JsonObject
             {
                 ["freeAgents"] = items,
-                ["_meta"] = new JsonObject
-                {
-                    ["totalCount"] = agents.Count,
-                    ["pageCount"] = (agents.Count + limit - 1) / limit,
-                    ["currentPage"] = page,
-                    ["perPage"] = limit,
-                },
+                ["_meta"] = PageMeta(agents.Count, page, limit),
             };
         }
 

@@ -9,7 +9,8 @@ namespace GameServer
     /// <summary>
     /// The team's league (tournaments.json "leagues"; a team's leagueId): its table from the
     /// teams' wins and losses and its group-stage schedule. The stand-in plays no league matches
-    /// (only friendlies, Handlers/MatchHandlers.cs) and holds no play-off.
+    /// (only friendlies, Handlers/MatchHandlers.cs); its play-off is played out when it starts
+    /// (State/PlayOff.cs).
     /// </summary>
     internal sealed partial class RpcHandlers
     {
@@ -102,11 +103,10 @@ namespace GameServer
             return new JsonObject { ["tournamentType"] = "Group", ["matches"] = matches };
         }
 
-        /// <summary>get-play-off-matches {token}: {"leaders_net":{}, "loosers_net":{}}: no play-off is held.</summary>
+        /// <summary>get-play-off-matches {token}: {"leaders_net":{ROUND:[CareerPlayOffItem]}, "loosers_net":{...}}: the play-off of the team's league (Handlers/CareerHandlers.cs).</summary>
         private JsonObject GetPlayOffMatches(RpcContext context)
         {
-            RequireTeam(context);
-            return new JsonObject { ["leaders_net"] = new JsonObject(), ["loosers_net"] = new JsonObject() };
+            return PlayOffNets(context, RequireTeam(context));
         }
 
         /// <summary>The teams of the team's league (only the team when it has none).</summary>

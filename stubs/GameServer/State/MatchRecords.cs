@@ -43,6 +43,9 @@ namespace GameServer
 
         public List<JsonObject> Balls = new List<JsonObject>();
 
+        /// <summary>The league of a play-off match (State/PlayOff.cs); null for a friendly.</summary>
+        public string League;
+
         public IEnumerable<MatchSide> Sides
         {
             get
