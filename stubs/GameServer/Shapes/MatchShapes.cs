@@ -120,11 +120,24 @@ namespace GameServer
             };
         }
 
-        /// <summary>StatisticsBattingItems of the side's batsmen: PlayerId, PlayerName, Runs.</summary>
-        public static JsonArray BattingStats(GameState state, MatchSide side)
+        /// <summary>
+        /// StatisticsBattingItems of the side's batsmen who batted; for the match's scorecard
+        /// (wholeOrder) the rest of its batting order follows with no runs.
+        /// </summary>
+        public static JsonArray BattingStats(GameState state, MatchSide side, bool wholeOrder = false)
         {
+            var figures = new List<BatsmanFigures>(side.Batting);
+            if (wholeOrder)
+            {
+                foreach (TacticsRecord item in MatchPlay.BatsmenOrder(state, side))
+                {
+                    if (!figures.Exists(b => b.PlayerId == item.PlayerId))
+                        figures.Add(new BatsmanFigures { PlayerId = item.PlayerId });
+                }
+            }
+
             var array = new JsonArray();
-            foreach (BatsmanFigures batsman in side.Batting)
+            foreach (BatsmanFigures batsman in figures)
             {
                 array.Add(new JsonObject
                 {
@@ -180,7 +193,7 @@ namespace GameServer
                 ["runs"] = side.Runs,
                 ["wickets"] = side.Wickets,
                 ["firstInningBatting"] = side.BatsFirst,
-                ["battingStats"] = BattingStats(context.State, side),
+                ["battingStats"] = BattingStats(context.State, side, true),
                 ["bowlingStats"] = BowlingStats(context.State, side),
                 ["experiences"] = new JsonArray(),
             };
