@@ -1,8 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cricket.Messaging;
 using CricketManager.Game;
+using PrineFen.Foundation;
+using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
@@ -83,6 +87,104 @@ namespace Game.Tests
 			Assert.Equal(semis[1].HostTeamPointsRuns, statistics.HostTeam.Runs);
 			Assert.Equal(semis[1].HostTeamWon, statistics.HostTeam.IsWinner);
 			Assert.NotEmpty(statistics.Highlights);
+		}
+	}
+
+	/// <summary>
+	/// The career, the invites and the match statistics, tapped through the Player's typed lines
+	/// from the game menu; the stand-in's console lines play the other user.
+	/// </summary>
+	public class CareerScreenJobTests : MenuTest
+	{
+		private readonly List<string> _log = new List<string>();
+
+		public CareerScreenJobTests()
+		{
+			Server.Log = line => { lock (_log) _log.Add(line); };
+			Application.logMessageReceived += (text, stack, type) => { lock (_log) _log.Add(text); };
+		}
+
+		private bool Logged(string text)
+		{
+			lock (_log) return _log.Exists(l => l.Contains(text));
+		}
+
+		private static bool Active<T>() where T : Object
+		{
+			return Object.FindObjectOfType<T>() != null;
+		}
+
+		/// <summary>A tap, then its result; then the screen's animations play out, as before the next tap.</summary>
+		private void TapAndWait(string line, Func<bool> result, float seconds = 15f)
+		{
+			Tap(line);
+			Assert.True(PlayerLoop.RunUntil(result, seconds), line);
+			PlayerLoop.RunUntil(() => false, 2f);
+		}
+
+		[Fact]
+		public void PlayOffMatchOpensItsStatisticsAndBackReturnsToThePlayOff()
+		{
+			StartAtGameMenu();
+			TapAndWait("click GameMenuUIBehaviour OnCareerButtonClicked", Active<CareerScheduleState>);
+			TapAndWait("click CareerSceneBehaviour OnToggleClicked 2", Active<CareerPlayOffState>);
+			CareerPlayOffItem semi = Object.FindObjectOfType<CareerPlayOffState>().UserGameDataController.CareerPlayOffLeaders[0].CareerNet[1];
+
+			// The semi-final of two other teams: its statistics, tab by tab.
+			TapAndWait("click CareerPlayOffBehaviour OnUiElementClicked 0 1", () => States.ActiveState is GameStatisticsRootState && Active<GameStatisticsScoreState>());
+			MatchStatisticsData match = Object.FindObjectOfType<GameStatisticsScoreState>().MatchData;
+			Assert.Equal(semi.MatchId, match.MatchId);
+			Assert.Equal(new[] { semi.HostTeamPointsRuns, semi.GuestTeamPointsRuns }, new[] { match.HostTeam.Runs, match.GuestTeam.Runs });
+			TapAndWait("click GameStatisticsRootBehaviour OnToggleClicked true 2", () => Active<GameStatisticsHighlightsState>() && Object.FindObjectOfType<GameStatisticsHighlightsState>().MatchData == match);
+			TapAndWait("click GameStatisticsRootBehaviour OnToggleClicked true 3", Active<GameStatisticsExpState>);
+
+			TapAndWait("click GameStatisticsRootBehaviour OnBackButtonClicked", () => States.ActiveState is CareerSceneState && Active<CareerPlayOffState>());
+			PlayerLoop.RunUntil(() => false, 1f);
+			Assert.True(Exceptions.Count == 0, string.Join("\n", Exceptions));
+		}
+
+		[Fact]
+		public void FriendlyInviteIsRefusedThenAcceptedIntoTheToss()
+		{
+			StartAtGameMenu();
+			Assert.Equal("Sam Rivers is online", Server.RunConsoleLine("online 41"));
+			TapAndWait("click GameMenuUIBehaviour OnCareerButtonClicked", Active<CareerScheduleState>);
+			TapAndWait("click CareerSceneBehaviour OnToggleClicked 3", Active<CareerFriendlyState>);
+			// The tab shows the next page of four teams; refreshed past the last page, the first.
+			IUserGameData data = Object.FindObjectOfType<CareerFriendlyState>().UserGameDataController;
+			TapAndWait("click CareerFriendlyBehaviour OnRefreshButtonClicked", () => data.CareerFriendlyPlayers.Exists(p => p.TeamId == 41 && p.IsOnline));
+
+			TapAndWait("click CareerFriendlyBehaviour OnPlayButtonClicked 41", () => Logged("You have sent friendly match invite for \"Northgate Lions\""));
+			TapAndWait("click MessageBoxBehaviour OnOk", () => true);
+			Assert.Equal("Northgate Lions refuses the invite of Harbour Strikers", Server.RunConsoleLine("refuse 41"));
+			WaitUntil(() => Logged("Team Northgate Lions has refused your invitation") && !data.CareerFriendlyPlayers.Exists(p => p.RequestSent)
+				&& Active<MessageBoxBehaviour>());
+
+			TapAndWait("click MessageBoxBehaviour OnOk", () => true);
+			TapAndWait("click CareerFriendlyBehaviour OnPlayButtonClicked 41", () => data.CareerFriendlyPlayers.Exists(p => p.RequestSent));
+			Assert.StartsWith("Northgate Lions accepts the invite of Harbour Strikers", Server.RunConsoleLine("accept 41"));
+			WaitUntil(() => States.ActiveState is CoinSceneState && data.Match.CurrentMatchData != null);
+			Assert.True(data.Match.CurrentMatchData.IsHost);
+		}
+
+		[Fact]
+		public void AnotherUsersInviteOpensItsPopupAndAcceptingLeadsToTheToss()
+		{
+			StartAtGameMenu();
+			Assert.Equal("Northgate Lions invites Harbour Strikers", Server.RunConsoleLine("invite 41 1"));
+			WaitFor<NewInviteBehaviour>();
+			PlayerLoop.RunUntil(() => false, 2f);
+
+			// Declined, the server is told.
+			TapAndWait("click NewInviteBehaviour OnCancel", () => Logged("\"url\":\"match/process-invite\""));
+			Server.RunConsoleLine("invite 41 1");
+			WaitFor<NewInviteBehaviour>();
+			PlayerLoop.RunUntil(() => false, 2f);
+			TapAndWait("click NewInviteBehaviour OnOk", () => States.ActiveState is CoinSceneState, 30f);
+			IUserGameData data = Object.FindObjectOfType<CoinSceneState>().DataController;
+			WaitUntil(() => data.Match.CurrentMatchData != null);
+			Assert.False(data.Match.CurrentMatchData.IsHost);
+			Assert.Equal("Northgate Lions", data.Match.CurrentMatchData.OpponentTeam.TeamName);
 		}
 	}
 }
