@@ -14,7 +14,8 @@ namespace GameServer
     /// over over_played, settings_timer_started (the next over) and the ready events, and at the
     /// end finished. A step waits the step delay; a choice waits for the side that makes it (the
     /// rpc handlers pulse the state lock) or for its timer, when the stand-in chooses; a bot
-    /// chooses after one step. A quit ends the match: opponent_left_match to the other side if
+    /// chooses when its timer ends (the toss screen shows its result before the role is chosen).
+    /// A quit ends the match: opponent_left_match to the other side if
     /// it is a user, then finished.
     /// </summary>
     internal sealed class MatchRunner
@@ -222,8 +223,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Starts the choice's timer (timerEvent), then waits for the choosing team's call, a bot's
-        /// after one step, or the timer's end; a call not made is made by choose (true: a bot's
+        /// Starts the choice's timer (timerEvent), then waits for the choosing team's call or the
+        /// timer's end (a bot's); a call not made is made by choose (true: a bot's
         /// other option). False when the match ended meanwhile.
         /// </summary>
         private bool WaitForChoice(string phase, int teamId, string timerEvent, Func<bool> chosen, Action<bool> choose, out MatchSide chooser)
@@ -238,15 +239,13 @@ namespace GameServer
             }
 
             PushAll(timerEvent, data);
-            MatchSide side = chooser;
-            bool waited = side.IsBot ? Pause() : WaitUntil(chosen, _match.Deadline);
-            if (!waited)
+            if (!WaitUntil(chosen, _match.Deadline))
                 return false;
 
             lock (_state.Sync)
             {
                 if (!chosen())
-                    choose(side.IsBot && _state.Random.Next(2) == 1);
+                    choose(chooser.IsBot && _state.Random.Next(2) == 1);
             }
 
             return Pause();

@@ -101,7 +101,18 @@ namespace Game.Tests
 		public CareerScreenJobTests()
 		{
 			Server.Log = line => { lock (_log) _log.Add(line); };
-			Application.logMessageReceived += (text, stack, type) => { lock (_log) _log.Add(text); };
+			Application.logMessageReceived += OnLog;
+		}
+
+		public override void Dispose()
+		{
+			Application.logMessageReceived -= OnLog;
+			base.Dispose();
+		}
+
+		private void OnLog(string text, string stackTrace, LogType type)
+		{
+			lock (_log) _log.Add(text);
 		}
 
 		private bool Logged(string text)
@@ -185,6 +196,59 @@ namespace Game.Tests
 			WaitUntil(() => data.Match.CurrentMatchData != null);
 			Assert.False(data.Match.CurrentMatchData.IsHost);
 			Assert.Equal("Northgate Lions", data.Match.CurrentMatchData.OpponentTeam.TeamName);
+		}
+	
+		/// <summary>Where the toss screen is: its panel for the coin side or the role is up when InCoinToss / InTeamRole.</summary>
+		private static string CoinStep()
+		{
+			CoinSceneState coin = Object.FindObjectOfType<CoinSceneState>();
+			return coin == null ? null : typeof(CoinSceneState).GetField("_state", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(coin).ToString();
+		}
+
+		[Fact]
+		public void QuickMatchListsTheOnlineTeamsAndAnInvitedBotIsPlayedThroughTossAndStrategy()
+		{
+			Server.MatchStepDelayMs = 200;
+			Server.MatchTimerSeconds = 8;
+			StartAtGameMenu();
+			Server.RunConsoleLine("online 41");
+			TapAndWait("click GameMenuUIBehaviour OnQuickMatchButtonClicked", () => Logged("\"url\":\"get-friends-list\""));
+			IUserGameData data = Object.FindObjectOfType<GameMenuUIState>().UserGameDataController;
+
+			// The clubs: the online teams by wins, the signed-in user's among the bots.
+			TapAndWait("click QuickMatchPanel OnFilterToggleClicked true 1", () => data.CareerFriendlyPlayers != null && data.CareerFriendlyPlayers.Count == 4);
+			Assert.Equal(new[] { 102, 101, 41, 103 }, data.CareerFriendlyPlayers.Select(p => p.TeamId).ToArray());
+
+			// A bot's team accepts at once: the toss, the user calling the coin as host. (The blank
+			// scene's list rows lack their toggle's image, so the tap may end in an exception after
+			// the invite is sent; the Player prints it and goes on.)
+			try
+			{
+				Tap("click QuickMatchPanel OnPlayButtonClicked 0");
+			}
+			catch (System.Reflection.TargetInvocationException)
+			{
+			}
+			WaitUntil(() => States.ActiveState is CoinSceneState && data.Match.CurrentMatchData != null && data.Match.CurrentMatchData.IsCoinTossTimerStarted);
+			InitializedMatchData match = data.Match.CurrentMatchData;
+			Assert.True(match.IsHost && match.IsChoosingCoinSide && match.IsPlayingWithBot);
+			WaitUntil(() => CoinStep() == "InCoinToss");
+			TapAndWait("click CoinSceneState OnCoinSideClicked true", () => match.State == EMatchState.ChooseTeamRole && match.IsTeamRoleTimerStarted);
+			Assert.True(match.IsHeadsChosen);
+			if (match.IsWonCoinToss)
+			{
+				WaitUntil(() => CoinStep() == "InTeamRole");
+				Tap("click CoinSceneState OnTeamRoleClicked true");
+			}
+			// Lost, the bot chooses when the role timer ends.
+			WaitUntil(() => States.ActiveState is StrategyRootState && Active<StrategyUiState>(), 30f);
+			Assert.True(!match.IsWonCoinToss || match.IsFirstBatting);
+
+			// The strategy: the first innings' order, then the second's, then ready; the match scene follows.
+			PlayerLoop.RunUntil(() => false, 2f);
+			TapAndWait("click StrategyUiBehaviour OnNextButtonClicked", () => Logged("\"url\":\"save-match-"));
+			TapAndWait("click StrategyUiBehaviour OnNextButtonClicked", () => Logged("\"url\":\"game-setup/set-ready-to-match\""));
+			WaitUntil(() => States.ActiveState is GameSceneState, 30f);
 		}
 	}
 }
