@@ -134,12 +134,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PlayOffMatchOpensItsStatisticsAndBackReturnsToThePlayOff()
+		public void CareerTabsScheduleTableAndPlayOffOpenInformationAndStatistics()
 		{
 			StartAtGameMenu();
 			TapAndWait("click GameMenuUIBehaviour OnCareerButtonClicked", Active<CareerScheduleState>);
+			IUserGameData data = Object.FindObjectOfType<CareerScheduleState>().UserGameDataController;
+			// A day's header and its match against each other team of the league.
+			Assert.Equal(8, data.CareerScheduleGroup.Count);
+
+			// The table by points; a team opens its information.
+			TapAndWait("click CareerSceneBehaviour OnToggleClicked 1", Active<CareerGroupState>);
+			// (The blank scene's trophy container has no country trophies: the cups above the table fail.)
+			Exceptions.RemoveAll(e => e.Contains("CareerGroupBehaviour.CreateCups"));
+			Assert.Equal(new[] { 102, 1, 101, 41, 103 }, data.CareerGroups.Select(g => g.TeamId).ToArray());
+			TapAndWait("click CareerGroupBehaviour OnUiElementClicked 0 3", () => States.ActiveState is InformationRootState);
+			TapAndWait("click InformationRootBehaviour OnBackButtonClicked", Active<CareerScheduleState>);
+
 			TapAndWait("click CareerSceneBehaviour OnToggleClicked 2", Active<CareerPlayOffState>);
-			CareerPlayOffItem semi = Object.FindObjectOfType<CareerPlayOffState>().UserGameDataController.CareerPlayOffLeaders[0].CareerNet[1];
+			CareerPlayOffItem semi = data.CareerPlayOffLeaders[0].CareerNet[1];
 
 			// The semi-final of two other teams: its statistics, tab by tab.
 			TapAndWait("click CareerPlayOffBehaviour OnUiElementClicked 0 1", () => States.ActiveState is GameStatisticsRootState && Active<GameStatisticsScoreState>());
