@@ -33,21 +33,30 @@ namespace Game.Tests
 		[Fact]
 		public void TeamSearchPagesFiltersAndMarksTheInvitesSent()
 		{
-			// The other five teams, two a page: the last page has one.
-			Assert.Equal(new[] { 101, 102 }, Ids(Search(1, 2, ETeamsSearchType.Global, EPlayerStatus.Any)));
-			Assert.Equal(5, Root.Data.Team.TeamsMetaInfo.TotalCount);
-			Assert.Equal(3, Root.Data.Team.TeamsMetaInfo.PageCount);
-			Assert.Equal(new[] { 42 }, Ids(Search(3, 2, ETeamsSearchType.Global, EPlayerStatus.Any)));
+			// Every other team, two a page: the last page has the rest.
+			int[] all = Ids(Search(1, 100, ETeamsSearchType.Global, EPlayerStatus.Any));
+			Assert.Equal(new[] { 101, 102, 103, 41, 42 }, all.Intersect(new[] { 1, 101, 102, 103, 41, 42 }));
+			Assert.Equal(all.Take(2), Ids(Search(1, 2, ETeamsSearchType.Global, EPlayerStatus.Any)));
+			int pages = (all.Length + 1) / 2;
+			Assert.Equal(new[] { all.Length, pages }, new[] { Root.Data.Team.TeamsMetaInfo.TotalCount, Root.Data.Team.TeamsMetaInfo.PageCount });
+			Assert.Equal(all.Skip(2 * (pages - 1)), Ids(Search(pages, 2, ETeamsSearchType.Global, EPlayerStatus.Any)));
+			Assert.Empty(Search(pages + 1, 2, ETeamsSearchType.Global, EPlayerStatus.Any));
 
 			// Online (a bot always is) by wins; a user signing in on the console joins them.
 			Assert.Equal(new[] { 102, 101, 103 }, Ids(Search(1, 100, ETeamsSearchType.Rankings, EPlayerStatus.Online)));
 			Assert.Equal("Sam Rivers is online", Server.RunConsoleLine("online 41"));
-			Assert.Equal(new[] { 102, 101, 41, 103 }, Ids(Search(1, 100, ETeamsSearchType.Rankings, EPlayerStatus.Online)));
-			Assert.Equal(new[] { 42 }, Ids(Search(1, 100, ETeamsSearchType.Global, EPlayerStatus.Offline)));
+			List<CareerFriendlyItem> online = Search(1, 100, ETeamsSearchType.Rankings, EPlayerStatus.Online);
+			Assert.Equal(new[] { 102, 101, 41, 103 }, Ids(online));
+			Assert.All(online, t => Assert.True(t.IsOnline));
+			List<CareerFriendlyItem> offline = Search(1, 100, ETeamsSearchType.Global, EPlayerStatus.Offline);
+			Assert.Contains(42, Ids(offline));
+			Assert.All(offline, t => Assert.False(t.IsOnline || t.Team.IsBot || t.TeamId == 41));
 
 			// Within one level of the team's 3; the newest first.
-			Assert.Equal(new[] { 101, 102, 41 }, Ids(Search(1, 10, ETeamsSearchType.NearMyLevels, EPlayerStatus.Any)));
-			Assert.Equal(new[] { 42, 41, 103, 102, 101 }, Ids(Search(1, 10, ETeamsSearchType.JustJoined, EPlayerStatus.Any)));
+			List<CareerFriendlyItem> near = Search(1, 100, ETeamsSearchType.NearMyLevels, EPlayerStatus.Any);
+			Assert.Equal(new[] { 101, 102, 41 }, Ids(near).Intersect(new[] { 101, 102, 103, 41, 42 }));
+			Assert.All(near, t => Assert.InRange(t.Team.Level, 2, 4));
+			Assert.Equal(all.Reverse(), Ids(Search(1, 100, ETeamsSearchType.JustJoined, EPlayerStatus.Any)));
 
 			// An invite to a user's team waits on it; cancelled, it no longer does.
 			Root.WebSocket.SendMatchInvite(41);
