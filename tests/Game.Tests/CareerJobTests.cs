@@ -69,6 +69,13 @@ namespace Game.Tests
 			WaitUntil(() => Sent("\"url\":\"match/process-invite\""));
 			Assert.False(Search(1, 10, ETeamsSearchType.Friends, EPlayerStatus.Any).Single(i => i.TeamId == 41).RequestSent);
 			Assert.Equal("No invite to Northgate Lions", Server.RunConsoleLine("accept 41"));
+
+			// The quick match cancels its own invite as refused.
+			Root.WebSocket.SendMatchInvite(41);
+			WaitUntil(() => Sent("\"status\":\"sent\"", 2));
+			Root.WebSocket.ProcessMatchInvite(41, EInviteStatus.Refused);
+			WaitUntil(() => Sent("\"url\":\"match/process-invite\"", 2));
+			Assert.False(Search(1, 10, ETeamsSearchType.Friends, EPlayerStatus.Any).Single(i => i.TeamId == 41).RequestSent);
 		}
 
 		[Fact]

@@ -45,8 +45,9 @@ namespace GameServer
         /// <summary>
         /// match/process-invite {teamId, token, status}: "accepted" starts the match the team of
         /// teamId invited the caller's team to (it hosts): {"matchId"}; "refused" / "denied"
-        /// drops it and tells the inviter (match_friendly_invite_refused); "canceled" drops the
-        /// caller's own invite to teamId.
+        /// drops it and tells the inviter (match_friendly_invite_refused); "canceled" (or
+        /// "refused" when only the caller has invited teamId) drops the caller's own invite to
+        /// teamId.
         /// </summary>
         private JsonObject ProcessMatchInvite(RpcContext context)
         {
@@ -54,7 +55,9 @@ namespace GameServer
             int teamId = context.ParamInt("teamId", 0);
             string status = (context.Param("status") ?? string.Empty).Trim().ToLowerInvariant();
 
-            if (status == "canceled" || status == "cancelled")
+            // The quick match's cancel of the caller's own invite says "refused".
+            bool ownInvite = FindInvite(context, teamId, team.TeamId) == null && FindInvite(context, team.TeamId, teamId) != null;
+            if (status == "canceled" || status == "cancelled" || (ownInvite && (status == "refused" || status == "denied")))
             {
                 context.State.Invites.Remove(FindInvite(context, team.TeamId, teamId));
                 return new JsonObject();
