@@ -142,57 +142,43 @@ namespace Game.Tests
 		}
 
 		/// <summary>A tap, then its result; then the screen's animations play out, as before the next tap.</summary>
-		private void TapAndWait(string line, Func<bool> result, float seconds = 15f)
+		private void TapAndWait(string line, Func<bool> result, float settle = 1f)
 		{
 			Tap(line);
-			Assert.True(PlayerLoop.RunUntil(result, seconds), line);
-			PlayerLoop.RunUntil(() => false, 2f);
+			Assert.True(PlayerLoop.RunUntil(result, 15f), line);
+			PlayerLoop.RunUntil(() => false, settle);
 		}
 
 		[Fact]
-		public void CareerTabsScheduleTableAndPlayOffOpenInformationAndStatistics()
+		public void CareerTabsPlayOffStatisticsTableAndAFriendlyInviteRefusedThenAccepted()
 		{
 			StartAtGameMenu();
+			Assert.Equal("Sam Rivers is online", Server.RunConsoleLine("online 41"));
 			TapAndWait("click GameMenuUIBehaviour OnCareerButtonClicked", Active<CareerScheduleState>);
 			IUserGameData data = Object.FindObjectOfType<CareerScheduleState>().UserGameDataController;
 			// A day's header and its match against each other team of the league.
 			Assert.Equal(8, data.CareerScheduleGroup.Count);
 
-			// The table by points; a team opens its information.
-			TapAndWait("click CareerSceneBehaviour OnToggleClicked 1", Active<CareerGroupState>);
-			Assert.Equal(new[] { 102, 1, 101, 41, 103 }, data.CareerGroups.Select(g => g.TeamId).ToArray());
-			TapAndWait("click CareerGroupBehaviour OnUiElementClicked 0 3", () => States.ActiveState is InformationRootState);
-			TapAndWait("click InformationRootBehaviour OnBackButtonClicked", Active<CareerScheduleState>);
-			// (The blank scene lacks the table's cup and tooltip assets, and the information screen is another job's.)
-			Exceptions.Clear();
-
 			TapAndWait("click CareerSceneBehaviour OnToggleClicked 2", Active<CareerPlayOffState>);
 			CareerPlayOffItem semi = data.CareerPlayOffLeaders[0].CareerNet[1];
 
-			// The semi-final of two other teams: its statistics, tab by tab.
+			// The semi-final of two other teams: its statistics, tab by tab; back to the play-off.
 			TapAndWait("click CareerPlayOffBehaviour OnUiElementClicked 0 1", () => States.ActiveState is GameStatisticsRootState && Active<GameStatisticsScoreState>());
 			MatchStatisticsData match = Object.FindObjectOfType<GameStatisticsScoreState>().MatchData;
 			Assert.Equal(semi.MatchId, match.MatchId);
 			Assert.Equal(new[] { semi.HostTeamPointsRuns, semi.GuestTeamPointsRuns }, new[] { match.HostTeam.Runs, match.GuestTeam.Runs });
-			TapAndWait("click GameStatisticsRootBehaviour OnToggleClicked true 2", () => Active<GameStatisticsHighlightsState>() && Object.FindObjectOfType<GameStatisticsHighlightsState>().MatchData == match);
-			TapAndWait("click GameStatisticsRootBehaviour OnToggleClicked true 3", Active<GameStatisticsExpState>);
-
+			TapAndWait("click GameStatisticsRootBehaviour OnToggleClicked true 2", () => Active<GameStatisticsHighlightsState>() && Object.FindObjectOfType<GameStatisticsHighlightsState>().MatchData == match, 2f);
+			TapAndWait("click GameStatisticsRootBehaviour OnToggleClicked true 3", Active<GameStatisticsExpState>, 2f);
 			TapAndWait("click GameStatisticsRootBehaviour OnBackButtonClicked", () => States.ActiveState is CareerSceneState && Active<CareerPlayOffState>());
-			PlayerLoop.RunUntil(() => false, 1f);
 			Assert.True(Exceptions.Count == 0, string.Join("\n", Exceptions));
-		}
 
-		[Fact]
-		public void FriendlyInviteIsRefusedThenAcceptedIntoTheToss()
-		{
-			StartAtGameMenu();
-			Assert.Equal("Sam Rivers is online", Server.RunConsoleLine("online 41"));
-			TapAndWait("click GameMenuUIBehaviour OnCareerButtonClicked", Active<CareerScheduleState>);
+			// The table by points (the blank scene lacks its cups' and tooltips' assets).
+			TapAndWait("click CareerSceneBehaviour OnToggleClicked 1", Active<CareerGroupState>);
+			Assert.Equal(new[] { 102, 1, 101, 41, 103 }, data.CareerGroups.Select(g => g.TeamId).ToArray());
+
+			// The friendly tab shows the next page of four teams; refreshed past the last page, the first.
 			TapAndWait("click CareerSceneBehaviour OnToggleClicked 3", Active<CareerFriendlyState>);
-			// The tab shows the next page of four teams; refreshed past the last page, the first.
-			IUserGameData data = Object.FindObjectOfType<CareerFriendlyState>().UserGameDataController;
 			TapAndWait("click CareerFriendlyBehaviour OnRefreshButtonClicked", () => data.CareerFriendlyPlayers.Exists(p => p.TeamId == 41 && p.IsOnline));
-
 			TapAndWait("click CareerFriendlyBehaviour OnPlayButtonClicked 41", () => Logged("You have sent friendly match invite for \"Northgate Lions\""));
 			TapAndWait("click MessageBoxBehaviour OnOk", () => true);
 			Assert.Equal("Northgate Lions refuses the invite of Harbour Strikers", Server.RunConsoleLine("refuse 41"));
@@ -207,25 +193,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnotherUsersInviteOpensItsPopupAndAcceptingLeadsToTheToss()
+		public void AnotherUsersInvitePopupDeclinedThenAcceptedIntoTheTossOverATeamsInformation()
 		{
 			StartAtGameMenu();
 			Assert.Equal("Northgate Lions invites Harbour Strikers", Server.RunConsoleLine("invite 41 1"));
 			WaitFor<NewInviteBehaviour>();
-			PlayerLoop.RunUntil(() => false, 2f);
+			PlayerLoop.RunUntil(() => false, 1f);
 
 			// Declined, the server is told.
 			TapAndWait("click NewInviteBehaviour OnCancel", () => Logged("\"url\":\"match/process-invite\""));
+
+			// The career's table opens the inviting team's information (another job's screen) ...
+			TapAndWait("click GameMenuUIBehaviour OnCareerButtonClicked", Active<CareerScheduleState>);
+			TapAndWait("click CareerSceneBehaviour OnToggleClicked 1", Active<CareerGroupState>);
+			TapAndWait("click CareerGroupBehaviour OnUiElementClicked 0 3", () => States.ActiveState is InformationRootState && Active<InformationUserState>());
+
+			// ... where its next invite pops up; accepted, the toss follows.
 			Server.RunConsoleLine("invite 41 1");
 			WaitFor<NewInviteBehaviour>();
-			PlayerLoop.RunUntil(() => false, 2f);
-			TapAndWait("click NewInviteBehaviour OnOk", () => States.ActiveState is CoinSceneState, 30f);
+			PlayerLoop.RunUntil(() => false, 1f);
+			TapAndWait("click NewInviteBehaviour OnOk", () => States.ActiveState is CoinSceneState);
 			IUserGameData data = Object.FindObjectOfType<CoinSceneState>().DataController;
 			WaitUntil(() => data.Match.CurrentMatchData != null);
 			Assert.False(data.Match.CurrentMatchData.IsHost);
 			Assert.Equal("Northgate Lions", data.Match.CurrentMatchData.OpponentTeam.TeamName);
 		}
-	
+
 		/// <summary>Where the toss screen is: its panel for the coin side or the role is up when InCoinToss / InTeamRole.</summary>
 		private static string CoinStep()
 		{
@@ -237,7 +230,7 @@ namespace Game.Tests
 		public void QuickMatchListsTheOnlineTeamsAndAnInvitedBotIsPlayedThroughTossAndStrategy()
 		{
 			Server.MatchStepDelayMs = 200;
-			Server.MatchTimerSeconds = 8;
+			Server.MatchTimerSeconds = 5;
 			StartAtGameMenu();
 			Server.RunConsoleLine("online 41");
 			TapAndWait("click GameMenuUIBehaviour OnQuickMatchButtonClicked", () => Logged("\"url\":\"get-friends-list\""));
@@ -273,7 +266,7 @@ namespace Game.Tests
 			Assert.True(!match.IsWonCoinToss || match.IsFirstBatting);
 
 			// The strategy: the first innings' order, then the second's, then ready; the match scene follows.
-			PlayerLoop.RunUntil(() => false, 2f);
+			PlayerLoop.RunUntil(() => false, 1f);
 			TapAndWait("click StrategyUiBehaviour OnNextButtonClicked", () => Logged("\"url\":\"save-match-"));
 			TapAndWait("click StrategyUiBehaviour OnNextButtonClicked", () => Logged("\"url\":\"game-setup/set-ready-to-match\""));
 			WaitUntil(() => States.ActiveState is GameSceneState, 30f);
