@@ -95,13 +95,6 @@ namespace GameServer
         /// <summary>The league's play-off (State/PlayOff.cs), played when the stand-in starts; null without playoff.json.</summary>
         internal PlayOff PlayOff { get; private set; }
 
-        /// <summary>Runs a typed line of the console that stands for another user (Handlers/CareerHandlers.cs); returns what it did.</summary>
-        public string RunConsoleLine(string line)
-        {
-            lock (_state.Sync)
-                return RpcHandlers.ConsoleLine(this, line);
-        }
-
         /// <summary>
         /// The pause (ms) between two match events; settings.json "match.stepDelayMs" by default
         /// (0 for tests that want a match at once).

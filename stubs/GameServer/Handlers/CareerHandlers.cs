@@ -11,9 +11,6 @@ namespace GameServer
     /// </summary>
     internal sealed partial class RpcHandlers
     {
-        /// <summary>The channel of the user's own notices (the client's OnMessage and Notification subscribers).</summary>
-        public const string NotificationsChannel = "notifications.*";
-
         /// <summary>
         /// find-teams {page, limit, searchType (ETeamsSearchType name), onlineStatus (EPlayerStatus
         /// name), token}: {"teams":[TeamInfo], "_meta":{totalCount, pageCount, currentPage,
@@ -149,34 +146,29 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A typed line on the stand-in's console, standing for another user (USER a user id):
-        /// "online USER" / "offline USER" signs the user in / out (user_online / user_offline
-        /// {userId} to every connection); "invite USER TEAM" is the user's team's invite to TEAM
-        /// (match_friendly_invite_new {senderInfo{teamId, name, logoUrl}} to its user); "accept
-        /// USER" / "refuse USER" answers the latest invite to the user's team (the match starts,
-        /// the inviter hosting, and match_friendly_invite_accepted; or
-        /// match_friendly_invite_refused). Returns what was done, or why not.
+        /// What another user (userId) does, as the operator's console lines say
+        /// (Console/OtherUserLines.cs): "online" / "offline" signs the user in / out (user_online /
+        /// user_offline {userId} to every connection); "invite" is the user's team's invite to team
+        /// teamId (match_friendly_invite_new {senderInfo{teamId, name, logoUrl}} to its user);
+        /// "accept" / "refuse" answers the latest invite to the user's team (the match starts, the
+        /// inviter hosting, and match_friendly_invite_accepted; or match_friendly_invite_refused).
+        /// Returns what was done, or why not. Under the state lock.
         /// </summary>
-        internal static string ConsoleLine(StandInServer server, string line)
+        internal static string OtherUser(StandInServer server, string action, int userId, int teamId)
         {
-            string[] words = (line ?? string.Empty).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            int userId, teamId = 0;
-            if (words.Length < 2 || !int.TryParse(words[1], out userId) || (words.Length > 2 && !int.TryParse(words[2], out teamId)))
-                return "Lines: online USER, offline USER, invite USER TEAM, accept USER, refuse USER";
-
             var context = new RpcContext(server, "console", null, null);
             UserRecord user = context.State.FindUser(userId);
             TeamRecord team = context.State.FindTeamOfUser(userId);
             if (user == null || team == null)
                 return "No user " + userId + " with a team";
 
-            switch (words[0])
+            switch (action)
             {
                 case "online":
                 case "offline":
-                    user.Token = words[0] == "online" ? context.State.IssueToken(user) : null;
-                    server.PushEventToAll(NotificationsChannel, "user_" + words[0], new JsonObject { ["userId"] = userId });
-                    return user.DisplayName + " is " + words[0];
+                    user.Token = action == "online" ? context.State.IssueToken(user) : null;
+                    server.PushEventToAll(NotificationsChannel, "user_" + action, new JsonObject { ["userId"] = userId });
+                    return user.DisplayName + " is " + action;
                 case "invite":
                     TeamRecord rival = context.State.FindTeam(teamId);
                     if (rival == null || rival == team)
@@ -194,7 +186,7 @@ namespace GameServer
                         return "No invite to " + team.Name;
                     context.State.Invites.Remove(invite);
                     TeamRecord inviter = context.State.FindTeam(invite.FromTeamId);
-                    if (words[0] == "refuse")
+                    if (action == "refuse")
                     {
                         TellInviteRefused(server, inviter, team);
                         return team.Name + " refuses the invite of " + inviter.Name;
@@ -205,7 +197,7 @@ namespace GameServer
                     return team.Name + " accepts the invite of " + inviter.Name + ": match " + match.MatchId;
             }
 
-            return "Unknown line: " + words[0];
+            throw new ArgumentException("Unknown action: " + action);
         }
 
         /// <summary>An invite event's data: {"senderInfo":{teamId, name, logoUrl}} of the team that sends it.</summary>

@@ -146,6 +146,11 @@ namespace GameServer
             return _users.Find(u => u.Token != null && string.Equals(u.Token, token, StringComparison.Ordinal));
         }
 
+        public UserRecord FindUserWhere(Predicate<UserRecord> match)
+        {
+            return _users.Find(match);
+        }
+
         public UserRecord FindUserByDevice(string deviceId)
         {
             if (string.IsNullOrEmpty(deviceId))
@@ -679,7 +684,7 @@ namespace GameServer
             }
         }
 
-        private static JsonObject ReadFile(string dataFolder, string fileName)
+        internal static JsonObject ReadFile(string dataFolder, string fileName)
         {
             string path = Path.Combine(dataFolder ?? string.Empty, fileName);
             if (!File.Exists(path))
@@ -696,7 +701,7 @@ namespace GameServer
             }
         }
 
-        private static IEnumerable<JsonObject> Items(JsonObject file, string key)
+        internal static IEnumerable<JsonObject> Items(JsonObject file, string key)
         {
             var array = file[key] as JsonArray;
             if (array == null)
