@@ -45,7 +45,7 @@ namespace Game.Tests
 
 			// Online (a bot always is) by wins; a user signing in on the console joins them.
 			Assert.Equal(new[] { 102, 101, 103 }, Ids(Search(1, 100, ETeamsSearchType.Rankings, EPlayerStatus.Online)));
-			Assert.Equal("Sam Rivers is online", OperatorConsole.Execute(Server, "online 41"));
+			Assert.Equal("Sam Rivers is online", OperatorConsole.Execute(Server, "user online 41"));
 			List<CareerFriendlyItem> online = Search(1, 100, ETeamsSearchType.Rankings, EPlayerStatus.Online);
 			Assert.Equal(new[] { 102, 101, 41, 103 }, Ids(online));
 			Assert.All(online, t => Assert.True(t.IsOnline));
@@ -69,7 +69,7 @@ namespace Game.Tests
 			Root.WebSocket.ProcessMatchInvite(41, EInviteStatus.Canceled);
 			WaitUntil(() => Sent("\"url\":\"match/process-invite\""));
 			Assert.False(Search(1, 10, ETeamsSearchType.Friends, EPlayerStatus.Any).Single(i => i.TeamId == 41).RequestSent);
-			Assert.Equal("No invite to Northgate Lions", OperatorConsole.Execute(Server, "accept 41"));
+			Assert.Equal("No invite to Northgate Lions", OperatorConsole.Execute(Server, "user accept 41"));
 
 			// The quick match cancels its own invite as refused.
 			Root.WebSocket.SendMatchInvite(41);
@@ -154,7 +154,7 @@ namespace Game.Tests
 		public void CareerTabsPlayOffStatisticsTableAndAFriendlyInviteRefusedThenAccepted()
 		{
 			StartAtGameMenu();
-			Assert.Equal("Sam Rivers is online", OperatorConsole.Execute(Server, "online 41"));
+			Assert.Equal("Sam Rivers is online", OperatorConsole.Execute(Server, "user online 41"));
 			TapAndWait("click GameMenuUIBehaviour OnCareerButtonClicked", Active<CareerScheduleState>);
 			IUserGameData data = Object.FindObjectOfType<CareerScheduleState>().UserGameDataController;
 			// A day's header and its match against each other team of the league.
@@ -182,13 +182,13 @@ namespace Game.Tests
 			TapAndWait("click CareerFriendlyBehaviour OnRefreshButtonClicked", () => data.CareerFriendlyPlayers.Exists(p => p.TeamId == 41 && p.IsOnline));
 			TapAndWait("click CareerFriendlyBehaviour OnPlayButtonClicked 41", () => Logged("You have sent friendly match invite for \"Northgate Lions\""));
 			TapAndWait("click MessageBoxBehaviour OnOk", () => true);
-			Assert.Equal("Northgate Lions refuses the invite of Harbour Strikers", OperatorConsole.Execute(Server, "refuse 41"));
+			Assert.Equal("Northgate Lions refuses the invite of Harbour Strikers", OperatorConsole.Execute(Server, "user refuse 41"));
 			WaitUntil(() => Logged("Team Northgate Lions has refused your invitation") && !data.CareerFriendlyPlayers.Exists(p => p.RequestSent)
 				&& Active<MessageBoxBehaviour>());
 
 			TapAndWait("click MessageBoxBehaviour OnOk", () => true);
 			TapAndWait("click CareerFriendlyBehaviour OnPlayButtonClicked 41", () => data.CareerFriendlyPlayers.Exists(p => p.RequestSent));
-			Assert.StartsWith("Northgate Lions accepts the invite of Harbour Strikers", OperatorConsole.Execute(Server, "accept 41"));
+			Assert.StartsWith("Northgate Lions accepts the invite of Harbour Strikers", OperatorConsole.Execute(Server, "user accept 41"));
 			WaitUntil(() => States.ActiveState is CoinSceneState && data.Match.CurrentMatchData != null);
 			Assert.True(data.Match.CurrentMatchData.IsHost);
 		}
@@ -197,7 +197,7 @@ namespace Game.Tests
 		public void AnotherUsersInvitePopupDeclinedThenAcceptedIntoTheTossOverATeamsInformation()
 		{
 			StartAtGameMenu();
-			Assert.Equal("Northgate Lions invites Harbour Strikers", OperatorConsole.Execute(Server, "invite 41 1"));
+			Assert.Equal("Northgate Lions invites Harbour Strikers", OperatorConsole.Execute(Server, "user invite 41 1"));
 			WaitFor<NewInviteBehaviour>();
 			PlayerLoop.RunUntil(() => false, 1f);
 
@@ -210,7 +210,7 @@ namespace Game.Tests
 			TapAndWait("click CareerGroupBehaviour OnUiElementClicked 0 3", () => States.ActiveState is InformationRootState && Active<InformationUserState>());
 
 			// ... where its next invite pops up; accepted, the toss follows.
-			OperatorConsole.Execute(Server, "invite 41 1");
+			OperatorConsole.Execute(Server, "user invite 41 1");
 			WaitFor<NewInviteBehaviour>();
 			PlayerLoop.RunUntil(() => false, 1f);
 			TapAndWait("click NewInviteBehaviour OnOk", () => States.ActiveState is CoinSceneState);
@@ -233,7 +233,7 @@ namespace Game.Tests
 			Server.MatchStepDelayMs = 200;
 			Server.MatchTimerSeconds = 5;
 			StartAtGameMenu();
-			OperatorConsole.Execute(Server, "online 41");
+			OperatorConsole.Execute(Server, "user online 41");
 			TapAndWait("click GameMenuUIBehaviour OnQuickMatchButtonClicked", () => Logged("\"url\":\"get-friends-list\""));
 			IUserGameData data = Object.FindObjectOfType<GameMenuUIState>().UserGameDataController;
 
