@@ -159,6 +159,7 @@ namespace GameServer
                 if (Interrupted)
                     return;
                 MatchPlay.Finish(_match, null);
+                _state.AddMatchReports(_match);
             }
 
             PushAll("finished", new JsonObject { ["matchId"] = _match.MatchId });

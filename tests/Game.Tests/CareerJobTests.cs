@@ -59,6 +59,12 @@ namespace Game.Tests
 			Assert.All(near, t => Assert.InRange(t.Team.Level, 2, 4));
 			Assert.Equal(all.Reverse(), Ids(Search(1, 100, ETeamsSearchType.JustJoined, EPlayerStatus.Any)));
 
+			// The friends' list keeps the caller's friends (user 2's team).
+			bool friends = false;
+			Root.Data.Team.FindTeams(1, 500, ETeamsSearchType.Friends, EPlayerStatus.Any, true, () => friends = true);
+			WaitUntil(() => friends);
+			Assert.Equal(new[] { 2 }, Ids(Root.Data.CareerFriendlyFriends));
+
 			// An invite to a user's team waits on it; cancelled, it no longer does.
 			Root.WebSocket.SendMatchInvite(41);
 			WaitUntil(() => Sent("\"status\":\"sent\""));
@@ -66,6 +72,7 @@ namespace Game.Tests
 			Assert.True(lions.RequestSent);
 			Assert.True(lions.IsOnline);
 			Assert.Equal("Sam Rivers", lions.PlayerName);
+			Assert.False(lions.Team.IsFriend);
 			Root.WebSocket.ProcessMatchInvite(41, EInviteStatus.Canceled);
 			WaitUntil(() => Sent("\"url\":\"match/process-invite\""));
 			Assert.False(Search(1, 10, ETeamsSearchType.Friends, EPlayerStatus.Any).Single(i => i.TeamId == 41).RequestSent);

@@ -16,8 +16,8 @@ namespace GameServer
         /// name), token}: {"teams":[TeamInfo], "_meta":{totalCount, pageCount, currentPage,
         /// perPage}}: the other teams (a bot's team is always online), of the online status asked,
         /// NearMyLevels those within one level of the caller's, JustJoined the newest first,
-        /// Rankings by wins; every other type all of them, the caller's friends among them flagged
-        /// (the client keeps those for its friends list). isSentMatchInvite marks a team the
+        /// Rankings by wins; every other type all of them; isFriend flags the caller's friends
+        /// (users.json friendIds; the client keeps those for its friends list). isSentMatchInvite marks a team the
         /// caller's invite waits on.
         /// </summary>
         private JsonObject FindTeams(RpcContext context)
@@ -49,6 +49,7 @@ namespace GameServer
                 JsonObject info = ReplyShapes.TeamInfo(context, found[i]);
                 info["userInfo"]["isOnline"] = IsOnline(context, found[i]);
                 info["isSentMatchInvite"] = FindInvite(context, team.TeamId, found[i].TeamId) != null;
+                info["isFriend"] = context.RequireUser().FriendIds.Contains(found[i].UserId);
                 teams.Add(info);
             }
 

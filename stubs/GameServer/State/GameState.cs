@@ -129,6 +129,7 @@ namespace GameServer
                 });
             }
 
+            state.LoadSocial(dataFolder);
             return state;
         }
 
