@@ -46,6 +46,7 @@ namespace GameServer
                 : Path.GetFullPath(dataFolder);
             _state = GameState.Load(_dataFolder);
             _handlers = new RpcHandlers(this);
+            PlayOff = PlayOff.Load(this, _dataFolder);
         }
 
         public int Port { get { return _port; } }
@@ -90,6 +91,9 @@ namespace GameServer
         }
 
         internal GameState State { get { return _state; } }
+
+        /// <summary>The league's play-off (State/PlayOff.cs), played when the stand-in starts; null without playoff.json.</summary>
+        internal PlayOff PlayOff { get; private set; }
 
         /// <summary>
         /// The pause (ms) between two match events; settings.json "match.stepDelayMs" by default

@@ -297,7 +297,10 @@ namespace Game.Tests
 			// A friendly against a bot, played out by the server while the menu is up.
 			Server.MatchStepDelayMs = 0;
 			Server.MatchTimerSeconds = 1;
-			UnityDependencyResolver.Resolve<Cricket.Messaging.IWebSocketRequests>(Object.FindObjectOfType<UnityAppStateManager>().gameObject).SendMatchInvite(101);
+			var socket = UnityDependencyResolver.Resolve<Cricket.Messaging.IWebSocketRequests>(Object.FindObjectOfType<UnityAppStateManager>().gameObject);
+			// The menu stays up: the toss screen that the bot's acceptance opens is not wanted here.
+			socket.UnsubscribeProcessor(socket[Cricket.Messaging.EWebSocketEventType.OnMessage], "match_friendly_invite_accepted");
+			socket.SendMatchInvite(101);
 			WaitUntil(() => Data.Match.CurrentMatchData != null && Data.Match.CurrentMatchData.IsMatchFinished, 60f);
 			int matchId = Data.Match.CurrentMatchData.MatchId;
 

@@ -38,14 +38,16 @@ namespace GameServer
 
             reply["status"] = "accepted";
             reply["matchId"] = StartMatch(context, team, rival).MatchId;
+            TellInviteAccepted(context.Server, team, rival);
             return reply;
         }
 
         /// <summary>
         /// match/process-invite {teamId, token, status}: "accepted" starts the match the team of
         /// teamId invited the caller's team to (it hosts): {"matchId"}; "refused" / "denied"
-        /// drops it and tells the inviter (match_friendly_invite_refused); "canceled" drops the
-        /// caller's own invite to teamId.
+        /// drops it and tells the inviter (match_friendly_invite_refused); "canceled" (or
+        /// "refused" when only the caller has invited teamId) drops the caller's own invite to
+        /// teamId.
         /// </summary>
         private JsonObject ProcessMatchInvite(RpcContext context)
         {
@@ -53,7 +55,9 @@ namespace GameServer
             int teamId = context.ParamInt("teamId", 0);
             string status = (context.Param("status") ?? string.Empty).Trim().ToLowerInvariant();
 
-            if (status == "canceled" || status == "cancelled")
+            // The quick match's cancel of the caller's own invite says "refused".
+            bool ownInvite = FindInvite(context, teamId, team.TeamId) == null && FindInvite(context, team.TeamId, teamId) != null;
+            if (status == "canceled" || status == "cancelled" || (ownInvite && (status == "refused" || status == "denied")))
             {
                 context.State.Invites.Remove(FindInvite(context, team.TeamId, teamId));
                 return new JsonObject();
@@ -70,8 +74,7 @@ namespace GameServer
 
             if (status == "refused" || status == "denied")
             {
-                context.Server.PushEvent(inviter.UserId.ToString(), MatchRunner.Channel, "match_friendly_invite_refused",
-                    new JsonObject { ["senderInfo"] = new JsonObject { ["teamId"] = team.TeamId, ["name"] = team.Name } });
+                TellInviteRefused(context.Server, inviter, team);
                 return new JsonObject();
             }
 
@@ -230,12 +233,15 @@ namespace GameServer
         /// <summary>
         /// get-match-statistics {matchId, token}: {"matchInfo":{matchId, league, startedAt,
         /// finishedAt}, "hostTeamInfo", "guestTeamInfo" (TeamStatisticsData), "matchKeyMoments"
-        /// (LastOverItems of the balls that were not plain runs)}.
+        /// (LastOverItems of the balls that were not plain runs)} of any match (the play-off's
+        /// too).
         /// </summary>
         private JsonObject GetMatchStatistics(RpcContext context)
         {
-            MatchRecord match;
-            RequireMatchSide(context, out match);
+            context.RequireUser();
+            MatchRecord match = context.State.FindMatch(context.ParamInt("matchId", 0));
+            if (match == null)
+                throw new RpcException("Unknown match");
             var moments = new JsonArray();
             foreach (JsonObject ball in match.Balls)
             {
@@ -248,7 +254,7 @@ namespace GameServer
                 ["matchInfo"] = new JsonObject
                 {
                     ["matchId"] = match.MatchId,
-                    ["league"] = "Friendly",
+                    ["league"] = match.League ?? "Friendly",
                     ["startedAt"] = Json.Date(match.StartedAt),
                     ["finishedAt"] = match.Ended ? Json.Date(match.FinishedAt) : string.Empty,
                 },

@@ -207,6 +207,9 @@ namespace GameServer
             Register("UpgradeTraining", UpgradeTraining);
             Register("BoostBuildingUpgrade", BoostBuildingUpgrade);
             Register("ApplyBuildingUpgrade", ApplyBuildingUpgrade);
+
+            // Team search, play-off, invite notices (Handlers/CareerHandlers.cs)
+            Register("FindTeams", FindTeams);
         }
 
         /// <summary>The urls answered, for the log and the tests.</summary>
