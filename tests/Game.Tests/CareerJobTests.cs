@@ -248,12 +248,12 @@ namespace Game.Tests
 			TapAndWait("click QuickMatchPanel OnFilterToggleClicked true 1", () => data.CareerFriendlyPlayers != null && data.CareerFriendlyPlayers.Count == 4);
 			Assert.Equal(new[] { 102, 101, 41, 103 }, data.CareerFriendlyPlayers.Select(p => p.TeamId).ToArray());
 
-			// A bot's team accepts at once: the toss, the user calling the coin as host. (The blank
+			// A bot's team (Riverside Hawks, its user 102) accepts at once: the toss, the user calling the coin as host. (The blank
 			// scene's list rows lack their toggle's image, so the tap may end in an exception after
 			// the invite is sent; the Player prints it and goes on.)
 			try
 			{
-				Tap("click QuickMatchPanel OnPlayButtonClicked 0");
+				Tap("click QuickMatchPanel OnPlayButtonClicked 102");
 			}
 			catch (System.Reflection.TargetInvocationException)
 			{
