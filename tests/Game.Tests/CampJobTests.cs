@@ -12,27 +12,16 @@ namespace Game.Tests
 	/// stand-in: the optimistic update of a slot rolled back on a refusal, and its queued
 	/// requests.
 	/// </summary>
-	public class CampJobTests : ServerTest
+	public class CampJobTests : SeedUserTest
 	{
-		private readonly List<string> _frames = new List<string>();
-		private readonly DataAppRoot _root;
-
 		public CampJobTests()
 		{
-			Server.Log = line => { lock (_frames) _frames.Add(line); };
-			_root = new GameObject("AppRoot").AddComponent<DataAppRoot>();
-			WaitUntil(() => _root.Activated);
-			ServerApiData.AuthByDevice login = null;
-			_root.Data.Authentication.AuthByDevice("registered-device", r => login = r);
-			WaitUntil(() => login != null);
 			PlayerInfo[] players = null;
-			_root.Data.Team.UpdateUserPlayers(-1, false, p => players = p);
+			Root.Data.Team.UpdateUserPlayers(-1, false, p => players = p);
 			ServerApiData.AvailableSkills skills = null;
-			_root.Data.Training.GetAvailableSkills(s => skills = s);
+			Root.Data.Training.GetAvailableSkills(s => skills = s);
 			WaitUntil(() => players != null && skills != null);
 		}
-
-		private IUserGameData Data { get { return _root.Data; } }
 
 		private PlayerInfo Player(string firstName)
 		{
@@ -69,8 +58,8 @@ namespace Game.Tests
 			WaitUntil(() => errors.Count == 1);
 			Assert.Equal("The training ground is busy", errors[0]);
 			RunFrames(20);
-			lock (_frames)
-				Assert.Equal(1 + 2, _frames.Count(f => f.Contains("\"url\":\"add-skill-training\"")));
+			lock (Frames)
+				Assert.Equal(1 + 2, Frames.Count(f => f.Contains("\"url\":\"add-skill-training\"")));
 			Assert.Equal(Player("Sam").PlayerId, Slots()[0].PlayerId);
 
 			// Too few boosters to boost a characteristic training: the server refuses and the

@@ -49,6 +49,28 @@ namespace Game.Tests
 	}
 
 	/// <summary>
+	/// Tests of the data layer as the game joins it (DataAppRoot), signed in as the seed user, with
+	/// the stand-in's frame log kept.
+	/// </summary>
+	public abstract class SeedUserTest : ServerTest
+	{
+		protected readonly List<string> Frames = new List<string>();
+		protected readonly DataAppRoot Root;
+
+		protected SeedUserTest()
+		{
+			Server.Log = line => { lock (Frames) Frames.Add(line); };
+			Root = new GameObject("AppRoot").AddComponent<DataAppRoot>();
+			WaitUntil(() => Root.Activated);
+			ServerApiData.AuthByDevice login = null;
+			Root.Data.Authentication.AuthByDevice("registered-device", r => login = r);
+			WaitUntil(() => login != null);
+		}
+
+		protected IUserGameData Data { get { return Root.Data; } }
+	}
+
+	/// <summary>
 	/// An application root that builds the data layer the way the game's AppRoot does: main
 	/// thread queue, popups, websocket, database, server API and data controller, in that order;
 	/// then it activates the websocket.

@@ -10,23 +10,8 @@ namespace Game.Tests
 	/// The rules under the shop, mail and friends jobs for the signed-in seed user (user 1, friend
 	/// of user 2), through the data layer as the game joins it, against the game-server stand-in.
 	/// </summary>
-	public class ShopMailJobTests : ServerTest
+	public class ShopMailJobTests : SeedUserTest
 	{
-		private readonly List<string> _frames = new List<string>();
-		private readonly DataAppRoot _root;
-
-		public ShopMailJobTests()
-		{
-			Server.Log = line => { lock (_frames) _frames.Add(line); };
-			_root = new GameObject("AppRoot").AddComponent<DataAppRoot>();
-			WaitUntil(() => _root.Activated);
-			ServerApiData.AuthByDevice login = null;
-			_root.Data.Authentication.AuthByDevice("registered-device", r => login = r);
-			WaitUntil(() => login != null);
-		}
-
-		private IUserGameData Data { get { return _root.Data; } }
-
 		private T Call<T>(System.Action<System.Action<T>, System.Action<RequestErrorData>> call) where T : class
 		{
 			T result = null;

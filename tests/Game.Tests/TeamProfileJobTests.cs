@@ -12,19 +12,8 @@ namespace Game.Tests
 	/// The rules the team, profile and achievement jobs rest on, through the data controller
 	/// against the game-server stand-in, signed in as the seeded user.
 	/// </summary>
-	public class TeamProfileJobTests : ServerTest
+	public class TeamProfileJobTests : SeedUserTest
 	{
-		private readonly DataAppRoot _root;
-
-		public TeamProfileJobTests()
-		{
-			_root = new GameObject("AppRoot").AddComponent<DataAppRoot>();
-			WaitUntil(() => _root.Activated);
-			ServerApiData.AuthByDevice login = null;
-			_root.Data.Authentication.AuthByDevice("registered-device", r => login = r);
-			WaitUntil(() => login != null);
-		}
-
 		private T Call<T>(Action<Action<T>, Action<RequestErrorData>> call, out RequestErrorData error) where T : class
 		{
 			T result = null;
@@ -38,7 +27,7 @@ namespace Game.Tests
 		private ServerApiData.Balance Balance()
 		{
 			RequestErrorData error;
-			return Call<ServerApiData.Balance>((ok, fail) => _root.Data.Statistics.UpdateUserBalance(ok, fail), out error);
+			return Call<ServerApiData.Balance>((ok, fail) => Root.Data.Statistics.UpdateUserBalance(ok, fail), out error);
 		}
 
 		[Fact]
@@ -48,10 +37,10 @@ namespace Game.Tests
 
 			// The seeded user has 35 banknotes; the purple frame costs 60.
 			RequestErrorData error;
-			ServerApiData.GetAvailableFrames frames = Call<ServerApiData.GetAvailableFrames>((ok, fail) => _root.Data.User.GetAvailableFrames(ok, fail), out error);
+			ServerApiData.GetAvailableFrames frames = Call<ServerApiData.GetAvailableFrames>((ok, fail) => Root.Data.User.GetAvailableFrames(ok, fail), out error);
 			UserFrameInfo purple = Array.Find(frames.UserFrameInfos, f => f.FrameId == 4);
 			Assert.Equal(-1, purple.BoughtId);
-			Call<ServerApiData.BuyFrame>((ok, fail) => _root.Data.User.BuyFrame(purple, ok, fail), out error);
+			Call<ServerApiData.BuyFrame>((ok, fail) => Root.Data.User.BuyFrame(purple, ok, fail), out error);
 			Assert.Equal("Not enough money", error.ErrorMessage);
 
 			Assert.Equal(banknotes, Balance().UserBalance.Boosters);
@@ -61,27 +50,27 @@ namespace Game.Tests
 		public void RenameRefusesAnEmptyOrUnchangedName()
 		{
 			RequestErrorData error;
-			Call<ServerApiData.GetUserInfo>((ok, fail) => _root.Data.User.UpdateUserInfo(-1, ok, fail), out error);
-			Call<ServerApiData.GetProfileInfo>((ok, fail) => _root.Data.User.UpdateProfileInfo(-1, ok, fail), out error);
+			Call<ServerApiData.GetUserInfo>((ok, fail) => Root.Data.User.UpdateUserInfo(-1, ok, fail), out error);
+			Call<ServerApiData.GetProfileInfo>((ok, fail) => Root.Data.User.UpdateProfileInfo(-1, ok, fail), out error);
 
-			Call<ServerApiData.ChangeUserName>((ok, fail) => _root.Data.User.ChangeUserName("  ", ok, fail), out error);
+			Call<ServerApiData.ChangeUserName>((ok, fail) => Root.Data.User.ChangeUserName("  ", ok, fail), out error);
 			Assert.Equal("The name is empty", error.ErrorMessage);
-			Call<ServerApiData.ChangeUserName>((ok, fail) => _root.Data.User.ChangeUserName("Player One", ok, fail), out error);
+			Call<ServerApiData.ChangeUserName>((ok, fail) => Root.Data.User.ChangeUserName("Player One", ok, fail), out error);
 			Assert.Equal("The name is unchanged", error.ErrorMessage);
-			Assert.Equal("Player One", _root.Data.ProfileUser.UserName);
+			Assert.Equal("Player One", Root.Data.ProfileUser.UserName);
 		}
 
 		[Fact]
 		public void LogoElementMustBeBoughtBeforeItIsSaved()
 		{
 			RequestErrorData error;
-			ServerApiData.LoadLogoConstructorInfo logo = Call<ServerApiData.LoadLogoConstructorInfo>((ok, fail) => _root.Data.Team.LoadLogoConstructorInfo(ok, fail), out error);
+			ServerApiData.LoadLogoConstructorInfo logo = Call<ServerApiData.LoadLogoConstructorInfo>((ok, fail) => Root.Data.Team.LoadLogoConstructorInfo(ok, fail), out error);
 			LogoConstructorItemInfo star = Array.Find(logo.LogoConstructorInfo.Shapes, s => s.Title == "Star");
 			Assert.False(star.IsBought);
 			var design = new UserLogoConstructorInfo { Shape = star, PrimaryColor = "white", PatternColor = "blue" };
 
 			bool saved = false;
-			_root.Data.Team.SaveLogoConstructorInfo(design, () => saved = true, e => error = e);
+			Root.Data.Team.SaveLogoConstructorInfo(design, () => saved = true, e => error = e);
 			WaitUntil(() => saved || error != null);
 			Assert.Equal("The logo element 13 is not bought", error.ErrorMessage);
 		}

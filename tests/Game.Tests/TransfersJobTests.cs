@@ -180,19 +180,12 @@ namespace Game.Tests
 	/// The transfer market's and the finances' data calls as the screens make them, against the
 	/// game-server stand-in: the rules and refusals the jobs rest on.
 	/// </summary>
-	public class MarketRuleTests : ServerTest
+	public class MarketRuleTests : SeedUserTest
 	{
-		private readonly DataAppRoot _root;
-
 		public MarketRuleTests()
 		{
-			_root = new GameObject("AppRoot").AddComponent<DataAppRoot>();
-			WaitUntil(() => _root.Activated);
-			Call<ServerApiData.AuthByDevice>((ok, failed) => _root.Data.Authentication.AuthByDevice("registered-device", ok, failed));
-			Call<ServerApiData.AvailableSkills>((ok, failed) => _root.Data.Training.GetAvailableSkills(ok, failed));
+			Call<ServerApiData.AvailableSkills>((ok, failed) => Root.Data.Training.GetAvailableSkills(ok, failed));
 		}
-
-		private IUserGameData Data { get { return _root.Data; } }
 
 		/// <summary>Makes a data call and waits for its reply; fails on an error reply.</summary>
 		private T Call<T>(Action<Action<T>, Action<RequestErrorData>> call) where T : class
@@ -228,8 +221,8 @@ namespace Game.Tests
 		public void HighestBidWinsTheLotWhenItCloses()
 		{
 			JSONNode newBid = null, won = null;
-			_root.WebSocket.SubscribeProcessor("auction.*", "lot_new_bid", n => newBid = n);
-			_root.WebSocket.SubscribeProcessor("auction.*", "lot_won", n => won = n);
+			Root.WebSocket.SubscribeProcessor("auction.*", "lot_new_bid", n => newBid = n);
+			Root.WebSocket.SubscribeProcessor("auction.*", "lot_won", n => won = n);
 			AuctionItem lot = Call<ServerApiData.GetAuctionLots>((ok, failed) => Data.Transfers.GetAuctionLots(ok, failed)).Lots[0];
 			int coins = Balance().Coins;
 
@@ -303,7 +296,7 @@ namespace Game.Tests
 		public void ContractsAreSignedOrDeclinedAndTheMarksFollow()
 		{
 			JSONNode marks = null;
-			_root.WebSocket.SubscribeProcessor("notifications.*", "update_mark_counters", n => marks = n);
+			Root.WebSocket.SubscribeProcessor("notifications.*", "update_mark_counters", n => marks = n);
 			FinanceContractItem[] contracts = Call<ServerApiData.GetContracts>((ok, failed) => Data.UserFinance.GetFinanceContracts(ok, failed)).Contracts;
 			Assert.Equal(3, contracts.Length);
 			FinanceContractItem locked = contracts.First(c => c.IsLocked);
