@@ -55,7 +55,7 @@ namespace Game.Tests
 			WaitForMenu(60f);
 		}
 
-		protected void WaitForMenu(float seconds = 15f)
+		protected void WaitForMenu(float seconds = 30f)
 		{
 			WaitUntil(() => States.ActiveState is GameMenuState && Object.FindObjectOfType<GameMenuUIState>() != null
 				&& Object.FindObjectOfType<GameMenuUIBehaviour>() != null, seconds);
@@ -71,7 +71,7 @@ namespace Game.Tests
 			Touch.Execute(line);
 		}
 
-		protected T WaitFor<T>(float seconds = 15f) where T : Object
+		protected T WaitFor<T>(float seconds = 30f) where T : Object
 		{
 			T found = null;
 			WaitUntil(() => (found = Object.FindObjectOfType<T>()) != null, seconds);

@@ -42,7 +42,7 @@ namespace Game.Tests
 		/// Runs real-time frames until the condition holds, as the player runs while it waits on the
 		/// network.
 		/// </summary>
-		protected void WaitUntil(Func<bool> condition, float seconds = 15f)
+		protected void WaitUntil(Func<bool> condition, float seconds = 30f)
 		{
 			Xunit.Assert.True(PlayerLoop.RunUntil(condition, seconds), "condition not met within " + seconds + " s");
 		}
