@@ -160,10 +160,14 @@ namespace Game.Tests
 		[Fact]
 		public void StartMenuKeepsItsSettingsSchedulesTheRemindersAndLogsOut()
 		{
-			Directory.CreateDirectory(DataFolder);
-			File.WriteAllText(Path.Combine(DataFolder, "device-id"), "registered-device");
-			Player.FirstScene.Load();
-			WaitUntil(() => View<StartMenuScreenState>() != null && View<StartMenuScreenBehaviour>() != null, 30f);
+			// A new team's start menu asks the server for its market players once its tutorial states
+			// are in; a logout sent before that (the menu acts in the frame it opens) is answered
+			// first, so the menu's own start does not go on to the game menu.
+			LoginScreenBehaviour login = StartAtLoginScreen();
+			Type(login, "_teamNameInputField", "Owls");
+			login.OnCountryToggleClicked(3);
+			login.OnNextClicked();
+			WaitUntil(() => View<StartMenuScreenState>() != null && View<StartMenuScreenBehaviour>() != null, 60f);
 			var menu = View<StartMenuScreenBehaviour>();
 
 			// The reminders are scheduled as the menu opens.
