@@ -183,7 +183,6 @@ namespace Game.Tests
 			// The owned gold frame is applied as the one shown.
 			RunFrames(40);
 			Type("click ProfileUserBehaviour OnChangeButtonClicked");
-			WaitUntil(() => GameObject.Find("4") != null);
 			Type("click ProfileUserBehaviour OnFilterToggleClicked 1");
 			WaitUntil(() => GameObject.Find("_referenceFrame(Clone)") != null);
 			RunFrames(10);
