@@ -972,9 +972,10 @@ namespace CricketManager.Game
                 _elementsPosition[i] = _startPosForElements - (i * DragLimit);
             }
 
-            // Rows are first sized for the player list. A switch to tactics rebuilds them with the
-            // strategy count.
-            InitializeBehaviourData(_parentSubState.UserGameDataController.UserPlayers.Length);
+            // Rows are sized for the list of the filter shown: the strategies or the players.
+            InitializeBehaviourData(_currentFilterIndex == cTacticsIndex
+                ? _parentSubState.UserGameDataController.FieldingStrategies.Length
+                : _parentSubState.UserGameDataController.UserPlayers.Length);
 
             for (int i = 0; i < _elemButtons.Length; i++)
             {

@@ -152,8 +152,9 @@ namespace UnityEngine
 
         private static bool IsBlankable(Type type)
         {
-            // The UI's components, and the animator and agent that a model's code drives.
-            bool ui = type == typeof(CanvasGroup) || type == typeof(Animator) || type == typeof(AI.NavMeshAgent)
+            // The UI's components, and the animator, agent, body and camera that a model's code drives, a control's trigger.
+            bool ui = type == typeof(CanvasGroup) || type == typeof(Animator) || type == typeof(AI.NavMeshAgent) || type == typeof(Rigidbody) || type == typeof(Camera)
+                || type == typeof(EventSystems.EventTrigger)
                 || (type.Namespace == "UnityEngine.UI" && typeof(Component).IsAssignableFrom(type));
             return (ui || (typeof(MonoBehaviour).IsAssignableFrom(type) && !IsEngineType(type))) && !type.IsAbstract && !type.ContainsGenericParameters;
         }
@@ -292,11 +293,14 @@ namespace UnityEngine
             {
                 if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
                 GameObject child = Child(Holder(owner, fieldName), fieldName);
+                // The object wakes once its component's fields are filled.
+                child._activeSelf = false;
                 Component c = child.AddComponent(type);
                 if (c != null) c.OnPlaceholder();
                 MarkPlaceholder(child);
                 if (c != null && typeof(MonoBehaviour).IsAssignableFrom(type) && !IsEngineType(type) && depth + 1 < MaxDepth)
                     FillFields(c, child, depth + 1);
+                child.SetActive(true);
                 return c;
             }
             if (typeof(Object).IsAssignableFrom(type)) return Resources.Blank(type, fieldName);
