@@ -201,7 +201,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnotherUsersInvitePopupDeclinedThenAcceptedIntoTheTossOverATeamsInformation()
+		public void AnotherUsersInvitePopupDeclinedThenAcceptedOverATeamsInformationIntoAMatchLeftMidway()
 		{
 			StartAtGameMenu();
 			Assert.Equal("Northgate Lions invites Harbour Strikers", OperatorConsole.Execute(Server, "user invite 41 1"));
@@ -220,11 +220,52 @@ namespace Game.Tests
 			OperatorConsole.Execute(Server, "user invite 41 1");
 			WaitFor<NewInviteBehaviour>();
 			PlayerLoop.RunUntil(() => false, 1f);
+			Server.MatchStepDelayMs = 200;
+			Server.MatchTimerSeconds = 5;
 			TapAndWait("click NewInviteBehaviour OnOk", () => States.ActiveState is CoinSceneState);
 			IUserGameData data = Object.FindObjectOfType<CoinSceneState>().DataController;
 			WaitUntil(() => data.Match.CurrentMatchData != null);
-			Assert.False(data.Match.CurrentMatchData.IsHost);
-			Assert.Equal("Northgate Lions", data.Match.CurrentMatchData.OpponentTeam.TeamName);
+			InitializedMatchData match = data.Match.CurrentMatchData;
+			Assert.False(match.IsHost);
+			Assert.Equal("Northgate Lions", match.OpponentTeam.TeamName);
+
+			// Played to its first over's summary, then left: back to the menu, the other user told.
+			TossAndStrategy(match, 20);
+			WaitUntil(() => match.State == EMatchState.SelectingStrategy && Active<OverSummaryState>(), 60f);
+			PlayerLoop.RunUntil(() => false, 1f);
+			TapAndWait("click OverSummaryBehaviour OnAutoResolveClicked", Active<OpponentLeftBehaviour>);
+			TapAndWait("click OpponentLeftBehaviour OnPlayClicked", () => Logged("\"url\":\"quit-from-match\"") && Logged("opponent_left_match not sent (user 41"));
+			WaitForMenu();
+		}
+
+		/// <summary>
+		/// The toss (the user's call or role when the panel asks), then the strategy screen's order,
+		/// the second innings', and ready. The timers from the role's on last the given seconds.
+		/// </summary>
+		private void TossAndStrategy(InitializedMatchData match, int timerSeconds)
+		{
+			WaitUntil(() => match.IsCoinTossTimerStarted);
+			if (match.IsChoosingCoinSide)
+			{
+				WaitUntil(() => CoinStep() == "InCoinToss");
+				TapAndWait("click CoinSceneState OnCoinSideClicked true", () => match.State == EMatchState.ChooseTeamRole && match.IsTeamRoleTimerStarted);
+				Assert.True(match.IsHeadsChosen);
+			}
+			WaitUntil(() => match.IsTeamRoleTimerStarted, 30f);
+			Server.MatchTimerSeconds = timerSeconds;
+			if (match.IsWonCoinToss)
+			{
+				WaitUntil(() => CoinStep() == "InTeamRole");
+				Tap("click CoinSceneState OnTeamRoleClicked true");
+			}
+			// Lost, the other side chooses when the role timer ends.
+			WaitUntil(() => States.ActiveState is StrategyRootState && Active<StrategyUiState>(), 30f);
+			Assert.True(!match.IsWonCoinToss || match.IsFirstBatting);
+
+			PlayerLoop.RunUntil(() => false, 1f);
+			TapAndWait("click StrategyUiBehaviour OnNextButtonClicked", () => Logged("\"url\":\"save-match-"));
+			TapAndWait("click StrategyUiBehaviour OnNextButtonClicked", () => Logged("\"url\":\"game-setup/set-ready-to-match\""));
+			WaitUntil(() => States.ActiveState is GameSceneState, 30f);
 		}
 
 		/// <summary>Where the toss screen is: its panel for the coin side or the role is up when InCoinToss / InTeamRole.</summary>
@@ -235,7 +276,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void QuickMatchListsTheOnlineTeamsAndAnInvitedBotIsPlayedThroughTossAndStrategy()
+		public void QuickMatchListsTheOnlineTeamsAndAnInvitedBotIsPlayedOverByOverToItsStatistics()
 		{
 			Server.MatchStepDelayMs = 200;
 			Server.MatchTimerSeconds = 5;
@@ -261,23 +302,57 @@ namespace Game.Tests
 			WaitUntil(() => States.ActiveState is CoinSceneState && data.Match.CurrentMatchData != null && data.Match.CurrentMatchData.IsCoinTossTimerStarted);
 			InitializedMatchData match = data.Match.CurrentMatchData;
 			Assert.True(match.IsHost && match.IsChoosingCoinSide && match.IsPlayingWithBot);
-			WaitUntil(() => CoinStep() == "InCoinToss");
-			TapAndWait("click CoinSceneState OnCoinSideClicked true", () => match.State == EMatchState.ChooseTeamRole && match.IsTeamRoleTimerStarted);
-			Assert.True(match.IsHeadsChosen);
-			if (match.IsWonCoinToss)
-			{
-				WaitUntil(() => CoinStep() == "InTeamRole");
-				Tap("click CoinSceneState OnTeamRoleClicked true");
-			}
-			// Lost, the bot chooses when the role timer ends.
-			WaitUntil(() => States.ActiveState is StrategyRootState && Active<StrategyUiState>(), 30f);
-			Assert.True(!match.IsWonCoinToss || match.IsFirstBatting);
+			TossAndStrategy(match, 60);
 
-			// The strategy: the first innings' order, then the second's, then ready; the match scene follows.
-			PlayerLoop.RunUntil(() => false, 1f);
-			TapAndWait("click StrategyUiBehaviour OnNextButtonClicked", () => Logged("\"url\":\"save-match-"));
-			TapAndWait("click StrategyUiBehaviour OnNextButtonClicked", () => Logged("\"url\":\"game-setup/set-ready-to-match\""));
-			WaitUntil(() => States.ActiveState is GameSceneState, 30f);
+			// Over by over: the first summary's ball replayed and the field changed; at the user's
+			// first bowling over with another to come in its innings, the next bowler changed; then
+			// ready. At the end the statistics (after the last summary, when it comes before them).
+			int strategyId = data.FieldingStrategies[2].StrategyId;
+			OverData changed = null;
+			for (int summaries = 0; ; summaries++)
+			{
+				WaitUntil(() => States.ActiveState is GameStatisticsRootState || match.State == EMatchState.SelectingStrategy && Active<OverSummaryState>(), 60f);
+				if (States.ActiveState is GameStatisticsRootState)
+					break;
+				PlayerLoop.RunUntil(() => false, 1f);
+				OverData over = match.CurrentOverData;
+				if (over.CommonInfo.IsMatchFinished)
+				{
+					Tap("click OverSummaryBehaviour OnReadyClicked");
+					break;
+				}
+				if (summaries == 0)
+				{
+					TapAndWait("click OverSummaryBehaviour OnHighlightClicked 0", Active<ReplayUIState>, 2f);
+					TapAndWait("click ReplayUIBehaviour OnBackButtonClicked", Active<OverSummaryState>);
+					TapAndWait("click OverSummaryBehaviour OnChangeFieldClicked", Active<OverStrategyState>, 2f);
+					Tap("click OverStrategyBehaviour OnClick _elementGo#3");
+					TapAndWait("click OverStrategyBehaviour OnSaveClicked", Active<OverSummaryState>);
+				}
+				if (changed == null && over.InningType == EInningType.Bowling && !over.CommonInfo.IsInningFinished)
+				{
+					TapAndWait("click OverSummaryBehaviour OnChangePlayersClicked", Active<OverStrategyState>, 2f);
+					Tap("click OverStrategyBehaviour OnClick _elementGo#3");
+					TapAndWait("click OverStrategyBehaviour OnSaveClicked", () => Logged("\"url\":\"change-bowler\"") && Active<OverSummaryState>());
+					changed = over;
+				}
+				TapAndWait("click OverSummaryBehaviour OnReadyClicked", () => match.State != EMatchState.SelectingStrategy, 0f);
+			}
+			WaitUntil(() => States.ActiveState is GameStatisticsRootState && Active<GameStatisticsScoreState>());
+			Assert.Equal(match.MatchId, Object.FindObjectOfType<GameStatisticsScoreState>().MatchData.MatchId);
+
+			// The overs played after the changes: the user's field, the chosen bowler.
+			OverData[] overs = match.SyncList.Where(o => o.OverData != null).Select(o => o.OverData).ToArray();
+			Assert.Equal(4, overs.Length);
+			Assert.All(overs.Skip(1).Where(o => o.InningType == EInningType.Bowling), o => Assert.Equal(strategyId, o.StrategyId));
+			Assert.Equal(changed.NextBowlerId, overs.Single(o => o.CommonInfo.InningsPlayed == changed.CommonInfo.InningsPlayed
+				&& o.CommonInfo.Over == changed.CommonInfo.Over + 1).BowlerId);
+
+			// A highlight replays its moment and comes back.
+			TapAndWait("click GameStatisticsRootBehaviour OnToggleClicked true 2", Active<GameStatisticsHighlightsState>, 2f);
+			TapAndWait("click GameStatisticsHighlightsBehaviour OnUiElementClicked 0 0", () => States.ActiveState is GameSceneState && Active<ReplayUIState>(), 2f);
+			TapAndWait("click ReplayUIBehaviour OnBackButtonClicked", () => States.ActiveState is GameStatisticsRootState && Active<GameStatisticsHighlightsState>());
+			Assert.True(Exceptions.Count == 0, string.Join("\n", Exceptions));
 		}
 	}
 }
