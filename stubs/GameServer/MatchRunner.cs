@@ -15,8 +15,8 @@ namespace GameServer
     /// end finished. A step waits the step delay; a choice waits for the side that makes it (the
     /// rpc handlers pulse the state lock) or for its timer, when the stand-in chooses; a bot
     /// chooses when its timer ends (the toss screen shows its result before the role is chosen).
-    /// A quit ends the match: opponent_left_match to the other side if
-    /// it is a user, then finished.
+    /// A side whose user left plays on as a bot does (quit-from-match tells the other user); when
+    /// no user is left in, the quit ends the match: finished.
     /// </summary>
     internal sealed class MatchRunner
     {
@@ -63,13 +63,8 @@ namespace GameServer
                     quitter = _match.QuitBy;
                 }
 
-                if (quitter != null && _server.IsListening)
-                {
-                    MatchSide other = _match.Other(quitter);
-                    if (!other.IsBot)
-                        Push(other, "opponent_left_match", new JsonObject { ["matchId"] = _match.MatchId });
+                if (quitter != null && !MatchPlay.IsPlayedOut(_match) && _server.IsListening)
                     PushAll("finished", new JsonObject { ["matchId"] = _match.MatchId });
-                }
             }
             catch (Exception e)
             {
@@ -158,7 +153,7 @@ namespace GameServer
             {
                 if (Interrupted)
                     return;
-                MatchPlay.Finish(_match, null);
+                MatchPlay.Finish(_match, _match.Host.Left ? _match.Host : _match.Guest.Left ? _match.Guest : null);
                 _state.AddMatchReports(_match);
             }
 
@@ -173,24 +168,14 @@ namespace GameServer
                     other => MatchPlay.CallCoin(_state, _match, other ? "tails" : "heads"), out chooser))
                 return false;
 
-            JsonObject data;
-            foreach (MatchSide side in _match.Sides)
+            PushEach("cointoss_result", side => new JsonObject
             {
-                lock (_state.Sync)
-                {
-                    data = new JsonObject
-                    {
-                        ["matchId"] = _match.MatchId,
-                        ["matchInfo"] = ReplyShapes.MatchInfo(_context, _match),
-                        ["tossResult"] = _match.TossWinnerTeamId == side.Team.TeamId ? "won" : "lost",
-                        ["coinSide"] = _match.CoinSide,
-                        ["coinSideChooserTeam"] = ReplyShapes.RivalTeam(_context, chooser.Team),
-                    };
-                }
-
-                Push(side, "cointoss_result", data);
-            }
-
+                ["matchId"] = _match.MatchId,
+                ["matchInfo"] = ReplyShapes.MatchInfo(_context, _match),
+                ["tossResult"] = _match.TossWinnerTeamId == side.Team.TeamId ? "won" : "lost",
+                ["coinSide"] = _match.CoinSide,
+                ["coinSideChooserTeam"] = ReplyShapes.RivalTeam(_context, chooser.Team),
+            });
             return true;
         }
 
@@ -202,25 +187,30 @@ namespace GameServer
                     other => MatchPlay.ChooseRole(_match, other ? "field" : "bat"), out winner))
                 return false;
 
-            JsonObject data;
+            PushEach("cointoss_teamside_choosen", side => new JsonObject
+            {
+                ["matchId"] = _match.MatchId,
+                ["matchInfo"] = ReplyShapes.MatchInfo(_context, _match),
+                ["teamRole"] = MatchPlay.RoleOf(side),
+                ["teamRoleForChooserTeam"] = MatchPlay.RoleOf(winner),
+                ["teamRoleForRivalTeam"] = MatchPlay.RoleOf(_match.Other(winner)),
+            });
+            return true;
+        }
+
+        /// <summary>Pushes the event to each side, its data made for that side under the state lock.</summary>
+        private void PushEach(string eventType, Func<MatchSide, JsonObject> data)
+        {
             foreach (MatchSide side in _match.Sides)
             {
+                JsonObject sideData;
                 lock (_state.Sync)
                 {
-                    data = new JsonObject
-                    {
-                        ["matchId"] = _match.MatchId,
-                        ["matchInfo"] = ReplyShapes.MatchInfo(_context, _match),
-                        ["teamRole"] = MatchPlay.RoleOf(side),
-                        ["teamRoleForChooserTeam"] = MatchPlay.RoleOf(winner),
-                        ["teamRoleForRivalTeam"] = MatchPlay.RoleOf(_match.Other(winner)),
-                    };
+                    sideData = data(side);
                 }
 
-                Push(side, "cointoss_teamside_choosen", data);
+                Push(side, eventType, sideData);
             }
-
-            return true;
         }
 
         /// <summary>
@@ -294,8 +284,8 @@ namespace GameServer
                         ["matchId"] = _match.MatchId,
                         ["readyInfo"] = new JsonObject
                         {
-                            ["hostTeam"] = new JsonObject { ["teamId"] = _match.Host.Team.TeamId, ["isReady"] = _match.Host.IsBot || _match.Host.Ready },
-                            ["guestTeam"] = new JsonObject { ["teamId"] = _match.Guest.Team.TeamId, ["isReady"] = _match.Guest.IsBot || _match.Guest.Ready },
+                            ["hostTeam"] = new JsonObject { ["teamId"] = _match.Host.Team.TeamId, ["isReady"] = _match.Host.IsReady },
+                            ["guestTeam"] = new JsonObject { ["teamId"] = _match.Guest.Team.TeamId, ["isReady"] = _match.Guest.IsReady },
                         },
                     };
                 }
@@ -323,7 +313,7 @@ namespace GameServer
 
         private int ReadyMask()
         {
-            return (_match.Host.Ready ? 1 : 0) | (_match.Guest.Ready ? 2 : 0);
+            return (_match.Host.IsReady ? 1 : 0) | (_match.Guest.IsReady ? 2 : 0);
         }
 
         /// <summary>One step: the step delay; false when the match was ended meanwhile.</summary>
@@ -369,10 +359,10 @@ namespace GameServer
                 Push(side, eventType, data);
         }
 
-        /// <summary>The event to the side's user (nothing for a bot side).</summary>
+        /// <summary>The event to the side's user (nothing for a bot side, only the end to a user who left).</summary>
         private void Push(MatchSide side, string eventType, JsonObject data)
         {
-            if (side.IsBot)
+            if (side.IsBot || side.Left && eventType != "finished")
                 return;
 
             int sent = _server.PushEvent(side.UserId.ToString(CultureInfo.InvariantCulture), Channel, eventType, data);

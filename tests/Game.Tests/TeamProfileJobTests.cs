@@ -158,7 +158,7 @@ namespace Game.Tests
 			Assert.True(Data.FinancePlayerInfo.Salary > 0);
 		}
 
-		[Fact(Skip = "passes alone but not after the rest of the suite: its second opening of the frame tab is not found; to be looked into")]
+		[Fact]
 		public void ProfileAvatarFrameNameAndLogOut()
 		{
 			StartAtGameMenu();
@@ -180,9 +180,11 @@ namespace Game.Tests
 			Assert.Equal(3, Data.UserInfo.ProfileUserInfo.FrameInfo.FrameId);
 			Assert.Equal(5, Data.UserBalance.Boosters);
 
-			// The owned gold frame is applied as the one shown.
-			RunFrames(40);
+			// The owned gold frame is applied as the one shown (once the panel has closed and opened again).
+			WaitUntil(() => GameObject.Find("_avatarEditPanel") == null);
 			Type("click ProfileUserBehaviour OnChangeButtonClicked");
+			WaitUntil(() => GameObject.Find("_avatarEditPanel") != null);
+			RunFrames(10);
 			Type("click ProfileUserBehaviour OnFilterToggleClicked 1");
 			WaitUntil(() => GameObject.Find("_referenceFrame(Clone)") != null);
 			RunFrames(10);

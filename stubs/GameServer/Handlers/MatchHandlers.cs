@@ -169,15 +169,20 @@ namespace GameServer
         }
 
         /// <summary>
-        /// quit-from-match {matchId, token}: the caller leaves and the match ends, won by the
-        /// other side; {}. opponent_left_match (to a user on the other side) and finished follow.
+        /// quit-from-match {matchId, token}: the caller leaves, and the match is won by the other
+        /// side; {}. Against a user still in, that user is sent opponent_left_match and the match
+        /// plays on to its end (finished to both); otherwise it ends now, and finished follows.
         /// </summary>
         private JsonObject QuitFromMatch(RpcContext context)
         {
             MatchRecord match;
             MatchSide side = RequireMatchSide(context, out match);
             side.Left = true;
-            MatchPlay.Finish(match, side);
+            MatchSide other = match.Other(side);
+            if (other.IsBot || other.Left)
+                MatchPlay.Finish(match, side);
+            else if (context.Server.PushEvent(other.UserId.ToString(), MatchRunner.Channel, "opponent_left_match", new JsonObject { ["matchId"] = match.MatchId }) == 0)
+                context.Server.WriteLog("match " + match.MatchId + ": opponent_left_match not sent (user " + other.UserId + " has no connection subscribed to " + MatchRunner.Channel + ")");
             Monitor.PulseAll(context.State.Sync);
             return new JsonObject();
         }

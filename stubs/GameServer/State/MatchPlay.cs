@@ -423,23 +423,22 @@ namespace GameServer
 
         private static BatsmanFigures BatsmanOf(MatchSide side, int playerId)
         {
-            BatsmanFigures figures = side.Batting.Find(b => b.PlayerId == playerId);
-            if (figures == null)
-            {
-                figures = new BatsmanFigures { PlayerId = playerId };
-                side.Batting.Add(figures);
-            }
-
-            return figures;
+            return FiguresOf(side.Batting, playerId);
         }
 
         private static BowlerFigures BowlerOf(MatchSide side, int playerId)
         {
-            BowlerFigures figures = side.Bowling.Find(b => b.PlayerId == playerId);
+            return FiguresOf(side.Bowling, playerId);
+        }
+
+        /// <summary>A player's figures in the list, added when not there yet.</summary>
+        private static T FiguresOf<T>(List<T> list, int playerId) where T : PlayerFigures, new()
+        {
+            T figures = list.Find(f => f.PlayerId == playerId);
             if (figures == null)
             {
-                figures = new BowlerFigures { PlayerId = playerId };
-                side.Bowling.Add(figures);
+                figures = new T { PlayerId = playerId };
+                list.Add(figures);
             }
 
             return figures;

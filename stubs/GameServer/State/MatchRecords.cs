@@ -79,10 +79,10 @@ namespace GameServer
             return (inning == 1) == hostFirst ? Host : Guest;
         }
 
-        /// <summary>True when every side played by a user has said it is ready (a bot always is).</summary>
+        /// <summary>True when every side played by a user has said it is ready (a bot, or a user who left, always is).</summary>
         public bool AllReady
         {
-            get { return (Host.IsBot || Host.Ready) && (Guest.IsBot || Guest.Ready); }
+            get { return Host.IsReady && Guest.IsReady; }
         }
     }
 
@@ -94,6 +94,7 @@ namespace GameServer
         public bool BatsFirst;
         /// <summary>Ready to start (before over 1) or for the next over; reset when a settings timer starts.</summary>
         public bool Ready;
+        /// <summary>The user left the match: the side plays on as a bot does, and is sent only its end.</summary>
         public bool Left;
 
         /// <summary>The tactics for this match; null / -1 means the team's defaults.</summary>
@@ -116,6 +117,7 @@ namespace GameServer
         public List<BatsmanFigures> Batting = new List<BatsmanFigures>();
         public List<BowlerFigures> Bowling = new List<BowlerFigures>();
 
+        public bool IsReady { get { return IsBot || Ready || Left; } }
         public bool IsBot { get { return UserId <= 0; } }
     }
 
@@ -127,15 +129,19 @@ namespace GameServer
         public string Aggression = "Normal";
     }
 
-    internal sealed class BatsmanFigures
+    /// <summary>A player's figures in a match.</summary>
+    internal class PlayerFigures
     {
         public int PlayerId;
+    }
+
+    internal sealed class BatsmanFigures : PlayerFigures
+    {
         public int Runs;
     }
 
-    internal sealed class BowlerFigures
+    internal sealed class BowlerFigures : PlayerFigures
     {
-        public int PlayerId;
         public int Balls;
         public int Maidens;
         public int Runs;
