@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using CricketManager.Game;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
@@ -57,8 +58,17 @@ namespace Game.Tests
 
 		protected void WaitForMenu(float seconds = 30f)
 		{
-			WaitUntil(() => States.ActiveState is GameMenuState && Object.FindObjectOfType<GameMenuUIState>() != null
+			bool there = PlayerLoop.RunUntil(() => States.ActiveState is GameMenuState && Object.FindObjectOfType<GameMenuUIState>() != null
 				&& Object.FindObjectOfType<GameMenuUIBehaviour>() != null, seconds);
+			// Where the game stands when it does not get there: its state, its scenes and its last log lines.
+			if (!there)
+			{
+				string scenes = string.Join(", ", Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null)
+					.Select(g => g.name + (g.activeSelf ? "" : " (inactive)")));
+				lock (_log)
+					Xunit.Assert.True(there, "not at the game menu within " + seconds + " s: " + States.ActiveState + "; " + scenes + "\n"
+						+ string.Join("\n", _log.Skip(System.Math.Max(0, _log.Count - 80))));
+			}
 			// The menu's panels fill in the frames after its state is set.
 			PlayerLoop.RunUntil(() => false, 1f);
 		}
@@ -78,8 +88,11 @@ namespace Game.Tests
 			return found;
 		}
 
+		private readonly List<string> _log = new List<string>();
+
 		private void OnException(string condition, string stackTrace, LogType type)
 		{
+			lock (_log) _log.Add(System.DateTime.Now.ToString("mm:ss.fff ") + condition);
 			if (type == LogType.Exception)
 				Exceptions.Add(condition + "\n" + stackTrace);
 		}
