@@ -131,12 +131,12 @@ namespace GameServer
                     }
                 }
 
-                foreach (MatchSide side in _match.Sides)
+                PushEach("over_played", side =>
                 {
                     var sideOver = (JsonObject)over.DeepClone();
                     sideOver["inningType"] = _match.BattingSide(_match.Inning) == side ? "Batting" : "Bowling";
-                    Push(side, "over_played", sideOver);
-                }
+                    return sideOver;
+                });
 
                 if (playedOut)
                     break;
@@ -359,15 +359,20 @@ namespace GameServer
                 Push(side, eventType, data);
         }
 
-        /// <summary>The event to the side's user (nothing for a bot side, only the end to a user who left).</summary>
         private void Push(MatchSide side, string eventType, JsonObject data)
+        {
+            Push(_server, _match, side, eventType, data);
+        }
+
+        /// <summary>The match's event to the side's user (nothing for a bot side, only the end to a user who left).</summary>
+        public static void Push(StandInServer server, MatchRecord match, MatchSide side, string eventType, JsonObject data)
         {
             if (side.IsBot || side.Left && eventType != "finished")
                 return;
 
-            int sent = _server.PushEvent(side.UserId.ToString(CultureInfo.InvariantCulture), Channel, eventType, data);
+            int sent = server.PushEvent(side.UserId.ToString(CultureInfo.InvariantCulture), Channel, eventType, data);
             if (sent == 0)
-                _server.WriteLog("match " + _match.MatchId + ": " + eventType + " not sent (user " + side.UserId + " has no connection subscribed to " + Channel + ")");
+                server.WriteLog("match " + match.MatchId + ": " + eventType + " not sent (user " + side.UserId + " has no connection subscribed to " + Channel + ")");
         }
     }
 }

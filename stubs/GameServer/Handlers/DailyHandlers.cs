@@ -151,9 +151,7 @@ namespace GameServer
                 return new JsonObject();
             }
 
-            JsonObject quest = Catalog.FindById(context.State.Catalog.DailyQuests, "questId", id);
-            if (quest == null)
-                throw new RpcException("Unknown quest");
+            JsonObject quest = Catalog.RequireById(context.State.Catalog.DailyQuests, "questId", id, "Unknown quest");
             int progress;
             user.QuestProgress.TryGetValue(id, out progress);
             if (user.QuestsCollected.Contains(id) || progress < Json.Int(quest["totalProgressPoints"], 1))

@@ -43,9 +43,7 @@ namespace GameServer
             TeamRecord team = RequireTeam(context);
             string type = RequireHealingType(context);
             int index = context.ParamInt("hospitalSlotIndex", 0);
-            JsonObject bed = Catalog.FindById(context.State.Catalog.HospitalBeds, "index", index);
-            if (bed == null)
-                throw new RpcException("Unknown bed");
+            JsonObject bed = Catalog.RequireById(context.State.Catalog.HospitalBeds, "index", index, "Unknown bed");
             string status = Json.Text(ReplyShapes.HealingSlot(context, team, type, bed)["status"]);
             if (status != "free")
                 throw new RpcException(status == "locked" ? "The bed is locked" : "The bed is busy");

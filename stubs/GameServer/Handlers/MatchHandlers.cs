@@ -181,8 +181,8 @@ namespace GameServer
             MatchSide other = match.Other(side);
             if (other.IsBot || other.Left)
                 MatchPlay.Finish(match, side);
-            else if (context.Server.PushEvent(other.UserId.ToString(), MatchRunner.Channel, "opponent_left_match", new JsonObject { ["matchId"] = match.MatchId }) == 0)
-                context.Server.WriteLog("match " + match.MatchId + ": opponent_left_match not sent (user " + other.UserId + " has no connection subscribed to " + MatchRunner.Channel + ")");
+            else
+                MatchRunner.Push(context.Server, match, other, "opponent_left_match", new JsonObject { ["matchId"] = match.MatchId });
             Monitor.PulseAll(context.State.Sync);
             return new JsonObject();
         }

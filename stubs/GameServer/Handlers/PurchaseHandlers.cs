@@ -20,9 +20,7 @@ namespace GameServer
         {
             UserRecord user = context.RequireUser();
             int boosterId = context.ParamInt("shopBoosterId", 0);
-            JsonObject booster = Catalog.FindById(context.State.Catalog.Boosters, "boosterId", boosterId);
-            if (booster == null)
-                throw new RpcException("Unknown booster");
+            JsonObject booster = Catalog.RequireById(context.State.Catalog.Boosters, "boosterId", boosterId, "Unknown booster");
             DateTime expires;
             if (user.BoosterExpiry.TryGetValue(boosterId, out expires) && expires > DateTime.UtcNow)
                 throw new RpcException("The booster is already running");

@@ -143,10 +143,8 @@ namespace GameServer
             if (element == null || Json.Int(element["id"], -1) < 0)
                 return null;
 
-            JsonObject item = Catalog.FindById(LogoItems(context, kind), "id", Json.Int(element["id"], -1));
-            if (item == null)
-                throw new RpcException("Unknown logo " + kind + " " + Json.Int(element["id"], -1));
-            return item;
+            int id = Json.Int(element["id"], -1);
+            return Catalog.RequireById(LogoItems(context, kind), "id", id, "Unknown logo " + kind + " " + id);
         }
 
         private static int LogoPart(TeamRecord team, string kind)
@@ -219,10 +217,7 @@ namespace GameServer
 
         private static JsonObject RequireFormPattern(RpcContext context, int id)
         {
-            JsonObject pattern = Catalog.FindById(context.State.Catalog.FormPatterns, "id", id);
-            if (pattern == null)
-                throw new RpcException("Unknown kit pattern " + id);
-            return pattern;
+            return Catalog.RequireById(context.State.Catalog.FormPatterns, "id", id, "Unknown kit pattern " + id);
         }
 
         #endregion Kit
@@ -301,9 +296,7 @@ namespace GameServer
         private JsonObject BuyFrame(RpcContext context)
         {
             UserRecord user = context.RequireUser();
-            JsonObject frame = Catalog.FindById(context.State.Catalog.Frames, "frameId", context.ParamInt("frameId", 0));
-            if (frame == null)
-                throw new RpcException("Unknown frame");
+            JsonObject frame = Catalog.RequireById(context.State.Catalog.Frames, "frameId", context.ParamInt("frameId", 0), "Unknown frame");
             if (ReplyShapes.OwnsFrame(user, frame))
                 throw new RpcException("The frame is already bought");
 
@@ -343,9 +336,7 @@ namespace GameServer
         {
             UserRecord user = context.RequireUser();
             int id = context.ParamInt("achievementId", 0);
-            JsonObject achievement = Catalog.FindById(context.State.Catalog.Achievements, "id", id);
-            if (achievement == null)
-                throw new RpcException("Unknown achievement");
+            JsonObject achievement = Catalog.RequireById(context.State.Catalog.Achievements, "id", id, "Unknown achievement");
 
             int collected;
             user.AchievementRewardsCollected.TryGetValue(id, out collected);
@@ -365,9 +356,7 @@ namespace GameServer
 
         private static JsonObject RequireAvatar(RpcContext context, int id)
         {
-            JsonObject avatar = Catalog.FindById(context.State.Catalog.Avatars, "avatarId", id);
-            if (avatar == null)
-                throw new RpcException("Unknown avatar");
+            JsonObject avatar = Catalog.RequireById(context.State.Catalog.Avatars, "avatarId", id, "Unknown avatar");
             return avatar;
         }
 

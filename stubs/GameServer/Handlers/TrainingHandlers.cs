@@ -161,9 +161,7 @@ namespace GameServer
         private static int RequireFreeGround(RpcContext context, TeamRecord team)
         {
             int index = context.ParamInt("trainingGroundIndex", 0);
-            JsonObject ground = Catalog.FindById(context.State.Catalog.TrainingGrounds, "index", index);
-            if (ground == null)
-                throw new RpcException("Unknown training ground");
+            JsonObject ground = Catalog.RequireById(context.State.Catalog.TrainingGrounds, "index", index, "Unknown training ground");
 
             int campLevel = context.State.Building(team, BuildingTypes.TrainingCamp).Level;
             string status = Json.Text(ReplyShapes.TrainingSlot(context, team, campLevel, ground)["status"]);

@@ -164,6 +164,15 @@ namespace GameServer
             return null;
         }
 
+        /// <summary>The item of that id; a refusal with the message when there is none.</summary>
+        public static JsonObject RequireById(IEnumerable<JsonObject> items, string key, int id, string message)
+        {
+            JsonObject item = FindById(items, key, id);
+            if (item == null)
+                throw new RpcException(message);
+            return item;
+        }
+
         public static JsonObject Find(IEnumerable<JsonObject> items, string key, string value)
         {
             foreach (JsonObject item in items)
