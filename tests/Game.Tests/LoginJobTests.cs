@@ -32,6 +32,12 @@ namespace Game.Tests
 			lock (_frames) return _frames.Exists(f => f.Contains(text));
 		}
 
+		protected override string Describe()
+		{
+			lock (_frames)
+				return base.Describe() + "\nstand-in:\n" + string.Join("\n", _frames.Skip(System.Math.Max(0, _frames.Count - 30)).Select(Shorten));
+		}
+
 		public override void Dispose()
 		{
 			FB.StandInReset();

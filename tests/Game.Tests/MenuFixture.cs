@@ -60,15 +60,8 @@ namespace Game.Tests
 		{
 			bool there = PlayerLoop.RunUntil(() => States.ActiveState is GameMenuState && Object.FindObjectOfType<GameMenuUIState>() != null
 				&& Object.FindObjectOfType<GameMenuUIBehaviour>() != null, seconds);
-			// Where the game stands when it does not get there: its state, its scenes and its last log lines.
 			if (!there)
-			{
-				string scenes = string.Join(", ", Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null)
-					.Select(g => g.name + (g.activeSelf ? "" : " (inactive)")));
-				lock (_log)
-					Xunit.Assert.True(there, "not at the game menu within " + seconds + " s: " + States.ActiveState + "; " + scenes + "\n"
-						+ string.Join("\n", _log.Skip(System.Math.Max(0, _log.Count - 80))));
-			}
+				Xunit.Assert.Fail("not at the game menu within " + seconds + " s" + Describe());
 			// The menu's panels fill in the frames after its state is set.
 			PlayerLoop.RunUntil(() => false, 1f);
 		}
@@ -86,6 +79,21 @@ namespace Game.Tests
 			T found = null;
 			WaitUntil(() => (found = Object.FindObjectOfType<T>()) != null, seconds);
 			return found;
+		}
+
+		/// <summary>Where the game stands: its state, its scenes and its last log lines.</summary>
+		protected override string Describe()
+		{
+			string scenes = string.Join(", ", Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null)
+				.Select(g => g.name + (g.activeSelf ? "" : " (inactive)")));
+			lock (_log)
+				return ": " + (States != null ? States.ActiveState : null) + "; " + scenes + "\n"
+					+ string.Join("\n", _log.Skip(System.Math.Max(0, _log.Count - 80)).Select(Shorten));
+		}
+
+		protected static string Shorten(string line)
+		{
+			return line.Length > 300 ? line.Substring(0, 300) + "..." : line;
 		}
 
 		private readonly List<string> _log = new List<string>();

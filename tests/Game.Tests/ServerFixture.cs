@@ -44,7 +44,14 @@ namespace Game.Tests
 		/// </summary>
 		protected void WaitUntil(Func<bool> condition, float seconds = 30f)
 		{
-			Xunit.Assert.True(PlayerLoop.RunUntil(condition, seconds), "condition not met within " + seconds + " s");
+			if (!PlayerLoop.RunUntil(condition, seconds))
+				Xunit.Assert.Fail("condition not met within " + seconds + " s" + Describe());
+		}
+
+		/// <summary>Where the game stands, for a wait that fails.</summary>
+		protected virtual string Describe()
+		{
+			return string.Empty;
 		}
 	}
 
