@@ -221,7 +221,7 @@ namespace Game.Tests
 			WaitFor<NewInviteBehaviour>();
 			PlayerLoop.RunUntil(() => false, 1f);
 			Server.MatchStepDelayMs = 200;
-			Server.MatchTimerSeconds = 5;
+			Server.MatchTimerSeconds = 12;
 			TapAndWait("click NewInviteBehaviour OnOk", () => States.ActiveState is CoinSceneState);
 			IUserGameData data = Object.FindObjectOfType<CoinSceneState>().DataController;
 			WaitUntil(() => data.Match.CurrentMatchData != null);
@@ -240,7 +240,8 @@ namespace Game.Tests
 
 		/// <summary>
 		/// The toss (the user's call or role when the panel asks), then the strategy screen's order,
-		/// the second innings', and ready. The timers from the role's on last the given seconds.
+		/// the second innings', and ready. The toss's timers, set before, outlast its result on the
+		/// screen (3 s) so the role's call is in time; the timers from the role's on last the given seconds.
 		/// </summary>
 		private void TossAndStrategy(InitializedMatchData match, int timerSeconds)
 		{
@@ -279,7 +280,7 @@ namespace Game.Tests
 		public void QuickMatchListsTheOnlineTeamsAndAnInvitedBotIsPlayedOverByOverToItsStatistics()
 		{
 			Server.MatchStepDelayMs = 200;
-			Server.MatchTimerSeconds = 5;
+			Server.MatchTimerSeconds = 12;
 			StartAtGameMenu();
 			OperatorConsole.Execute(Server, "user online 41");
 			TapAndWait("click GameMenuUIBehaviour OnQuickMatchButtonClicked", () => Logged("\"url\":\"get-friends-list\""));

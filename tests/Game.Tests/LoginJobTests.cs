@@ -132,7 +132,10 @@ namespace Game.Tests
 			// The resend button shows only after its cool-down; a resend locks it for another one.
 			RunUntil(() => resend.transform.localScale.x > 0.99f, 40f);
 			login.OnResendButtonClicked();
-			WaitUntil(() => !resend.interactable);
+			// The lock starts with the server's answer, which comes in real time.
+			WaitUntil(() => Logged("\"url\":\"resend-registration-email\""));
+			PlayerLoop.RunUntil(() => false, 2f);
+			Assert.False(resend.interactable);
 			RunUntil(() => resend.interactable, 40f);
 			Assert.True(Logged("\"url\":\"resend-registration-email\""));
 		}
