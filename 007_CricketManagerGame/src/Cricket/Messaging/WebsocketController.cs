@@ -392,7 +392,8 @@ namespace Cricket.Messaging
             // The callback is stored under a new request id. InvokeRpcCallback uses the id echoed
             // in the response to find it and removes it after one call.
             var requestId = GenerateRequestId().Id;
-            _requests[requestId] = new Callback(callback);
+            // The answers remove their callbacks on the socket's thread, so the table is locked.
+            lock (_requests) _requests[requestId] = new Callback(callback);
 
             var submitData = new JSONClass();
             submitData["action"] = this[EWebSocketActionType.Rpc];
@@ -828,10 +829,16 @@ namespace Cricket.Messaging
                 _popupController = _popupController ?? ResolveDependency<IPopup>();
                 MaintenanceProcessor(_popupController);
             }
-            else if (_requests.ContainsKey(requestId))
+            else
             {
-                ExecuteCallbackInMainThread(_requests[requestId], response);
-                _requests.Remove(requestId);
+                lock (_requests)
+                {
+                    if (_requests.ContainsKey(requestId))
+                    {
+                        ExecuteCallbackInMainThread(_requests[requestId], response);
+                        _requests.Remove(requestId);
+                    }
+                }
             }
         }
 
