@@ -93,14 +93,15 @@ namespace Game.Tests
 
 		protected static string Shorten(string line)
 		{
-			return line.Length > 300 ? line.Substring(0, 300) + "..." : line;
+			return line.Length > 700 ? line.Substring(0, 700) + "..." : line;
 		}
 
 		private readonly List<string> _log = new List<string>();
 
 		private void OnException(string condition, string stackTrace, LogType type)
 		{
-			lock (_log) _log.Add(System.DateTime.Now.ToString("mm:ss.fff ") + condition);
+			lock (_log) _log.Add(System.DateTime.Now.ToString("mm:ss.fff ") + condition
+				+ (type == LogType.Exception ? "\n" + string.Join("\n", stackTrace.Split('\n').Take(4)) : ""));
 			if (type == LogType.Exception)
 				Exceptions.Add(condition + "\n" + stackTrace);
 		}
