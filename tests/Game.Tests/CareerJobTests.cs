@@ -153,7 +153,7 @@ namespace Game.Tests
 		private void TapAndWait(string line, Func<bool> result, float settle = 1f)
 		{
 			Tap(line);
-			Assert.True(PlayerLoop.RunUntil(result, 15f), line);
+			WaitUntil(result, 15f, line);
 			PlayerLoop.RunUntil(() => false, settle);
 		}
 

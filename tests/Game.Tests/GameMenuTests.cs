@@ -36,15 +36,15 @@ namespace Game.Tests
 			{
 				Tap(screen.Item1);
 				// A root screen replaces the menu's state; the settings are a sub-state of the menu.
-				Assert.True(PlayerLoop.RunUntil(() => screen.Item2.IsInstanceOfType(States.ActiveState) || UnityEngine.Object.FindObjectOfType(screen.Item2) != null, 30f), screen.Item1);
+				WaitUntil(() => screen.Item2.IsInstanceOfType(States.ActiveState) || UnityEngine.Object.FindObjectOfType(screen.Item2) != null, 30f, screen.Item1);
 				string view = screen.Item3.Split(' ')[1];
-				Assert.True(PlayerLoop.RunUntil(() => { try { Tap("views"); return Output.ToString().Contains("> " + view + ":"); } finally { Output.GetStringBuilder().Clear(); } }, 30f), view);
+				WaitUntil(() => { try { Tap("views"); return Output.ToString().Contains("> " + view + ":"); } finally { Output.GetStringBuilder().Clear(); } }, 30f, view);
 				// The screen's views are shown, and filled, before the player taps back.
 				PlayerLoop.RunUntil(() => false, 3f);
 				Assert.True(Exceptions.Count == 0, screen.Item1 + ": " + string.Join("\n", Exceptions));
 
 				Tap(screen.Item3);
-				Assert.True(PlayerLoop.RunUntil(() => States.ActiveState is GameMenuState && UnityEngine.Object.FindObjectOfType<GameMenuUIBehaviour>() != null, 30f), screen.Item3);
+				WaitUntil(() => States.ActiveState is GameMenuState && UnityEngine.Object.FindObjectOfType<GameMenuUIBehaviour>() != null, 30f, screen.Item3);
 				PlayerLoop.RunUntil(() => false, 1f);
 				Assert.True(Exceptions.Count == 0, screen.Item3 + ": " + string.Join("\n", Exceptions));
 			}

@@ -42,10 +42,10 @@ namespace Game.Tests
 		/// Runs real-time frames until the condition holds, as the player runs while it waits on the
 		/// network.
 		/// </summary>
-		protected void WaitUntil(Func<bool> condition, float seconds = 30f)
+		protected void WaitUntil(Func<bool> condition, float seconds = 30f, string what = null)
 		{
 			if (!PlayerLoop.RunUntil(condition, seconds))
-				Xunit.Assert.Fail("condition not met within " + seconds + " s" + Describe());
+				Xunit.Assert.Fail((what ?? "condition") + " not met within " + seconds + " s" + Describe());
 		}
 
 		/// <summary>Where the game stands, for a wait that fails.</summary>

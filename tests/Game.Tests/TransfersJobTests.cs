@@ -24,10 +24,10 @@ namespace Game.Tests
 			return (T)view.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
 		}
 
-		private static T WaitForView<T>() where T : MonoBehaviour
+		private T WaitForView<T>() where T : MonoBehaviour
 		{
 			T view = null;
-			Assert.True(PlayerLoop.RunUntil(() => (view = Object.FindObjectOfType<T>()) != null, 15f));
+			WaitUntil(() => (view = Object.FindObjectOfType<T>()) != null, 15f, typeof(T).Name);
 			return view;
 		}
 
