@@ -133,6 +133,9 @@ namespace GameServer
                 var http = new HttpServer(IPAddress.Loopback, _port);
                 http.Log.Level = LogLevel.Fatal;
                 http.WaitTime = TimeSpan.FromSeconds(1);
+                // A session ends when its client closes it: the periodic sweep closed live ones whose
+                // answer to its ping came later than the wait time on a busy machine.
+                http.KeepClean = false;
                 http.OnGet += OnHttpGet;
                 http.AddWebSocketService<StandInSession>(cWebSocketPath, session => session.Attach(this));
                 http.Start();

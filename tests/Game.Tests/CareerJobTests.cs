@@ -150,7 +150,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>A tap, then its result; then the screen's animations play out, as before the next tap.</summary>
-		private void TapAndWait(string line, Func<bool> result, float settle = 1f)
+		private void TapAndWait(string line, Func<bool> result, float settle = 2f)
 		{
 			Tap(line);
 			WaitUntil(result, 15f, line);
