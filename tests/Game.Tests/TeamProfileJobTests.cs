@@ -258,9 +258,9 @@ namespace Game.Tests
 			StartAtGameMenu();
 			Type("click GameMenuUIBehaviour OnCareerButtonClicked");
 			WaitFor<CareerScheduleBehaviour>();
-			PlayerLoop.RunUntil(() => false, 1f);
+			PlayerLoop.RunUntil(() => false, 2f);
 			Type("click CareerSceneBehaviour OnToggleClicked 1");
-			WaitUntil(() => Data.CareerGroups != null);
+			WaitUntil(() => Data.CareerGroups != null && View<CareerGroupBehaviour>() != null);
 			PlayerLoop.RunUntil(() => false, 1f);
 
 			// The table's first team (Riverside Hawks, 10 points) opens its user's information.
