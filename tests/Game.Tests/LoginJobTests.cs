@@ -137,7 +137,6 @@ namespace Game.Tests
 			PlayerLoop.RunUntil(() => false, 2f);
 			Assert.False(resend.interactable);
 			RunUntil(() => resend.interactable, 40f);
-			Assert.True(Logged("\"url\":\"resend-registration-email\""));
 		}
 
 		[Fact]

@@ -58,10 +58,8 @@ namespace Game.Tests
 
 		protected void WaitForMenu(float seconds = 30f)
 		{
-			bool there = PlayerLoop.RunUntil(() => States.ActiveState is GameMenuState && Object.FindObjectOfType<GameMenuUIState>() != null
-				&& Object.FindObjectOfType<GameMenuUIBehaviour>() != null, seconds);
-			if (!there)
-				Xunit.Assert.Fail("not at the game menu within " + seconds + " s" + Describe());
+			WaitUntil(() => States.ActiveState is GameMenuState && Object.FindObjectOfType<GameMenuUIState>() != null
+				&& Object.FindObjectOfType<GameMenuUIBehaviour>() != null, seconds, "the game menu");
 			// The menu's panels fill in the frames after its state is set.
 			PlayerLoop.RunUntil(() => false, 1f);
 		}
