@@ -355,7 +355,7 @@ namespace CricketManager.Game
 			else  
 			{
 				_exitPopup = _parentSubState.PopupController.ShowMessageBox(
-					ENotificationType.ExitPopup, _parentSubState.ExitButtonNotificationHandler, string.Empty);
+					ENotificationType.ExitPopup, button => { _exitPopup = null; _parentSubState.ExitButtonNotificationHandler(button); }, string.Empty);
 			}
 		}
         #endregion

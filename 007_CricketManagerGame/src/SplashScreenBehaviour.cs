@@ -54,7 +54,9 @@ namespace CricketManager.Game
         private IEnumerator Loader()
         {
             // Ends once the fill passes 0.99, since the eased step only approaches the target and
-            // would take very long to reach 1.0 exactly.
+            // would take very long to reach 1.0 exactly. The bar starts empty, so only the
+            // completion's target of 1.0 ends it.
+            _progressBar.fillAmount = 0f;
             while (_progressBar.fillAmount <= cProgressPrecision)
             {
                 if (_progress != null)

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using CricketManager.Game;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
@@ -54,6 +55,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheLoadingScreenEndsOnlyOnceTheUserDataHasComeBack()
+		{
+			// The server answers the user's information late; the menu opens with it, not before.
+			Server.Log = line => { if (line.Contains("<- ") && line.Contains("get-user-info")) Thread.Sleep(1500); };
+			StartAtGameMenu();
+			Assert.True(Exceptions.Count == 0, string.Join("\n", Exceptions));
+		}
+
+		[Fact]
 		public void ExitPopupHandsBackTheButtonPressed()
 		{
 			StartGame();
@@ -63,6 +73,13 @@ namespace Game.Tests
 			Object.FindObjectOfType<LoginScreenBehaviour>().OnExit();
 			WaitUntil(() => Object.FindObjectOfType<ExitPopupBehaviour>() != null);
 			Assert.IsType<CricketPopupState>(States.ActiveState);
+
+			// Its Cancel closes it and the screen stays; the next exit opens it again.
+			Object.FindObjectOfType<ExitPopupBehaviour>().OnCancel();
+			WaitUntil(() => Object.FindObjectOfType<ExitPopupBehaviour>() == null && States.ActiveState is LoginSceneState);
+			Object.FindObjectOfType<LoginScreenBehaviour>().OnExit();
+			WaitUntil(() => Object.FindObjectOfType<ExitPopupBehaviour>() != null);
+			Assert.Empty(Exceptions);
 
 			// Its Ok is the yes that quits the game.
 			Object.FindObjectOfType<ExitPopupBehaviour>().OnOk();
