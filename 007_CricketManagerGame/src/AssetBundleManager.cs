@@ -10,13 +10,15 @@ namespace CricketManager.Game
     /// <summary>
     /// The resources of the bundles that the server lists, as they were unzipped into the source
     /// folder: the folder named like the manifest holds the manifest (one bundle name a line) and a
-    /// folder per bundle, whose files are its assets by name. Images load as textures and text as
-    /// text assets; other assets are the engine's resources of that name.
+    /// folder per bundle, whose files are its assets by name. Images load as textures, text as
+    /// text assets and a prefab's file as its objects; other assets are the engine's resources of
+    /// that name.
     /// </summary>
     public class AssetBundleManager : MonoBehaviour, IResourcesManager
     {
         #region Constants
         private const string cServiceObjectName = "Asset bundle manager";
+        private const string cPrefabHolderName = "Bundle prefabs";
         #endregion
 
         #region Variables
@@ -24,6 +26,7 @@ namespace CricketManager.Game
         private string _bundlesFolder = string.Empty;
         private readonly HashSet<string> _bundles = new HashSet<string>();
         private readonly Dictionary<string, Object> _loadedAssets = new Dictionary<string, Object>();
+        private GameObject _prefabHolder;
         #endregion
 
         public static IResourcesManager CreateAssetBundleManager(GameObject root)
@@ -114,6 +117,10 @@ namespace CricketManager.Game
             {
                 asset = new TextAsset(File.ReadAllText(filePath)) { name = assetName } as T;
             }
+            else if (filePath != null && typeof(T) == typeof(GameObject))
+            {
+                asset = BuildPrefab(File.ReadAllLines(filePath)) as T;
+            }
             else
             {
                 asset = Resources.Load<T>(assetBundleName + "/" + assetName);
@@ -126,6 +133,49 @@ namespace CricketManager.Game
 
             _loadedAssets[key] = asset;
             return asset;
+        }
+
+        /// <summary>
+        /// A prefab from its file: one object a line, its path from the root, a colon and its
+        /// components by type name ("ShareBox/Panel/TitleText: Text"); a parent comes before its
+        /// children, and lines starting with '#' are comments. It is kept under an inactive holder,
+        /// so that only its clones wake.
+        /// </summary>
+        private GameObject BuildPrefab(string[] lines)
+        {
+            if (_prefabHolder == null)
+            {
+                _prefabHolder = new GameObject(cPrefabHolderName);
+                _prefabHolder.SetActive(false);
+                _prefabHolder.transform.SetParent(transform);
+            }
+
+            var objects = new Dictionary<string, GameObject>();
+            GameObject root = null;
+            foreach (string line in lines)
+            {
+                int colon = line.IndexOf(':');
+                if (line.TrimStart().StartsWith("#") || colon < 0)
+                    continue;
+
+                string path = line.Substring(0, colon).Trim();
+                int slash = path.LastIndexOf('/');
+                var go = new GameObject(path.Substring(slash + 1));
+                go.transform.SetParent(slash < 0 ? _prefabHolder.transform : objects[path.Substring(0, slash)].transform, false);
+                foreach (string typeName in line.Substring(colon + 1).Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    Type type = typeof(Component).Assembly.GetType("UnityEngine." + typeName)
+                        ?? typeof(UnityEngine.UI.Image).Assembly.GetType("UnityEngine.UI." + typeName);
+                    if (type != null)
+                        go.AddComponent(type);
+                    else
+                        Debug.LogWarningFormat("[AssetBundleManager] Unknown component '{0}' in a prefab", typeName);
+                }
+                objects[path] = go;
+                root = root ?? go;
+            }
+
+            return root;
         }
 
         /// <summary>

@@ -85,7 +85,7 @@ namespace Player
                     Click(FindView(words[1]), words[2], words.Skip(3).ToArray());
                     break;
                 case "press":
-                    Press(words[1]);
+                    Press(string.Join(" ", words.Skip(1)));
                     break;
                 case "slide":
                     Slide(words[1], words[2]);

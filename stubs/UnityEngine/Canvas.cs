@@ -12,6 +12,14 @@ namespace UnityEngine
             ((RectTransform)transform).sizeDelta = new Vector2(Screen.width, Screen.height);
         }
 
+        // A scene's canvas draws with the scene's camera: a blank canvas carries one.
+        internal override void OnPlaceholder()
+        {
+            GameObject camera = new GameObject("Camera");
+            camera.transform.SetParent(transform, false);
+            worldCamera = camera.AddComponent<Camera>();
+        }
+
         public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
         public Camera worldCamera { get; set; }
         public float planeDistance { get; set; } = 100f;

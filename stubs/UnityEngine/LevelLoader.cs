@@ -192,8 +192,7 @@ namespace UnityEngine
             root.AddComponent<Canvas>();
             root.AddComponent<UI.CanvasScaler>();
             root.AddComponent<UI.GraphicRaycaster>();
-            // The canvas draws with the scene's camera.
-            root.GetComponent<Canvas>().worldCamera = Child(root, "Camera").AddComponent<Camera>();
+            root.GetComponent<Canvas>().OnPlaceholder();
             Type viewType = FindViewType(sceneName + "Behaviour");
             if (viewType != null)
             {

@@ -51,8 +51,12 @@ namespace Game.Tests
 
 			Tap("press _purchaseButton");
 			WaitUntil(() => Data.UserFinance.ConfirmedContractSharePopupInfo != null);
-			WaitFor<ShareBoxFix>();
+			// Its share popup, from the bundle's share box, shows the reply's title; its close button closes it.
+			ShareBoxFix box = WaitFor<ShareBoxFix>();
+			WaitUntil(() => box.GetComponentsInChildren<Text>().Any(t => t.name == "TitleText" && t.text == "New sponsor"));
 			Assert.True(Data.AvailableContracts[0].Purchased);
+			Tap("press Close button");
+			WaitUntil(() => Object.FindObjectOfType<ShareBoxFix>() == null);
 
 			// The second contract signed, none is left to sign: update_mark_counters hides the badge.
 			PlayerLoop.RunUntil(() => false, 2f);

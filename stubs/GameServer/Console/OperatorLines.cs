@@ -166,6 +166,7 @@ namespace GameServer
                 ["title"] = title,
                 ["description"] = description,
                 ["shareImageUrl"] = server.HttpUrl + "images/" + image,
+                ["titleForApp"] = title,
             };
         }
     }

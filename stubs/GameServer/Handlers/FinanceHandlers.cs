@@ -61,7 +61,7 @@ namespace GameServer
             Signed(user)[Json.Int(contract["id"], 0)] = DateTime.UtcNow;
             PushMarkCounters(context, user);
             string name = Json.Text(contract["name"]) ?? string.Empty;
-            return new JsonObject { ["sharePopupInfo"] = SharePopup(context, "New sponsor", name + ": " + Json.Text(contract["description"]), Json.Text(contract["logo"])) };
+            return new JsonObject { ["sharePopupInfo"] = ReplyShapes.SharePopup(context, "New sponsor", name + ": " + Json.Text(contract["description"]), Json.Text(contract["logo"])) };
         }
 
         /// <summary>decline-contract {id, token}: an offered contract leaves the list; pushes update_mark_counters.</summary>

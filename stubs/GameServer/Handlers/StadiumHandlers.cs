@@ -79,7 +79,7 @@ namespace GameServer
             return new JsonObject
             {
                 ["buildingInfo"] = info,
-                ["sharePopupInfo"] = ReplyShapes.SharePopup("Upgrade complete", Json.Text(info["name"]) + " is now level " + building.Level),
+                ["sharePopupInfo"] = ReplyShapes.SharePopup(context, "Upgrade complete", Json.Text(info["name"]) + " is now level " + building.Level, type + "-" + building.Level + ".png"),
             };
         }
 
@@ -114,7 +114,7 @@ namespace GameServer
             return new JsonObject
             {
                 ["buildingInfo"] = info,
-                ["sharePopupInfo"] = ReplyShapes.SharePopup("Upgrade started", Json.Text(info["name"]) + " is being upgraded"),
+                ["sharePopupInfo"] = ReplyShapes.SharePopup(context, "Upgrade started", Json.Text(info["name"]) + " is being upgraded", type + "-" + building.Level + ".png"),
             };
         }
 

@@ -136,7 +136,7 @@ namespace GameServer
             player.IsOnTraining = false;
             return new JsonObject
             {
-                ["sharePopupInfo"] = ReplyShapes.SharePopup("Training complete", player.FirstName + " " + player.LastName + " trained " + learnt),
+                ["sharePopupInfo"] = ReplyShapes.SharePopup(context, "Training complete", player.FirstName + " " + player.LastName + " trained " + learnt, player.Avatar),
                 ["playerInfo"] = ReplyShapes.Player(context, player),
             };
         }

@@ -110,7 +110,7 @@ namespace GameServer
             player.TeamId = team.TeamId;
             player.IsActive = true;
             PushBalance(context, user);
-            return new JsonObject { ["sharePopupInfo"] = SharePopup(context, "New player", FullName(player) + " joins " + team.Name, player.Avatar) };
+            return new JsonObject { ["sharePopupInfo"] = ReplyShapes.SharePopup(context, "New player", FullName(player) + " joins " + team.Name, player.Avatar) };
         }
 
         /// <summary>sell-free-agent {playerId, token}: the team's player leaves to the free agents for his soft cost.</summary>
@@ -149,7 +149,7 @@ namespace GameServer
                 lot.Player.IsActive = true;
 
                 JsonObject won = AuctionItem(context, lot);
-                won["sharePopupInfo"] = SharePopup(context, "Lot won", FullName(lot.Player) + " joins " + winner.Name, lot.Player.Avatar);
+                won["sharePopupInfo"] = ReplyShapes.SharePopup(context, "Lot won", FullName(lot.Player) + " joins " + winner.Name, lot.Player.Avatar);
                 context.Server.PushEvent(best.User.UserId.ToString(), AuctionChannel, "lot_won", won);
                 PushBalance(context, best.User);
                 if (seller != null)
@@ -198,18 +198,6 @@ namespace GameServer
                 ["bets"] = bets,
                 ["isFinished"] = lot.IsFinished,
                 ["isEmpty"] = false,
-            };
-        }
-
-        /// <summary>SharePopupInfo (003): title, description, shareImageUrl, titleForApp.</summary>
-        private static JsonObject SharePopup(RpcContext context, string title, string description, string image)
-        {
-            return new JsonObject
-            {
-                ["title"] = title,
-                ["description"] = description,
-                ["shareImageUrl"] = ReplyShapes.ImageUrl(context, image),
-                ["titleForApp"] = title,
             };
         }
 

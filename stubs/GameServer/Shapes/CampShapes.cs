@@ -127,9 +127,16 @@ namespace GameServer
             };
         }
 
-        public static JsonObject SharePopup(string title, string description)
+        /// <summary>SharePopupInfo (003): title, description, shareImageUrl, titleForApp.</summary>
+        public static JsonObject SharePopup(RpcContext context, string title, string description, string image)
         {
-            return new JsonObject { ["title"] = title, ["description"] = description, ["shareImageUrl"] = string.Empty };
+            return new JsonObject
+            {
+                ["title"] = title,
+                ["description"] = description,
+                ["shareImageUrl"] = ImageUrl(context, image),
+                ["titleForApp"] = title,
+            };
         }
 
         private static JsonObject HospitalBed(HealingRecord healing)
