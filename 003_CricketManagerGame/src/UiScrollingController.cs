@@ -95,13 +95,14 @@ namespace CricketManager.Game
 			LeftMove, Show, Hide, Closing, Ending, EntryAnimation, AppearanceAnimation,
 			AnimationStartShowUi, StartAnimation, EndAnimation, OnEndAnimation, TRANSITION,
 			ANIMATION_VIA_PARENT, SceneStarting, SceneEnded, ElementsDown, OnHolding, DragEnd,
-			SnapAnimation, FullScreen,
+			SnapAnimation,
 
 			// The list's own states under the names some screens use
 			Iddle = Idle, IDLE = Idle, ForceIddle = Idle, AnimationIdle = Idle, IdleMove = Idle,
 			None = Idle, NONE = Idle, Active = Idle, Listening = Idle, INTERACTABLE = Idle,
 			ElementOpening = OpeningContent,
-			ContentOpened = ViewingContent, Opened = ViewingContent, OpenedElementContent = ViewingContent
+			ContentOpened = ViewingContent, Opened = ViewingContent, OpenedElementContent = ViewingContent,
+			FullScreen = ViewingContent
 		}
 		#endregion
 		#region Properties

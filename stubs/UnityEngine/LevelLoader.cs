@@ -253,29 +253,30 @@ namespace UnityEngine
             return t.Namespace != null && (t.Namespace == "UnityEngine" || t.Namespace.StartsWith("UnityEngine."));
         }
 
-        private static void FillFields(object target, GameObject owner, int depth)
+        // inRow: the fields of a row container, whose objects sit in its row object.
+        private static void FillFields(object target, GameObject owner, int depth, bool inRow = false)
         {
             foreach (FieldInfo f in SerializedFields(target.GetType()))
             {
                 // A collection that the scene would fill counts as unset while it is empty.
                 object current = f.GetValue(target);
                 if (current != null && !((current is Array || current is System.Collections.IList) && ((System.Collections.ICollection)current).Count == 0)) continue;
-                object value = Placeholder(f.FieldType, f.Name, owner, depth);
+                object value = Placeholder(f.FieldType, f.Name, owner, depth, inRow);
                 if (value != null) f.SetValue(target, value);
             }
         }
 
-        private static object Placeholder(Type type, string fieldName, GameObject owner, int depth)
+        private static object Placeholder(Type type, string fieldName, GameObject owner, int depth, bool inRow = false)
         {
             if (type == typeof(string)) return string.Empty;
             if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
             {
                 Type elementType = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
                 // Elements that cannot be made blank leave it empty.
-                object first = Placeholder(elementType, fieldName, owner, depth);
+                object first = Placeholder(elementType, fieldName, owner, depth, inRow);
                 Array elements = Array.CreateInstance(elementType, first != null || elementType.IsValueType ? BlankElements : 0);
                 for (int i = 0; i < elements.Length; i++)
-                    elements.SetValue(i == 0 ? first : Placeholder(elementType, fieldName, owner, depth), i);
+                    elements.SetValue(i == 0 ? first : Placeholder(elementType, fieldName, owner, depth, inRow), i);
                 return type.IsArray ? elements : Activator.CreateInstance(type, elements);
             }
             if (type == typeof(AnimationCurve)) return new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f));
@@ -284,14 +285,14 @@ namespace UnityEngine
             // An object a view refers to is a UI element of its canvas: a blank image.
             if (type == typeof(GameObject))
             {
-                GameObject element = Child(Holder(owner, fieldName), fieldName);
+                GameObject element = Child(inRow ? owner : Holder(owner, fieldName), fieldName);
                 element.AddComponent<UI.Image>();
                 return element;
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
-                GameObject child = Child(Holder(owner, fieldName), fieldName);
+                GameObject child = Child(inRow ? owner : Holder(owner, fieldName), fieldName);
                 // The object wakes once its component's fields are filled.
                 child._activeSelf = false;
                 Component c = child.AddComponent(type);
@@ -306,14 +307,24 @@ namespace UnityEngine
             if (type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null && depth + 1 < MaxDepth)
             {
                 object instance = Activator.CreateInstance(type);
-                FillFields(instance, owner, depth + 1);
+                // A row container: its first object is the row, and its other objects sit in the
+                // row, as a scene's row holds them.
+                FieldInfo row = owner == null ? null : SerializedFields(type).FirstOrDefault(f => f.FieldType == typeof(GameObject));
+                if (row != null)
+                {
+                    GameObject rowObject = (GameObject)Placeholder(typeof(GameObject), row.Name, owner, depth + 1, inRow);
+                    row.SetValue(instance, rowObject);
+                    FillFields(instance, rowObject, depth + 1, true);
+                }
+                else
+                    FillFields(instance, owner, depth + 1);
                 return instance;
             }
             return null;
         }
 
         // Each field's object sits in a panel of its own, as a scene groups its elements, so that
-        // code that shows or hides an element's parent touches that element only.
+        // code that shows or hides an element's parent touches that element only (but in a row).
         private static GameObject Holder(GameObject owner, string fieldName)
         {
             return Child(owner, fieldName + " panel");

@@ -7,6 +7,7 @@ using PrineFen.Foundation.Unity;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -248,6 +249,62 @@ namespace Game.Tests
 			// Clear all empties the open tab's category.
 			Type("click MailRootBehaviour OnClearAllMailClicked");
 			WaitUntil(() => Sent("clear-messages") && Letters(ELetterCategory.Offers) == null);
+		}
+
+		/// <summary>The proposal's price raised while its "+" is held, in steps of 10 each quarter second.</summary>
+		private void HoldPricePlus(float seconds)
+		{
+			Type("click MailContactsBehaviour OnProposalPriceDown True");
+			PlayerLoop.RunUntil(() => false, seconds);
+			Type("click MailContactsBehaviour OnProposalPriceUp");
+		}
+
+		private IEnumerable<MailContactsItem> Offers()
+		{
+			return Letters(ELetterCategory.Offers).Select(l => (MailContactsItem)l.ContentParams[ELetterParamType.ItemData]);
+		}
+
+		[Fact]
+		public void OffersToAFriendGoOutFromTheMailContacts()
+		{
+			Type("click GameMenuUIBehaviour OnMailButtonClicked");
+			WaitUntil(() => Object.FindObjectOfType<MailTeamBehaviour>() != null, 30f);
+			RunFrames(20);
+			Type("click MailRootBehaviour OnToggleClicked True 2");
+			WaitUntil(() => Object.FindObjectOfType<MailContactsBehaviour>() != null && Data.Friends != null, 30f);
+			RunFrames(40);
+			Type("click MailContactsBehaviour OnFilterToggleClicked 1");
+			PlayerLoop.RunUntil(() => false, 2f);
+			int[] known = Offers().Select(o => o.OfferId).ToArray();
+			System.Func<ELetterType, MailContactsItem> sent = type => Offers().FirstOrDefault(o => o.LetterType == type && !known.Contains(o.OfferId));
+
+			// A friend's buy button lists his players; one is chosen. At the price of 0 the server refuses.
+			Type("click MailContactsBehaviour OnBuyButtonClicked _buyButton");
+			WaitUntil(() => Data.Friends[0].Players != null && Object.FindObjectsOfType<Button>().Any(b => b.name == "_referencePlayer(Clone)"));
+			PlayerLoop.RunUntil(() => false, 1f);
+			Type("press _referencePlayer(Clone)");
+			PlayerLoop.RunUntil(() => false, 1f);
+			Type("click MailContactsBehaviour OnProposalClicked");
+			WaitUntil(() => Logged("The price must be above zero"));
+
+			// With the price raised, the offer goes out and shows among the letters.
+			HoldPricePlus(0.6f);
+			Type("click MailContactsBehaviour OnProposalClicked");
+			WaitUntil(() => Sent("send-transfer-buy-offer", 2) && sent(ELetterType.Buy) != null, 30f);
+			Assert.Equal(Data.Friends[0].Players[0].PlayerId, sent(ELetterType.Buy).PlayerId);
+			Assert.True(sent(ELetterType.Buy).Price > 0);
+
+			// The sell button lists the user's own players: one is offered to the friend.
+			PlayerLoop.RunUntil(() => false, 2f);
+			Type("click MailContactsBehaviour OnSellButtonClicked _sellButton");
+			PlayerLoop.RunUntil(() => false, 1f);
+			Type("press _referencePlayer(Clone)");
+			PlayerLoop.RunUntil(() => false, 1f);
+			HoldPricePlus(0.6f);
+			Type("click MailContactsBehaviour OnProposalClicked");
+			WaitUntil(() => sent(ELetterType.Sale) != null, 30f);
+			Assert.Contains(Data.UserPlayers, p => p.PlayerId == sent(ELetterType.Sale).PlayerId);
+			Assert.True(Exceptions.Count == 0, string.Join("\n", Exceptions));
 		}
 
 		[Fact]

@@ -146,8 +146,14 @@ namespace Game.Tests
 			WaitUntil(() => message.text.Contains("enough money"));
 			Assert.Equal(boosters, Data.UserBalance.Boosters);
 
+			// Bought for coins: the list is fetched again without him, then his share popup opens.
+			var agentsView = Object.FindObjectOfType<TransfersAgentsBehaviour>();
+			PlayerInfo bought = Field<PlayerInfo>(agentsView, "_selectedItem");
 			Tap("click TransfersAgentsBehaviour OnFreeAgentButtonClicked false");
 			WaitUntil(() => Data.UserBalance.Coins < coins);
+			WaitFor<ShareBoxFix>();
+			Assert.DoesNotContain(Field<PlayerInfo[]>(agentsView, "_allPlayers"), p => p.PlayerId == bought.PlayerId);
+			Assert.True(Exceptions.Count == 0, string.Join("\n", Exceptions));
 			Tap("click TransfersAgentsBehaviour OnUiElementClicked 0 0");
 			Tap("click TransfersAgentsBehaviour OnFreeAgentButtonClicked true");
 			WaitUntil(() => Data.UserBalance.Boosters < boosters);

@@ -275,7 +275,9 @@ namespace GameServer
         /// </summary>
         private void At(DateTime utc, Func<bool> due, int userId, string eventType, Func<JsonObject> data)
         {
-            long delay = Math.Max(0L, (long)(utc - DateTime.UtcNow).TotalMilliseconds);
+            // Never before its time (rounded up, and a millisecond over): the state tells an ended
+            // action by the wall clock, which a reply read right after the event must agree with.
+            long delay = Math.Max(0L, (long)Math.Ceiling((utc - DateTime.UtcNow).TotalMilliseconds) + 1);
             Timer timer = null;
             timer = new Timer(_ =>
             {
