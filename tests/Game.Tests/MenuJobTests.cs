@@ -337,7 +337,9 @@ namespace Game.Tests
 			WaitUntil(() => Object.FindObjectOfType<SettingsBehaviour>() != null && Object.FindObjectOfType<SettingsState>() != null, 30f);
 			RunFrames(20);
 			Type("click SettingsBehaviour OnFeedbackButtonClick", "type SettingsBehaviour _feedbackText Great game", "click SettingsBehaviour OnSendFeedbackClicked");
-			WaitUntil(() => Sent("send-feedback"));
+			var settings = UnityDependencyResolver.Resolve<IUserSettings>(Object.FindObjectOfType<UnityAppStateManager>().gameObject);
+			string nextFeedbackTime;
+			WaitUntil(() => settings.GetValue("nextFeedbackTime", out nextFeedbackTime));
 			RunFrames(20);
 
 			// The code's cool-down: a second feedback is refused on the client, nothing is sent.
