@@ -245,6 +245,10 @@ namespace Game.Tests
 			var offer = (MailContactsItem)Letters(ELetterCategory.Offers)[0].ContentParams[ELetterParamType.ItemData];
 			Type("click MailContactsBehaviour OnInitUiElementContent 0", "click MailContactsBehaviour OnProposalClicked");
 			WaitUntil(() => Sent("send-offer-response") && Data.UserPlayers != null && Data.UserPlayers.Any(p => p.PlayerId == offer.PlayerId));
+			// Its share popup shows the reply's title.
+			ShareBoxFix box = WaitFor<ShareBoxFix>();
+			WaitUntil(() => box.GetComponentsInChildren<Text>().Any(t => t.name == "TitleText" && t.text == "Transfer"));
+			Tap("press Close button");
 
 			// Clear all empties the open tab's category.
 			Type("click MailRootBehaviour OnClearAllMailClicked");

@@ -33,12 +33,8 @@ namespace GameServer
                 ["bonus"] = new JsonObject
                 {
                     ["dailyBonusInfo"] = new JsonArray { new JsonObject { ["amount"] = user.LoginBonusAmount } },
-                    ["sharePopupInfo"] = new JsonObject
-                    {
-                        ["title"] = Json.Text(bonus["shareTitle"]) ?? string.Empty,
-                        ["description"] = Json.Text(bonus["shareDescription"]) ?? string.Empty,
-                        ["shareImageUrl"] = ReplyShapes.ImageUrl(context, Json.Text(bonus["shareImage"])),
-                    },
+                    ["sharePopupInfo"] = ReplyShapes.SharePopup(context, Json.Text(bonus["shareTitle"]) ?? string.Empty,
+                        Json.Text(bonus["shareDescription"]) ?? string.Empty, Json.Text(bonus["shareImage"])),
                 },
             };
         }

@@ -170,12 +170,7 @@ namespace GameServer
 
                 return new JsonObject
                 {
-                    ["sharePopupInfo"] = new JsonObject
-                    {
-                        ["title"] = "Transfer",
-                        ["description"] = buyer.DisplayName + " bought " + player.FirstName + " " + player.LastName,
-                        ["shareImageUrl"] = ReplyShapes.ImageUrl(context, player.Avatar),
-                    },
+                    ["sharePopupInfo"] = ReplyShapes.SharePopup(context, "Transfer", buyer.DisplayName + " bought " + player.FirstName + " " + player.LastName, player.Avatar),
                 };
             }
 
