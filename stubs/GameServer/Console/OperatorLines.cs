@@ -161,13 +161,7 @@ namespace GameServer
 
         private static JsonObject ShareInfo(StandInServer server, string title, string description, string image)
         {
-            return new JsonObject
-            {
-                ["title"] = title,
-                ["description"] = description,
-                ["shareImageUrl"] = server.HttpUrl + "images/" + image,
-                ["titleForApp"] = title,
-            };
+            return ReplyShapes.SharePopup(new RpcContext(server, "console", null, null), title, description, image);
         }
     }
 }
