@@ -271,9 +271,10 @@ namespace Game.Tests
 		[Fact]
 		public void OffersToAFriendGoOutFromTheMailContacts()
 		{
+			// The tab is tapped once the first tab has opened with its letters (a tap while it opens is dropped).
 			Type("click GameMenuUIBehaviour OnMailButtonClicked");
-			WaitUntil(() => Object.FindObjectOfType<MailTeamBehaviour>() != null, 30f);
-			RunFrames(20);
+			WaitUntil(() => Object.FindObjectOfType<MailTeamBehaviour>() != null && Letters(ELetterCategory.Team) != null, 30f);
+			PlayerLoop.RunUntil(() => false, 2f);
 			Type("click MailRootBehaviour OnToggleClicked True 2");
 			WaitUntil(() => Object.FindObjectOfType<MailContactsBehaviour>() != null && Data.Friends != null, 30f);
 			RunFrames(40);
