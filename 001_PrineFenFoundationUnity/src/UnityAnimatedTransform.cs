@@ -19,6 +19,7 @@ namespace PrineFen.Foundation.Unity
         
         private Vector3 _initialPosition;
         private Quaternion _initialRotation;
+        private bool _hasInitialPose;
 
         #region MonoBehaviour's callbacks
         
@@ -27,6 +28,10 @@ namespace PrineFen.Foundation.Unity
         /// </summary>
         public void Reset()
         {
+            if (!_hasInitialPose)
+            {
+                return;
+            }
             transform.localPosition = _initialPosition;
             transform.localRotation = _initialRotation;
         }
@@ -93,6 +98,7 @@ namespace PrineFen.Foundation.Unity
         {
             _initialPosition = transform.localPosition;
             _initialRotation = transform.localRotation;
+            _hasInitialPose = true;
         }
     }
 }
