@@ -99,14 +99,14 @@ namespace PrineFen.Foundation.Unity
         List<PdaStackOperation> _stackOperations = new List<PdaStackOperation>(4);
         
         /// <summary>
-        /// Merges a request with the pending queue. Push after Pop becomes Set, Pop cancels a
+        /// Merges a request with the pending queue. Push after Pop is queued behind it, Pop cancels a
         /// pending Push, Set becomes PopAll then Push, and PopAll discards everything queued before
         /// it. The coroutine is started only when the queue was empty, so only one runs at a time.
         /// </summary>
         private void AddStackOperation(PdaStackOperation op)
         {
             // If it's Push operation and top operation in stack is command to
-            // pop, we are changing the Pop operation to actually a Set operation
+            // pop, the Push is queued after it so only the top state is replaced
             if (_stackOperations.Count > 0)
             {
                 PdaStackOperation topStackOperation;
@@ -118,8 +118,7 @@ namespace PrineFen.Foundation.Unity
                 {
                     if (topStackOperation.Operation == PdaStackOperationId.Pop)
                     {
-                        op.Operation = PdaStackOperationId.Set;
-                        _stackOperations[topOpIndex] = op;                        
+                        _stackOperations.Add(op);
                     }
                     else
                     {
@@ -131,9 +130,9 @@ namespace PrineFen.Foundation.Unity
                     op.Operation = PdaStackOperationId.Push;
                     _stackOperations.Clear();
                     
-                    // Clear comes before PopAll, so that PopAll's recursive call finds an empty
-                    // queue and adds itself without starting a second coroutine.
-                    PopAll();
+                    // The queue was not empty, so the coroutine is already running; PopAll is
+                    // queued directly without starting a second coroutine.
+                    _stackOperations.Add(new PdaStackOperation() { Operation = PdaStackOperationId.PopAll });
                     _stackOperations.Add(op);
                 }
                 else if (op.Operation == PdaStackOperationId.Pop)
@@ -251,7 +250,15 @@ namespace PrineFen.Foundation.Unity
         
         private void PopState(PdaStackOperationId opType)
         {
-            UnityAppState state = GetTopState();
+            UnityAppState state = null;
+            for (int i = _states.Count - 1; i >= 0 && state == null; i--)
+            {
+                // States popped earlier in this batch are already inactive.
+                if (_states[i].gameObject.activeSelf)
+                {
+                    state = _states[i];
+                }
+            }
             if (state != null)
             {
                 if (opType == PdaStackOperationId.Pop)
