@@ -61,7 +61,9 @@ namespace PrineFen.Foundation.Unity
 		{
 			State = GestureRecognizerStateId.Failed;
 			foreach (var acceptor in _failAcceptors) {
-				acceptor.Resume ();
+				if (acceptor._state == GestureRecognizerStateId.Waiting) {
+					acceptor.Resume ();
+				}
 			}
 		}
 
