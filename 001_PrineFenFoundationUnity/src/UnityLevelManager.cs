@@ -232,7 +232,9 @@ namespace PrineFen.Foundation.Unity
 			// The leading slash limits the search to top-level active objects whose name equals
 			// the scene name, so each scene needs a root named after it.
 			var level = GameObject.Find("/" + sceneName);
-			AddScene (level, isLevelRoot);
+			if (level != null) {
+				AddScene (level, isLevelRoot);
+			}
 			return level;
 		}
 
