@@ -59,9 +59,9 @@ namespace PrineFen.Foundation.Unity
 			
 			string text;
 
-			// Lookup lowercases the id, but stored keys keep their XML case, so mixed-case ids
-			// never match here; unknown ids return the id itself.
-			if (_textData.TryGetValue(textId.ToLowerInvariant(), out text))
+			// Lookup tries the id as given, then lowercased; stored keys keep their XML case.
+			// Unknown ids return the id itself.
+			if (_textData.TryGetValue(textId, out text) || _textData.TryGetValue(textId.ToLowerInvariant(), out text))
 				return text;
 			else
 				return textId;
