@@ -134,8 +134,8 @@ namespace PrineFen.Foundation.Unity
             _touchInfo[0].Y = touch0Position.y;
             _touchInfo[1].X = touch1Position.x;
             _touchInfo[1].Y = touch1Position.y;
-            _touchCenter.X = (touch0Position.x + touch1Position.x) * 0.5f;
-            _touchCenter.Y = (touch0Position.y + touch1Position.y) * 0.5f;
+            _touchCenter.X = inputSource == GestureInputSourceId.Mouse ? touch0Position.x : (touch0Position.x + touch1Position.x) * 0.5f;
+            _touchCenter.Y = inputSource == GestureInputSourceId.Mouse ? touch0Position.y : (touch0Position.y + touch1Position.y) * 0.5f;
         }
 
         #region Inspector
