@@ -131,9 +131,11 @@ namespace PrineFen.Foundation.Unity
             {
                 if (container.childCount > 0)
                 {
-                    // Taking the first child reuses the instance. Reparenting it out of the
-                    // container is left to the caller, through ParentTransform.
+                    // Taking the first child reuses the instance. It is detached from the
+                    // container so it leaves the pool; the caller may reparent it through
+                    // ParentTransform.
                     resourceTransform = container.GetChild(0);
+                    resourceTransform.SetParent(null, false);
                     return true;
                 }
             }
