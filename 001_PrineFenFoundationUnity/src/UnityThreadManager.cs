@@ -28,14 +28,15 @@ namespace PrineFen.Foundation.Unity
 				{
 					// The lock is held while actions run, so an action that queues more from a
 					// worker thread blocks that worker until the batch finishes.
-					foreach (Action action in _actions)
+					int count = _actions.Count;
+					for (int i = 0; i < count; i++)
 					{
 						// Exceptions are logged per action, so one failure does not stop the rest
 						// of the batch.
-						ExecuteAction(action);
+						ExecuteAction(_actions[i]);
 					}
 
-					_actions.Clear();
+					_actions.RemoveRange(0, count);
 				}
 			}
 			else
