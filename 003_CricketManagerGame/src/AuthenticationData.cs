@@ -75,10 +75,10 @@ namespace CricketManager.Game
 
         public void GetClientVersion(Action<ServerApiData.GetClientVersion> onDataUpdated = null, Action<RequestErrorData> onRequestFailed = null)
         {
-            // Both sides are times of day, not full dates. For example, a check at 09:00 and
-            // another at 15:00 give 6 hours, which has Days == 0, so the cached result is
+            // Both sides are full UTC timestamps held as ticks. For example, a check at 09:00 and
+            // another at 15:00 the same day give 6 hours, which has Days == 0, so the cached result is
             // returned.
-            var lastTime = DateTime.UtcNow.TimeOfDay - _lastVersionCheckTimeSpan;
+            var lastTime = new TimeSpan(DateTime.UtcNow.Ticks) - _lastVersionCheckTimeSpan;
             if (lastTime.Days < cDaysToUpdateInfo)
             {
                 DataControllerRoot.ProcessCallback(onDataUpdated, _lastClientVersion);
@@ -279,10 +279,10 @@ namespace CricketManager.Game
                                                         Action<ServerApiData.GetDailyBonusInfo> onDataUpdated = null,
                                                         Action<RequestErrorData> onRequestFailed = null)
         {
-            // The difference is between times of day. For example, a last fetch at 10:00 and a
-            // call at 11:30 give 1h30, which is under the 2-hour window, so the stored bonus is
+            // The difference is between full UTC timestamps. For example, a last fetch at 10:00 and a
+            // call at 11:30 the same day give 1h30, which is under the 2-hour window, so the stored bonus is
             // returned.
-            var lastTime = DateTime.UtcNow.TimeOfDay - _lastBonusTimeSpan;
+            var lastTime = new TimeSpan(DateTime.UtcNow.Ticks) - _lastBonusTimeSpan;
             if(lastTime < _dailyBonusTimeSpan)
             {
                 // The cached reply is wrapped in a one-element array to match the server shape,
@@ -321,7 +321,7 @@ namespace CricketManager.Game
             // The timestamp is set when the request is sent, not when it succeeds. Calls inside
             // the window then get the previous DailyBonusInfo even if this request is still
             // pending or has failed.
-            _lastBonusTimeSpan = DateTime.UtcNow.TimeOfDay;
+            _lastBonusTimeSpan = new TimeSpan(DateTime.UtcNow.Ticks);
         }
 
         /// <summary>
@@ -462,7 +462,7 @@ namespace CricketManager.Game
             // callback that calls GetClientVersion again triggers another request.
             _lastClientVersion = response;
             DataControllerRoot.ProcessCallback(callback, response);
-            _lastVersionCheckTimeSpan = DateTime.UtcNow.TimeOfDay;
+            _lastVersionCheckTimeSpan = new TimeSpan(DateTime.UtcNow.Ticks);
         }
 
         /// <summary>
