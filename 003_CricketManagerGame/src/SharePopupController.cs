@@ -224,10 +224,13 @@ namespace CricketManager.Game
 		/// </summary>
 		private IEnumerator ProcessClickEvent()
 		{
+			// Taken before the wait: this part runs inside StartCoroutine, at click time.
+			Action<SharePopupInfo> callback = _onShareButtonClicked;
+			SharePopupInfo popupInfo = _popupInfo;
 			yield return new WaitForSeconds(cClickSoundDelay);
-			if (_onShareButtonClicked != null)
+			if (callback != null)
 			{
-				_onShareButtonClicked(_popupInfo);
+				callback(popupInfo);
 			}
 		}
 
@@ -355,7 +358,7 @@ namespace CricketManager.Game
             currentTerm = cShareFolderPath + cSymbolSlash + cShareFolderTraining;
             AddPopupImageUrl (EShareImageType.TrainingFacility, currentTerm); 
 
-            currentTerm = cShareFolderPath + cSymbolSlash + cShareFolderTrophies;
+            currentTerm = cShareFolderTrophies;
             AddPopupImageUrl (EShareImageType.Trophy, currentTerm); 
 
             currentTerm = cShareFolderPath + cSymbolSlash + cShareFolderTrainingFinished;
