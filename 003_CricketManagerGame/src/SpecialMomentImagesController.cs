@@ -60,9 +60,9 @@ namespace CricketManager.Game
         }
 
         /// <summary>
-        /// While a popup instance exists, this only stops running coroutines and does not invoke
-        /// _onPopupLoaded. The queued animation starts only after a fresh prefab load, from
-        /// OnPrefabLoaded.
+        /// While a popup instance exists, this stops running coroutines and invokes _onPopupLoaded
+        /// on the existing instance. Otherwise the queued animation starts after the prefab load,
+        /// from OnPrefabLoaded.
         /// </summary>
         public void SetupPopup()
         {
@@ -70,6 +70,7 @@ namespace CricketManager.Game
             {
                 Debug.Log("StopAllCoroutines");
                 StopAllCoroutines();
+                Helper.Callback.Invoke(_onPopupLoaded);
                 return;
             }
 
