@@ -39,9 +39,9 @@ namespace CricketManager.Game
                 UpgradedBuildingInfo = info.BuildingInfo;
                 SharePopupInfo = info.SharePopupInfo;
                 DataControllerRoot.ProcessCallback(onDataUpdated, info);
-                // With upgradeInfo false, UpdateInfo does nothing in any case, so applying an
-                // upgrade only stores the returned info.
-                UpdateInfo(section, false);
+                // The building is then refetched with forceUpdate, so the cached info shows the
+                // applied upgrade.
+                UpdateInfo(section, true);
             };
             var argument = new ServerApiArgument("type", section);
             SendRequest(action, onRequestFailed, argument);
