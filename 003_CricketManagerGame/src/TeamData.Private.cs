@@ -31,6 +31,12 @@ namespace CricketManager.Game
                 this.ServerApi.FindTeams(page: page, limit: limit, teamsSearchType: searchType, onlineStatus: onlineStatus, token: this.DataControllerRoot.Token);
             yield return request.Execute();
 
+            if (!request.IsCompetedSuccessfully)
+            {
+                this.DataControllerRoot.ProcessRequestError(request: request, onRequestFailed: null);
+                yield break;
+            }
+
             // Only the list for the chosen mode is rebuilt; the other list and GetTeams keep their
             // earlier contents.
             if (getFriends)
@@ -39,8 +45,7 @@ namespace CricketManager.Game
             }
             else
             {
-                // request.Data is read with no success check, so a failed search throws here
-                // instead of reaching a failure callback.
+                // Reached only after a successful search.
                 this.DataControllerRoot.GetTeams = new Teams() { TeamInfo = request.Data.Teams };
                 this.DataControllerRoot.CareerFriendlyPlayers = new List<CareerFriendlyItem>();
             }
@@ -77,11 +82,17 @@ namespace CricketManager.Game
             this.DataControllerRoot.ProcessCallback(callback: onDataUpdated);
         }
 
-        private IEnumerator ProcessUpdateUserPlayers(System.Action<PlayerInfo[]> onDataUpdated = null, int teamId = -1, bool byUser = false)
+        private IEnumerator ProcessUpdateUserPlayers(System.Action<PlayerInfo[]> onDataUpdated = null, int teamId = -1, bool byUser = false, System.Action<RequestErrorData> onRequestFailed = null)
         {
             IServerDataRequest<ServerApiData.UserPlayers> userPlayersRequest = 
                 this.ServerApi.GetUserPlayers(token: this.DataControllerRoot.Token, teamId: teamId, byUser: byUser);
             yield return userPlayersRequest.Execute();
+
+            if (!userPlayersRequest.IsCompetedSuccessfully)
+            {
+                this.DataControllerRoot.ProcessRequestError(request: userPlayersRequest, onRequestFailed: onRequestFailed);
+                yield break;
+            }
 
             // Skills are built from AvailableSkills, so the coroutine waits one frame at a time
             // until they are loaded, with no limit.

@@ -57,9 +57,7 @@ namespace CricketManager.Game
             }
             else
             {
-                // The roster coroutine takes no failure callback, so onRequestFailed is never
-                // invoked on this path.
-                this.DataControllerRoot.Behaviour.StartCoroutine(this.ProcessUpdateUserPlayers(onDataUpdated: onDataUpdated, teamId: id, byUser: byUser));
+                this.DataControllerRoot.Behaviour.StartCoroutine(this.ProcessUpdateUserPlayers(onDataUpdated: onDataUpdated, teamId: id, byUser: byUser, onRequestFailed: onRequestFailed));
             }
         }
 
