@@ -112,9 +112,9 @@ namespace CricketManager.Game
         private void CheckPending(int slotIndex)
         {
             int index = slotIndex - 1;
+            _changeHistory.Remove(index);
             if (!_pendingChanges.ContainsKey(index))
                 return;
-            _changeHistory.Remove(index);
             Debug.LogWarning("<color=yellow>TRUE CheckPending " + index + " " + _pendingChanges[index].Count + " {</color>");
             if (_pendingChanges[index].Count > 0)
                 _pendingChanges[index].Dequeue()();            
@@ -131,7 +131,7 @@ namespace CricketManager.Game
                 // The clamp keeps the count from going negative if more responses arrive than
                 // requests were counted.
                 _pendingUpdateCount = Mathf.Clamp(_pendingUpdateCount, 0, int.MaxValue);
-                PendingUpdate = _pendingUpdateCount == 0;
+                PendingUpdate = _pendingUpdateCount > 0;
                 SlotsUpdated = true;
                 _lastUpdateTime = DateTime.UtcNow;
                 // Every snapshot is discarded because the freshly fetched slots replace them. A
