@@ -1066,9 +1066,9 @@ namespace CricketManager.Game
 				yield return null;
 			}
 
-			// The object is snapped to the exact target and the callback fires only when progress
-			// reached 1.
-			if (timer >= 1f)
+			// The object is snapped to the exact target and the callback fires when progress
+			// reached 1, or at once when time is 0 or less.
+			if (timer >= 1f || time <= 0f)
 			{
 				SetObjectViewportPos(obj, x, y);
 				InvokeProcessingCallback(callback);
