@@ -16,6 +16,11 @@ namespace CricketManager.Game
         /// is under this span; at a day or more they are fetched again.
         /// </summary>
         private readonly TimeSpan _updateRate = new TimeSpan(days: 1, hours: 0, minutes: 0, seconds: 0);
+        /// <summary>
+        /// Ids of the rival teams whose trophies and achievements were last fetched into the rival cache.
+        /// </summary>
+        private int _rivalTrophiesTeamId = -1;
+        private int _rivalAchievementsTeamId = -1;
         #endregion
 
         #region Properties
@@ -212,9 +217,8 @@ namespace CricketManager.Game
             {
                 rivalTeamArgument.Add(new ServerApiArgument(nodeName: "teamId", nodeValue: teamId.ToString()));
 
-                // The rival cache holds one team and is not keyed by id, so it can return another
-                // team's trophies unless overwrite is true.
-                if (this.DataControllerRoot.RivalUserProfileTrophies != null && !overwrite)
+                // The rival cache holds one team, so it is used only for the team it was fetched for.
+                if (this.DataControllerRoot.RivalUserProfileTrophies != null && !overwrite && this._rivalTrophiesTeamId == teamId)
                 {
                     ServerApiData.GetProfileTrophies trophiesChangeData = new ServerApiData.GetProfileTrophies()
                     {
@@ -240,6 +244,7 @@ namespace CricketManager.Game
                     else
                     {
                         this.DataControllerRoot.RivalUserProfileTrophies = trophies.Trophies;
+                        this._rivalTrophiesTeamId = teamId;
                     }
 
                     this.DataControllerRoot.ProcessCallback(onDataUpdated, callbackValue: trophies);
@@ -261,7 +266,7 @@ namespace CricketManager.Game
 
             if (teamId != -1)
             {
-                if (this.DataControllerRoot.RivalUserProfileAchievements != null)
+                if (this.DataControllerRoot.RivalUserProfileAchievements != null && this._rivalAchievementsTeamId == teamId)
                 {
                     ServerApiData.GetUserAchievements achievementsData = new ServerApiData.GetUserAchievements()
                     {
@@ -306,6 +311,7 @@ namespace CricketManager.Game
                     else
                     {
                         this.DataControllerRoot.RivalUserProfileAchievements = achievements.Achievements;
+                        this._rivalAchievementsTeamId = teamId;
                     }
 
                     this.DataControllerRoot.ProcessCallback(onDataUpdated, callbackValue: achievements);

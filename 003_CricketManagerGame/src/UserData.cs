@@ -22,6 +22,10 @@ namespace CricketManager.Game
         /// request is made.
         /// </summary>
         private readonly TimeSpan _updateRate = new TimeSpan(24, 0, 0);
+        /// <summary>
+        /// Id of the rival whose profile was last fetched into ProfileRivalUser.
+        /// </summary>
+        private int _profileRivalUserId = -1;
         #endregion
         #region Public Methods
         public UserData(UserGameDataController controllerBase, IServerApi serverApi)
@@ -64,9 +68,8 @@ namespace CricketManager.Game
 
         /// <summary>
         /// For the current user (-1), the cached profile is returned while it is younger than
-        /// _updateRate. A cached rival profile is returned whatever its age, and it is not keyed by
-        /// userId. Once any rival profile is cached, asking for a different rival returns that same
-        /// stored profile until it is cleared elsewhere.
+        /// _updateRate. A cached rival profile is returned whatever its age, but only when it was
+        /// fetched for the same userId. Asking for a different rival makes a new request.
         /// </summary>
         public void UpdateProfileInfo(int userId = -1, Action<ServerApiData.GetProfileInfo> onDataUpdated = null,
                                   Action<RequestErrorData> onRequestFailed = null)
@@ -93,7 +96,7 @@ namespace CricketManager.Game
             {
                 args = new IServerApiArgument[] { new ServerApiArgument("userId", Convert.ToString(userId)) };
 
-                if (DataControllerRoot.ProfileRivalUser != null)
+                if (DataControllerRoot.ProfileRivalUser != null && _profileRivalUserId == userId)
                 {
                     ServerApiData.GetProfileInfo callback = new ServerApiData.GetProfileInfo
                     {
@@ -121,6 +124,7 @@ namespace CricketManager.Game
                     else
                     {
                         DataControllerRoot.ProfileRivalUser = info.ProfileData;
+                        _profileRivalUserId = userId;
                     }
 
                     DataControllerRoot.ProcessCallback(onDataUpdated, info);
