@@ -313,8 +313,8 @@ namespace CricketManager.Game
 			int playerId = playerInfo.FinancePlayerInfo.PlayerId;
 
 			// Replaces the matching cached player and clears its update flag, so later lookups are
-			// served from the cache. UserPlayers must be non-null here.
-			for (int i = 0; i < _baseDataController.UserPlayers.Length; i++)
+			// served from the cache. UserPlayers may be null here, in which case nothing is replaced.
+			for (int i = 0; _baseDataController.UserPlayers != null && i < _baseDataController.UserPlayers.Length; i++)
 			{
 				if (_baseDataController.UserPlayers[i].PlayerId == playerId)
 				{
