@@ -670,8 +670,10 @@ namespace CricketManager.Game {
             var request = _serverApi.GetSprite(spriteUrl);
             yield return request.Execute();
             
-            // Saved with no success check; a failed request leaves whatever WwwData.texture holds.
-            SaveToLocalCache(spriteUrl, request.WwwData.texture);
+            // Saved only when the request succeeded and returned a texture.
+            if (request.IsCompetedSuccessfully && string.IsNullOrEmpty(request.WwwData.error) && request.WwwData.texture != null) {
+                SaveToLocalCache(spriteUrl, request.WwwData.texture);
+            }
         }
 
         public Sprite LoadSpriteFromMemory(string url) {
@@ -736,7 +738,7 @@ namespace CricketManager.Game {
             foreach (var spriteUrl in urls) {
                 Texture2D downloadedTexture = LoadFromLocalCache(spriteUrl);
                 // A download that fails still falls through to the reload below; the texture can
-                // then be null and is passed to AddTextureToSpriteCache.
+                // then be null and the default sprite is used instead.
                 if (downloadedTexture == null || overwrite) {
                     yield return StartCoroutine(DownloadSpriteFromServer(spriteUrl));
                 }
@@ -745,7 +747,7 @@ namespace CricketManager.Game {
                 // A URL that appears more than once in the list gets one entry, but each
                 // appearance still loads from the cache and may download again.
                 if (!container.ContainsKey(spriteUrl)) {
-                    Sprite sprite = AddTextureToSpriteCache(downloadedTexture, spriteUrl);
+                    Sprite sprite = downloadedTexture != null ? AddTextureToSpriteCache(downloadedTexture, spriteUrl) : Resources.Load<Sprite>(cDefaultSpritePath);
                     container.Add(spriteUrl, sprite);
                 }
             }
@@ -831,9 +833,9 @@ namespace CricketManager.Game {
             AddRequest(typeof(GetBoosterItemsOperation).ToString(), updateBoostersOperation);
 
             // Progress starts at the number of operations that already succeeded in an earlier
-            // run. For example, 4 earlier successes plus 5 queued now gives 4 of 5, so completion
-            // is reached after one more success while the count differs from the true total of 9.
-            InitTrackingInfo(_successRequests.Count, _requestForUpdate.Count);
+            // run. For example, 4 earlier successes plus 5 queued now gives 4 of 9, so completion
+            // is reached after the 5 queued operations succeed.
+            InitTrackingInfo(_successRequests.Count, _successRequests.Count + _requestForUpdate.Count);
 
             _updatedRequestCount = 0;
             foreach (var dataOperationName in _requestForUpdate.Keys) {
