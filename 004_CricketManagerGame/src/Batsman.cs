@@ -67,6 +67,8 @@ namespace CricketManager.Game
 			else 
 			{
 				PlayerAnimator.SetBool(cOneShotEmotion, enable);
+				if(!enable)
+					PlayerAnimator.SetBool(cAnimatorEmotion, false);
 			}
 					
 			// A one-shot is switched off again after 1 s so it does not replay.
