@@ -90,8 +90,8 @@ namespace CricketManager.Game
 		
 		public override void CheckState() 
 		{
-			// Leaves only after one cycle beyond the run count; an exact count is not enough.
-			if (_currentCycle > _runsCount)
+			// Leaves once the completed cycles reach the run count.
+			if (_currentCycle >= _runsCount)
 			{
 				FsmSystem.PerformTransition<PlayerIdleState>();
 			}
