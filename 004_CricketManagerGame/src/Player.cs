@@ -369,14 +369,16 @@ namespace CricketManager.Game
             foreach (var renderer in renderers)
             {
                 // we should look thought the sharedMaterials, because material will create the new material if it accesed to instance
-                foreach (var material in renderer.sharedMaterials)
+                var sharedMaterials = renderer.sharedMaterials;
+                for (int i = 0; i < sharedMaterials.Length; i++)
                 {
+                    var material = sharedMaterials[i];
                     // The first match among all renderers wins; later renderers with the same
                     // shader are not recorded.
                     if (material != null && material.shader != null && material.shader.name == shaderName)
                     {
                         _formMeshRenderer = renderer;
-                        return material;
+                        return renderer.materials[i];
                     }
                 }
             }
