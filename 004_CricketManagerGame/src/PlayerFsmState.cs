@@ -87,8 +87,9 @@ namespace CricketManager.Game
         protected void SetupNavAgent()
         {
             // The agent follows the animation's root motion: its velocity is set from the
-            // animator's frame delta rather than the agent driving the model.
-            PlayerInfo.PlayerAgent.velocity = PlayerInfo.PlayerAnimator.deltaPosition;
+            // animator's frame delta over the frame time rather than the agent driving the model.
+            if (Time.deltaTime > 0f)
+                PlayerInfo.PlayerAgent.velocity = PlayerInfo.PlayerAnimator.deltaPosition / Time.deltaTime;
         }
 
 
