@@ -162,7 +162,10 @@ namespace CricketManager.Game
             {
                 PlayerInfo.PlayerAnimator.applyRootMotion = true;
                 if (onRotationEnd != null)
+                {
                     onRotationEnd();
+                    return;
+                }
             }
 
             CurrentDirection = FindAngle(newDirection);
