@@ -130,13 +130,13 @@ namespace CricketManager.Game
 
 			CanControlCamera = false;
 
-			// Keeps the camera height and pulls back along world -Z by height * tan(pitch); for a
+			// Keeps the camera height and pulls back along world -Z by height / tan(pitch); for a
 			// 10 unit drop at 45 degrees that is 10 units.
 			float camHeight = _mainCamera.transform.position.y - point.y;
 			point.y = _mainCamera.transform.position.y;
 
 			float radians = _mainCamera.transform.localEulerAngles.x * Mathf.Deg2Rad;
-			float extension = camHeight * Mathf.Tan(radians);
+			float extension = camHeight / Mathf.Tan(radians);
 
 			Vector3 pointToMove = point - Vector3.forward * extension;
 
@@ -155,9 +155,9 @@ namespace CricketManager.Game
 
 			startTime = Time.time;
 
-			// Zooms toward the minimum FOV until the interpolated FOV drops to 25 or below; if the
-			// minimum is above 25 the loop does not end and control stays locked.
-			while (Interpolator.Fov > cMinFoVtoZoom)
+			// Zooms toward the minimum FOV until the interpolated FOV drops to 25 or below, or to
+			// just above the minimum when the minimum is higher than 25.
+			while (Interpolator.Fov > Mathf.Max(cMinFoVtoZoom, _minFieldOfView + cMinDeltaToApplyZoom))
 			{
 				lerpDelta = (Time.time - startTime) * cCameraLerpSpeed2;
 
