@@ -110,6 +110,10 @@ namespace CricketManager.Game
             {
                 // Assigning a new material replaces the per-renderer instance, so the vertical
                 // offset picked in CreateParticlesMesh is not carried over.
+                if (fansData.EmitterMeshRenderer == null)
+                {
+                    continue;
+                }
                 fansData.EmitterMeshRenderer.material = fansState == EFansState.Idle ? _fansIdleMaterial : _fansMovableMaterial;
             }
         }
@@ -323,14 +327,16 @@ namespace CricketManager.Game
         }
         
         /// <summary>
-        /// Assumes every entry has a renderer; with a fill of zero earlier, EmitterMeshRenderer is
-        /// null and this throws.
+        /// Entries without a renderer, such as those built with a fill of zero, are skipped.
         /// </summary>
         private void DestroyFans()
         {
             foreach (var fansData in _fansControllers)
             {
-                Object.Destroy(fansData.EmitterMeshRenderer.gameObject);
+                if (fansData.EmitterMeshRenderer != null)
+                {
+                    Object.Destroy(fansData.EmitterMeshRenderer.gameObject);
+                }
             }
             _fansControllers = new FansData[0];
         }
