@@ -503,7 +503,7 @@ namespace CricketManager.Game
         {
             foreach (var keyValuePair in _gamePlayController.PlayGameStates)
             {
-                Destroy(keyValuePair.Value);
+                DestroyImmediate(keyValuePair.Value);
             }
 
             _gamePlayController.PlayGameStates.Clear();
