@@ -53,6 +53,7 @@ namespace CricketManager.Game
 
         private System.Collections.IEnumerator _fovAnimationCoroutine;
         private System.Collections.IEnumerator _blurAnimationCoroutine;
+        private System.Action _blurAnimationCallback;
 
         private System.Action _updateAction;
         private System.Action _updateFovAction;
@@ -308,13 +309,14 @@ namespace CricketManager.Game
             }
 
             // Stopping a running fade means it never reaches its own callback, so that callback is
-            // invoked here. The callback passed now is also handed to the new fade, so it can run
-            // twice.
+            // invoked here.
             if (_blurAnimationCoroutine != null)
             {
                 _commonRoot.EndCoroutine(_blurAnimationCoroutine);
-                if (callback != null) callback();
+                if (_blurAnimationCallback != null) _blurAnimationCallback();
             }
+
+            _blurAnimationCallback = callback;
 
             _blurAnimationCoroutine = AnimateDepthOfField(enable, callback);
             _commonRoot.ExecuteCoroutine(_blurAnimationCoroutine);
@@ -385,11 +387,11 @@ namespace CricketManager.Game
 
         private void RotateCameraAroundPivot()
         {
-            Vector3 pivotPoint = Vector3.zero;
+            Vector3 pivotPoint = LookPoint.parent.position;
             var cam = _mainCamera.transform.position - pivotPoint;
             // Euler(Vector3.up) is a 1 degree turn about Y, applied each frame; the move speed of
-            // 1 set before this turns it into a slow orbit around the origin.
-            _camPos = Quaternion.Euler(Vector3.up) * cam;
+            // 1 set before this turns it into a slow orbit around the pivot.
+            _camPos = pivotPoint + Quaternion.Euler(Vector3.up) * cam;
         }
 
         void MoveCameraAlongPath(BezierCurve path, float startTime, float animationTime)
