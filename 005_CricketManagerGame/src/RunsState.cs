@@ -226,9 +226,9 @@ namespace CricketManager.Game
         {
             CatcherPlayer.StopPlayer();
             CricketBall.StopBall();
-            // The relay branch fires only when the receiver's type reports Batsman; every other
-            // receiver is replaced by the keeper.
-            if (fieldPlayer.PlayerType == EPlayerType.Batsman)
+            // The relay branch fires only when the receiver is a fielder other than the keeper;
+            // otherwise the ball goes straight to the keeper.
+            if (fieldPlayer != WicketKeeper)
             {
                 CatcherPlayer.ThrowBall(FieldPlayer.EPlayerThrowType.FingerNail, () => ThrowToFieldPlayer(fieldPlayer));
                 fieldPlayer.CatchBall(CricketBall, FieldPlayer.EPlayerBallPickupType.Idle, EPlayerCatchType.FingerNail, () => FieldPlayerCatchBall(fieldPlayer));
