@@ -285,12 +285,13 @@ namespace CricketManager.Game
                 player.CricketPlayer.transform.rotation = player.StartPosition.Rotation;
             }
 
-            // On a bowler win every player but the bowler celebrates, the batsmen included.
+            // On a bowler win every player of the bowling side celebrates; the batsmen do not.
             if (winSide == EWinSide.Bowler)
             {
                 foreach (var player in InningsData.PlayersData.Players)
                 {
-                    if (player.PlayerType != EPlayerType.Bowler)
+                    if (player.CricketPlayer != StrikerBatsman.CricketPlayer &&
+                        player.CricketPlayer != Batsman.CricketPlayer)
                     {
                         player.SetPlayerEmotion(EPlayerEmotionType.Happy, true);
                     }
