@@ -28,8 +28,10 @@ namespace CricketManager.Game
                 case ESpecialMoments.Winner:
                 case ESpecialMoments.Boundary6:
                 case ESpecialMoments.Boundary4:
-                case ESpecialMoments.CatchOut:
                     _isBattingWin = true;
+                    break;
+                case ESpecialMoments.CatchOut:
+                    _isBattingWin = false;
                     break;
             }
 
@@ -55,8 +57,7 @@ namespace CricketManager.Game
         private void SetInitialParameters()
         {
             InGameCamera.SetCameraFov(60);
-            // The win side is passed inverted here; the emotions below use the flag directly.
-            SetFieldPlayersPosition(_isBattingWin ? EWinSide.Bowling : EWinSide.Batting);
+            SetFieldPlayersPosition(_isBattingWin ? EWinSide.Batting : EWinSide.Bowling);
         }
         
         #endregion
