@@ -1583,10 +1583,9 @@ namespace CricketManager.Game
             for (int i = 0; i < leaderNetNode.Childs.Count(); i++) 
 			{
                 response.LeadersNetInfo[i] = new TournamentNetInfo();
-                // The round is taken from the child's ToString(), which is its JSON text and not
-                // its key. CheckFractionType matches only exact strings, so a round it does not
-                // match becomes Unknown.
-                response.LeadersNetInfo[i].PlayOffType = CheckFractionType(leaderNetNode.Childs.ElementAt(i).ToString());
+                // The round is taken from the child's key. CheckFractionType matches only exact
+                // strings, so a round it does not match becomes Unknown.
+                response.LeadersNetInfo[i].PlayOffType = CheckFractionType(GetChildKey(leaderNetNode, i));
 
                 JSONArray itemArray = leaderNetNode.Childs.ElementAt(i).AsArray;
                 response.LeadersNetInfo[i].CareerNet = new List<CareerPlayOffItem>();
@@ -1600,7 +1599,7 @@ namespace CricketManager.Game
             for (int i = 0; i < loosersNetINode.Childs.Count(); i++)
             {
                 response.LosersNetInfo[i] = new TournamentNetInfo();
-                response.LosersNetInfo[i].PlayOffType = CheckFractionType(loosersNetINode.Childs.ElementAt(i).ToString());
+                response.LosersNetInfo[i].PlayOffType = CheckFractionType(GetChildKey(loosersNetINode, i));
 
                 JSONArray itemArray = loosersNetINode.Childs.ElementAt(i).AsArray;
                 response.LosersNetInfo[i].CareerNet = new List<CareerPlayOffItem>();
@@ -1610,6 +1609,23 @@ namespace CricketManager.Game
                 }
             }
             return response;
+		}
+
+		/// <summary>
+		/// Returns the key of the child at the given position, in the same order as Childs.
+		/// </summary>
+		private static string GetChildKey(JSONNode node, int index)
+		{
+			int current = 0;
+			foreach (KeyValuePair<string, JSONNode> pair in node.AsObject)
+			{
+				if (current == index)
+				{
+					return pair.Key;
+				}
+				current++;
+			}
+			return string.Empty;
 		}
 
 		/// <summary>
