@@ -378,7 +378,7 @@ namespace CricketManager.Game
         /// </summary>
         public bool CompareBundlesVersion()
         {
-            if (_bundleInfo.AssetBundles.Length != _tempResponseBundleInfo.AssetBundles.Length)
+            if (_bundleInfo == null || _bundleInfo.AssetBundles == null || _bundleInfo.AssetBundles.Length != _tempResponseBundleInfo.AssetBundles.Length)
             {
                 return true;
             }

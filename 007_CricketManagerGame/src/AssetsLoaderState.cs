@@ -19,6 +19,7 @@ namespace CricketManager.Game
 		private ServerApiData.GetAssetBundleInfo _tempBundleInfo;
 
 		private float _fullDownloadProgress;
+		private bool _downloadFailed;
 
 		protected override void OnLevelLoaded()
 		{
@@ -72,7 +73,7 @@ namespace CricketManager.Game
 			var count = _bundleInfo.AssetBundles.Length;
 
 			//	находим совпадения по айдишникам и версиям, сравнивая текущий JSON с тем, который записан в мобилке
-			for (var i = 0; i < _bundleInfoTest.AssetBundles.Length; i++)
+			for (var i = 0; _bundleInfoTest != null && _bundleInfoTest.AssetBundles != null && i < _bundleInfoTest.AssetBundles.Length; i++)
 			{
 				for (var j = 0; j < _bundleInfo.AssetBundles.Length; j++)
 				{
@@ -88,6 +89,7 @@ namespace CricketManager.Game
 			}
 
 			_fullDownloadProgress = 0;
+			_downloadFailed = false;
 
 			_view.CanvasScaler.gameObject.SetActive(true);
 			
@@ -107,7 +109,10 @@ namespace CricketManager.Game
 				}
 			}
 
-			SaveСhanges(_bundleInfo);
+			if (!_downloadFailed)
+			{
+				SaveСhanges(_bundleInfo);
+			}
 
 			_view.CanvasScaler.gameObject.SetActive(false);
 
@@ -151,6 +156,11 @@ namespace CricketManager.Game
 				ZipUtil.Unzip(fullFilePath, path);
 
 				File.Delete(fullFilePath);
+			}
+			else
+			{
+				_downloadFailed = true;
+				Debug.LogWarning(www.error);
 			}
 		}
 
