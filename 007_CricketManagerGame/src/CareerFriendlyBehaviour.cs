@@ -295,6 +295,14 @@ namespace CricketManager.Game
 				item.RequestSent = false;
 			}
 
+			if (_parentSubState.UserGameDataController.CareerFriendlyFriends != null)
+			{
+				foreach (var item in _parentSubState.UserGameDataController.CareerFriendlyFriends)
+				{
+					item.RequestSent = false;
+				}
+			}
+
 			_uiScrollingController.SetUiElementText(false);
 		}
 
