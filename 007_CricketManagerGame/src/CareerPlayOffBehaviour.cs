@@ -221,10 +221,10 @@ namespace CricketManager.Game {
             var hostTeamWickets = playOffItem.HostTeamPointsWickets;
             var guestTeamRuns = playOffItem.GuestTeamPointsRuns;
             if (!isHostFirst) {
-                hostTeamRuns = playOffItem.HostTeamPointsWickets;
-                guestTeamWickets = playOffItem.GuestTeamPointsRuns;
-                hostTeamWickets = playOffItem.HostTeamPointsRuns;
-                guestTeamRuns = playOffItem.GuestTeamPointsWickets;
+                hostTeamRuns = playOffItem.GuestTeamPointsRuns;
+                guestTeamWickets = playOffItem.HostTeamPointsWickets;
+                hostTeamWickets = playOffItem.GuestTeamPointsWickets;
+                guestTeamRuns = playOffItem.HostTeamPointsRuns;
             }
             // Non-breaking spaces keep "runs / wickets" on one line.
             element.TopScore.text = string.Format("{0}\u00A0/\u00A0{1}", hostTeamRuns, guestTeamWickets);
@@ -234,6 +234,7 @@ namespace CricketManager.Game {
         private void OnTeamLogoDownloaded() {
             // Opens on the last stage. The clamp upper bound is Length, not Length - 1, so it
             // never lowers the index.
+            _currentFilterIndex = 0;
             _currentFractionIndex = GetNetInfo().Length - 1;
             _currentFractionIndex = Mathf.Clamp(_currentFractionIndex, 0, GetNetInfo().Length);
             _stageText.text = _fractionStrings[_currentFractionIndex];
@@ -243,7 +244,7 @@ namespace CricketManager.Game {
 
             // When neither bracket has data a clock panel is shown in place of the bracket, and
             // the scene counts as not initialised so EndScene closes the clock instead.
-            if ((fractionLosers == null && fractionLeaders == null) || (fractionLosers.Length == 0 && fractionLeaders.Length == 0)) {
+            if ((fractionLosers == null || fractionLosers.Length == 0) && (fractionLeaders == null || fractionLeaders.Length == 0)) {
                 ShowClockPanel(true);
                 _initializeScene = false;
             } else {
