@@ -71,8 +71,7 @@ namespace CricketManager.Game {
                     ParentState.UserGameDataController.Tournament.GetScheduledMatches(OnScneduleResponse, OnScneduleResponse);
                     break;
                 case cNetSceneIndex:
-                    ResolveDependency<IRequestDependencyController>().
-                        SetResponseCallback<CareerSceneState, ServerApiData.GetCurrentTournamentInfo>(OnPlayOffResponse);
+                    ParentState.UserGameDataController.Tournament.GetCurrentTournamentInfo(OnPlayOffResponse, OnPlayOffResponse);
                     break;
                 case cGroupSceneIndex:
                     ResolveDependency<IRequestDependencyController>().
