@@ -275,6 +275,7 @@ namespace CricketManager.Game
       foreach (UiElemContainerCareerSchedule element in this._elemButtons)
         element.ElementGo.transform.localScale = Vector3.one;
       this._elementsData = this.GetFilteredElements().ToArray();
+      this.SetDateList();
       this.FillElementData();
       this.InitializeBehaviourData(this._elementsData.Length);
       this._uiScrollingController.SetUiElementText(false, false);
@@ -299,8 +300,8 @@ namespace CricketManager.Game
       for (int index = 0; index < this._elementPosition.Length; ++index)
         this._elementPosition[index] = this._startPosForElements - (float) index * this.DragLimit;
       this.InitializeBehaviourData(this._elementsData.Length);
-      // Built from the group data only; after a filter change, header jumps still use these
-      // indexes.
+      // Built from the group data here; a filter change rebuilds these indexes from the new
+      // filter.
       this.SetDateList();
       for (int index = 0; index < this._elemButtons.Length; ++index)
       {
