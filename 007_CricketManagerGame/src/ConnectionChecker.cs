@@ -61,10 +61,10 @@ public class ConnectionChecker
         // Time is summed from frame deltas, so a paused or very slow game stretches the real wait.
         while (timer < cWaitingTime)
         {
-            // Any finished ping counts as success, even one with no reply time.
+            // A finished ping counts as success only when it has a reply time.
             if (_ping.isDone)
             {
-                callback.Invoke(true);
+                callback.Invoke(_ping.time >= 0);
                 yield break;
             }
             timer += Time.deltaTime;
