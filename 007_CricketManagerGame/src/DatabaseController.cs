@@ -206,8 +206,12 @@ namespace CricketManager.Game
             var query = string.Format("SELECT {0} FROM [{1}] WHERE {2} = @p0", cTimeStampColumnName, tableName, cIdColumnName);
 
             var result = GetTableData(query, itemId);
-            // DateTime.Parse throws when no row matches, because the result is empty; the text was
-            // written with the current culture.
+            // No matching row gives the default value; the text was written with the current
+            // culture.
+            if (result.Length == 0)
+            {
+                return DateTime.MinValue;
+            }
             var _result = DateTime.Parse(result[0]);
             return _result;
         }
@@ -253,9 +257,8 @@ namespace CricketManager.Game
 
             if (IsDataExist(tableName, cUserMailRowName))
             {
-                // The arguments are passed to newData and itemId, which are the reverse of their
-                // names here, so the key is the email and the data is the row name.
-                UpdateData(tableName, cUserMailRowName, userMail, false);
+                // The email is passed as newData and the row name as itemId.
+                UpdateData(tableName, userMail, cUserMailRowName, false);
             }
             else
             {
@@ -266,7 +269,7 @@ namespace CricketManager.Game
 
             if (IsDataExist(tableName, cServerRowName))
             {
-                UpdateData(tableName, cServerRowName, isOnProductionServer, false);
+                UpdateData(tableName, isOnProductionServer, cServerRowName, false);
             }
             else
             {
@@ -427,7 +430,7 @@ namespace CricketManager.Game
 
                 _databasePath = string.Format("{0}/{1}", androidFolder, cDatabaseName);
 
-                path = string.Format("jar:file://{0}!/assets/{1}", androidFolder, cDatabaseName);
+                path = string.Format("jar:file://{0}!/assets/{1}", Application.dataPath, cDatabaseName);
                 // An existing file is never replaced, so an updated bundled database does not
                 // reach current installs.
                 if (!File.Exists(_databasePath))
@@ -475,7 +478,18 @@ namespace CricketManager.Game
                 _connection = new SqliteConnection(_databasePath);
                 _connection.Open();
             }
-            // The previous command and reader are replaced without being disposed.
+            // The previous command and reader are disposed before being replaced.
+            if (_dataReader != null)
+            {
+                _dataReader.Close();
+                _dataReader.Dispose();
+                _dataReader = null;
+            }
+            if (_dbCommand != null)
+            {
+                _dbCommand.Dispose();
+                _dbCommand = null;
+            }
             _dbCommand = _connection.CreateCommand();
             _dbCommand.CommandText = query;
             if (values != null)
