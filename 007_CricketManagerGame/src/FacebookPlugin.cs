@@ -243,10 +243,9 @@ namespace CricketManager.Game
             {
                 Debug.Log("Facebook token not updated. Start forced refresh");
 
-                // The `as` cast yields null unless T is ILoginResult. For invite, request and
-                // share calls the refresher gets a null callback, and ProcessFacebookCallback
-                // later replaces it with an empty delegate.
-                AppRoot.Instance.StartCoroutine(TokenRefresher(callback as Action<ILoginResult>, onLoginError, args));
+                // The refresher works with login results, so the callback is wrapped to dispatch
+                // on T with the original args once a token is obtained.
+                AppRoot.Instance.StartCoroutine(TokenRefresher(r => ProcessFacebookCallback(r, callback, args), onLoginError, args));
             }
         }
 
