@@ -324,14 +324,20 @@ namespace CricketManager.Game
             _parentSubState.SoundController.PlayButtonClickSound();
 
             // Input stays blocked under the splash until the confirm callback calls
-            // ChangeContractState.
+            // ChangeContractState, or until the request fails.
             EnableInputLock(true);
             _parentSubState.SplashScreen.ShowSceneSplashScreen(string.Empty);
 
             _parentSubState.UserGameDataController.UserFinance.ConfirmContract(contractId,
                 (contract) => {
                     ChangeContractState(contractIndex, contract.SharePopupInfo);
-                },null);
+                },
+                errorData => {
+                    EnableInputLock(false);
+                    _parentSubState.SplashScreen.HideSceneSplashScreen();
+                    _parentSubState.PopupController.ShowMessageBox(ENotificationType.NotificationPopup, type =>{},
+                        errorData.ErrorDescription, string.Empty, NotificationPopupBehaviour.EPopupColor.Red);
+                });
         }
 
         private void ChangeContractState(int contractIndex, SharePopupInfo sharePopupInfo)
