@@ -104,14 +104,14 @@ namespace CricketManager.Game
 			{
 				case cReportInfoSceneIndex:
 					// The season report is fetched only after the daily one; the scene is switched
-					// only when both have returned. A failure of the season request has no handler
-					// here, so the splash stays up.
+					// only when both have returned. A failure of either request is handled by
+					// OnRequestFailed, which hides the splash.
 					ParentState.UserGameDataController.UserFinance.GetDailyReport((dailyReport)=>
 					{
 						ParentState.UserGameDataController.UserFinance.GetSeasonReport((seasonReport)=>
 						{
 							ProcessSceneSwitching();
-						});
+						}, OnRequestFailed);
 					}, OnRequestFailed);
 					// The fade starts at once, without waiting for the request.
 					ChangeBackground(true);
