@@ -317,20 +317,22 @@ namespace CricketManager.Game{
 
         /// <summary>
         /// Fills the shared template row and clones it, so each clone keeps the values set just
-        /// before Instantiate. An avatar that loads later only updates the template.
+        /// before Instantiate. The avatar is set on the clone's own image once it loads.
         /// </summary>
         private GameObject GeneratePlayerObject(PlayerInfo player){
             Helper.Gui.SetTextWithEllipsisByPreferredWith(_referencePlayerName, player.ShortName);
             _referencePlayerLevel.text = System.Convert.ToString(player.Level);
             _referenceFillAmount.fillAmount = player.ExperienceInfo.CurrentExperiencePercent;
             
-            _parentSubState.UserGameDataController.GetSprite(player.AvatarPath, (url, avatarSprite) =>{
-                _referencePlayerAvatar.sprite = avatarSprite;
-            });
             _referencePlayerAvatar.enabled = true;
             _referencePlayerSpec.SetSpecialization(player.Specializations[0]);
 
             GameObject playerGo = Instantiate(_referencePlayer);
+            int avatarIndex = System.Array.IndexOf(_referencePlayer.GetComponentsInChildren<Image>(true), _referencePlayerAvatar);
+            Image avatarImage = avatarIndex < 0 ? _referencePlayerAvatar : playerGo.GetComponentsInChildren<Image>(true)[avatarIndex];
+            _parentSubState.UserGameDataController.GetSprite(player.AvatarPath, (url, avatarSprite) =>{
+                avatarImage.sprite = avatarSprite;
+            });
             playerGo.transform.SetParent(_playerContent.transform);
             playerGo.transform.localScale = Vector3.one;
             return playerGo;
@@ -355,7 +357,7 @@ namespace CricketManager.Game{
 
             var canvasGroup = _infoPanel.GetComponent<CanvasGroup>();
             canvasGroup.blocksRaycasts = show;
-            _parentSubState.UiAnimationController.FadeUiElement(canvasGroup, cAnimationTime, targetAlpha, callback);
+            _parentSubState.UiAnimationController.FadeUiElement(canvasGroup, cAnimationTime, targetAlpha, null);
             if (callback != null){
                 callback();
             }
@@ -503,6 +505,7 @@ namespace CricketManager.Game{
                 yield return null;
             }
 
+            EnableInputLock(false);
             if (callback != null){
                 callback();
             }
