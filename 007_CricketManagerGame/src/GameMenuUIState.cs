@@ -77,9 +77,13 @@ namespace CricketManager.Game
 
         public void ProcessTournamentClick()
         {
+            var sceneIndex = _careerSceneIndex;
+            var withFriends = _startCareerWithFriends;
+            _careerSceneIndex = 0;
+            _startCareerWithFriends = false;
             SplashScreen.ShowLevelSplashScreen(()=>
             {
-                SubSceneSwitcher.ParentStateSwitcher.SetState<CareerSceneState>(_careerSceneIndex, _startCareerWithFriends);
+                SubSceneSwitcher.ParentStateSwitcher.SetState<CareerSceneState>(sceneIndex, withFriends);
             });
         }
 
@@ -317,7 +321,7 @@ namespace CricketManager.Game
                 case EDailyquestSectionType.Free:
                 case EDailyquestSectionType.Facebook:
                     // The Free and Facebook quest sections open the career scene at index 3. The
-                    // index stays set for later tournament clicks because it is never reset here.
+                    // index is reset once the tournament click has used it.
                     _careerSceneIndex = 3;
                     SceneView.OnCareerButtonClicked();
                     break;
@@ -326,8 +330,7 @@ namespace CricketManager.Game
                     break;
                 case EDailyquestSectionType.PartyMatch:
                     _careerSceneIndex = 3;
-                    // The friends flag also stays true for later tournament clicks once a party
-                    // match quest has been opened.
+                    // The friends flag is also reset once the tournament click has used it.
                     _startCareerWithFriends = true;
                     SceneView.OnCareerButtonClicked();
                     break;
