@@ -136,12 +136,14 @@ namespace CricketManager.Game
         this._currentUiScene = sceneName;
       });
       // With a current scene the switch waits for its finish animation. If that behaviour isn't an
-      // ISceneFinisher, the callback never runs and the switch is dropped.
+      // ISceneFinisher, the callback runs at once.
       if (!string.IsNullOrEmpty(this._currentUiScene))
       {
         ISceneFinisher sceneBehavior = this._sceneBehaviors[this._subStates[this._currentUiScene].Key] as ISceneFinisher;
         if (sceneBehavior != null)
           sceneBehavior.FinishScene(callback);
+        else
+          callback();
       }
       else
         callback();

@@ -132,13 +132,17 @@ namespace CricketManager.Game
 			};
 
 			// When a scene is already open, its finisher runs the switch after its closing
-			// animation. If that behaviour is not an ISceneFinisher, no switch happens.
+			// animation. If that behaviour is not an ISceneFinisher, the switch runs at once.
 			if(!string.IsNullOrEmpty(_currentUiScene))
 			{
 				ISceneFinisher sceneFinisher = _sceneBehaviors[_subStates[_currentUiScene].Key] as ISceneFinisher;
 				if(sceneFinisher != null)
 				{
 					sceneFinisher.FinishScene(switchSceneAction);
+				}
+				else
+				{
+					switchSceneAction();
 				}
 			}
 			else

@@ -119,8 +119,8 @@ namespace CricketManager.Game
                 _currentUiScene = sceneName;
             };
 
-            // With a current scene, the switch runs only from the finisher's callback; if that
-            // scene's behaviour is no ISceneFinisher, nothing switches.
+            // With a current scene, the switch runs from the finisher's callback; if that
+            // scene's behaviour is no ISceneFinisher, it runs at once.
             if (!string.IsNullOrEmpty(_currentUiScene))
             {
                 // _sceneBehaviors is built in ProcessSceneStart after the first switch, which is
@@ -129,6 +129,10 @@ namespace CricketManager.Game
                 if (finisher != null)
                 {
                     finisher.FinishScene(hideSceneAct);
+                }
+                else
+                {
+                    hideSceneAct.Invoke();
                 }
             }
             else

@@ -210,14 +210,17 @@ namespace CricketManager.Game
             };
 
             // The current scene is finished before the switch, and the switch happens in its
-            // callback. If the current behaviour is not an ISceneFinisher, the callback never runs
-            // and the switch is dropped.
+            // callback. If the current behaviour is not an ISceneFinisher, the callback runs at once.
             if (!string.IsNullOrEmpty(_currentUiScene))
             {
                 var destroyable = _sceneBehaviors[_subStates[_currentUiScene].Key] as ISceneFinisher;
                 if (destroyable != null)
                 {
                     destroyable.FinishScene(callback);
+                }
+                else
+                {
+                    callback();
                 }
             }
             else

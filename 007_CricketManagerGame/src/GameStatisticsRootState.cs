@@ -107,11 +107,13 @@ namespace CricketManager.Game
             {
                 // The current scene's behaviour must be registered in _sceneBehaviors, which is
                 // filled only after the first switch in OnSceneStarted. A behaviour that is not an
-                // ISceneFinisher never runs the switch.
+                // ISceneFinisher runs the switch at once.
                 var sceneFinisher = _sceneBehaviors[_subStates[_currentUiScene].Key] as ISceneFinisher;
 
                 if (sceneFinisher != null)
                     sceneFinisher.FinishScene(action);
+                else
+                    action();
             }
             else
             {

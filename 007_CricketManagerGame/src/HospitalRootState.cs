@@ -159,7 +159,7 @@ namespace CricketManager.Game
             };
 
             // With a current scene the switch waits for its finish animation; when that behaviour
-            // is not an ISceneFinisher the callback never runs and the switch does not happen.
+            // is not an ISceneFinisher the callback runs at once.
             if (!string.IsNullOrEmpty(_currentUiScene))
             {
                 var finisher = _sceneBehaviors[_subStates[_currentUiScene].Key] as ISceneFinisher;
@@ -167,6 +167,10 @@ namespace CricketManager.Game
                 if (finisher != null)
                 {
                     finisher.FinishScene(callback);
+                }
+                else
+                {
+                    callback();
                 }
             }
             else
