@@ -580,6 +580,7 @@ namespace CricketManager.Game
                     // Setting the stat to 100 and rebinding every row hides the heal controls and
                     // removes this panel from the update set.
                     _uiScrollingController.SetUiElementText(false, false);
+                    break;
                 }
             }
         }
