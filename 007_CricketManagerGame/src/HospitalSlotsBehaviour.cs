@@ -134,7 +134,7 @@ namespace CricketManager.Game
 
                     _softMask.SetMaskComponents();
                 },
-                null, false);
+                ProcessError, false);
 
             _parentSubState.WebSocketConnection.SubscribeProcessor(_parentSubState.WebSocketConnection[EWebSocketEventType.SubscribedData], "hospital_restore_fitness_finished", ProcessSlotsUpdate);
             _parentSubState.WebSocketConnection.SubscribeProcessor(_parentSubState.WebSocketConnection[EWebSocketEventType.SubscribedData], "hospital_restore_morale_finished", ProcessSlotsUpdate);
@@ -403,7 +403,12 @@ namespace CricketManager.Game
                     // effect animation.
                     OnSlotAccepted(slot);
                 },
-                null));
+                error =>
+                {
+                    _parentSubState.EnableInputLock(false, _inputLocker);
+                    _parentSubState.UiAnimationControllerV2.FadeObject(_fadeImage.gameObject, cAnimationTime, 0f, () => _fadeImage.gameObject.SetActive(false));
+                    arg3(error);
+                }));
 
             switch (_parentSubState.HealingType)
             {
