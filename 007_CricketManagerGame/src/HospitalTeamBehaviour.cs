@@ -277,6 +277,7 @@ namespace CricketManager.Game
                     {
                         // The avatar is filled in asynchronously and faded in when the sprite
                         // arrives.
+                        if (image == null) return;
                         image.sprite = sprite;
                         _parentSubState.UiAnimationControllerBase.FadeObject(image.gameObject, cAnimationTime, 1f);
                     });
