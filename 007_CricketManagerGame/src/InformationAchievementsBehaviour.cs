@@ -134,7 +134,7 @@ namespace CricketManager.Game
                 uiElement.Progress.fillAmount = (float) element.CurrentProgress / (float) element.TotalProgress;
                 uiElement.ProgressText.text = string.Format("{0}\u00A0/\u00A0{1}", element.CurrentProgress, element.TotalProgress);
                 // Only the first reward is shown; with no reward info the amount is 0.
-                int price = element.RewardInfo != null && element.RewardInfo[0] != null ? element.RewardInfo[0].RewardAmount : 0;
+                int price = element.RewardInfo != null && element.RewardInfo.Length > 0 && element.RewardInfo[0] != null ? element.RewardInfo[0].RewardAmount : 0;
                 uiElement.Award.text = Convert.ToString(price);
             }
         }

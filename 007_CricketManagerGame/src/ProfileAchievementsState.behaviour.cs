@@ -213,7 +213,7 @@ namespace CricketManager.Game
                 SetupCurrencyImage(uiElement.CoinImage, elementData, canCollect);
 
                 // Only the first reward entry is shown; a missing entry shows 0.
-                int reward = (elementData.RewardInfo != null && elementData.RewardInfo[0] != null) ? elementData.RewardInfo[0].RewardAmount : 0;
+                int reward = (elementData.RewardInfo != null && elementData.RewardInfo.Length > 0 && elementData.RewardInfo[0] != null) ? elementData.RewardInfo[0].RewardAmount : 0;
                 uiElement.Award.text = System.Convert.ToString(reward);
             }
         }
@@ -236,7 +236,7 @@ namespace CricketManager.Game
 
         private void SetupCurrencyImage(Image currencyImage, ProfileAchievementItem achievementInfo, bool active)
         {
-            if (achievementInfo == null || achievementInfo.RewardInfo == null || achievementInfo.RewardInfo[0] == null)
+            if (achievementInfo == null || achievementInfo.RewardInfo == null || achievementInfo.RewardInfo.Length == 0 || achievementInfo.RewardInfo[0] == null)
             {
                 return;
             }
@@ -252,7 +252,7 @@ namespace CricketManager.Game
         {
             // With no reward info there is nothing to animate, so the panel is closed and the
             // count reset.
-            if (achievementInfo == null || achievementInfo.RewardInfo == null || achievementInfo.RewardInfo[0] == null)
+            if (achievementInfo == null || achievementInfo.RewardInfo == null || achievementInfo.RewardInfo.Length == 0 || achievementInfo.RewardInfo[0] == null)
             {
                 _achievementFadingPanel.SetActive(false);
                 _rewardAccepted = 0;
