@@ -684,7 +684,10 @@ namespace CricketManager.Game
             {
                 ParentState.AnimationController.FadeUiElement(_currentNotification, cAnimationTime, 0f, () =>
                     {
-                        _currentNotification.gameObject.SetActive(false);
+                        if (_currentNotification != null)
+                        {
+                            _currentNotification.gameObject.SetActive(false);
+                        }
                         _currentNotification = null;
                         ParentState.UserGameDataController.ProcessCallback(callback);
                     });
@@ -1064,9 +1067,9 @@ namespace CricketManager.Game
         /// <returns>true - format is correct, false - format is incorrect</returns>
         public bool CheckEmailFormat(string email)
         {
-            // Only lowercase letters are matched, and the top-level domain must be one of the
+            // Letters are matched in either case, and the top-level domain must be one of the
             // listed ones or any two letters.
-            Regex regCheck = new Regex(@"^[-a-z0-9!#$%&'*+/=?^_`\.{|}~]+(\.?)(?:[-a-z0-9!#$%&'*+/=?^_`\.{|}~]+)*@(?:[a-z0-9]([-a-z0-9]{0,61}[a-z0-9])?\.)*(?:com|edu|gov|info|net|org|com.ua|ru|[a-z][a-z])$");
+            Regex regCheck = new Regex(@"^[-a-z0-9!#$%&'*+/=?^_`\.{|}~]+(\.?)(?:[-a-z0-9!#$%&'*+/=?^_`\.{|}~]+)*@(?:[a-z0-9]([-a-z0-9]{0,61}[a-z0-9])?\.)*(?:com|edu|gov|info|net|org|com.ua|ru|[a-z][a-z])$", RegexOptions.IgnoreCase);
             bool isOk = regCheck.IsMatch(email);
 
             if (isOk)

@@ -716,7 +716,8 @@ namespace CricketManager.Game
             {
                 _animator.FadeUiElement(_currentNotification, cAnimationTime, 0, () =>
                 {
-                    _currentNotification.gameObject.SetActive(false);
+                    if (_currentNotification != null)
+                        _currentNotification.gameObject.SetActive(false);
                     _currentNotification = null;
                     _parentSubState.UserGameDataController.ProcessCallback(callback);
                 });

@@ -282,9 +282,8 @@ namespace CricketManager.Game
 
         public bool CheckEmailFormat(string email)
         {
-            // Matching is case-sensitive, so an address with upper-case letters fails unless it
-            // was lower-cased first.
-            var emailRegex = new Regex("^[-a-z0-9!#$%&'*+/=?^_`\\.{|}~]+(\\.?)(?:[-a-z0-9!#$%&'*+/=?^_`\\.{|}~]+)*@(?:[a-z0-9]([-a-z0-9]{0,61}[a-z0-9])?\\.)*(?:com|edu|gov|info|net|org|com.ua|ru|[a-z][a-z])$");
+            // Letters are matched in either case.
+            var emailRegex = new Regex("^[-a-z0-9!#$%&'*+/=?^_`\\.{|}~]+(\\.?)(?:[-a-z0-9!#$%&'*+/=?^_`\\.{|}~]+)*@(?:[a-z0-9]([-a-z0-9]{0,61}[a-z0-9])?\\.)*(?:com|edu|gov|info|net|org|com.ua|ru|[a-z][a-z])$", RegexOptions.IgnoreCase);
             var isMatch = emailRegex.IsMatch(email);
             if (isMatch)
             {
