@@ -261,8 +261,8 @@ namespace CricketManager.Game
 			CheckUserDatabase(authInfo.UserInfo.Email,  authInfo.UserInfo.RegistrationStatus);
 			SceneInitialized = true;
 
-			// A Facebook-linked user only reaches the start scene through the Facebook login
-			// callbacks, and the final SwitchToScene is skipped for them.
+			// A fully registered Facebook-linked user only reaches the start scene through the
+			// Facebook login callbacks, and the final SwitchToScene is skipped for them.
 			var isFacebookLinked = authInfo.UserInfo.LoginMethod == ELoginMethod.Facebook;
 			
 			if (authInfo.UserInfo.RegistrationStatus == ERegistrationStatus.Full ||
@@ -298,7 +298,9 @@ namespace CricketManager.Game
 				_splashScreen.HideLevelSplashScreen();				
 			}
 			_graphicController.LoadGraphicLevel();
-			if (!isFacebookLinked)
+			if (!isFacebookLinked ||
+				(authInfo.UserInfo.RegistrationStatus != ERegistrationStatus.Full &&
+				authInfo.UserInfo.RegistrationStatus != ERegistrationStatus.AccountMigration))
 			{
 				SwitchToScene(_startScene);
 			}
