@@ -732,7 +732,7 @@ namespace CricketManager.Game
                 }
                 else
                 {
-                    GeneratePlayers(0);
+                    GeneratePlayers(contentIndex);
                 }
             }
 
