@@ -26,6 +26,7 @@ namespace CricketManager.Game
         /// Static so only one movement and one keyboard poller run for all fields together.
         /// </summary>
         private static Coroutine _movementCoroutine;
+        private static MobileInputField _movementOwner;
         private static Coroutine _keyboardSizeTracker;
 
         private CanvasScaler _canvasScaler;
@@ -169,7 +170,19 @@ namespace CricketManager.Game
         {
             if (_movementCoroutine == null && _screenRoot != null)
             {
+                _movementOwner = this;
                 _movementCoroutine = StartCoroutine(ProcessRootMovement());
+            }
+        }
+
+        protected override void OnDisable()
+        {
+            base.OnDisable();
+            if (_movementOwner == this && _movementCoroutine != null)
+            {
+                _movementCoroutine = null;
+                _movementOwner = null;
+                LockInput(false);
             }
         }
 
@@ -213,6 +226,7 @@ namespace CricketManager.Game
             }
 
             _movementCoroutine = null;
+            _movementOwner = null;
             LockInput(false);
         }
 
@@ -277,9 +291,9 @@ namespace CricketManager.Game
 
         private void OnValueChanged(string newText)
         {
-            // Only changes typed while the keyboard is open are kept, and end edit writes them
-            // back as the final text.
-            if (TouchScreenKeyboard.visible)
+            // On mobile only changes typed while the keyboard is open are kept, and end edit
+            // writes them back as the final text.
+            if (TouchScreenKeyboard.visible || Application.isEditor || !Application.isMobilePlatform)
             {
                 _bufferText = newText;
             }
