@@ -623,8 +623,8 @@ namespace CricketManager.Game
             var match = _parentSubState.UserGameDataController.Match.CurrentMatchData;
 
             var isFirstInning = match.CurrentOverData.CommonInfo.InningsPlayed == 1;
-            var runs = isFirstInning == match.IsFirstBatting ? match.UserTeam.Runs : match.OpponentTeam.Wickets;
-            var wickets = isFirstInning == match.IsFirstBatting ? match.UserTeam.Wickets : match.OpponentTeam.Runs;
+            var runs = isFirstInning == match.IsFirstBatting ? match.UserTeam.Runs : match.OpponentTeam.Runs;
+            var wickets = isFirstInning == match.IsFirstBatting ? match.UserTeam.Wickets : match.OpponentTeam.Wickets;
 
             _topTeamName.text = match.UserTeam.TeamName;
             _topTeamScore.text = string.Format("{0}-{1}", runs, wickets);
@@ -649,7 +649,7 @@ namespace CricketManager.Game
             }
             else
             {
-                _botSecondTeamScore.text = string.Format("{0}-{1}", bowlingTeam.Wickets, bowlingTeam.Runs);
+                _botSecondTeamScore.text = string.Format("{0}-{1}", bowlingTeam.Runs, bowlingTeam.Wickets);
             }
         }
 
@@ -827,6 +827,10 @@ namespace CricketManager.Game
                     var playerData = _bowlingOrder[i];
                     _bowlingOrder[i] = _bowlingOrder[0];
                     _bowlingOrder[0] = playerData;
+                    if (_bowlingOrder[i].PlayerId == _parentSubState.Data.NextBowlerId)
+                    {
+                        _selectedBowlerIndex = i;
+                    }
                     // After the swap the bowler of the last over always sits at row 0. That row is
                     // locked for selection.
                     _previousBowlerIndex = 0;
