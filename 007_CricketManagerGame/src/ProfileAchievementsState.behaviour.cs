@@ -550,7 +550,11 @@ namespace CricketManager.Game
                     _elementsData = _parentSubState.UserGameDataController.ProfileAchievements;
                     _uiScrollingController.SetUiElementText(false, false);
                 },
-                OnRequestFailed);
+                (errorData) =>
+                {
+                    OnAchievementAccepted();
+                    OnRequestFailed(errorData);
+                });
         }
         #endregion
     }
