@@ -718,6 +718,9 @@ namespace CricketManager.Game
 			_visibleElementsCount = cElementsCount;
 			_scrollRect.horizontal = false;
 
+			_marketAvatars.Clear();
+			_avatarElementObjects.Clear();
+
 			var enumerable = _parentSubState.UserGameDataController.AvailableFrames;
 
 			// One frame element is built per yield. Switching back to the avatar tab mid-build
@@ -1011,7 +1014,7 @@ namespace CricketManager.Game
 
 		private void CalculateLogoPrice()
 		{
-			int avatarPrice = _avatarInfo != null ? _avatarInfo.Cost : 0;
+			int avatarPrice = _avatarInfo != null && _parentSubState.UserGameDataController.BoughtAvatar?.Contains(_avatarInfo) != true ? _avatarInfo.Cost : 0;
 			// A frame that is already bought, shown by a BoughtId other than -1, adds nothing to
 			// the price. A total of zero shows Apply instead of Buy.
 			int framePrice = _frameInfo != null && _frameInfo.BoughtId == -1 ? _frameInfo.Cost : 0;
