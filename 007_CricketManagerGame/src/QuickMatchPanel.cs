@@ -93,6 +93,7 @@ namespace CricketManager.Game
 
 		private GameMenuUIState _parentSubState;
 		private List<CareerFriendlyItem> _friends = new List<CareerFriendlyItem> ();
+		private Dictionary<object, CareerFriendlyItem> _shownItems = new Dictionary<object, CareerFriendlyItem> ();
 
 		private float _startPosForElements;
 		private float _elementButtonHeight;
@@ -233,9 +234,15 @@ namespace CricketManager.Game
 				// The row is drawn at once with no avatar, which shows the waiting image, and
 				// again when the logo sprite arrives. The waiting flag is suppressed while the
 				// user is already in a game.
-				localElement.UIObject.SetData (null, _elementsData[contentIndex].PlayerName, _elementsData[contentIndex].IsOnline, _elementsData[contentIndex].RequestSent && !_parentSubState.UserGameDataController.UserInfo.IsInGame);
-				_parentSubState.UserGameDataController.GetSprite (_elementsData[contentIndex].UserLogoUrl, delegate(string downloadedUrl, Sprite sprite) {
-					localElement.UIObject.SetData (sprite, _elementsData[contentIndex].PlayerName, _elementsData[contentIndex].IsOnline, _elementsData[contentIndex].RequestSent && !_parentSubState.UserGameDataController.UserInfo.IsInGame);
+				CareerFriendlyItem item = _elementsData[contentIndex];
+				_shownItems[localElement.UIObject] = item;
+				localElement.UIObject.SetData (null, item.PlayerName, item.IsOnline, item.RequestSent && !_parentSubState.UserGameDataController.UserInfo.IsInGame);
+				_parentSubState.UserGameDataController.GetSprite (item.UserLogoUrl, delegate(string downloadedUrl, Sprite sprite) {
+					CareerFriendlyItem shown;
+					if (!_shownItems.TryGetValue (localElement.UIObject, out shown) || shown != item) {
+						return;
+					}
+					localElement.UIObject.SetData (sprite, item.PlayerName, item.IsOnline, item.RequestSent && !_parentSubState.UserGameDataController.UserInfo.IsInGame);
 				});
 			}
 		}
@@ -335,9 +342,12 @@ namespace CricketManager.Game
 
 		private void OnRefusedInviteCallback (JSONNode dataNode)
 		{
-			// A refusal clears the pending flag on every listed team, not just the one that
-			// refused.
+			// A refusal clears the pending flag on every listed team and friend, not just the one
+			// that refused.
 			foreach (CareerFriendlyItem item in _parentSubState.UserGameDataController.CareerFriendlyPlayers) {
+				item.RequestSent = false;
+			}
+			foreach (CareerFriendlyItem item in _friends) {
 				item.RequestSent = false;
 			}
 			_uiScrollingController.SetUiElementText (false);
