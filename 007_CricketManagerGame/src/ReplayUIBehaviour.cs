@@ -712,6 +712,8 @@ namespace CricketManager.Game
 			_timeSlider.maxValue = duration;
 			_canUpdateSlider = true;
 
+			_parentSubState.SpecialMomentImages.OnSpecialMomentImageShowed -= SpecialMomentShowed;
+			_parentSubState.SpecialMomentImages.OnSpecialMomentImageHided -= SpecialMomentHided;
 			_parentSubState.SpecialMomentImages.OnSpecialMomentImageShowed += SpecialMomentShowed;
 			_parentSubState.SpecialMomentImages.OnSpecialMomentImageHided += SpecialMomentHided;
 		}
