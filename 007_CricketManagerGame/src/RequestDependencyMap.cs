@@ -93,7 +93,7 @@ namespace CricketManager.Game
                     dependency.OnError = null;
                 }, (data) =>
                 {
-                    dependency.RequestCompleted = true;
+                    dependency.RequestCompleted = false;
                     dependency.IsSuccessful = false;
                     dependency.Error = data;
                     Helper.Callback.Invoke(dependency.OnError, data);
