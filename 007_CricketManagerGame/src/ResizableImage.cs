@@ -30,16 +30,20 @@ public class ResizableImage : Image
 	/// </summary>
 	protected override void OnPopulateMesh(VertexHelper toFill)
 	{
-		// An empty mesh is logged and a rebuild is scheduled; population still continues this
-		// frame.
-		if (toFill == null || toFill.currentVertCount == 0)
+		// A mesh still empty after base population is logged and a rebuild is scheduled; population
+		// still continues this frame.
+		if (toFill == null)
+		{
+			return;
+		}
+		
+		base.OnPopulateMesh(toFill);
+		if (toFill.currentVertCount == 0)
 		{
 			Debug.LogError(string.Format(cEmptyMeshErrorFormat, transform.name));
 			
 			StartCoroutine(RecreateMesh());
 		}
-		
-		base.OnPopulateMesh(toFill);
 		List<UIVertex> stream = new List<UIVertex>();
 		toFill.GetUIVertexStream(stream);
 
