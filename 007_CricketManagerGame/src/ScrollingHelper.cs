@@ -250,7 +250,7 @@ namespace CricketManager.Game
             var elementIndex = CalculateElementIndex();
 
             var fromPosition = _scrollRect.horizontalNormalizedPosition;
-            var toPosition = (float)elementIndex / elementsLimit;
+            var toPosition = elementsLimit > 0 ? (float)elementIndex / elementsLimit : 0f;
 
             while (lerpDelta < 1f)
             {
@@ -329,9 +329,8 @@ namespace CricketManager.Game
 
             _contentPositions = new float[lastElementIndex + 1];
 
-            // With a limit of 0 this divides to infinity and position 0 becomes NaN from 0 times
-            // infinity.
-            var tampValue = 1.0f / lastElementIndex;
+            // With a limit of 0 the step is 0, so the single position is 0.
+            var tampValue = lastElementIndex > 0 ? 1.0f / lastElementIndex : 0f;
             ElementPositions = new float[lastElementIndex + 1];
 
             for (int i = 0; i < lastElementIndex + 1; i++)
@@ -385,7 +384,7 @@ namespace CricketManager.Game
 
             _contentPositions = new float[lastElementIndex + 1];
 
-            var tampValue = 1.0f / lastElementIndex;
+            var tampValue = lastElementIndex > 0 ? 1.0f / lastElementIndex : 0f;
             ElementPositions = new float[lastElementIndex + 1];
 
             for (int i = 0; i < lastElementIndex + 1; i++)
