@@ -52,9 +52,9 @@ namespace CricketManager.Game
         /// </summary>
         public void ProcessBackClick()
         {
-            // Data.Arguments throws if no SettingsData was pushed; only the scene name falls back
+            // No arguments are passed if no SettingsData was pushed; only the scene name falls back
             // to args[2].
-            SubSceneSwitcher.SwitchToScene(_backButtonSceneName, Data.Arguments);
+            SubSceneSwitcher.SwitchToScene(_backButtonSceneName, Data == null ? null : Data.Arguments);
         }
 
         /// <summary>
