@@ -210,11 +210,11 @@ namespace CricketManager.Game
 		}
 
 		public void SetBoosterSlot(ShopBoosterSlot shopSlot, ShopBoosterItem boosterItem, int index) {
-		    _imageDownloader.ImageDownloadedEvent -= OnBoosterImageDownloaded;
 		    shopSlot.ImageUrl = boosterItem.IconUrl;
 		    var img = _imageDownloader.GetSprite(boosterItem.IconUrl);
 		    if (img == null) {
 		        _imageDownloader.DownloadSprite(boosterItem.IconUrl, shopSlot.BoosterImage.transform);
+		        _imageDownloader.ImageDownloadedEvent -= OnBoosterImageDownloaded;
 		        _imageDownloader.ImageDownloadedEvent += OnBoosterImageDownloaded;
 		    } else {
 		        OnBoosterImageDownloaded(boosterItem.IconUrl, img);
@@ -234,12 +234,12 @@ namespace CricketManager.Game
 		public void SetCurrencySlot(int index, ShopSlot shopSlot, ShopCurrencyItem currencyItem, EShopSection section) {
 		    shopSlot.ImageUrl = currencyItem.ImageUrl;
 		    shopSlot.gameObject.SetActive(true);
-		    _imageDownloader.ImageDownloadedEvent -= OnImageDownloaded;
 		    shopSlot.ItemImage.transform.localScale = Vector3.zero;
             shopSlot.ItemImage.sprite = null;
             var img = _imageDownloader.GetSprite(currencyItem.ImageUrl);
             if (img == null) {
                 _imageDownloader.DownloadSprite(currencyItem.ImageUrl, shopSlot.ItemImage.transform);
+                _imageDownloader.ImageDownloadedEvent -= OnImageDownloaded;
                 _imageDownloader.ImageDownloadedEvent += OnImageDownloaded;
             } else {
 		        OnImageDownloaded(currencyItem.ImageUrl, img);
@@ -483,7 +483,7 @@ namespace CricketManager.Game
 
 	    void OnItemPurchaseSuccess(int itemIndex, Product product) {
             SplashScreen.HideSceneSplashScreen();
-	        var coinsCost = UserGameData.SoftCurrencyItems[itemIndex].Amount + 
+	        var coinsCost = ShopSection == EShopSection.HardCurrency ? 0 : UserGameData.SoftCurrencyItems[itemIndex].Amount + 
                 UserGameData.SoftCurrencyItems[itemIndex].Bonus;
             switch (ShopSection) {
                 case EShopSection.HardCurrency:
@@ -516,7 +516,7 @@ namespace CricketManager.Game
 		}
 
 	    void OnBuySplashScreenShowed(int itemIndex, EShopSection section) {
-            var productId = UserGameData.SoftCurrencyItems[itemIndex].ProductId;
+            var productId = section == EShopSection.HardCurrency ? null : UserGameData.SoftCurrencyItems[itemIndex].ProductId;
             switch (section) {
                 case EShopSection.HardCurrency:
                     productId = UserGameData.HardCurrencyItems[itemIndex].ProductId;
