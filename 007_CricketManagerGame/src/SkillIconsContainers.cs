@@ -25,7 +25,7 @@ namespace CricketManager.Game
         [SerializeField]
         private EBattingSkills _battingSkills;
 
-        public override ESpecializationType SkillSpecialization { get { return ESpecializationType.Fielding; } }
+        public override ESpecializationType SkillSpecialization { get { return ESpecializationType.Batting; } }
 
         /// <summary>
         /// The id is the integer value of the serialized enum. Renumbering EBattingSkills changes
@@ -59,7 +59,7 @@ namespace CricketManager.Game
         [SerializeField]
         private EBowlingSkills _bowlingSkills;
 
-        public override ESpecializationType SkillSpecialization { get { return ESpecializationType.Fielding; } }
+        public override ESpecializationType SkillSpecialization { get { return ESpecializationType.Bowling; } }
 
         public override int SkillId { get { return (int)SkillName; } }
 
@@ -115,7 +115,7 @@ namespace CricketManager.Game
         [SerializeField]
         private EKeepingSkills _keepingSkills;
 
-        public override ESpecializationType SkillSpecialization { get { return ESpecializationType.Fielding; } }
+        public override ESpecializationType SkillSpecialization { get { return ESpecializationType.Keeping; } }
 
         public override int SkillId { get { return (int)SkillName; } }
 
