@@ -74,7 +74,8 @@ namespace CricketManager.Game
                 _skills.Add(itemGo);
             }
 
-            // The sizes are read right after the new items are added.
+            // The layout is rebuilt so the sizes read below include the new items.
+            LayoutRebuilder.ForceRebuildLayoutImmediate(_scrollRect.content);
             bool contentWorse = _isVerticalScroll && _scrollRect.content.rect.height < _scrollRectTransform.rect.height;
             bool contentShorter = _isHorizontalScroll && _scrollRect.content.rect.width < _scrollRectTransform.rect.width;
 
