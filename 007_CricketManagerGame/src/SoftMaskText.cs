@@ -27,6 +27,7 @@ public class SoftMaskText : SoftMaskComponent {
 		}
 		else {
 			ComponentMaterial = new Material(_text.material);
+			_text.material = ComponentMaterial;
 		}
 		// Whichever branch ran, the stored material ends up as the one the Text actually renders
 		// with.
