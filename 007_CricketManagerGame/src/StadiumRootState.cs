@@ -39,6 +39,8 @@ namespace CricketManager.Game
         private IGraphicController _graphicController;
         private StadiumRootBehaviour _rootBehaviour;
         private GameObject _preloadedBuilding;
+        private EStadiumSection _preloadedSection;
+        private int _preloadedLevel;
 
         private readonly Dictionary<EStadiumSection, Transform> _spawnPoints = new Dictionary<EStadiumSection, Transform>();
 
@@ -566,9 +568,9 @@ namespace CricketManager.Game
 
         public void InstantiateBuilding(EStadiumSection stadiumSection, int level, Action<GameObject> callback = null)
         {
-			// A prefab cached by PreloadBuilding takes priority over the requested section and
-			// level, and it stays cached after use.
-			if (_preloadedBuilding != null)
+			// A prefab cached by PreloadBuilding is used when it matches the requested section
+			// and level.
+			if (_preloadedBuilding != null && _preloadedSection == stadiumSection && _preloadedLevel == level)
 			{
 				OnBuildingLoaded(_preloadedBuilding, stadiumSection, callback);
 			}
@@ -593,6 +595,8 @@ namespace CricketManager.Game
 			if (loadOperation.LoadedAsset != null)
 			{
 				_preloadedBuilding = loadOperation.LoadedAsset;
+				_preloadedSection = stadiumSection;
+				_preloadedLevel = level;
 			}
 		}
 
