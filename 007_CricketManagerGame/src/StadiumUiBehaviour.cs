@@ -550,6 +550,7 @@ namespace CricketManager.Game
         {
             _parentSubState.SplashScreen.HideSceneSplashScreen();
             _parentSubState.AppTools.MessageBox(errorData.ErrorDescription, null, MessageTypeId.Ok);
+            _acceptButton.interactable = true;
             _parentSubState.SplashScreen.HideSceneSplashScreen();
         }
 
@@ -663,7 +664,7 @@ namespace CricketManager.Game
             // hidden after SetUpgradeState has run, so this overrides the button it just showed.
             _maxLevelImage.gameObject.SetActive(info.Level == maxLevel);
             _upgradeText.gameObject.SetActive(info.Level != maxLevel);
-            _upgradeButton.gameObject.SetActive(info.Level != maxLevel);
+            _upgradeButton.gameObject.SetActive(info.Level != maxLevel && _sectionStates[stadiumSection] == EUpgradeState.Buy);
             _progress.gameObject.SetActive(info.Level != maxLevel);
             _increamentLabel.gameObject.SetActive(info.Level != maxLevel);
 
