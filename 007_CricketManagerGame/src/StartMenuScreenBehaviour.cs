@@ -109,6 +109,8 @@ namespace CricketManager.Game
         {
             base.OnSceneEnabled();
             _parentSubState = GetParentState<StartMenuScreenState>();
+            _menuButtons = new GameObject[] { _startButton, _settingsButton, _logoutButton, _exitButton };
+            _buttonIcons = new GameObject[] { _startIcon, _settingsIcon, _logoutIcon, _exitIcon };
             StartCoroutine(SceneLoadingWaiter());
 
             // Refreshes the token each time the screen is enabled, passing no completion handler.
@@ -299,6 +301,11 @@ namespace CricketManager.Game
         {
             NotificationController.CancelAllNotifications();
 
+            if (!_parentSubState.ApplicationSettings.IsNotificationEnabled)
+            {
+                return;
+            }
+
             NotificationController.SendNotification(1, _waitTimeDay, cMessageTitle, cWaitMessageDay);
             NotificationController.SendNotification(2, _waitTimeThreeDays, cMessageTitle, cWaitMessageThreeDays);
             NotificationController.SendNotification(3, _waitTimeWeek, cMessageTitle, cWaitMessageWeek);
@@ -343,9 +350,13 @@ namespace CricketManager.Game
 
         private IEnumerator SceneLoadingWaiter()
         {
-            RegisterNotifications();
-
             _parentSubState.ApplicationSettings.LoadSettings();
+            _currentGraphicLevel = (int)_parentSubState.ApplicationSettings.CurrentGraphicLevel;
+            _soundSlider.value = _parentSubState.ApplicationSettings.SoundVolume;
+            _musicSlider.value = _parentSubState.ApplicationSettings.MusicVolume;
+            _notificationToggle.isOn = _parentSubState.ApplicationSettings.IsNotificationEnabled;
+
+            RegisterNotifications();
 
             yield break;
         }
