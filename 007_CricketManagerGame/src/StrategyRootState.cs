@@ -172,6 +172,7 @@ namespace CricketManager.Game
 			base.OnInitDependencies();
 			
 			UserGameDataController = ResolveDependency<IUserGameData>();
+			UiAnimationController = ResolveDependency<IUiAnimation>();
 			_splashScreen = ResolveDependency<ISplashScreen>();
 			_graphicController = ResolveDependency<IGraphicController>();
 		}
