@@ -478,7 +478,12 @@ namespace CricketManager.Game
                 if (userPlayer.IsUpdateRequired)
                 {
                     _playersToUpdateCount++;
-                    _parentSubState.UserGameDataController.UserFinance.GetFinancePlayerInfo(userPlayer.PlayerId, OnPlayerInfoUpdated, OnRequestFailed);
+                    _parentSubState.UserGameDataController.UserFinance.GetFinancePlayerInfo(userPlayer.PlayerId, OnPlayerInfoUpdated,
+                        error =>
+                        {
+                            OnRequestFailed(error);
+                            OnPlayerInfoUpdated(null);
+                        });
                 }
             }
             if (_playersToUpdateCount == 0)
@@ -506,7 +511,6 @@ namespace CricketManager.Game
             {
                 _parentSubState.SplashScreen.HideSceneSplashScreen();
                 ResetScene();
-                StartScene();
             }
         }
 
