@@ -545,11 +545,11 @@ namespace CricketManager.Game
 					cAnimationTime, 0,
 					() => colorPanel.gameObject.SetActive(false));
 
-				// The scroll panel is faded to 0 rather than shown; ShowScrollingPanel then
+				// The scroll panel is faded in; ShowScrollingPanel then
 				// rebuilds its contents, and SetScrollingController later fades the element canvas
 				// group in.
 				_parentSubState.UiAnimationControllerV2.FadeUiElement(scrollPanel,
-					cAnimationTime, 0.0f,
+					cAnimationTime, 1f,
 					ShowScrollingPanel);
 			}
 		}
