@@ -722,10 +722,9 @@ namespace CricketManager.Game
         private void ResetScene()
         {
             _strategyPanel.ResetPanel();
-            // _playersOrder refers to the same array as UserPlayers. Swapping batsmen therefore
-            // also reorders UserPlayers, and the bowler list and _selectedBowlers indexes follow
-            // that order.
-            _playersOrder = _parentSubState.UserGameDataController.UserPlayers;
+            // _playersOrder is a copy, so swapping batsmen leaves UserPlayers and the
+            // _selectedBowlers indexes in squad order.
+            _playersOrder = (PlayerInfo[])_parentSubState.UserGameDataController.UserPlayers.Clone();
             // One flag per user player, all false until the default bowlers arrive.
             _selectedBowlers = new bool[_parentSubState.UserGameDataController.UserPlayers.Length];
 

@@ -539,7 +539,7 @@ namespace CricketManager.Game
         {
             // Until the saved order arrives, or if it is missing or empty, the batting order is
             // the players' own order.
-            _playersOrder = _userPlayers;
+            _playersOrder = (PlayerInfo[])_userPlayers.Clone();
             _parentSubState.UserGameDataController.DefaultSettings.GetDefaultBatsmenOrder(items =>
             {
                 // Slot i receives the player saved for slot i. The player is taken out of the copy
