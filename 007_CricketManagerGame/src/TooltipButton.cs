@@ -27,24 +27,24 @@ namespace CricketManager.Game
         private enum ETooltipVerticalPivot : byte
         {
             /// <summary>
-            /// Auto and the second value share the number 0, so Convert.ToBoolean treats Bottom as
-            /// false and Top as true; Auto is caught by an explicit check before that conversion.
+            /// Each value has its own number, so Auto, Top and Bottom stay distinct; Auto is caught
+            /// by an explicit check, otherwise Top maps to true and Bottom to false.
             /// </summary>
             Auto = 0,
             Top = 1,
-            Bottom = 0
+            Bottom = 2
         }
     
         [Serializable]
         private enum ETooltipHorizontalPivot : byte
         {
             /// <summary>
-            /// Same trick as the vertical pivot: Right and Auto are both 0, Left is 1 and maps to
-            /// true.
+            /// Same as the vertical pivot: each value is distinct, Left maps to true and Right to
+            /// false.
             /// </summary>
             Auto = 0,
             Left = 1,
-            Right = 0
+            Right = 2
         }
 
         /// <summary>
@@ -368,10 +368,10 @@ namespace CricketManager.Game
             // In Auto mode a button in the right half opens the cloud leftwards and one in the
             // upper half opens it downwards.
             var pivotHor = ((_cloudHorizontalPivot == ETooltipHorizontalPivot.Auto) ?
-                buttonPosition.x > Screen.width * 0.5f : Convert.ToBoolean(_cloudHorizontalPivot));
+                buttonPosition.x > Screen.width * 0.5f : _cloudHorizontalPivot == ETooltipHorizontalPivot.Left);
 
             var pivotVert = ((_cloudVerticalPivot == ETooltipVerticalPivot.Auto) ?
-                buttonPosition.y > Screen.height * 0.5f : Convert.ToBoolean(_cloudVerticalPivot));
+                buttonPosition.y > Screen.height * 0.5f : _cloudVerticalPivot == ETooltipVerticalPivot.Top);
 
             var directionX = pivotHor ? -1 : 1;
             var directionY = pivotVert ? -1 : 1;
