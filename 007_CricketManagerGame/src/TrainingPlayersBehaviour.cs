@@ -567,9 +567,10 @@ namespace CricketManager.Game
 				break;
 			}
 
-			// Rows needed to show all players, rounded up. 7 players over 3 buttons gives 3 rows.
+			// Rows needed to show all players, rounded up. 7 players over 2 panels per row gives 4 rows.
 			// An empty list gives 0, which the drag and text handlers check for.
-			_contentCount = Mathf.CeilToInt((float)_players.Length / (float)_buttons.Length);
+			int panelsPerRow = new UiElementTrainingPlayers(_buttons[0]).Panels.Length;
+			_contentCount = Mathf.CeilToInt((float)_players.Length / (float)panelsPerRow);
 		}
 
 		private void ShowPlayerInfoPanel(bool show, Action callback = null)
