@@ -148,8 +148,8 @@ namespace CricketManager.Game {
         #region Private - Methods
         /// <summary>
         /// Clears the old listeners before adding new ones, so calling this again does not fire
-        /// handlers twice. The unlock listener is not cleared here, so repeated calls with an
-        /// unlock handler stack callbacks.
+        /// handlers twice. The unlock listener is cleared only when a new unlock handler is
+        /// given.
         /// </summary>
         public void SetButtonProcessors(Action<TrainingSlot> onAddButtonClicked,
             Action<TrainingSlot> onSlotButtonClicked,
@@ -171,6 +171,7 @@ namespace CricketManager.Game {
             _cancelButton.onClick.AddListener(OnCancelClicked);
             if (onUnlockButtonClicked != null)
             {
+                _windowUnlockButton.onClick.RemoveAllListeners();
                 _windowUnlockButton.onClick.AddListener(() => onUnlockButtonClicked(this));
             }
         }
