@@ -400,7 +400,7 @@ namespace CricketManager.Game
             // either order.
             _trainingAccepted = 0;
             // Input stays locked until OnSlotScaled. If the server accept fails, OnSlotAccepted
-            // gets only one call, so the lock is never released here.
+            // gets only one call, so the accept error handler releases the lock and the fade.
             _parentSubState.EnableInputLock(true, _inputLocker);
             _fadeImage.gameObject.SetActive(true);
             _parentSubState.UiAnimationControllerBase.FadeObject(_fadeImage.gameObject, cAnimationTime, 0.8f);
@@ -434,7 +434,12 @@ namespace CricketManager.Game
                             action(training);
                             _parentSubState.UserGameData.Team.UpdateUserPlayers();
                         }
-                        , arg3), () => OnSlotAccepted(slot));
+                        , data =>
+                        {
+                            arg3(data);
+                            _parentSubState.UiAnimationControllerBase.FadeObject(_fadeImage.gameObject, cAnimationTime, 0, () => { _fadeImage.gameObject.SetActive(false); });
+                            _parentSubState.EnableInputLock(false, _inputLocker);
+                        }), () => OnSlotAccepted(slot));
         }
 
         private void OnSlotAccepted(TrainingSlot slot)
