@@ -406,8 +406,11 @@ namespace CricketManager.Game
         {
             _uiScrollingController.UiAnimationState = UiScrollingController.EUiAnimationState.InProgress;
             _uiScrollingController.ShowUiElements(true, true, false, StartSceneActions);
-            // Always selects the first row and player, so the list must not be empty here.
-            SetPlayerInfo(0, 0);
+            // Selects the first row and player when the list has any players.
+            if (_players.Length > 0)
+            {
+                SetPlayerInfo(0, 0);
+            }
             ShowPlayerInfoPanel(true);
             AppRoot.LogScreen("Transfer_sell");
         }
