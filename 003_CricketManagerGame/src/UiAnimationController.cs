@@ -1228,8 +1228,7 @@ namespace CricketManager.Game
 		public enum EMoveAxis
 		{
 			Vertical,
-			Horizontal,
-			X = Horizontal
+			Horizontal
 		}
 
 		/// <summary>

@@ -183,7 +183,7 @@ namespace CricketManager.Game
             FadeUiElementGroup(cFadingTime, cAnimationDelay, targetAlpha, null, _trophyPostments.ToArray());
             // The callback is tied to the move, not the fade, so it can run before the holders
             // finish fading.
-            UiAnimation.MoveObjectGroup(cMovementTime, cAnimationDelay, UiAnimationController.EMoveAxis.X, yPos, callback, _trophyCups.ToArray());
+            UiAnimation.MoveObjectGroup(cMovementTime, cAnimationDelay, UiAnimationController.EMoveAxis.Vertical, yPos, callback, _trophyCups.ToArray());
         }
 
         private void EndScene(System.Action callback = null)
