@@ -124,8 +124,11 @@ namespace Game.Tests
 			login.OnSignInClicked();
 			WaitForNotice(login, "Password must contain");
 
+			// Upper-case letters pass the format check: the register request goes out.
+			Type(login, "_emailInput", "Newcomer@Example.com");
 			Type(login, "_passwordInput", "123456");
 			login.OnSignInClicked();
+			WaitUntil(() => Logged("\"url\":\"register-by-email\""));
 			Button resend = Field<Button>(login, "_resendButton");
 			WaitUntil(() => resend.gameObject.activeSelf);
 
@@ -156,6 +159,12 @@ namespace Game.Tests
 			WaitUntil(() => Logged("auth-by-facebook"));
 			// The device's new user has no team yet: the team panel comes after the success panel.
 			WaitUntil(() => Field<GameObject>(login, "_registrationSuccessPanel").activeSelf);
+
+			// On the next launch the device's Facebook-linked user, still without a team, is back on
+			// the log-in screen.
+			Application.Quit();
+			PlayerLoop.Reset();
+			login = StartAtLoginScreen();
 
 			login.OnGoogleClicked();
 			RunFrames(20);

@@ -170,6 +170,10 @@ namespace Game.Tests
 			// The avatar (1500 coins) and the blue frame (30 banknotes) are bought together.
 			Type("click ProfileUserBehaviour OnChangeButtonClicked");
 			WaitUntil(() => GameObject.Find("4") != null);
+			// The owned avatar (3, 500 coins) is applied, not bought again.
+			Type("press 3");
+			Assert.NotNull(GameObject.Find("_applyButttonComponent"));
+			Assert.Null(GameObject.Find("_buyButtonComponent"));
 			Type("press 4");
 			Type("click ProfileUserBehaviour OnFilterToggleClicked 1");
 			WaitUntil(() => GameObject.Find("_referenceFrame(Clone)") != null);
