@@ -169,6 +169,16 @@ namespace Game.Tests
 			Type("press _cancelButton#2");
 			WaitForSlot(2, ETrainingSlotState.Empty);
 
+			// Jack, the first of the second row (the list has a row for every three players): a
+			// skill on the second ground, cancelled.
+			Type("press _windowAddPlayerButton#2");
+			PickTrainingPlayer("_leftPanel#2");
+			Type("press _referenceSkill(Clone)");
+			WaitForSlot(2, ETrainingSlotState.InProgress);
+			Assert.Equal("J. Dawson", TrainingSlot(2).SlotData.PlayerName);
+			Type("press _cancelButton#2");
+			WaitForSlot(2, ETrainingSlotState.Empty);
+
 			// The premium ground, bought: free.
 			Type("press _windowUnlockButton");
 			WaitForSlot(4, ETrainingSlotState.Empty);
@@ -254,6 +264,8 @@ namespace Game.Tests
 			Type("click StadiumUiBehaviour OnBoostButtonClicked");
 			WaitUntil(() => Data.TrainingInfo.IsReadyToApply && Sent("get-training-slots") > fetched);
 			RunFrames(5);
+			// The refusal left its accept button to be tapped again.
+			Assert.True(TransfersJobTests.Field<Button>(Find<StadiumUiBehaviour>(), "_acceptButton").interactable);
 			Type("click StadiumUiBehaviour OnApplyButtonClicked");
 			WaitUntil(() => Data.TrainingInfo.Level == 3);
 

@@ -180,6 +180,12 @@ namespace Game.Tests
 			TapAndWait("click GameStatisticsRootBehaviour OnBackButtonClicked", () => States.ActiveState is CareerSceneState && Active<CareerPlayOffState>());
 			Assert.True(Exceptions.Count == 0, string.Join("\n", Exceptions));
 
+			// The other bracket chosen, then the schedule and back: the play-off opens again.
+			TapAndWait("click CareerPlayOffBehaviour OnFilterToggleClicked 1", () => true);
+			TapAndWait("click CareerSceneBehaviour OnToggleClicked 0", Active<CareerScheduleState>);
+			TapAndWait("click CareerSceneBehaviour OnToggleClicked 2", Active<CareerPlayOffState>);
+			Assert.True(Exceptions.Count == 0, string.Join("\n", Exceptions));
+
 			// The table by points (the blank scene lacks its cups' and tooltips' assets).
 			TapAndWait("click CareerSceneBehaviour OnToggleClicked 1", Active<CareerGroupState>);
 			Assert.Equal(new[] { 102, 1, 101, 41, 103 }, data.CareerGroups.Select(g => g.TeamId).ToArray());
