@@ -6,9 +6,7 @@ using System.Threading;
 using WebSocketSharp;
 using CricketManager.Game;
 using PrineFen.Foundation.Unity;
-using MonoBehaviour = PrineFen.Foundation.Unity.UnityMonoBehaviour;
 using System.Collections.Generic;
-using ConnectionReadyState = WebSocketSharp.WebSocketState;
 using PrineFen.Foundation;
 
 namespace Cricket.Messaging
@@ -21,7 +19,7 @@ namespace Cricket.Messaging
 
         public bool IsConnected
         {
-            get { return _currentState == ConnectionReadyState.Open; }
+            get { return _currentState == WebSocketState.Open; }
         }
 
         public string Token
@@ -68,7 +66,7 @@ namespace Cricket.Messaging
         public WebsocketController()
         {
             _token = cDefaultSessionToken;
-            _currentState = ConnectionReadyState.Closed;
+            _currentState = WebSocketState.Closed;
 
             // A single WaitForSeconds instance is created once and reused on every pass of the
             // check loop.
@@ -158,7 +156,7 @@ namespace Cricket.Messaging
 
         public void Connect()
         {
-            if (_client == null || _client.State == ConnectionReadyState.Open) return;
+            if (_client == null || _client.State == WebSocketState.Open) return;
             _client.Connect();
         }
 
@@ -473,7 +471,7 @@ namespace Cricket.Messaging
         private WebSocketClientReconnecting _client;
         private IRequestIdentificator _publisherId;
         private bool _controllerInitialized;
-        private ConnectionReadyState _currentState;
+        private WebSocketState _currentState;
         private IPopupWindow _connectionLostWindow;
         private readonly WaitForSeconds _reconnectionTimeDelay;
         private bool _isRefreshingData;
@@ -518,7 +516,7 @@ namespace Cricket.Messaging
             // Reconnect on an already live connection does nothing.
             _isConnectionAliveAndOpened = _client != null &&
                 _client.Socket != null &&
-                _client.Socket.ReadyState == ConnectionReadyState.Open &&
+                _client.Socket.ReadyState == WebSocketState.Open &&
                 _client.Socket.IsAlive;
 
             if ( ! _isConnectionAliveAndOpened )
@@ -598,7 +596,7 @@ namespace Cricket.Messaging
 
             // If the gateway is still closed right after the first attempt, the lost-connection
             // popup is shown at once, without waiting for a state event.
-            if (_client.Gateway.ReadyState == ConnectionReadyState.Closed)
+            if (_client.Gateway.ReadyState == WebSocketState.Closed)
             {
                 ProcessWebsocketDisconnect();
             }
@@ -656,14 +654,14 @@ namespace Cricket.Messaging
             Debug.LogWarningFormat(cOnOpenFormat, _currentState, e.ReadyState);
 
             _currentState = _client.State;
-            if (_currentState == ConnectionReadyState.Closed)
+            if (_currentState == WebSocketState.Closed)
             {
                 if (_connectionLostWindow == null)
                 {
                     ProcessWebsocketDisconnect();
                 }
             }
-            else if (_currentState == ConnectionReadyState.Open)
+            else if (_currentState == WebSocketState.Open)
             {
                 if (_connectionLostWindow != null)
                 {
@@ -671,7 +669,7 @@ namespace Cricket.Messaging
                 }
             }
 
-            OnConnectionStatusChanged?.Invoke((_currentState == ConnectionReadyState.Open));
+            OnConnectionStatusChanged?.Invoke((_currentState == WebSocketState.Open));
         }
 
         /// <summary>
@@ -690,7 +688,7 @@ namespace Cricket.Messaging
 
             // The activation callback fires on the first open connection only, because it is
             // cleared right after.
-            while( _client.State != ConnectionReadyState.Open ) { yield return null; }
+            while( _client.State != WebSocketState.Open ) { yield return null; }
             Helper.Callback.Invoke(_onControllerActivated);
             _onControllerActivated = null;
 
@@ -739,13 +737,13 @@ namespace Cricket.Messaging
                 }
             }
 
-            if (_client.State != ConnectionReadyState.Open)
+            if (_client.State != WebSocketState.Open)
             {
                 ProcessWebsocketDisconnect();
             }
 
             // Refreshing is posted to the main thread because StartCoroutine must run there.
-            if (_client.State == ConnectionReadyState.Open)
+            if (_client.State == WebSocketState.Open)
             {
                 _controllerInitialized = true;
                 _asyncOperation.RunOnMainThread(() =>
@@ -902,7 +900,7 @@ namespace Cricket.Messaging
             var requestData = (DelayedRequestData)data;
             // When the socket is not open and alive, the request is queued and a connect is
             // started. ClientOnOpen sends the queue once the connection opens.
-            if (_client.State == ConnectionReadyState.Open && _client.Socket != null && _client.Socket.IsAlive)
+            if (_client.State == WebSocketState.Open && _client.Socket != null && _client.Socket.IsAlive)
             {
                 _client.Send(requestData.Request.ToString());
             }
