@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Attribute = UnityEngine.SerializeField;
 
 namespace CricketManager.Game
 {
@@ -32,12 +31,12 @@ namespace CricketManager.Game
 
         private IUiScrolling _uiScrollingController;
         
-        [Attribute] private Canvas _canvas;
-        [Attribute] private CanvasScaler _canvasScaler;
-        [Attribute] private UiElemContainerHospitalPlayers[] _buttons;
-        [Attribute] private GameObject _panel;
-        [Attribute] private Sprite[] _buttonSprites;
-        [Attribute] private Sprite[] _currencySprites;
+        [SerializeField] private Canvas _canvas;
+        [SerializeField] private CanvasScaler _canvasScaler;
+        [SerializeField] private UiElemContainerHospitalPlayers[] _buttons;
+        [SerializeField] private GameObject _panel;
+        [SerializeField] private Sprite[] _buttonSprites;
+        [SerializeField] private Sprite[] _currencySprites;
         
         /// <summary>
         /// Panels whose player is healing right now; Update redraws only these each frame, and a

@@ -3,7 +3,6 @@ using PrineFen.Foundation.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Attribute = UnityEngine.SerializeField;
 
 namespace CricketManager.Game
 {
@@ -18,14 +17,14 @@ namespace CricketManager.Game
 
         private const float cCenterPosition = 0.5f;
         
-        [Attribute] private CanvasScaler _canvasScaler;
-        [Attribute] private CanvasScaler _backgroundCanvasScaler;
-        [Attribute] private GameObject   _backButton;
-        [Attribute] private GameObject   _panel;
-        [Attribute] private MoneyPanel   _moneyPanel;
-        [Attribute] private ToggleTab    _toggleTab;
-        [Attribute] private RectTransform _healingPoint;
-        [Attribute] private RectTransform _moralePoint;
+        [SerializeField] private CanvasScaler _canvasScaler;
+        [SerializeField] private CanvasScaler _backgroundCanvasScaler;
+        [SerializeField] private GameObject   _backButton;
+        [SerializeField] private GameObject   _panel;
+        [SerializeField] private MoneyPanel   _moneyPanel;
+        [SerializeField] private ToggleTab    _toggleTab;
+        [SerializeField] private RectTransform _healingPoint;
+        [SerializeField] private RectTransform _moralePoint;
 
         private Camera _camera;
         private int _currentSceneIndex;

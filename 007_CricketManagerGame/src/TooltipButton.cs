@@ -4,10 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Coroutine = UnityEngine.Coroutine;
-using SystemEnvironment = System.Environment;
-using TextOriginal = UnityEngine.UI.Text;
-using UnityEngineApplication = UnityEngine.Application;
-using UnityEngineCanvas = UnityEngine.Canvas;
 
 namespace CricketManager.Game
 {
@@ -129,7 +125,7 @@ namespace CricketManager.Game
 
         private CanvasScaler _scaler;
 
-        private UnityEngineCanvas _canvas;
+        private Canvas _canvas;
 
         private int _currentOrder;
 
@@ -255,13 +251,13 @@ namespace CricketManager.Game
             base.Start();
             // Start also runs in edit mode for the base class; the tooltip setup below needs a
             // running scene.
-            if (!UnityEngineApplication.isPlaying)
+            if (!Application.isPlaying)
             {
                 return;
             }
 
             _scaler = GetComponentInParent<CanvasScaler>();
-            _canvas = GetComponentInParent<UnityEngineCanvas>();
+            _canvas = GetComponentInParent<Canvas>();
             _currentOrder = _canvas.sortingOrder;
             if (_containerObject == null)
             {
@@ -465,7 +461,7 @@ namespace CricketManager.Game
                 {
                     if (currentLength + lines[i].Length > _maxLineLength)
                     {
-                        result += SystemEnvironment.NewLine;
+                        result += Environment.NewLine;
                         currentLength = 0;
                     }
 

@@ -5,9 +5,7 @@ using ICanvasElement = UnityEngine.UI.ICanvasElement;
 using Rect = UnityEngine.Rect;
 using RectOffset = UnityEngine.RectOffset;
 using SerializeField = UnityEngine.SerializeField;
-using RangeSlider = UnityEngine.RangeAttribute;
 using TextAnchor = UnityEngine.TextAnchor;
-using UnityEngineText = UnityEngine.UI.Text;
 using WaitForEndOfFrame = UnityEngine.WaitForEndOfFrame;
 
 
@@ -46,11 +44,11 @@ namespace UnityEngine.UI
         [SerializeField]
         private bool _useGlobalShadowSettings;
         
-        [RangeSlider(0f, 1f)]
+        [Range(0f, 1f)]
         [SerializeField]
         private float _shadowOffset;
 
-        [RangeSlider(0f, 1f)]
+        [Range(0f, 1f)]
         [SerializeField]
         private float _shadowVerticalOffset;
 
