@@ -26,7 +26,7 @@ namespace CricketManager.Game
     private Dictionary<string, KeyValuePair<Type, object[]>> _subStates;
     private Dictionary<Type, UnitySceneBehaviour> _sceneBehaviors;
     private string _currentUiScene;
-    private string _startScene = "CareerSchedule";
+    private string _startScene = CareerSceneState.cCareerScheduleScene;
     private bool _startWithFriends;
     private IGraphicController _graphicController;
 

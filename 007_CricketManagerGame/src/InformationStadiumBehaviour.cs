@@ -80,7 +80,7 @@ namespace CricketManager.Game
                     cCameraPcRotationSpeed : 
                     cCameraMobileRotationSpeed;
                 _cameraControl = new CameraControl(_mainCamera);
-                _cameraTouchMovement = CameraMovementFabric.CreateTouchMovement(_mainCamera, cCameraPcRotationSpeed, cCameraMaxAngleX, rotationSpeed, cCameraMinFov, cCameraMaxFov);
+                _cameraTouchMovement = CameraMovementFabric.CreateTouchMovement(_mainCamera, cCameraMaxAngleY, cCameraMaxAngleX, rotationSpeed, cCameraMinFov, cCameraMaxFov);
                 _cameraControl.SetMovement(_cameraTouchMovement);
                 _cameraTouchMovement.SetCameraPivot(_stadiumPivotPoint.position);
                 StartCoroutine(SetupStadium(_parentSubState.UserGameDataController.UserFinance.NonUserStadiumInfo.Level));

@@ -533,7 +533,7 @@ namespace CricketManager.Game
 
             var infoPos = (Vector3)_initialInfoBackgroundPos;
             // The row of player index 9 is 9 / 4 = 2; the divisor has to match cHolderPlayerCount.
-            _selectedHolderIndex = index / 4;
+            _selectedHolderIndex = index / cHolderPlayerCount;
 
             infoPos.y = _selectedHolderIndex == _holders.Count - 1
                 ? _backgroundRowPositions[1]

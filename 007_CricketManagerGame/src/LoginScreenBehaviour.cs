@@ -479,7 +479,7 @@ namespace CricketManager.Game
         /// </summary>
         private void OnTokenReceived(string token)
         {
-            //Fix of issue to avoid double auth.
+            // A second token callback must not start a second sign-in.
             if (_isGoogleTokenReceived) return;
             _isGoogleTokenReceived = true;
 

@@ -59,7 +59,7 @@ public class ResizableImage : Image
 		for (int i = 0; i < quadsCount; i++)
 		{
 			int tampIndex = i * cVertexPerQuadCount;
-			for (int j = 0; j < 4; j++)
+			for (int j = 0; j < cVertexPerQuadCount; j++)
 			{
 				int index = tampIndex + _vertIndexes[j];
 				UIVertex stageVertex = stream[tampCounter];

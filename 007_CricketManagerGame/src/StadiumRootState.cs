@@ -637,11 +637,11 @@ namespace CricketManager.Game
                 // At level 7 only level 7 itself is shown as a faded-in ghost. Once it finishes
                 // fading in, ProcessLevelAnimation plays the fanfare, adds the solid level 7 and
                 // fades the ghost out.
-                if (stadiumLevel == 7)
+                if (stadiumLevel == cStadiumLevel7)
                 {
                     SetupStadiumHighLevel(stadiumLevel, cStadiumLevel8, loadedStadiumLevels);
                 }
-                else if (stadiumLevel == 12)
+                else if (stadiumLevel == cStadiumLevel12)
                 {
                     // At level 12 the ghost animation runs for level 12 alone. Level 13 is then
                     // added with the ghost material and left in place.
@@ -654,7 +654,7 @@ namespace CricketManager.Game
 					// Any other level shows the levels above it up to the end of its batch as
 					// ghosts. The end is 7 (exclusive) below level 7 and 14 above it, and level 12
 					// is always left out of that range.
-					var endLevel = (stadiumLevel < 7) ? cStadiumLevel7 : cStadiumLevel14;
+					var endLevel = (stadiumLevel < cStadiumLevel7) ? cStadiumLevel7 : cStadiumLevel14;
 					// Levels 2 and 8 are the first level of each batch. They go through the
 					// fade-in upgrade animation, and only the current level triggers the solid
 					// replacement.

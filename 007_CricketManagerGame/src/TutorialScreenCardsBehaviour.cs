@@ -293,7 +293,7 @@ namespace CricketManager.Game
 
 			_parentSubState.UiAnimationControllerV2.ScaleObject(_tapLabel, cAnimationTime, true);
 			_effect2.StartAnimation(_fxSprites, false, cFadeAmount / 10, null);
-			_parentSubState.UiAnimationControllerV2.ScaleObject(_deck, 0.3f, 2 * Vector3.one);
+			_parentSubState.UiAnimationControllerV2.ScaleObject(_deck, cAnimationTime, 2 * Vector3.one);
 			_parentSubState.UiAnimationControllerV2.ScaleObject(_glowEffect.gameObject, cAnimationTime, true);
 			StartCoroutine(RotateGlowEffect());
 
