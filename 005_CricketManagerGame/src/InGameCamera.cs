@@ -14,7 +14,7 @@ namespace CricketManager.Game
         const float cCameraZoomStandartFov = 60;
         const float cMinDistanceToPoint = 0.5f;
         private const float cCameraZoomAnimationTime = 0.5f;
-        private const float cCameraFastZoomAnimationTime = 40;
+        private const float cCameraFastZoomSpeed = 40;
         private const float cCameraZoomMinViewportPos = 0.2f;
         private const float cPlayerCenter = 1.25f;
         private const float cCameraLerpSpeed1 = 1;
@@ -100,7 +100,7 @@ namespace CricketManager.Game
 
         #region Public
 
-        public void SetCameraFov(float fov = 60)
+        public void SetCameraFov(float fov = cCameraZoomStandartFov)
         {
             _mainCamera.fieldOfView = fov;
             _camFov = fov;
@@ -173,15 +173,12 @@ namespace CricketManager.Game
             _commonRoot.ExecuteCoroutine(_fovAnimationCoroutine);
         }
 
-        /// <summary>
-        /// The default animationTime here is a rate in fov degrees per second (40), not a duration.
-        /// </summary>
-        public void ZoomToObject(GameObject objectToZoom, float pivotOffset = 0, float height = 1, float animationTime = cCameraFastZoomAnimationTime, System.Action callback = null)
+        public void ZoomToObject(GameObject objectToZoom, float pivotOffset = 0, float height = 1, float zoomSpeed = cCameraFastZoomSpeed, System.Action callback = null)
         {
             if (_fovAnimationCoroutine != null)
                 _commonRoot.EndCoroutine(_fovAnimationCoroutine);
 
-            _fovAnimationCoroutine = ProcessCameraZoomToObject(objectToZoom, pivotOffset, height, animationTime, callback);
+            _fovAnimationCoroutine = ProcessCameraZoomToObject(objectToZoom, pivotOffset, height, zoomSpeed, callback);
             _commonRoot.ExecuteCoroutine(_fovAnimationCoroutine);
         }
 
@@ -339,8 +336,8 @@ namespace CricketManager.Game
         {
             float lerpDelta = 0;
             float startTime = Time.time;
-            // This is a rate, not a duration: 2 per second makes the fade last 0.5 s.
-            float animTime = 2f;
+            // 2 per second makes the fade last 0.5 s.
+            float fadeRate = 2f;
             // Fading in starts from the current intensity, but fading out always starts from 2.
             float startBlur = enable ? _mobileDoF.BlurIntensity : 2f;
             float endBlur = enable ? 2f : 0f;
@@ -354,7 +351,7 @@ namespace CricketManager.Game
             // The last step can overshoot 1; Lerp clamps it, so the blur ends exactly at endBlur.
             while (lerpDelta < 1)
             {
-                lerpDelta = (Time.time - startTime) * animTime;
+                lerpDelta = (Time.time - startTime) * fadeRate;
                 _mobileDoF.BlurIntensity = Mathf.Lerp(startBlur, endBlur, lerpDelta);
                 yield return 0;
             }
@@ -456,7 +453,7 @@ namespace CricketManager.Game
         }
 
         System.Collections.IEnumerator ProcessCameraZoomToObject(GameObject objectToZoom, float pivotOffset, float height, 
-                                                                  float animationTime, System.Action callback = null)
+                                                                  float zoomSpeed, System.Action callback = null)
         {
             // Starts above the threshold so the loop body runs at least once.
             float pos = cCameraZoomMinViewportPos + 1f;
@@ -474,7 +471,7 @@ namespace CricketManager.Game
                 Vector3 pos2 = point;
                 pos2.y += height;
                 endPos = _mainCamera.WorldToViewportPoint(pos2).y;
-                _camFov -= Time.deltaTime * animationTime;
+                _camFov -= Time.deltaTime * zoomSpeed;
                 yield return 0;
             }
 
