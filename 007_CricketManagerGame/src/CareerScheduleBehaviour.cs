@@ -77,7 +77,7 @@ namespace CricketManager.Game
       this._uiScrollingController = GameControllerRoot.InitializeUiScrollingController(this.gameObject);
       // Sets the default scale and fade timers to 0.1 s and 0.05 s for animations started without
       // explicit times.
-      this._parentSubState.UiAnimationControllerBase.SetDefaultTimers(0.1f, 0.05f);
+      this._parentSubState.UiAnimationControllerBase.SetDefaultTimers(cAnimationTime, cAnimationDelay);
     }
 
     protected override void ResetSceneState()
@@ -143,11 +143,11 @@ namespace CricketManager.Game
       int contentIndex = this._uiScrollingController.GetContentIndexes(true)[0];
       // Moves one row from the top visible index; the move is dropped before the first row or once
       // it reaches the last row.
-      int num = !isUpClicked ? contentIndex + 1 : contentIndex - 1;
-      if (num < 0)
+      int targetIndex = !isUpClicked ? contentIndex + 1 : contentIndex - 1;
+      if (targetIndex < 0)
         return;
-      int index = this._elementsData.Length - 1;
-      if (num >= index)
+      int lastIndex = this._elementsData.Length - 1;
+      if (targetIndex >= lastIndex)
         return;
       // Scrolls to the nearest date header in that direction, so each click jumps a whole day. For
       // example, a top index of 3 and a header at 7 means 4 rows down.
@@ -156,14 +156,14 @@ namespace CricketManager.Game
       // offset depends on direction.
       if (this._uiScrollingController.IsScrollDown == isUpClicked)
         ++elementsCount;
-      this._uiScrollingController.ScrollLimitElements(!isUpClicked, elementsCount, 2f);
+      this._uiScrollingController.ScrollLimitElements(!isUpClicked, elementsCount, cScrollSpeed);
     }
 
     public void ProcessShadow(bool show)
     {
-      float num1 = show ? 0.4f : 0.0f;
-      this._parentSubState.UiAnimationControllerBase.ScaleObject(this._shadowImage, 0.1f, show);
-      this._parentSubState.UiAnimationControllerBase.FadeObject(this._shadowImage, 0.1f, num1);
+      float shadowAlpha = show ? cShadowCoefficient : 0.0f;
+      this._parentSubState.UiAnimationControllerBase.ScaleObject(this._shadowImage, cAnimationTime, show);
+      this._parentSubState.UiAnimationControllerBase.FadeObject(this._shadowImage, cAnimationTime, shadowAlpha);
     }
 
     public void OnSetUiElementText(int index, int contentIndex)
@@ -171,40 +171,38 @@ namespace CricketManager.Game
       if (this._elementsData.Length == 0)
         return;
       int[] contentIndexes = this._uiScrollingController.GetContentIndexes(false);
-      int num1 = contentIndexes[0];
+      int topIndex = contentIndexes[0];
       // Up is disabled at the first and last row; down is enabled while a full page of rows still
       // remains below.
-      this._scrollUpButton.interactable = num1 != 0 && num1 != this._elementsData.Length - 1;
-      this._scrollDownButton.interactable = num1 <= this._elementsData.Length - this._elemButtons.Length || num1 == this._elementsData.Length - 1;
-      int num2 = index;
-      int num3 = contentIndex;
+      this._scrollUpButton.interactable = topIndex != 0 && topIndex != this._elementsData.Length - 1;
+      this._scrollDownButton.interactable = topIndex <= this._elementsData.Length - this._elemButtons.Length || topIndex == this._elementsData.Length - 1;
       this._parentSubState.SoundController.PlayScrolling();
       // index is the pooled row and contentIndex is the item in _elementsData; rows are reused, so
       // every field is rewritten here.
-      UiElementCareerSchedule componentInChildren = this._uiComponents[num2] as UiElementCareerSchedule;
-      if (componentInChildren == null)
+      UiElementCareerSchedule row = this._uiComponents[index] as UiElementCareerSchedule;
+      if (row == null)
         return;
-      CareerScheduleItem careerScheduleItem = this._elementsData[num3];
-      componentInChildren.Offset = 0.0f;
+      CareerScheduleItem careerScheduleItem = this._elementsData[contentIndex];
+      row.Offset = 0.0f;
       // Date and match content share a row; only the alpha of the two groups decides which is
       // visible.
       if (careerScheduleItem.IsDate)
       {
-        componentInChildren.ObjectsGroup.alpha = 0.0f;
-        componentInChildren.DateGroup.alpha = 1f;
-        componentInChildren.Date.text = careerScheduleItem.Date;
+        row.ObjectsGroup.alpha = 0.0f;
+        row.DateGroup.alpha = 1f;
+        row.Date.text = careerScheduleItem.Date;
       }
       else
       {
-        componentInChildren.ObjectsGroup.alpha = 1f;
-        componentInChildren.DateGroup.alpha = 0.0f;
-        componentInChildren.Time.text = string.Format("{0:00}:{1:00}", (object) careerScheduleItem.Time.Hours, (object) careerScheduleItem.Time.Minutes);
-        componentInChildren.FirstTeamName.text = careerScheduleItem.FirstTeamName;
-        componentInChildren.SecondTeamName.text = careerScheduleItem.SecondTeamName;
+        row.ObjectsGroup.alpha = 1f;
+        row.DateGroup.alpha = 0.0f;
+        row.Time.text = string.Format("{0:00}:{1:00}", careerScheduleItem.Time.Hours, careerScheduleItem.Time.Minutes);
+        row.FirstTeamName.text = careerScheduleItem.FirstTeamName;
+        row.SecondTeamName.text = careerScheduleItem.SecondTeamName;
         // Sprites may come back after the row has been reused for another item, so a late callback
         // can leave the previous item's logo.
-        this._parentSubState.UserGameDataController.GetSprite(careerScheduleItem.TeamLogoUrl, (Action<string, Sprite>) ((downloadedUrl, sprite) => componentInChildren.FirstTeamImage.sprite = sprite));
-        this._parentSubState.UserGameDataController.GetSprite(careerScheduleItem.RivalTeamLogoUrl, (Action<string, Sprite>) ((downloadedUrl, sprite) => componentInChildren.SecondTeamImage.sprite = sprite));
+        this._parentSubState.UserGameDataController.GetSprite(careerScheduleItem.TeamLogoUrl, (Action<string, Sprite>) ((downloadedUrl, sprite) => row.FirstTeamImage.sprite = sprite));
+        this._parentSubState.UserGameDataController.GetSprite(careerScheduleItem.RivalTeamLogoUrl, (Action<string, Sprite>) ((downloadedUrl, sprite) => row.SecondTeamImage.sprite = sprite));
       }
     }
 
@@ -212,7 +210,7 @@ namespace CricketManager.Game
     {
       this._colors = new Color[2]{ Color.white, Color.black };
       EventProcessors eventProcessors = new EventProcessors() { OnSetUiElementText = new Action<int, int>(this.OnSetUiElementText), ProcessShadow = new Action<bool>(this.ProcessShadow) };
-      InitAnimationData animationData = new InitAnimationData(0.3f, 0.3f, 0.05f, 0.3f, 1.05f);
+      InitAnimationData animationData = new InitAnimationData(cLongAnimationTime, cLongAnimationTime, cAnimationDelay, cMoveTime, cUiOverlapModifier);
       InitColorData colorData = new InitColorData(this._colors, this._colors);
       InitScrollingData scrollingData = new InitScrollingData(this._canvas, this._canvasScaler, this._parentSubState.UiAnimationControllerV2, this._parentSubState.SoundController, this.ScaledScreenSize);
       InitUiElementData uiElementData = new InitUiElementData(this._uiComponents, this._panel, (GameObject) null, this._startPosForElements, this._elementButtonHeight, contentCount);
@@ -229,13 +227,13 @@ namespace CricketManager.Game
       this._uiComponents = new List<IUIScrollingElement>();
       // The row count is capped at the pool size. A shorter list gets one extra row, so an empty
       // filter still gets one row and the pool needs at least that many rows.
-      int num = this.GetFilteredElements().Count >= this._elemButtons.Length ? this._elemButtons.Length : this.GetFilteredElements().Count + 1;
-      for (int index = 0; index < num; ++index)
+      int rowCount = this.GetFilteredElements().Count >= this._elemButtons.Length ? this._elemButtons.Length : this.GetFilteredElements().Count + 1;
+      for (int index = 0; index < rowCount; ++index)
       {
         UiElementCareerSchedule element = new UiElementCareerSchedule(this._elemButtons[index]);
         // Reverses the sibling order, so later rows draw beneath earlier ones.
         element.UiGameObject.transform.SetAsFirstSibling();
-        this._uiComponents.Add((IUIScrollingElement) element);
+        this._uiComponents.Add(element);
       }
     }
 
@@ -269,7 +267,7 @@ namespace CricketManager.Game
     private IEnumerator ReassignUiElementsData()
     {
       // Short pause after the hide animation before the rows are rebuilt.
-      yield return (object) new WaitForSeconds(0.1f);
+      yield return new WaitForSeconds(0.1f);
       // Rows can end the hide animation at a changed scale, so their scale is reset before they
       // are positioned again.
       foreach (UiElemContainerCareerSchedule element in this._elemButtons)
@@ -306,7 +304,7 @@ namespace CricketManager.Game
       for (int index = 0; index < this._elemButtons.Length; ++index)
       {
         float positionY = this._elementPosition[index] - this._startPosForElements;
-        this._uiScrollingController.SetObjectPosition(this._elemButtons[index].ElementGo.transform, 0.5f, positionY);
+        this._uiScrollingController.SetObjectPosition(this._elemButtons[index].ElementGo.transform, cHorizontalCenter, positionY);
       }
       this._uiScrollingController.FadeUiElementGroup(0.0f, 0.0f, 0.0f, (Action) null, this._uiScrollingController.GetUiElementsCanvasGroups(true, true, false));
       this._uiScrollingController.SetUiElementText(false, false);
@@ -359,10 +357,10 @@ namespace CricketManager.Game
     /// </summary>
     protected void Update()
     {
-      bool flag = this._uiScrollingController.UiAnimationState == UiScrollingController.EUiAnimationState.Idle || this._uiScrollingController.UiAnimationState == UiScrollingController.EUiAnimationState.OnHolding;
-      if (this._isIdleAnimation == flag)
+      bool isIdleOrHeld = this._uiScrollingController.UiAnimationState == UiScrollingController.EUiAnimationState.Idle || this._uiScrollingController.UiAnimationState == UiScrollingController.EUiAnimationState.OnHolding;
+      if (this._isIdleAnimation == isIdleOrHeld)
         return;
-      this._isIdleAnimation = flag;
+      this._isIdleAnimation = isIdleOrHeld;
       this.EnableInputLock(!this._isIdleAnimation);
     }
 
@@ -382,18 +380,18 @@ namespace CricketManager.Game
     /// </summary>
     private int ClosestIndex(int currentIndex, bool scrollDown)
     {
-      int num1 = currentIndex;
+      int candidateIndex = currentIndex;
       for (int index = 0; index < this._elementsData.Length; ++index)
       {
-        int num2 = scrollDown ? 1 : -1;
-        num1 += num2;
-        foreach (int dateIndexes in this._dateIndexesList)
+        int step = scrollDown ? 1 : -1;
+        candidateIndex += step;
+        foreach (int dateIndex in this._dateIndexesList)
         {
-          if (num1 == dateIndexes)
-            return num1;
+          if (candidateIndex == dateIndex)
+            return candidateIndex;
         }
       }
-      return num1;
+      return candidateIndex;
     }
   }
 }
