@@ -81,7 +81,7 @@ namespace CricketManager.Game
         // The extra true is appended after the substate's fixed arguments, so the substate gets it
         // as its fourth argument.
         if (this._startWithFriends)
-          this.SwitchToScene(this._startScene, (object) true);
+          this.SwitchToScene(this._startScene, true);
         else
           this.SwitchToScene(this._startScene);
         this.ShowFadingScreenEffect(true, 1f);
@@ -91,19 +91,19 @@ namespace CricketManager.Game
         this._sceneBehaviors = new Dictionary<Type, UnitySceneBehaviour>() { 
           {
             typeof (CareerScheduleState),
-            (UnitySceneBehaviour) this.GetSceneBehaviour<CareerScheduleBehaviour>()
+            this.GetSceneBehaviour<CareerScheduleBehaviour>()
           },
           {
             typeof (CareerGroupState),
-            (UnitySceneBehaviour) this.GetSceneBehaviour<CareerGroupBehaviour>()
+            this.GetSceneBehaviour<CareerGroupBehaviour>()
           },
           {
             typeof (CareerPlayOffState),
-            (UnitySceneBehaviour) this.GetSceneBehaviour<CareerPlayOffBehaviour>()
+            this.GetSceneBehaviour<CareerPlayOffBehaviour>()
           },
           {
             typeof (CareerFriendlyState),
-            (UnitySceneBehaviour) this.GetSceneBehaviour<CareerFriendlyBehaviour>()
+            this.GetSceneBehaviour<CareerFriendlyBehaviour>()
           }
         };
         this.GetLevelBehaviour<CareerSceneBehaviour>().StartScene();
@@ -122,16 +122,16 @@ namespace CricketManager.Game
         if (!string.IsNullOrEmpty(this._currentUiScene))
         {
           GameObject scene = this.SceneManager.GetScene(this._currentUiScene);
-          if ((UnityEngine.Object) scene != (UnityEngine.Object) null)
+          if (scene != null)
             scene.SetActive(false);
         }
         // Copies the fixed arguments so per-call args are never added to the stored array.
-        List<object> objectList = new List<object>((IEnumerable<object>) this._subStates[sceneName].Value);
+        List<object> objectList = new List<object>(this._subStates[sceneName].Value);
         if (args != null)
-          objectList.AddRange((IEnumerable<object>) args);
+          objectList.AddRange(args);
         this._substateManager.SetState(this._subStates[sceneName].Key, objectList.ToArray());
         GameObject scene1 = this.SceneManager.GetScene(sceneName);
-        if ((UnityEngine.Object) scene1 != (UnityEngine.Object) null)
+        if (scene1 != null)
           scene1.SetActive(true);
         this._currentUiScene = sceneName;
       });
@@ -199,10 +199,10 @@ namespace CricketManager.Game
       this._subStates = new Dictionary<string, KeyValuePair<Type, object[]>>();
       // Each substate gets this switcher, the animation controller and an empty string, in that
       // order, ahead of any switch arguments.
-      this.AddSubState(CareerSceneState.cCareerScheduleScene, typeof (CareerScheduleState), (object) this, (object) this.UiAnimationController, (object) string.Empty);
-      this.AddSubState(CareerSceneState.cCareerGroupScene, typeof (CareerGroupState), (object) this, (object) this.UiAnimationController, (object) string.Empty);
-      this.AddSubState(CareerSceneState.cCareerNetScene, typeof (CareerPlayOffState), (object) this, (object) this.UiAnimationController, (object) string.Empty);
-      this.AddSubState(CareerSceneState.cCareerFriendlyScene, typeof (CareerFriendlyState), (object) this, (object) this.UiAnimationController, (object) string.Empty);
+      this.AddSubState(CareerSceneState.cCareerScheduleScene, typeof (CareerScheduleState), this, this.UiAnimationController, string.Empty);
+      this.AddSubState(CareerSceneState.cCareerGroupScene, typeof (CareerGroupState), this, this.UiAnimationController, string.Empty);
+      this.AddSubState(CareerSceneState.cCareerNetScene, typeof (CareerPlayOffState), this, this.UiAnimationController, string.Empty);
+      this.AddSubState(CareerSceneState.cCareerFriendlyScene, typeof (CareerFriendlyState), this, this.UiAnimationController, string.Empty);
     }
 
     private void AddSubState(string sceneName, Type stateType, params object[] args)
@@ -227,10 +227,10 @@ namespace CricketManager.Game
         loaded = true;
         foreach (string scene in scenes)
         {
-          if (this.SceneManager.GetScene(scene) == (UnityEngine.Object) null)
+          if (this.SceneManager.GetScene(scene) == null)
             loaded = false;
         }
-        yield return (object) null;
+        yield return null;
       }
       callback();
     }
