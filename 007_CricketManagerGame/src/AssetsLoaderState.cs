@@ -15,7 +15,7 @@ namespace CricketManager.Game
 		private Action _appStarter;
 
 		private ServerApiData.GetAssetBundleInfo _bundleInfo;
-		private ServerApiData.GetAssetBundleInfo _bundleInfoTest;
+		private ServerApiData.GetAssetBundleInfo _savedBundleInfo;
 		private ServerApiData.GetAssetBundleInfo _tempBundleInfo;
 
 		private float _fullDownloadProgress;
@@ -34,25 +34,25 @@ namespace CricketManager.Game
 		{
 			base.OnPush(args);
 
-			foreach (var a in args)
+			foreach (var arg in args)
 			{
-				if (a is Action)
+				if (arg is Action)
 				{
-					_appStarter = a as Action;
+					_appStarter = arg as Action;
 				}
 
-				if (a is ServerApiData.GetAssetBundleInfo)
+				if (arg is ServerApiData.GetAssetBundleInfo)
 				{
-					_bundleInfo = a as ServerApiData.GetAssetBundleInfo;
+					_bundleInfo = arg as ServerApiData.GetAssetBundleInfo;
 
-					var sss = string.Empty;
+					var bundleList = string.Empty;
 
 					foreach (var assetBundleInfo in _bundleInfo.AssetBundles)
 					{
-						sss += assetBundleInfo.Id + " " + assetBundleInfo.AssetBundleTargetPlatform + "\n";
+						bundleList += assetBundleInfo.Id + " " + assetBundleInfo.AssetBundleTargetPlatform + "\n";
 					}
 
-					Debug.LogWarning(sss);
+					Debug.LogWarning(bundleList);
 
 					var path = Application.persistentDataPath;
 
@@ -73,12 +73,12 @@ namespace CricketManager.Game
 			var count = _bundleInfo.AssetBundles.Length;
 
 			//	находим совпадения по айдишникам и версиям, сравнивая текущий JSON с тем, который записан в мобилке
-			for (var i = 0; _bundleInfoTest != null && _bundleInfoTest.AssetBundles != null && i < _bundleInfoTest.AssetBundles.Length; i++)
+			for (var i = 0; _savedBundleInfo != null && _savedBundleInfo.AssetBundles != null && i < _savedBundleInfo.AssetBundles.Length; i++)
 			{
 				for (var j = 0; j < _bundleInfo.AssetBundles.Length; j++)
 				{
-					if (_bundleInfoTest.AssetBundles[i].Id == _bundleInfo.AssetBundles[j].Id &&
-						_bundleInfoTest.AssetBundles[i].Version == _bundleInfo.AssetBundles[j].Version)
+					if (_savedBundleInfo.AssetBundles[i].Id == _bundleInfo.AssetBundles[j].Id &&
+						_savedBundleInfo.AssetBundles[i].Version == _bundleInfo.AssetBundles[j].Version)
 					{
 						_bundleInfo.AssetBundles[j].Check = true;
 						count--;
@@ -191,8 +191,8 @@ namespace CricketManager.Game
 					{
 						jsonString = reader.ReadToEnd();
 				
-						_bundleInfoTest = new ServerApiData.GetAssetBundleInfo();
-						_bundleInfoTest = CreateFromJSON(jsonString);
+						_savedBundleInfo = new ServerApiData.GetAssetBundleInfo();
+						_savedBundleInfo = CreateFromJSON(jsonString);
 					}
 				}
 				catch (Exception e)
