@@ -188,7 +188,7 @@ namespace CricketManager.Game
 		{
 			// Drags are ignored in busy states, and also when there are fewer items than cards
 			// while deletion is off.
-			if(CanSwitchUiStateTo(EUiAnimationState.Scrolling) || ((ContentCount < _uiElements.Count) && !_deletionEnabled))
+			if(IsUiStateSwitchRefused(EUiAnimationState.Scrolling) || ((ContentCount < _uiElements.Count) && !_deletionEnabled))
 			{
 				return;
 			}
@@ -262,7 +262,7 @@ namespace CricketManager.Game
 			{
 				_isDragSet = false;
 
-				if(CanSwitchUiStateTo(EUiAnimationState.InertiaScrolling))
+				if(IsUiStateSwitchRefused(EUiAnimationState.InertiaScrolling))
 				{
 					if(!_enableScrollingThrough)
 					{
@@ -276,7 +276,7 @@ namespace CricketManager.Game
 					StartCoroutine(cInertialScrollCoroutine);
 				}
 			}
-			else if(!CanSwitchUiStateTo(EUiAnimationState.DeletingUiElement))
+			else if(!IsUiStateSwitchRefused(EUiAnimationState.DeletingUiElement))
 			{
 				// A card released within cDeletionDragLimit of the center springs back; a card
 				// released farther out is deleted.
@@ -318,7 +318,7 @@ namespace CricketManager.Game
 				_eventProcessors.OnUiElementClicked(pos, count);
 			}
 
-			if(!_openContentOnClick || CanSwitchUiStateTo(EUiAnimationState.OpeningContent))
+			if(!_openContentOnClick || IsUiStateSwitchRefused(EUiAnimationState.OpeningContent))
 			{
 				return;
 			}
@@ -451,15 +451,13 @@ namespace CricketManager.Game
 				return;
 			}
 
-			var tempCallback = callback;
-
 			Action clb = () =>
 			{
 				_isAnimating = false;
 
-				if(tempCallback != null)
+				if(callback != null)
 				{
-					tempCallback();
+					callback();
 				}
 			};
 
@@ -714,10 +712,8 @@ namespace CricketManager.Game
 		}
 
 		// State machine: allows animation start only if UI Controlller is in idle state else cancel
-		private bool CanSwitchUiStateTo(EUiAnimationState pendingState)
+		private bool IsUiStateSwitchRefused(EUiAnimationState pendingState)
 		{
-			// Returns true when the switch is refused; callers return early on true, so the name
-			// reads opposite to its result.
 			switch(pendingState)
 			{
 				case EUiAnimationState.Animating:
@@ -1385,19 +1381,19 @@ namespace CricketManager.Game
 			{
 				_uiElements.RemoveAt(_uiElements.Count-1);
 				var elemPos = new float[_uiElements.Count];
-				var cntxt = new int[_uiElements.Count];
-				var clr = new int[_uiElements.Count];
+				var contentIndices = new int[_uiElements.Count];
+				var colorIndices = new int[_uiElements.Count];
 
 				for(var i = 0; i < _uiElements.Count; i++)
 				{
 					elemPos[i] = _uiElementPosition[i];
-					cntxt[i] = _contentIndices[i];
-					clr[i] = _colorIndices[i];
+					contentIndices[i] = _contentIndices[i];
+					colorIndices[i] = _colorIndices[i];
 				}
 
 				_uiElementPosition = elemPos;
-				_contentIndices = cntxt;
-				_colorIndices = clr;
+				_contentIndices = contentIndices;
+				_colorIndices = colorIndices;
 			}
 		}
 
