@@ -131,137 +131,137 @@ namespace CricketManager.Game
 
 		public void PlayButtonClickSound()
 		{
-			GetAudioClipFromSound(ESoundType.ButtonClick);
+			LoadAndPlaySound(ESoundType.ButtonClick);
 		}
 
 		public void PlayWindowAppearSound()
 		{
-			GetAudioClipFromSound(ESoundType.AppearWindow);
+			LoadAndPlaySound(ESoundType.AppearWindow);
 		}
 
 		public void PlayWindowDisappearSound()
 		{
-			GetAudioClipFromSound(ESoundType.DisappearWindow);	
+			LoadAndPlaySound(ESoundType.DisappearWindow);	
 		}
 
 		public void PlaySliderSoundType()
 		{
-			GetAudioClipFromSound(ESoundType.SliderSoundType);
+			LoadAndPlaySound(ESoundType.SliderSoundType);
 		}
 
 		public void PlayGetSoftCurrency()
 		{
-			GetAudioClipFromSound(ESoundType.GetSoftCurrency);	
+			LoadAndPlaySound(ESoundType.GetSoftCurrency);	
 		}
 
 		public void PlayGetHardCurrency()
 		{
-			GetAudioClipFromSound(ESoundType.GetsHardCurrency);
+			LoadAndPlaySound(ESoundType.GetsHardCurrency);
 		}
 
 		public void PlayScrolling()
 		{
-			GetAudioClipFromSound(ESoundType.ScrollingList);
+			LoadAndPlaySound(ESoundType.ScrollingList);
 		}
 
 		public void PlayFanfares()
 		{
-			GetAudioClipFromSound(ESoundType.Fanfares);
+			LoadAndPlaySound(ESoundType.Fanfares);
 		}
 
 		public void PlayBid()
 		{
-			GetAudioClipFromSound(ESoundType.Bid);
+			LoadAndPlaySound(ESoundType.Bid);
 		}
 
 		public void PlayGetAchievement()
 		{
-			GetAudioClipFromSound(ESoundType.GetAchievement);
+			LoadAndPlaySound(ESoundType.GetAchievement);
 		}
 
 		public void PlayCoinToss()
 		{
-			GetAudioClipFromSound(ESoundType.CoinToss);
+			LoadAndPlaySound(ESoundType.CoinToss);
 		}
 
 		public void PlayChooseCoinSide()
 		{
-			GetAudioClipFromSound(ESoundType.ChooseCoinSide);
+			LoadAndPlaySound(ESoundType.ChooseCoinSide);
 		}
 		
 		public void PlayWinToss()
 		{
-			GetAudioClipFromSound(ESoundType.WinToss);
+			LoadAndPlaySound(ESoundType.WinToss);
 		}
 		
 		public void PlayLoseToss()
 		{
-			GetAudioClipFromSound(ESoundType.LoseToss);
+			LoadAndPlaySound(ESoundType.LoseToss);
 		}
 		
 		public void PlayRunPlayer()
 		{
-			GetAudioClipFromSound(ESoundType.RunPlayer);
+			LoadAndPlaySound(ESoundType.RunPlayer);
 		}
 		
 		public void PlayThrowBall()
 		{
-			GetAudioClipFromSound(ESoundType.ThrowBall);
+			LoadAndPlaySound(ESoundType.ThrowBall);
 		}
 		
 		public void PlayBatBall()
 		{
-			GetAudioClipFromSound(ESoundType.BatBall);
+			LoadAndPlaySound(ESoundType.BatBall);
 		}
 		
 		public void PlayHappyTeam1()
 		{
-			GetAudioClipFromSound(ESoundType.HappyTeam1);
+			LoadAndPlaySound(ESoundType.HappyTeam1);
 		}
 		
 		public void PlayHappyTeam2()
 		{
-			GetAudioClipFromSound(ESoundType.HappyTeam2);
+			LoadAndPlaySound(ESoundType.HappyTeam2);
 		}
 
 		public void PlayHappyTeam3()
 		{
-			GetAudioClipFromSound(ESoundType.HappyTeam3);
+			LoadAndPlaySound(ESoundType.HappyTeam3);
 		}
 
 		public void PlayHappyFans1()
 		{
-			GetAudioClipFromSound(ESoundType.HappyFans1);
+			LoadAndPlaySound(ESoundType.HappyFans1);
 		}
 
 		public void PlayHappyFans2()
 		{
-			GetAudioClipFromSound(ESoundType.HappyFans2);
+			LoadAndPlaySound(ESoundType.HappyFans2);
 		}
 
 		public void PlayHappyFans3()
 		{
-			GetAudioClipFromSound(ESoundType.HappyFans3);
+			LoadAndPlaySound(ESoundType.HappyFans3);
 		}
 
 		public void PlayNoiseFans1()
 		{
-			GetAudioClipFromSound(ESoundType.NoiseFans1);
+			LoadAndPlaySound(ESoundType.NoiseFans1);
 		}
 
 		public void PlayNoiseFans2()
 		{
-			GetAudioClipFromSound(ESoundType.NoiseFans2);
+			LoadAndPlaySound(ESoundType.NoiseFans2);
 		}
 
 		public void PlayNoiseFans3()
 		{
-			GetAudioClipFromSound(ESoundType.NoiseFans3);
+			LoadAndPlaySound(ESoundType.NoiseFans3);
 		}
 
 		public void PlayHitWicket()
 		{
-			GetAudioClipFromSound(ESoundType.HitWicket);
+			LoadAndPlaySound(ESoundType.HitWicket);
 		}
 		
 		private SoundData[] LoadSounds(string pathSoundDataFile)
@@ -274,10 +274,7 @@ namespace CricketManager.Game
 			return sounds;
 		}
 
-		/// <summary>
-		/// Despite its name, this loads the clip and plays it once it arrives.
-		/// </summary>
-		private void GetAudioClipFromSound(ESoundType soundType)
+		private void LoadAndPlaySound(ESoundType soundType)
 		{
 			var soundData = FindNeedSound(soundType);
 			
