@@ -20,12 +20,11 @@ namespace CricketManager.Game
             base.OnStart();
 
             CanvasScaler canvasScaler = gameObject.GetComponentInChildren<CanvasScaler>();
-            // Despite the names, this is the height ratio and the next is the width ratio; the
-            // smaller one is used so the whole reference fits. For 1920x1080, min(0.703, 0.9375) =
-            // 0.703.
-            float xRatio = Screen.height / _referenceScreenResolution.y;
-            float yRatio = Screen.width / _referenceScreenResolution.x;
-            float minRatio = Mathf.Min(xRatio, yRatio);
+            // The smaller ratio is used so the whole reference fits. For 1920x1080,
+            // min(0.703, 0.9375) = 0.703.
+            float heightRatio = Screen.height / _referenceScreenResolution.y;
+            float widthRatio = Screen.width / _referenceScreenResolution.x;
+            float minRatio = Mathf.Min(heightRatio, widthRatio);
             canvasScaler.scaleFactor = minRatio;
         }
     }

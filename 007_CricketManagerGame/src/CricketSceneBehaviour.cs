@@ -114,9 +114,9 @@ namespace CricketManager.Game
             Canvas sceneCanvas = gameObject.GetComponentInChildren<Canvas>();
             CanvasScaler canvasScaler = gameObject.GetComponentInChildren<CanvasScaler>();
             
-            float xRatio = Screen.height / _referenceScreenResolution.y;
-            float yRatio = Screen.width / _referenceScreenResolution.x;
-            float minRatio = Mathf.Min(xRatio, yRatio);
+            float heightRatio = Screen.height / _referenceScreenResolution.y;
+            float widthRatio = Screen.width / _referenceScreenResolution.x;
+            float minRatio = Mathf.Min(heightRatio, widthRatio);
             canvasScaler.scaleFactor = minRatio;
 
             // The canvas size in reference units, for example 1920x1080 divided by 0.703 gives
