@@ -228,7 +228,7 @@ namespace CricketManager.Game
             {
                 case ENotificationButtonType.Ok:
                     SplashScreen.ShowSceneSplashScreen (string.Empty);
-                    WebSocketConnection.ProcessMatchInvite (_teamId, EInviteStatus.Accepted, OnInviteAcceptError);
+                    WebSocketConnection.ProcessMatchInvite (_teamId, EInviteStatus.Accepted, OnInviteAcceptResponse);
                     break;
                 case ENotificationButtonType.Cancel:
                     WebSocketConnection.ProcessMatchInvite (_teamId, EInviteStatus.Refused);
@@ -237,10 +237,10 @@ namespace CricketManager.Game
         }
 
         /// <summary>
-        /// Despite the name, this handles both results. Element 1 of responseData must be an
-        /// IResponse; otherwise response is null and the IsSuccess check throws.
+        /// Element 1 of responseData must be an IResponse; otherwise response is null and the
+        /// IsSuccess check throws.
         /// </summary>
-        private void OnInviteAcceptError (object[] responseData)
+        private void OnInviteAcceptResponse (object[] responseData)
         {
             var response = responseData[1] as IResponse;
             SplashScreen.HideSceneSplashScreen ();
