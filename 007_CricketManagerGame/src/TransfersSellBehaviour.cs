@@ -314,10 +314,9 @@ namespace CricketManager.Game
             _infoCurrencyImage.sprite = isOnAuction ? _currencySprites[1] : _currencySprites[0];
 
             var player = _players[_selectedPlayerIndex];
-            // True means the player is training or in hospital and neither action is allowed,
-            // despite the name.
-            var canTransferEnabled = player.IsOnTraining || player.IsInHospital;
-            if (canTransferEnabled)
+            // True means the player is training or in hospital and neither action is allowed.
+            var isTransferBlocked = player.IsOnTraining || player.IsInHospital;
+            if (isTransferBlocked)
             {
                 buyButtonImage.sprite = _buttonSprites[2];
                 freeAgentButtonImage.sprite = _buttonSprites[2];
@@ -325,8 +324,8 @@ namespace CricketManager.Game
             }
             // Free agent release is blocked while on auction; the auction button stays active so
             // the lot can be cancelled.
-            _infoFreeAgentButton.interactable = !isOnAuction && !canTransferEnabled;
-            _infoAuctionButton.interactable = !canTransferEnabled;
+            _infoFreeAgentButton.interactable = !isOnAuction && !isTransferBlocked;
+            _infoAuctionButton.interactable = !isTransferBlocked;
             _auctionCurrencyImage.sprite = _infoCurrencyImage.sprite;
             _auctionText.text = isOnAuction ? cOnAuctionText : cAuctionText;
             _auctionButtonCancel.SetActive(isOnAuction);
@@ -491,11 +490,11 @@ namespace CricketManager.Game
                 {
                     continue;
                 }
-                var gO = Instantiate(_referenceSkill.gameObject);
-                var tT = gO.GetComponent<TooltipButton>();
-                tT.TooltipText = skillList[i].Name + Environment.NewLine + Environment.NewLine +
+                var skillObject = Instantiate(_referenceSkill.gameObject);
+                var tooltipButton = skillObject.GetComponent<TooltipButton>();
+                tooltipButton.TooltipText = skillList[i].Name + Environment.NewLine + Environment.NewLine +
                                 skillList[i].Description;
-                var skillImage = gO.GetComponent<Image>();
+                var skillImage = skillObject.GetComponent<Image>();
                 if (_playerSpecializations.ContainsKey(skillList[i].SkillSpecializationType.ToString()))
                 {
                     switch (_playerSpecializations[skillList[i].SkillSpecializationType.ToString()])
@@ -515,8 +514,8 @@ namespace CricketManager.Game
                     }
                 }
 
-                gO.transform.SetParent(_skillContent.transform);
-                gO.transform.localScale = Vector3.one;
+                skillObject.transform.SetParent(_skillContent.transform);
+                skillObject.transform.localScale = Vector3.one;
             }
 
             // Up to five icons are centred with scrolling off; more are left aligned and scroll
