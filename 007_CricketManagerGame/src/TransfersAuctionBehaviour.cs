@@ -240,8 +240,7 @@ namespace CricketManager.Game
 
 		public void OnSetUiElementText(int index, int contentIndex)
 		{
-			// FloorToInt(1.5f) is 1, so rows are only filled when there are at least 2 rows.
-			if (_contentCount <= Mathf.FloorToInt(1.5f))
+			if (_contentCount <= 1)
 			{
 				return;
 			}
@@ -406,11 +405,11 @@ namespace CricketManager.Game
 		{
 			var item = JsonDeserializationHelper.GetsReferenceType<AuctionItem>(data);
 			AuctionItem targetItem = null;
-			foreach(var i in _allItems)
+			foreach(var auctionItem in _allItems)
 			{
-				if(item.AuctionId == i.AuctionId)
+				if(item.AuctionId == auctionItem.AuctionId)
 				{
-					targetItem = i;
+					targetItem = auctionItem;
 					break;
 				}
 			}
@@ -456,11 +455,11 @@ namespace CricketManager.Game
 		{
 			var item = JsonDeserializationHelper.GetsReferenceType<AuctionItem>(data);
 			AuctionItem targetItem = null;
-			foreach(var i in _allItems)
+			foreach(var auctionItem in _allItems)
 			{
-				if(item.AuctionId == i.AuctionId)
+				if(item.AuctionId == auctionItem.AuctionId)
 				{
-					targetItem = i; break;
+					targetItem = auctionItem; break;
 				}
 			}
 
@@ -684,11 +683,11 @@ namespace CricketManager.Game
 					continue;
 				}
 
-				var ob     = Object.Instantiate(_referenceSkill.gameObject);
-				var button = ob.GetComponent<TooltipButton>();
+				var skillObject = Object.Instantiate(_referenceSkill.gameObject);
+				var button = skillObject.GetComponent<TooltipButton>();
 				button.TooltipText = skills[i].Name + Environment.NewLine + Environment.NewLine + skills[i].Description;
 				
-				var image  = ob.GetComponent<Image>();
+				var image  = skillObject.GetComponent<Image>();
 
 				// Specialization names outside the map still get an icon object, but its sprite
 				// stays unchanged.
@@ -710,8 +709,8 @@ namespace CricketManager.Game
 							break;
 					}
 				}
-				ob.transform.SetParent(_skillContent.transform);
-				ob.transform.localScale = Vector3.one;
+				skillObject.transform.SetParent(_skillContent.transform);
+				skillObject.transform.localScale = Vector3.one;
 			}
 
 			// Up to cPlayerSkillsLimit (5) icons are centred without scrolling; more are
