@@ -691,10 +691,10 @@ namespace CricketManager.Game
                 if (skillList[i] == null) {
                     continue;
                 }
-                GameObject skillRef = Instantiate(_referenceSkill.gameObject);
-                TooltipButton tooltip = skillRef.GetComponent<TooltipButton>();
+                GameObject skillObject = Instantiate(_referenceSkill.gameObject);
+                TooltipButton tooltip = skillObject.GetComponent<TooltipButton>();
                 tooltip.TooltipText = skillList[i].Name + Environment.NewLine + Environment.NewLine + skillList[i].Description;
-                Image imageSkill = skillRef.GetComponent<Image>();
+                Image imageSkill = skillObject.GetComponent<Image>();
                 // The specialization enum is matched by its name. A type outside the four mapped
                 // names gets an icon with no sprite assigned.
                 if (_playerSpecializations.ContainsKey(skillList[i].SkillSpecializationType.ToString())) {
@@ -715,8 +715,8 @@ namespace CricketManager.Game
                     }
                 }
 
-                skillRef.transform.SetParent(_skillContent.transform);
-                skillRef.transform.localScale = Vector3.one;
+                skillObject.transform.SetParent(_skillContent.transform);
+                skillObject.transform.localScale = Vector3.one;
             }
 
             // Up to 5 skills are centred with scrolling off. With more, the pivot moves to the
