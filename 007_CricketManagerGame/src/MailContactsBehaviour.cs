@@ -1642,13 +1642,13 @@ namespace CricketManager.Game
 
             for (var i = 0; i < player.Skills.TrainedSkills.Length; i++)
             {
-                var referenceSkill = Instantiate(_referenceSkill);
+                var skillObject = Instantiate(_referenceSkill);
 
-                var tooltipButton = referenceSkill.GetComponent<TooltipButton>();
+                var tooltipButton = skillObject.GetComponent<TooltipButton>();
                 tooltipButton.TooltipText = player.Skills.TrainedSkills[i].Name +
                                             Environment.NewLine + Environment.NewLine +
                                             player.Skills.TrainedSkills[i].Description;
-                var imagePic = referenceSkill.GetComponent<Image>();
+                var imagePic = skillObject.GetComponent<Image>();
 
                 // The skill's type is matched by its enum name string. Types without an entry get
                 // no icon.
@@ -1676,8 +1676,8 @@ namespace CricketManager.Game
                     }
                 }
 
-                referenceSkill.transform.SetParent(_skillsContent.transform);
-                referenceSkill.transform.localScale = Vector3.one;
+                skillObject.transform.SetParent(_skillsContent.transform);
+                skillObject.transform.localScale = Vector3.one;
             }
         }
 
