@@ -65,13 +65,13 @@ namespace CricketManager.Game
             foreach (var skill in skills)
             {
                 GameObject go = Instantiate(_referenceSkill);
-                SceneSkillItem itemGo = go.GetComponent<SceneSkillItem>();
-                itemGo.SetSkillData(skill);
+                SceneSkillItem skillItem = go.GetComponent<SceneSkillItem>();
+                skillItem.SetSkillData(skill);
                 // Parenting can change the item's scale, so it is reset to one.
-                itemGo.transform.SetParent(_scrollRect.content);
-                itemGo.transform.localScale = Vector3.one;
+                skillItem.transform.SetParent(_scrollRect.content);
+                skillItem.transform.localScale = Vector3.one;
                 // This list is not cleared here, so it grows with each call.
-                _skills.Add(itemGo);
+                _skills.Add(skillItem);
             }
 
             // The layout is rebuilt so the sizes read below include the new items.

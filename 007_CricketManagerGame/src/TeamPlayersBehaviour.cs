@@ -735,8 +735,8 @@ namespace CricketManager.Game
                 var skillObject = GameObject.Instantiate(_referenceSkill.gameObject);
                 var tooltipButton = skillObject.GetComponent<TooltipButton>();
                 var imageSkill = skillObject.GetComponent<Image>();
-                var m = skills[i];
-                tooltipButton.TooltipText = string.Format("{0}\n\n{1}", m.Name, m.Description);
+                var skill = skills[i];
+                tooltipButton.TooltipText = string.Format("{0}\n\n{1}", skill.Name, skill.Description);
 
                 // Matches the skill's specialization by its enum name; a skill whose name is not
                 // in the table keeps the reference icon's sprite.
