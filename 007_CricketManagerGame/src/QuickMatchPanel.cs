@@ -470,8 +470,8 @@ namespace CricketManager.Game
 			// Waits for the hide animation to finish before reusing the buttons. Scale is restored
 			// because the animation may leave them shrunk.
 			yield return new WaitForSeconds (cAnimationTime);
-			foreach (QuickMatchUIElement i in _elemButtons) {
-				i.transform.localScale = Vector3.one;
+			foreach (QuickMatchUIElement button in _elemButtons) {
+				button.transform.localScale = Vector3.one;
 			}
 			// This snapshot is what OnSetUiElementText indexes. It must be refreshed whenever the
 			// filtered list changes.
@@ -500,8 +500,8 @@ namespace CricketManager.Game
 			_toggleTab.SetToggleIndex (_currentFilterIndex);
 
 			_elementsData = new CareerFriendlyItem[0];
-			foreach (QuickMatchUIElement i in _elemButtons) {
-				i.transform.localScale = Vector3.one;
+			foreach (QuickMatchUIElement button in _elemButtons) {
+				button.transform.localScale = Vector3.one;
 			}
 			_elementButtonHeight = _parentSubState.UiAnimationControllerBase.GetObjectSize (_elemButtons [0].gameObject).y;
 			_startPosForElements = _parentSubState.UiAnimationControllerBase.GetObjectPosition(_topButtonsPosition).y;

@@ -443,14 +443,14 @@ namespace CricketManager.Game
 
         private void SetButtonsState(bool enable)
         {
-            foreach (GameObject i in _arrowButtons)
-                i.SetActive(enable);
+            foreach (GameObject arrowButton in _arrowButtons)
+                arrowButton.SetActive(enable);
         }
 
         private void SetTogglesState(bool enable)
         {
-            foreach (GameObject i in _toggles)
-                i.SetActive(enable);
+            foreach (GameObject toggle in _toggles)
+                toggle.SetActive(enable);
         }
 
         private void SetStrategyPoints(Transform[] positions)
