@@ -409,22 +409,21 @@ namespace CricketManager.Game
 		}
 
 		void SetupProductList() {
-            var n = UserGameData.SoftCurrencyItems.Length;
-            string[] c1 = new string[n];
-            for (int i = 0; i < c1.Length; i++) {
-                c1[i] = UserGameData.SoftCurrencyItems[i].ProductId;
+            string[] softCurrencyProductIds = new string[UserGameData.SoftCurrencyItems.Length];
+            for (int i = 0; i < softCurrencyProductIds.Length; i++) {
+                softCurrencyProductIds[i] = UserGameData.SoftCurrencyItems[i].ProductId;
             }
 
-            string[] c2 = new string[UserGameData.HardCurrencyItems.Length];
-            for (int i = 0; i < c2.Length; i++) {
-                c2[i] = UserGameData.HardCurrencyItems[i].ProductId;
+            string[] hardCurrencyProductIds = new string[UserGameData.HardCurrencyItems.Length];
+            for (int i = 0; i < hardCurrencyProductIds.Length; i++) {
+                hardCurrencyProductIds[i] = UserGameData.HardCurrencyItems[i].ProductId;
             }
 
             _inAppPurchaseController = new InAppPurchaseController();
 
             _inAppPurchaseController.OnPurchaseCompleted += OnItemPurchased;
             _inAppPurchaseController.OnPurchaseError += OnItemPurchaseFailed;
-            _inAppPurchaseController.Initialize(c1, c2);
+            _inAppPurchaseController.Initialize(softCurrencyProductIds, hardCurrencyProductIds);
         }
 
         void OnImageDownloaded(string url, Sprite downloadedSprite) {
