@@ -106,10 +106,10 @@ namespace CricketManager.Game
         #region Getters
         public void GetHospitalPlayers(Action<HospitalPlayerInfo[]> onDataUpdated = null, Action<RequestErrorData> onRequestFailed = null)
         {
-            var t = DataControllerRoot.DateTimeDifference(typeof(GetHospitalPlayers), "hospitalPlayers");
+            var elapsedTime = DataControllerRoot.DateTimeDifference(typeof(GetHospitalPlayers), "hospitalPlayers");
 
             // The cached list is handed back as is, so callers share the same array instance.
-            if (FitnessPlayerInfos != null && t < _updateRate)
+            if (FitnessPlayerInfos != null && elapsedTime < _updateRate)
             {
                 DataControllerRoot.ProcessCallback(onDataUpdated, FitnessPlayerInfos);
                 return;
@@ -141,9 +141,9 @@ namespace CricketManager.Game
 		{
             // Both slot types share one timestamp key, so fetching one type refreshes the age seen
             // by the other.
-            var t = DataControllerRoot.DateTimeDifference(typeof(GetHealingSlots), "hospitalSlots");
+            var elapsedTime = DataControllerRoot.DateTimeDifference(typeof(GetHealingSlots), "hospitalSlots");
 
-            if (FitnessSlotItems != null && t < _updateRate && !forced)
+            if (FitnessSlotItems != null && elapsedTime < _updateRate && !forced)
             {
                 var result = new GetHealingSlots() { SlotItems = FitnessSlotItems };
                 DataControllerRoot.ProcessCallback(onDataUpdated, result);
@@ -163,9 +163,9 @@ namespace CricketManager.Game
 
         private void GetMoraleSlots(Action<GetHealingSlots> onDataUpdated = null, Action<RequestErrorData> onRequestFailed = null, bool forced = false)
         {
-            var t = DataControllerRoot.DateTimeDifference(typeof(GetHealingSlots), "hospitalSlots");
+            var elapsedTime = DataControllerRoot.DateTimeDifference(typeof(GetHealingSlots), "hospitalSlots");
 
-            if (MoraleSlotItems != null && t < _updateRate && !forced)
+            if (MoraleSlotItems != null && elapsedTime < _updateRate && !forced)
             {
                 var result = new GetHealingSlots() { SlotItems = MoraleSlotItems };
                 DataControllerRoot.ProcessCallback(onDataUpdated, result);
