@@ -222,8 +222,8 @@ namespace CricketManager.Game
                     float moveSpeed = GetMoveSpeed(Player.EPlayerMoveType.Run);
                     float animValue = GetMoveTypeValue(Player.EPlayerMoveType.Run);
 
-                    const float cCatchAnimationStartTime = 1f;
-                    StartMovePlayer(Ball.BallTransform, Ball.Destination, moveSpeed, animValue, cCatchAnimationStartTime);
+                    const float cPickupStoppingDistance = 1f;
+                    StartMovePlayer(Ball.BallTransform, Ball.Destination, moveSpeed, animValue, cPickupStoppingDistance);
                     PlayerInfo.PlayerAnimator.SetBool(cAnimatorWaitBall, false);
 
                     SetPlayerState(EFieldPlayerCatchState.RunToBall);
