@@ -52,8 +52,7 @@ namespace CricketManager.Game
 			// server.
 			if (DefaultStrategy != -1 && localElapsedTime < _updateRate)
 			{
-				var t = DefaultStrategy;
-                var result = new GetDefaultStrategy() { DefaultTacticsId = t };
+                var result = new GetDefaultStrategy() { DefaultTacticsId = DefaultStrategy };
                 DataControllerRoot.ProcessCallback(onDataUpdated, result);
 				return;
 			}

@@ -55,9 +55,11 @@ namespace CricketManager.Game
                 DataControllerRoot.SelectedFielderStrategy != null &&
                 localElapsedTime < _updateRate)
             {
-                var t = DataControllerRoot.FieldingStrategies;
-                var ft = DataControllerRoot.SelectedFielderStrategy.StrategyId;
-                var result = new FieldingStrategy() { SelectedFielderStrategyId = ft, FieldingStrategies = t };
+                var result = new FieldingStrategy()
+                {
+                    SelectedFielderStrategyId = DataControllerRoot.SelectedFielderStrategy.StrategyId,
+                    FieldingStrategies = DataControllerRoot.FieldingStrategies
+                };
 
                 DataControllerRoot.ProcessCallback(onDataUpdated, result);
                 return;

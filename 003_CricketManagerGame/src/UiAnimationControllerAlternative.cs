@@ -816,12 +816,10 @@ namespace CricketManager.Game
 
             // Size as a fraction of the canvas, including local scale. Example: width 480 at scale
             // 1 on a 1920-unit canvas gives 0.25.
-            float x = ((float) sizeDelta.x * scale.x) / uiSize.x;
-            float y = ((float) sizeDelta.y * scale.y) / uiSize.y;
+            float x = (sizeDelta.x * scale.x) / uiSize.x;
+            float y = (sizeDelta.y * scale.y) / uiSize.y;
 
-            Vector2 pos = new Vector2(x, y);
-
-            return pos;
+            return new Vector2(x, y);
         }
 
         /// <summary>

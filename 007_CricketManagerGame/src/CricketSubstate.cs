@@ -163,8 +163,7 @@ namespace CricketManager.Game
             get
             {
                 // 2048x1536 is the fixed design resolution layouts are scaled from.
-                var vector = new Vector2(2048, 1536);
-                return vector;
+                return new Vector2(2048, 1536);
             }
         }
 

@@ -212,8 +212,7 @@ namespace CricketManager.Game
             {
                 return DateTime.MinValue;
             }
-            var _result = DateTime.Parse(result[0]);
-            return _result;
+            return DateTime.Parse(result[0]);
         }
 
         private string GetDataText(string tableName, string itemId)

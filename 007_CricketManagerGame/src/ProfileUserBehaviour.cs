@@ -861,7 +861,7 @@ namespace CricketManager.Game
 		{
 			// The window is centred two items past the index. It loads keys enableIndex-4 through
 			// enableIndex+3; for index 3 that is 1 through 8.
-			var enableIndex = itemIndex + Mathf.FloorToInt(2f);
+			var enableIndex = itemIndex + 2;
 			int endIndex = enableIndex - 4;
 			for (int i = 0; i < 8; i++)
 			{

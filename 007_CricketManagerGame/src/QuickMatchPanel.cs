@@ -330,8 +330,8 @@ namespace CricketManager.Game
 		private void AdaptCanvas ()
 		{
 			Canvas canvas = gameObject.GetComponentInParent<Canvas> ();
-			float heightScale = (float)Screen.height / 1536f;
-			float widthScale = (float)Screen.width / 2048f;
+			float heightScale = Screen.height / 1536f;
+			float widthScale = Screen.width / 2048f;
 			float scale = Mathf.Min (heightScale, widthScale);
 			ScaledScreenSize = canvas.pixelRect.size / scale;
 		}

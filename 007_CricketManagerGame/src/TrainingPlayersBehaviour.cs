@@ -388,7 +388,7 @@ namespace CricketManager.Game
 				// Each scrolling row holds several panels, so the player index is row *
 				// panelsPerRow + panel. With 2 panels, row 3 shows players 6 and 7. Panels past
 				// the end of the list are made invisible and stop taking clicks.
-				index = contentIndex * (Mathf.RoundToInt((float)uiElement.Panels.Length)) + i;
+				index = contentIndex * uiElement.Panels.Length + i;
 				bool isActive = index < _players.Length;
 				uiElement.Panels[i].UiCanvasGroup.alpha = isActive ? 1 : 0;
 				uiElement.Panels[i].UiCanvasGroup.blocksRaycasts = isActive;
@@ -570,7 +570,7 @@ namespace CricketManager.Game
 			// Rows needed to show all players, rounded up. 7 players over 2 panels per row gives 4 rows.
 			// An empty list gives 0, which the drag and text handlers check for.
 			int panelsPerRow = new UiElementTrainingPlayers(_buttons[0]).Panels.Length;
-			_contentCount = Mathf.CeilToInt((float)_players.Length / (float)panelsPerRow);
+			_contentCount = Mathf.CeilToInt((float)_players.Length / panelsPerRow);
 		}
 
 		private void ShowPlayerInfoPanel(bool show, Action callback = null)
