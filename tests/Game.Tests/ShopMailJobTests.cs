@@ -55,6 +55,15 @@ namespace Game.Tests
 			Assert.Equal(12, new HashSet<int>(team.ConvertAll(l => l.MessageId)).Count);
 			Assert.Equal(2, Data.Mail.MailSectionInfos[ELetterCategory.Finance].Messages.Count);
 			Assert.Null(Data.Mail.MailSectionInfos[ELetterCategory.News].Messages);
+
+			// Two categories asked for before the first answer (quick tab switches): each answer is
+			// sorted into the categories of its own request.
+			ServerApiData.GetMailMessages common = null, finance = null;
+			Data.Mail.GetMailMessages(new[] { ELetterCategory.COMMON }, 1, 10, false, r => common = r);
+			Data.Mail.GetMailMessages(new[] { ELetterCategory.FINANCE }, 1, 10, true, r => finance = r);
+			WaitUntil(() => common != null && finance != null);
+			Assert.Equal(10, Data.Mail.MailSectionInfos[ELetterCategory.Team].Messages.Count);
+			Assert.Equal(2, Data.Mail.MailSectionInfos[ELetterCategory.Finance].Messages.Count);
 		}
 
 		[Fact]

@@ -89,12 +89,11 @@ namespace CricketManager.Game
                                     Action<ServerApiData.GetMailMessages> onDataUpdated = null, 
                                     Action<RequestErrorData> onRequestFailed = null)
         {
-            // Set before the request starts so SortMail sees the categories of this call when the
-            // response arrives.
-            _lettersToUpdate = groupName;
-
             Action<ServerApiData.GetMailMessages> callback = messages =>
             {
+                // Set when this call's response arrives, so SortMail sees the categories of this
+                // call even when another call went out before the response.
+                _lettersToUpdate = groupName;
                 // Sorting runs before the caller's callback, so the caller always reads an updated
                 // MailSectionInfos.
                 SortMail(messages, update);
