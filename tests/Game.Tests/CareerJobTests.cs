@@ -282,6 +282,11 @@ namespace Game.Tests
 			return coin == null ? null : typeof(CoinSceneState).GetField("_state", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(coin).ToString();
 		}
 
+		private static T Field<T>(object view, string name)
+		{
+			return (T)view.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view);
+		}
+
 		[Fact]
 		public void QuickMatchListsTheOnlineTeamsAndAnInvitedBotIsPlayedOverByOverToItsStatistics()
 		{
@@ -328,11 +333,17 @@ namespace Game.Tests
 					Tap("click OverSummaryBehaviour OnReadyClicked");
 					break;
 				}
+				// The top score is the batting side's, runs first.
+				string topScore = Field<UnityEngine.UI.Text>(Object.FindObjectOfType<OverSummaryBehaviour>(), "_topTeamScore").text;
+				Assert.Contains(topScore, new[] { match.UserTeam.Runs + "-" + match.UserTeam.Wickets, match.OpponentTeam.Runs + "-" + match.OpponentTeam.Wickets });
 				if (summaries == 0)
 				{
 					TapAndWait("click OverSummaryBehaviour OnHighlightClicked 0", Active<ReplayUIState>, 2f);
 					TapAndWait("click ReplayUIBehaviour OnBackButtonClicked", Active<OverSummaryState>);
 					TapAndWait("click OverSummaryBehaviour OnChangeFieldClicked", Active<OverStrategyState>, 2f);
+					// The strategies' names take the rows' long text width.
+					PlayerLoop.RunUntil(() => false, 1f);
+					Assert.All(Field<UnityEngine.UI.Text[]>(Object.FindObjectOfType<OverStrategyBehaviour>(), "_uiElementTexts"), t => Assert.Equal(530f, t.rectTransform.sizeDelta.x));
 					Tap("click OverStrategyBehaviour OnClick _elementGo#3");
 					TapAndWait("click OverStrategyBehaviour OnSaveClicked", Active<OverSummaryState>);
 				}

@@ -38,6 +38,7 @@ namespace CricketManager.Game
         private const float cUiOverlapModifier = 1.1f;
         private const float cShadowCoefficient = 0.4f;
         private const float cUiElementTextLengthShort = 374;
+        private const float cUiElementTextLengthLong = 530;
         private const float cOutOfScreenPosition = 1.5f;
         private const float cElementOffset = 0.0514f;
         private const int cOverCount = 20;
@@ -881,7 +882,7 @@ namespace CricketManager.Game
                     if (afterElementsHidden != null)
                         afterElementsHidden();
                     if (_currentFilterIndex == cTacticsIndex)
-                        SetUiElementTextSize(cMoveTime);
+                        SetUiElementTextSize(cUiElementTextLengthLong);
                     else
                         SetUiElementTextSize(cUiElementTextLengthShort);
 

@@ -383,10 +383,10 @@ namespace CricketManager.Game
 
             int teamRuns = isFirstInning == data.IsFirstBatting
                 ? data.UserTeam.Runs
-                : data.OpponentTeam.Wickets;
+                : data.OpponentTeam.Runs;
             int teamWickets = isFirstInning == data.IsFirstBatting
                 ? data.UserTeam.Wickets
-                : data.OpponentTeam.Runs;
+                : data.OpponentTeam.Wickets;
 
             _topTeamName.text = data.UserTeam.TeamName;
             _topTeamScore.text = $"{teamRuns}-{teamWickets}";
