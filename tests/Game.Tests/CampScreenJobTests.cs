@@ -38,6 +38,12 @@ namespace Game.Tests
 			lock (_frames) return _frames.Count(f => f.Contains("\"url\":\"" + url + "\""));
 		}
 
+		/// <summary>The requests of that url that the stand-in received.</summary>
+		private int Asked(string url)
+		{
+			lock (_frames) return _frames.Count(f => f.Contains(" <- ") && f.Contains("\"url\":\"" + url + "\""));
+		}
+
 		private UserBalance Balance()
 		{
 			ServerApiData.Balance balance = null;
@@ -176,8 +182,11 @@ namespace Game.Tests
 			Type("press _referenceSkill(Clone)");
 			WaitForSlot(2, ETrainingSlotState.InProgress);
 			Assert.Equal("J. Dawson", TrainingSlot(2).SlotData.PlayerName);
+			int askedBeforeCancel = Asked("get-training-slots");
 			Type("press _cancelButton#2");
 			WaitForSlot(2, ETrainingSlotState.Empty);
+			// The screen's own callback of the cancel asks for the slots too.
+			WaitUntil(() => Asked("get-training-slots") >= askedBeforeCancel + 2);
 
 			// The premium ground, bought: free.
 			Type("press _windowUnlockButton");

@@ -173,11 +173,11 @@ namespace CricketManager.Game
             Action<ServerApiData.AddSkillTraining> successCallback = training => OnTrainingAdded(playerId, groundIndex, onDataUpdated, training);
             Action<RequestErrorData> onError = data => ProcessQueuedError(groundIndex, onRequestFailed, data);
             // If a request is already in flight, this one is queued and the slot is still updated
-            // locally right away. The queued call re-enters this method later with the wrapped
-            // callbacks.
+            // locally right away. The queued call re-enters this method later with the caller's
+            // callbacks, which it wraps as this call does.
             if (!SetPendingSlot(groundIndex))
             {
-                if (AddItemToQueue(groundIndex, () => AddSkillTraining(playerId, skillId, groundIndex, successCallback, onError)))
+                if (AddItemToQueue(groundIndex, () => AddSkillTraining(playerId, skillId, groundIndex, onDataUpdated, onRequestFailed)))
                 {
                     UpdateSkill(skillId, playerId, groundIndex);
                     SlotsUpdated = true;
@@ -252,7 +252,7 @@ namespace CricketManager.Game
             Action<RequestErrorData> onError = data => ProcessQueuedError(groundIndex, onRequestFailed, data);
             if (!SetPendingSlot(groundIndex))
             {
-                if (AddItemToQueue(groundIndex, () => AddCharacteristicTraining(playerId, characteristic, groundIndex, successCallback, onError)))
+                if (AddItemToQueue(groundIndex, () => AddCharacteristicTraining(playerId, characteristic, groundIndex, onDataUpdated, onRequestFailed)))
                 {
                     UpdateCharacteristic(playerId, characteristic, groundIndex);
                     SlotsUpdated = true;
@@ -289,7 +289,7 @@ namespace CricketManager.Game
             Action<RequestErrorData> onError = data => ProcessQueuedError(item.Index, onRequestFailed, data);
             if (!SetPendingSlot(item.Index))
             {
-                if (AddItemToQueue(item.Index, () => StartTraining(trainingId, successCallback, onError)))
+                if (AddItemToQueue(item.Index, () => StartTraining(trainingId, onDataUpdated, onRequestFailed)))
                 {
                     item.State = ETrainingSlotState.Training;
                     SlotsUpdated = true;
@@ -311,7 +311,7 @@ namespace CricketManager.Game
             Action<RequestErrorData> onError = data => ProcessQueuedError(item.Index, onRequestFailed, data);
             if (!SetPendingSlot(item.Index))
             {
-                if (AddItemToQueue(item.Index, () => BoostTraining(trainingId, successCallback, onError)))
+                if (AddItemToQueue(item.Index, () => BoostTraining(trainingId, onDataUpdated, onRequestFailed)))
                 {
                     item.State = ETrainingSlotState.Boosting;
                     SlotsUpdated = true;
@@ -333,7 +333,7 @@ namespace CricketManager.Game
             Action<RequestErrorData> onError = data => ProcessQueuedError(item.Index, onRequestFailed, data);
             if (!SetPendingSlot(item.Index))
             {
-                if (AddItemToQueue(item.Index, () => CancelTraining(trainingId, successCallback, onError)))
+                if (AddItemToQueue(item.Index, () => CancelTraining(trainingId, onDataUpdated, onRequestFailed)))
                 {
                     // The local player flag is cleared before the server confirms, and a rollback
                     // of the slot does not restore it.
@@ -422,13 +422,14 @@ namespace CricketManager.Game
         }
 
         /// <summary>
-        /// successCallback and data are not invoked here; callers receive only the side effects of
-        /// the refresh.
+        /// Refreshes the slots, sends the slot's next queued request and then hands the reply to
+        /// the caller's callback.
         /// </summary>
         private void OnSlotsChanged<T>(Action<T> successCallback, T data, int groundIndex) where T : IServerApiResponse
         {
             UpdateSlots();
             CheckPending(groundIndex);
+            DataControllerRoot.ProcessCallback(successCallback, data);
         }
 
         /// <summary>
