@@ -161,10 +161,11 @@ namespace Game.Tests
 			WaitUntil(() => Field<GameObject>(login, "_registrationSuccessPanel").activeSelf);
 
 			// On the next launch the device's Facebook-linked user, still without a team, is back on
-			// the log-in screen.
+			// the log-in screen; the bundles are on disk now, and the services are made once.
 			Application.Quit();
 			PlayerLoop.Reset();
 			login = StartAtLoginScreen();
+			Assert.Single(Object.FindObjectsOfType<SplashScreenController>());
 
 			login.OnGoogleClicked();
 			RunFrames(20);

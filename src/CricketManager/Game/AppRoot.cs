@@ -437,12 +437,17 @@ namespace CricketManager.Game
 
         /// <summary>
         /// Bundles must be initialised before InitDependencies, because the sounds, share popup and
-        /// splash screen services take the resources manager.
+        /// splash screen services take the resources manager. The bundle list is read again, as a
+        /// download may have changed it; the services are made only if LoadAssetBundleManager has
+        /// not made them at start.
         /// </summary>
         private IEnumerator InitLoginScene()
         {
             yield return StartCoroutine(InitializeAssetBundles());
-            InitDependencies(_serviceRoot);
+            if (!_isAssetsManagerInitialized)
+            {
+                InitDependencies(_serviceRoot);
+            }
 
             _maintenance = this.GetComponentInChildren<MaintenanceWarningWindow>(true);
 
