@@ -104,7 +104,7 @@ namespace CricketManager.Game
 					_graphicController.LoadGraphicLevel();
 					
 					_sceneBehaviors = new Dictionary<Type, UnitySceneBehaviour>{
-						{typeof(ProfileUserState), GetSceneBehaviour<ProfileUserBehaviour>()},
+						{typeof(StrategyUiState), GetSceneBehaviour<StrategyUiBehaviour>()},
 					};
 					
 					GetLevelBehaviour<StrategyRootBehaviour>().StartScene();
