@@ -567,6 +567,8 @@ namespace CricketManager.Game
             _loadedSectionCount++;
             if (_loadedSectionCount == cSectionCount) {
                 SplashScreen.HideSceneSplashScreen();
+                PopupController.ShowMessageBox(ENotificationType.NotificationPopup, type => SwitchToMainMenu(),
+                    errorData.ErrorDescription, string.Empty, NotificationPopupBehaviour.EPopupColor.Red);
             }
         }
 
