@@ -540,13 +540,15 @@ namespace Cricket.Messaging
             Debug.LogWarningFormat("{0} Start event resubscribtion...", _logPrefix);
 
             // This is an alias, not a copy. Queued subscriptions are merged into the live
-            // dictionary, then _subscriptions is replaced with an empty one so Subscribe's
-            // duplicate check does not skip every entry.
+            // dictionary (a name subscribed since it was queued keeps its live callback), then
+            // _subscriptions is replaced with an empty one so Subscribe's duplicate check does not
+            // skip every entry.
             var tempSubscriptions = _subscriptions;
 
             foreach (var pair in _subscriptionQueue)
             {
-                tempSubscriptions.Add(pair);
+                if (!tempSubscriptions.ContainsKey(pair.Key))
+                    tempSubscriptions.Add(pair);
             }
 
             _subscriptions = new Dictionary<string, IAsyncCallback<IResponse>>();
