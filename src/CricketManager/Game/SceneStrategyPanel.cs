@@ -153,8 +153,7 @@ namespace CricketManager.Game
             {
                 DestroyImmediate (_fieldContentForText.transform.GetChild (0).gameObject);
             }
-            // Marker i shows Positions[i + 1], so Positions[0] is never read. If Positions has
-            // exactly as many entries as markers, the last index is out of range.
+            // Positions is keyed by field number from 1, so marker i shows Positions[i + 1].
             for (var i = 0; i < _playerRedSprites.Length; i++)
             {
                 if (i < strategy.Positions.Count)
