@@ -274,7 +274,7 @@ namespace Game.Tests
 			WaitUntil(() => Data.TrainingInfo.IsReadyToApply && Sent("get-training-slots") > fetched);
 			RunFrames(5);
 			// The refusal left its accept button to be tapped again.
-			Assert.True(TransfersJobTests.Field<Button>(Find<StadiumUiBehaviour>(), "_acceptButton").interactable);
+			Assert.True(Field<Button>(Find<StadiumUiBehaviour>(), "_acceptButton").interactable);
 			Type("click StadiumUiBehaviour OnApplyButtonClicked");
 			WaitUntil(() => Data.TrainingInfo.Level == 3);
 

@@ -279,12 +279,7 @@ namespace Game.Tests
 		private static string CoinStep()
 		{
 			CoinSceneState coin = Object.FindObjectOfType<CoinSceneState>();
-			return coin == null ? null : typeof(CoinSceneState).GetField("_state", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(coin).ToString();
-		}
-
-		private static T Field<T>(object view, string name)
-		{
-			return (T)view.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view);
+			return coin == null ? null : Field<object>(coin, "_state").ToString();
 		}
 
 		[Fact]

@@ -33,7 +33,7 @@ namespace Game.Tests
 		public void ReportShowsTheDayThenTheSeason()
 		{
 			var report = OpenFinance<FinanceReportBehaviour>(0);
-			Text tickets = TransfersJobTests.Field<Text>(report, "_incomeTickets");
+			Text tickets = Field<Text>(report, "_incomeTickets");
 			int day = Data.FinanceDailyReport.Income.Tickets;
 			Assert.True(day > 0);
 			WaitUntil(() => tickets.text == day.ToString());
@@ -46,7 +46,7 @@ namespace Game.Tests
 		public void SignedContractsShowTheirPopupAndClearTheBadge()
 		{
 			OpenFinance<FinanceContractsBehaviour>(3);
-			GameObject badge = TransfersJobTests.Field<Image>(Object.FindObjectOfType<FinanceRootBehaviour>(), "_contractsCounterImage").gameObject;
+			GameObject badge = Field<Image>(Object.FindObjectOfType<FinanceRootBehaviour>(), "_contractsCounterImage").gameObject;
 			Assert.True(badge.activeSelf);
 
 			Tap("press _purchaseButton");
@@ -68,7 +68,7 @@ namespace Game.Tests
 		public void DeclinedContractsClearTheGameMenuBadge()
 		{
 			StartAtGameMenu();
-			GameObject badge = TransfersJobTests.Field<Image>(Object.FindObjectOfType<GameMenuUIBehaviour>(), "_financeCounterImage").gameObject;
+			GameObject badge = Field<Image>(Object.FindObjectOfType<GameMenuUIBehaviour>(), "_financeCounterImage").gameObject;
 			WaitUntil(() => badge.activeSelf);
 
 			// No screen declines a contract: the data call, whose update_mark_counters reaches the menu.

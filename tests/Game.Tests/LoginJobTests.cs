@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using CricketManager.Game;
 using Facebook.Unity;
 using GooglePlayGames;
@@ -17,8 +16,6 @@ namespace Game.Tests
 	/// </summary>
 	public abstract class JobTest : MenuTest
 	{
-		private const BindingFlags cFields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-
 		private readonly List<string> _frames = new List<string>();
 
 		protected JobTest()
@@ -52,11 +49,6 @@ namespace Game.Tests
 			WaitUntil(() => Object.FindObjectOfType<LoginScreenState>() != null && Object.FindObjectOfType<LoginScreenBehaviour>() != null, 30f);
 			RunFrames(20);
 			return Object.FindObjectOfType<LoginScreenBehaviour>();
-		}
-
-		protected static T Field<T>(object view, string name)
-		{
-			return (T)view.GetType().GetField(name, cFields).GetValue(view);
 		}
 
 		protected static void Type(object view, string field, string text)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using CricketManager.Game;
 using PrineFen.Foundation;
 using PrineFen.Foundation.Unity;
@@ -14,6 +15,8 @@ namespace Game.Tests
 	/// </summary>
 	public abstract class MenuTest : ServerTest
 	{
+		private const BindingFlags cFields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
 		protected readonly StringWriter Output = new StringWriter();
 		protected readonly List<string> Exceptions = new List<string>();
 		protected readonly Player.TouchInput Touch;
@@ -22,6 +25,12 @@ namespace Game.Tests
 		{
 			Touch = new Player.TouchInput(TextReader.Null, Output);
 			Application.logMessageReceived += OnException;
+		}
+
+		/// <summary>A view's field, by its name.</summary>
+		protected static T Field<T>(object view, string name)
+		{
+			return (T)view.GetType().GetField(name, cFields).GetValue(view);
 		}
 
 		public override void Dispose()

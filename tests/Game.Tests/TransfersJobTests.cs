@@ -18,12 +18,6 @@ namespace Game.Tests
 	{
 		private IUserGameData Data { get { return Object.FindObjectOfType<TransfersRootState>().UserGameDataController; } }
 
-		/// <summary>A view's serialized field, as the scene holds it.</summary>
-		internal static T Field<T>(object view, string name)
-		{
-			return (T)view.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
-		}
-
 		private T WaitForView<T>() where T : MonoBehaviour
 		{
 			T view = null;
